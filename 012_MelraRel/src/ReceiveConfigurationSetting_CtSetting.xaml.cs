@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Interop;
+using MelraRel.Remote.Unit.RemoteUnit;
+
+namespace MelraRel
+{
+    /// <summary>
+    /// Interaction logic for ReceiveConfigurationSetting_CtSetting.xaml
+    /// </summary>
+    public partial class ReceiveConfigurationSetting_CtSetting : Window, IDisposable
+    {
+        /// <summary>
+        /// Win32 system-menu command id and flags used to grey out the title-bar close button.
+        /// </summary>
+        private const uint SC_CLOSE = 0xF060;
+        private const uint MF_BYCOMMAND = 0x00000000;
+        private const uint MF_GRAYED = 0x00000001;
+
+        #region Imports
+
+        [DllImport("user32.dll")]
+        private static extern IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert);
+
+        [DllImport("user32.dll")]
+        private static extern bool EnableMenuItem(IntPtr hMenu, uint uIDEnableItem, uint uEnable);
+
+        #endregion Imports
+
+        public ReceiveConfigurationSetting_CtSetting(IEnumerable<ReceiveConfigurationData> vx, IEnumerable<ReceiveConfigurationSetting.RegistUnit> ct)
+        {
+            InitializeComponent();
+            DataContext = new ReceiveConfigurationSetting_CtSettingViewModel(this, vx, ct);
+        }
+
+        /// <summary>
+        /// Groups the chosen add-on units by main-unit ID; rows set to AppConst.NoItemValue are
+        /// left out. Null when the DataContext is not this dialog's view model.
+        /// </summary>
+        public Dictionary<ushort, ReceiveConfigurationSetting.RegistUnit[]> CtMap
+        {
+            get
+            {
+                return (DataContext as ReceiveConfigurationSetting_CtSettingViewModel)?
+                    .LineDataList
+                    .Where(x=>x.VX != AppConst.NoItemValue)
+                    .ToLookup(x=>x.VX, x=>x.CT)
+                    .ToDictionary(x=>x.Key, x=>x.ToArray());
+            }
+        }
+
+        /// <summary>
+        /// The window handle exists only once the window is loaded, so the close item is greyed
+        /// here and not in the constructor. Graying alone does not block Alt+F4.
+        /// </summary>
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            IntPtr hMenu = GetSystemMenu(new WindowInteropHelper(this).Handle, false);
+            if (hMenu != IntPtr.Zero)
+            {
+                EnableMenuItem(hMenu, SC_CLOSE, MF_GRAYED);
+            }
+        }
+
+        #region IDisposable Support
+        private bool disposedValue = false; // 重複する呼び出しを検出するには
+
+        /// <summary>
+        /// Only marks the object as disposed; no resources are released.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!disposedValue)
+            {
+                disposedValue = true;
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+        }
+        #endregion
+    }
+}
