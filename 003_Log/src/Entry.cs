@@ -21,7 +21,7 @@ namespace Log
             this.ThreadId = Thread.CurrentThread.ManagedThreadId;
 
             // 内容を設定する
-            this.Content = string.Format(format, args);
+            this.Content = (args == null || args.Length == 0) ? format : string.Format(format, args);
         }
 
         #region プロパティ
