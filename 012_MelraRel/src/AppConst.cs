@@ -1423,7 +1423,7 @@ namespace MelraRel
             // names below.
             switch (lng)
             {
-                case Language.JP:
+                case Language.Japanese:
                     if (key == AppConst.EventRmKey_Talk)
                     {
                         return title ? Resources.UiRMKeyTitle_JP_Talk : Resources.UiRMKeyDefName_JP_Talk;
@@ -1450,7 +1450,7 @@ namespace MelraRel
                     }
                     break;
 
-                case Language.EN:
+                case Language.English:
                     if (key == AppConst.EventRmKey_Talk)
                     {
                         return title ? Resources.UiRMKeyTitle_EN_Talk : Resources.UiRMKeyDefName_EN_Talk;

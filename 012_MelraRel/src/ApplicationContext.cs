@@ -670,7 +670,7 @@ namespace MelraRel
                 path = PcDataSetting.Instance.CurrentSettingPath;
                 try
                 {
-                    if (string.Compare(Path.GetExtension(path), PathManager.Vx3000DefExtension, true) != 0)
+                    if (string.Compare(Path.GetExtension(path).TrimStart('.'), PathManager.Vx3000DefExtension, true) != 0)
                     {
                         path = Path.Combine(Path.GetDirectoryName(path), PathManager.Vx3000DefName);
                     }

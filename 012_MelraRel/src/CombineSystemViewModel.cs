@@ -176,7 +176,7 @@ namespace MelraRel
                 // This pre-selects the default file name in the same folder when the current
                 // setting is not a system file. Any path error is ignored and the original value
                 // is kept.
-                if( string.Compare( Path.GetExtension( fileName ), PathManager.Vx3000DefExtension, true ) != 0 ){
+                if( string.Compare( Path.GetExtension( fileName ).TrimStart( '.' ), PathManager.Vx3000DefExtension, true ) != 0 ){
                     fileName    = Path.Combine( Path.GetDirectoryName( fileName ), PathManager.Vx3000DefName );
                 }
             }catch{

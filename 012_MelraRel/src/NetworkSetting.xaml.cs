@@ -39,7 +39,7 @@ namespace MelraRel
         /// <summary>
         /// The address text is four dot-separated digit groups of up to three digits each, and at
         /// most one of the groups may be empty. Setters combine it with IPAddress.TryParse or
-        /// Utility.IpToUint before storing.
+        /// DataClass.Utility.IpToUint before storing.
         /// </summary>
         public static Regex IP_STRING = new Regex(@"^\d{0,3}\.\d{1,3}\.\d{1,3}\.\d{1,3}$|^\d{1,3}\.\d{0,3}\.\d{1,3}\.\d{1,3}$|^\d{1,3}\.\d{1,3}\.\d{0,3}\.\d{1,3}$|^\d{1,3}\.\d{1,3}\.\d{1,3}\.\d{0,3}$");
 
@@ -757,7 +757,7 @@ namespace MelraRel
                     {
                         if (value != null && IP_STRING.IsMatch(value))
                         {
-                            uint server = Utility.IpToUint(value);
+                            uint server = DataClass.Utility.IpToUint(value);
                             // A conversion result of 0 is not stored.
                             if (server != 0)
                             {
@@ -802,7 +802,7 @@ namespace MelraRel
                                 var pm = XDocMan.Instance.aPm(VxID);
                                 if (pm != null)
                                 {
-                                    pm.Subnet = Utility.IpToUint(value);
+                                    pm.Subnet = DataClass.Utility.IpToUint(value);
                                     XDocMan.Instance.Vxd.IsModified = true;
                                 }
                             }
@@ -823,8 +823,8 @@ namespace MelraRel
                             && IP_STRING.IsMatch(value)
                             )
                         {
-                            var def = Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefDefaultGateWay.ToBytesSplit());
-                            uint server = Utility.IpToUint(value, def);
+                            var def = DataClass.Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefDefaultGateWay.ToBytesSplit());
+                            uint server = DataClass.Utility.IpToUint(value, def);
                             var pm = XDocMan.Instance.aPm(VxID);
                             if (pm != null)
                             {
@@ -898,7 +898,7 @@ namespace MelraRel
                     {
                         if (value != null && IP_STRING.IsMatch(value))
                         {
-                            uint server = Utility.IpToUint(value);
+                            uint server = DataClass.Utility.IpToUint(value);
                             if (server != 0)
                             {
                                 var ct = XDocMan.Instance.aCt(VxID, CtID);
@@ -942,7 +942,7 @@ namespace MelraRel
                                 var ct = XDocMan.Instance.aCt(VxID, CtID);
                                 if (ct != null)
                                 {
-                                    ct.Subnet = Utility.IpToUint(value);
+                                    ct.Subnet = DataClass.Utility.IpToUint(value);
                                     XDocMan.Instance.Vxd.IsModified = true;
                                 }
                             }
@@ -963,9 +963,9 @@ namespace MelraRel
                             && IP_STRING.IsMatch(value)
                             )
                         {
-                            var def = Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Ct[CtID]?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefDefaultGateWay.ToBytesSplit());
+                            var def = DataClass.Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Ct[CtID]?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefDefaultGateWay.ToBytesSplit());
                             
-                            uint server = Utility.IpToUint(value, def);
+                            uint server = DataClass.Utility.IpToUint(value, def);
                             var ct = XDocMan.Instance.aCt(VxID, CtID);
                             if (ct != null)
                             {

@@ -60,7 +60,7 @@ namespace MelraRel
 		protected const bool			Def_PowerSupplyVoltage = true;
 		protected const bool			Def_VX3004F2SSx4Settings = false;
 		protected const bool			Def_IsolatorSettings = false;
-		protected const DataClass.SettingMode Def_SettingMode = DataClass.SettingMode.SimpleView;
+		protected const DataClass.SettingMode Def_SettingMode = DataClass.SettingMode.Simple;
 		protected const bool			Def_RemoteEnable = false;
 
 		//--------------------------------------------------
@@ -210,7 +210,7 @@ namespace MelraRel
 				// to an installer.
 				if (!Helper.UserLogonManager.Ins.IsInstaller)
 				{
-					return DataClass.SettingMode.NormalView;
+					return DataClass.SettingMode.Normal;
 				}
 				return SettingMode_;
 			}
@@ -233,7 +233,7 @@ namespace MelraRel
 			get
 			{
                 //初心者じゃない場合
-                if (SettingMode != DataClass.SettingMode.SimpleView)
+                if (SettingMode != DataClass.SettingMode.Simple)
                     return System.Windows.Visibility.Collapsed;
                 else
                     return System.Windows.Visibility.Visible;
@@ -244,7 +244,7 @@ namespace MelraRel
 		{
 			get
 			{
-                if (SettingMode != DataClass.SettingMode.NormalView)
+                if (SettingMode != DataClass.SettingMode.Normal)
                 {
                     return System.Windows.Visibility.Collapsed;
                 }

@@ -955,9 +955,9 @@ namespace MelraRel
                         var pm = simpleVxd.aVx((ushort)uc.GetUnitConfig.Id)?.aPm();
                         if (pm != null)
                         {
-                            pm.ControlIp = Utility.IpToUint(regInfo.IPAddress);
-                            pm.Subnet = Utility.IpToUint(regInfo.Subnet);
-                            pm.DefaultGateWay = Utility.IpToUint(regInfo.GateWay);
+                            pm.ControlIp = DataClass.Utility.IpToUint(regInfo.IPAddress);
+                            pm.Subnet = DataClass.Utility.IpToUint(regInfo.Subnet);
+                            pm.DefaultGateWay = DataClass.Utility.IpToUint(regInfo.GateWay);
                         }
                     }
 
@@ -981,9 +981,9 @@ namespace MelraRel
                                 df0086_VX3000CT newCt = struct_vx.aCt(id);
                                 if (newCt != null)
                                 {
-                                    newCt.ControlIp = Utility.IpToUint(add.IPAddress);
-                                    newCt.Subnet = Utility.IpToUint(add.Subnet);
-                                    newCt.DefaultGateWay = Utility.IpToUint(add.GateWay);
+                                    newCt.ControlIp = DataClass.Utility.IpToUint(add.IPAddress);
+                                    newCt.Subnet = DataClass.Utility.IpToUint(add.Subnet);
+                                    newCt.DefaultGateWay = DataClass.Utility.IpToUint(add.GateWay);
                                 }
                             }
                         }

@@ -109,7 +109,7 @@ namespace MelraRel
                         AmpTypeList         = ampTypeList,
                         SettingSv           = cSettingSv,
                         RmConnectLinkList   = rmConnectLinkList,
-                        HasPm               = XDocManMant.Instance.Vxd.Vx[ Utility.ToValue( unitId, (ushort)0xFFFF) ]?.Pm != null,
+                        HasPm               = XDocManMant.Instance.Vxd.Vx[ DataClass.Utility.ToValue( unitId, (ushort)0xFFFF) ]?.Pm != null,
                         CtList              = ctTypeList
                     });
 
@@ -355,7 +355,7 @@ namespace MelraRel
             var eCltypes = Enumerable.Repeat( false, (int)DataConst.MaxCt).ToList();
             // A unit ID that does not convert falls back to 65535. With no CT map, every flag
             // stays false.
-            DataClass.Map<ushort, DataClass.vxd.df0086_VX3000CT> ctLink = vxd.Vx[Utility.ToValue(unitId, (ushort)65535)]?.Ct;
+            DataClass.Map<ushort, DataClass.vxd.df0086_VX3000CT> ctLink = vxd.Vx[DataClass.Utility.ToValue(unitId, (ushort)65535)]?.Ct;
 
             if (ctLink == null)
             {

@@ -473,7 +473,7 @@ namespace MelraRel
                                 {
                                     // 制御出力はネットワークエリアを考慮しない
                                     // arIDは常にゼロもしくは未設定（ディスエーブル）
-                                    var area = Utility.ToMap(XDocMan.Instance.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
+                                    var area = DataClass.Utility.ToMap(XDocMan.Instance.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
                                     // Starts from the input's own unit area; unicast-enabled PM
                                     // inputs add every area flagged on their analog input.
                                     var myarea = new HashSet<string>() { area[vxid.ToString()] ?? AppConst.DisableV };
@@ -542,7 +542,7 @@ namespace MelraRel
 
                             if (XDocMan.Instance.IsNetworkAreaEnable)
                             {
-                                var area = Utility.ToMap(XDocMan.Instance.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
+                                var area = DataClass.Utility.ToMap(XDocMan.Instance.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
                                 var myarea = new HashSet<string>() { area[vxid.ToString()] ?? AppConst.DisableV };
 
                                 // チャンネルに対する疎通回路を合わせる

@@ -317,7 +317,7 @@ namespace MelraRel
 
                 // The CRC covers only the binary file at path, and it is written as 8 lowercase
                 // hex digits in ASCII. Load reads this file back.
-                sum = Utility.CalcSumCheckCRC32(path);
+                sum = DataClass.Utility.CalcSumCheckCRC32(path);
                 using (StreamWriter w = new StreamWriter(Path.ChangeExtension(path, PathManager.SumDefExtension), false, System.Text.Encoding.ASCII))
                 {
                     w.WriteLine(sum.ToString("x8"));
@@ -636,7 +636,7 @@ namespace MelraRel
             // control outputs and its own element.
             var language = model == AppConst.RmModel_500 ? Language.English : Language.Off;
             // A model string that does not match falls back to RM300X when the key set is chosen.
-            var keys = DataConst.GetRmKeys(Utility.ToEnum(model, RMModel.RM300X), extRmCount, false);
+            var keys = DataConst.GetRmKeys(DataClass.Utility.ToEnum(model, RMModel.RM300X), extRmCount, false);
             foreach (byte key in keys)
             {
                 unit.Add(DefaultElement.UnitConfig_VX3000Unit_RMUnit_Key(key.ToString(), language));

@@ -256,7 +256,7 @@ namespace MelraRel
                         var patTerm = XDocMan.Temp.Xdoc.XPathSelectElement(@"//VX3000System/SystemPreset/Pattern");
                         // An unreadable unit ID falls back to ushort.MaxValue as the failure
                         // pattern index.
-                        ushort unitId = Utility.ToValue<ushort>(UnitID, ushort.MaxValue);
+                        ushort unitId = DataClass.Utility.ToValue<ushort>(UnitID, ushort.MaxValue);
                         // サーベイランスで使用状態なら切替不可
                         // パターンの何れかで登録されていたら切替不可
                         var isInUse = XDocMan.Temp.IsExist($"//VX3000System/SystemPreset/Surveillance/Unit[@ID='{UnitID_}']/Zone[@ID='{this.ID}' and @Enable='{AppConst.Use}']")

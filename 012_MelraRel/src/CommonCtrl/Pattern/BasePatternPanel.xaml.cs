@@ -683,7 +683,7 @@ namespace MelraRel.CommonCtrl.Pattern
                             var ain = dat?.AnalogInput;
                             if (ain?.ForUnicast == Use.On)
                             {
-                                return dat.AnalogInput[Utility.ToValue<byte>(MyArea, 255)];
+                                return dat.AnalogInput[DataClass.Utility.ToValue<byte>(MyArea, 255)];
                             }
                         }
                         return false;

@@ -178,9 +178,9 @@ namespace MelraRel.Remote.Control {
                     }
                     else {
                         // 複数システム.
-                        uint	ip		= Utility.IpToUint( xremote_control.Attribute( "ControlIp")?.Value, 0);
-                        uint	subnet	= Utility.IpToUint( xremote_control.Attribute( "Subnet")?.Value, 0);
-                        uint	gateway	= Utility.IpToUint( xremote_control.Attribute( "DefaultGateWay")?.Value, 0);
+                        uint	ip		= DataClass.Utility.IpToUint( xremote_control.Attribute( "ControlIp")?.Value, 0);
+                        uint	subnet	= DataClass.Utility.IpToUint( xremote_control.Attribute( "Subnet")?.Value, 0);
+                        uint	gateway	= DataClass.Utility.IpToUint( xremote_control.Attribute( "DefaultGateWay")?.Value, 0);
 
                         // Combined only if a system's leader matches this unit's IP, subnet and
                         // gateway exactly. A missing attribute compares as 0.

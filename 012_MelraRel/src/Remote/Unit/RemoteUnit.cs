@@ -807,7 +807,7 @@ namespace MelraRel.Remote.Unit
                 {
                     if (!XDocMan.IsBinaryFile(remoteVxdPath)
                         || !ApplicationContext.GetSumValueFromSumFile(remoteVxdSumPath, out sum)
-                        || sum != Utility.CalcSumCheckCRC32(remoteVxdPath))
+                        || sum != DataClass.Utility.CalcSumCheckCRC32(remoteVxdPath))
                     {
                         updateProgress(progress, ProgressWaitWorkerDialog.MessageType.uploadingFileInvalid, 100);
                         DetailLog.Write("RemoteUnit.upload. .vxd sumcheck error.");
@@ -818,7 +818,7 @@ namespace MelraRel.Remote.Unit
                 {
                     if (!DataClass.VXP.Ins.IsSupported(remoteVxpPath)
                         || !ApplicationContext.GetSumValueFromSumFile(remoteVxpSumPath, out sum)
-                        || sum != Utility.CalcSumCheckCRC32(remoteVxpPath))
+                        || sum != DataClass.Utility.CalcSumCheckCRC32(remoteVxpPath))
                     {
                         updateProgress(progress, ProgressWaitWorkerDialog.MessageType.uploadingFileInvalid, 100);
                         DetailLog.Write("RemoteUnit.upload. .vxp sumcheck error.");
@@ -829,7 +829,7 @@ namespace MelraRel.Remote.Unit
                 {
                     if (!DataClass.VXT.Ins.IsSupported(remoteVxtPath)
                         || !ApplicationContext.GetSumValueFromSumFile(remoteVxtSumPath, out sum)
-                        || sum != Utility.CalcSumCheckCRC32(remoteVxtPath))
+                        || sum != DataClass.Utility.CalcSumCheckCRC32(remoteVxtPath))
                     {
                         updateProgress(progress, ProgressWaitWorkerDialog.MessageType.uploadingFileInvalid, 100);
                         DetailLog.Write("RemoteUnit.upload. .vxt sumcheck error.");

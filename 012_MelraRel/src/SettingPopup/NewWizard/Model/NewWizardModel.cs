@@ -397,7 +397,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 				{
 					xelement2.SetAttributeValue("DefaultGateWay", vx.DefaultGW);
 				}
-				xelement2.SetAttributeValue("MulticastIP", Utility.ToBytesSplit(df0009_VX3000Unit.DefMulticastIp));
+				xelement2.SetAttributeValue("MulticastIP", DataClass.Utility.ToBytesSplit(df0009_VX3000Unit.DefMulticastIp));
 				xelement2.SetAttributeValue("LineHowToUse", 0);
 				xelement2.SetAttributeValue("DS", 0);
 				xelement2.SetAttributeValue("UseStandbyAMP", 0);
