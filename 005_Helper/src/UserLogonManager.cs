@@ -105,7 +105,7 @@ namespace Helper
         /// </summary>
         static UserLogonManager()
         {
-            XmlPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso", "VX-3000", Filename);
+            XmlPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "MELDARIA", "VX-3000", Filename);
         }
 
         /// <summary>
