@@ -67,10 +67,10 @@ namespace MelraRel
 			if (ChekcModified())
 			{
 				Window createWizardWindow;
-				// TypeA mode uses its own wizard; every other mode uses CreateWizard.
+				// Simple mode uses its own wizard; every other mode uses CreateWizard.
 				switch (PcDataSetting.Instance.SettingMode)
 				{
-					case DataClass.SettingMode.TypeA:
+					case DataClass.SettingMode.Simple:
 						createWizardWindow = new SettingPopup.NewWizard.View.NewWizardMainView();
 						break;
 					default:
@@ -154,9 +154,9 @@ namespace MelraRel
 
 		public void ChangeMainWindow(WindowCommandParam param)
 		{
-			// In TypeA mode only these six pages exist. Any other page is ignored, leaving both
+			// In Simple mode only these six pages exist. Any other page is ignored, leaving both
 			// the button and the visible page unchanged.
-			if(PcDataSetting.Instance.SettingMode == DataClass.SettingMode.TypeA &&
+			if(PcDataSetting.Instance.SettingMode == DataClass.SettingMode.Simple &&
 				(param != WindowCommandParam.basicSetting
 				&& param != WindowCommandParam.configSetting
 				&& param != WindowCommandParam.prioritySetting
@@ -255,15 +255,15 @@ namespace MelraRel
 			{
 				return;
 			}
-			// Already in TypeA mode, so nothing is switched and no save prompt is shown.
-			if (PcDataSetting.Instance.SettingMode == DataClass.SettingMode.TypeA)
+			// Already in Simple mode, so nothing is switched and no save prompt is shown.
+			if (PcDataSetting.Instance.SettingMode == DataClass.SettingMode.Simple)
 			{
 				return;
 			}
 			ApplicationContext.Instance.LostFocusRequest();
 			if (ChekcModified())
 			{
-				ApplicationContext.Instance.ChangeSettingMode(DataClass.SettingMode.TypeA, true);
+				ApplicationContext.Instance.ChangeSettingMode(DataClass.SettingMode.Simple, true);
 			}
 		}
 
@@ -460,7 +460,7 @@ namespace MelraRel
 
 		/// <summary>
 		/// Returns true when the caller may go on and drop the current data. Unmodified data always
-		/// passes. In TypeA mode with an invalid XDocMan, no prompt is shown and true is returned,
+		/// passes. In Simple mode with an invalid XDocMan, no prompt is shown and true is returned,
 		/// so the changes are dropped unsaved. Cancel, or a save that fails, gives false. No gives
 		/// true without saving.
 		/// </summary>

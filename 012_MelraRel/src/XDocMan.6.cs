@@ -577,9 +577,9 @@ namespace MelraRel
                 {
                     string modeName;
 
-                    // For the UT user, a Simple-mode file is loaded as Normal. The message names
+                    // For the AdvancedEndUser (a non-installer), a Simple-mode file is loaded as Normal. The message names
                     // both modes.
-                    if (Helper.UserLogonManager.Ins.User == Helper.LogonUsers.UT && mode == SettingMode.Simple)
+                    if (Helper.UserLogonManager.Ins.User == Helper.LogonUsers.AdvancedEndUser && mode == SettingMode.Simple)
                     {
                         modeName = String.Format( ResourceServiceLib.Properties.Resources.Message_Vxd_ModeDifference
                                         ,  ResourceServiceLib.Properties.Resources.UiModeMenu_Simple

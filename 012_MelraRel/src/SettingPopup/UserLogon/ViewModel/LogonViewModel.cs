@@ -13,10 +13,10 @@ namespace MelraRel.SettingPopup.UserLogon.ViewModel
     public class LogonViewModel : INotifyPropertyChanged
     {
         /// <summary>
-        /// Remote maintenance mode hides the remote-maintenance option, so MaintUser is preselected
-        /// instead of RemoteMntStart.
+        /// Remote maintenance mode hides the remote-maintenance option, so Installer is preselected
+        /// instead of EndUser (remote maintenance start).
         /// </summary>
-        private LogonUsers User_ = PcDataSetting.Instance.RemoteEnable ? LogonUsers.MaintUser : LogonUsers.RemoteMntStart;
+        private LogonUsers User_ = PcDataSetting.Instance.RemoteEnable ? LogonUsers.Installer : LogonUsers.EndUser;
         private RelayCommand Startup_;
         private RelayCommand Cancel_;
 
@@ -98,9 +98,9 @@ namespace MelraRel.SettingPopup.UserLogon.ViewModel
             {
                 switch (User)
                 {
-                    case LogonUsers.CjUser:
-                    case LogonUsers.MaintUser:
-                    case LogonUsers.CimUser:
+                    case LogonUsers.AdvancedEndUser:
+                    case LogonUsers.Installer:
+                    case LogonUsers.Administrator:
                     {
                         var logonPasswordView = new LogonPasswordView
                         {
@@ -122,7 +122,7 @@ namespace MelraRel.SettingPopup.UserLogon.ViewModel
 
                             ApplicationContext.Instance.InitializeVx3();
 
-                            if (PcDataSetting.Instance.SettingMode == SettingMode.Online)
+                            if (PcDataSetting.Instance.SettingMode == SettingMode.Simple)
                             {
                                 XDocMan.Instance.IsValid = false;
                             }
@@ -137,9 +137,9 @@ namespace MelraRel.SettingPopup.UserLogon.ViewModel
                             ApplicationContext.Instance.UpdateMainWindowTitle();
                         }
 
-                        // The remote maintenance control list is never saved for CjUser, and only
+                        // The remote maintenance control list is never saved for AdvancedEndUser, and only
                         // after the main window exists.
-                        if (PcDataSetting.Instance.RemoteEnable && User != LogonUsers.CjUser)
+                        if (PcDataSetting.Instance.RemoteEnable && User != LogonUsers.AdvancedEndUser)
                         {
                             // 원격 유지보수 컨트롤 목록 저장
                             XDocMan.Instance.SetRmtMntDictionary();
@@ -147,7 +147,7 @@ namespace MelraRel.SettingPopup.UserLogon.ViewModel
 
                         break;
                     }
-                    case LogonUsers.RemoteMntStart:
+                    case LogonUsers.EndUser:
                     {
                         using (var waitCursor = new WaitCursor())
                         {
