@@ -16,11 +16,10 @@ using MelraRel.SettingPopup.UserLogon.ViewModel;
 using MelraRel.SettingPopup.UserLogon.View;
 using MelraRel.Remote.Unit;
 using System.ComponentModel.Design;
-using MediaPlayer;
+using static MelraRel.MediaPlayer;
 using MelraRel.Utility;
 using MelraRel.SettingPopup.NewWizard.View;
 using System.Xml.Schema;
-using MelraRel.ViewModel;
 using System.Runtime.Serialization.Json;
 
 namespace MelraRel
@@ -1321,9 +1320,9 @@ namespace MelraRel
             {
                 XDocMan.Instance.XSystemPreset()?.SetAttributeValue(@"SimpleSettingMode", (int)mode);
 
-                string emgKeyId = ((int)MgrKeyID.EndEmgClr).ToString();
+                string emgKeyId = AppConst.EventRmKey_Emg;
                 // 非常終止解除のキー割付を削除
-                foreach (var w in from x in XDocMan.Instance.XVXEvent(UnitType.CC)
+                foreach (var w in from x in XDocMan.Instance.XVXEvent(UnitType.VX)
                                   from y in x.Elements("RMEvent")
                                   select y.Elements("KeyEvent").FirstOrDefault(k => k.Attribute("ID")?.Value == emgKeyId) into z
                                   where z != null

@@ -8,7 +8,7 @@ using System.Threading;
 using System.Windows;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using MelraRel.MediaPlayer;
+using static MelraRel.MediaPlayer;
 
 namespace MelraRel.Utility
 {
