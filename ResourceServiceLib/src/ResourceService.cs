@@ -27,11 +27,11 @@ namespace ResourceServiceLib
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// 現在のカルチャでの名前の文字列を返す (名前がなければ名前そのもの)
+        /// 現在のカルチャでの名前の文字列を返す
         /// </summary>
         public static string GetString(string name)
         {
-            return Properties.Resources.ResourceManager.GetString(name, Properties.Resources.Culture) ?? name;
+            return Properties.Resources.ResourceManager.GetString(name, Properties.Resources.Culture);
         }
 
         /// <summary>
