@@ -20,6 +20,16 @@ namespace IUnitScan
         /// Catch-all for any failure not covered above.
         /// </summary>
         Unknown,            // その他エラー
+        Success,            // 成功
+        DHCPAddress,        // DHCPアドレス
+        Duplication,        // アドレス重複
+        InvalidArgument,    // 引数異常
+        NoAnswer,           // 応答なし
+        Error,              // エラー
+        AnmatchPassword,    // パスワード不一致
+        UnmatchAdmininstrator, // 管理者不一致
+        UnmatchGeneral,     // 一般ユーザー不一致
+        UnmatchPassword,    // パスワード不一致（リセット）
     }
 
     /// <summary>
@@ -30,6 +40,8 @@ namespace IUnitScan
         Reset,
         TestStart,
         TestStop,
+        OperationChange,
+        Blink,
     }
     #endregion
 }

@@ -4,13 +4,14 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Collections.ObjectModel;
+using System.Threading.Tasks;
 using MELDARIA.CommonLib.Net.Interface;
 
 namespace MELDARIA.CommonLib.Net
 {
 	/// <summary>
-	/// Performs one request at a time, using the response-stream pattern through delegate
-	/// BeginInvoke. Results and errors go to the registered callbacks on thread-pool threads.
+	/// Performs one request at a time, running the delegates on Task.Run (delegate BeginInvoke is
+	/// not supported on .NET Core). Results and errors go to the registered callbacks on thread-pool threads.
 	/// </summary>
 	public class CgiWorker : ICgiResponsibility
 	{
@@ -58,7 +59,7 @@ namespace MELDARIA.CommonLib.Net
 				// A failure inside GetWebResponse is reported there and returns null, so the
 				// callback reports nothing twice.
 				GetResponseAsyncDelegate @delegate = new GetResponseAsyncDelegate(GetWebResponse);
-				@delegate.BeginInvoke(result, GetResponseCallback, @delegate);
+				Task.Run(() => @delegate(result)).ContinueWith(GetResponseCallback);
 			}
 			catch (WebException e)
 			{
@@ -139,11 +140,11 @@ namespace MELDARIA.CommonLib.Net
 
 		private delegate HttpWebResponse GetResponseAsyncDelegate(WebRequest webRequest);
 
-		private void GetResponseCallback(IAsyncResult ar)
+		private void GetResponseCallback(Task<HttpWebResponse> ar)
 		{
 			try
 			{
-				HttpWebResponse httpWebResponse = ((GetResponseAsyncDelegate)ar.AsyncState).EndInvoke(ar);
+				HttpWebResponse httpWebResponse = ar.GetAwaiter().GetResult();
 				if (httpWebResponse == null)
 				{
 					return;
@@ -196,15 +197,13 @@ namespace MELDARIA.CommonLib.Net
 						httpWebRequest.ContentLength = postData.Length;
 					}
 					WriteDataAsyncDelegate @delegate = new WriteDataAsyncDelegate(WriteData);
-					// GetPostData is called a second time here. ContentLength was taken from the
-					// first call, so both calls must return the same length.
-					@delegate.BeginInvoke(httpWebRequest, data.GetPostData(), WriteDataCallback, @delegate);
+					Task.Run(() => @delegate(httpWebRequest, postData)).ContinueWith(WriteDataCallback);
 				}
 				else
 				{
 					httpWebRequest.Method = "GET";
 					WriteAuthenticatedDataAsyncDelegate @delegate2 = new WriteAuthenticatedDataAsyncDelegate(WriteAuthenticatedData);
-					@delegate2.BeginInvoke(httpWebRequest, data, userName, password, WriteAuthenticatedDataCallback, @delegate2);
+					Task.Run(() => @delegate2(httpWebRequest, data, userName, password)).ContinueWith(WriteAuthenticatedDataCallback);
 				}
 			}
 			catch (WebException e)
@@ -224,7 +223,7 @@ namespace MELDARIA.CommonLib.Net
 			try
 			{
 				GetResponseAsyncDelegate @delegate = new GetResponseAsyncDelegate(GetWebResponse);
-				@delegate.BeginInvoke(httpWebRequest, GetResponseCallback, @delegate);
+				Task.Run(() => @delegate(httpWebRequest)).ContinueWith(GetResponseCallback);
 			}
 			catch (WebException e)
 			{
@@ -297,11 +296,11 @@ namespace MELDARIA.CommonLib.Net
 
 		private delegate WebRequest WriteAuthenticatedDataAsyncDelegate(WebRequest webRequest, ICgiPostDataCreator data, string userName, string password);
 
-		private void WriteDataCallback(IAsyncResult ar)
+		private void WriteDataCallback(Task<WebRequest> ar)
 		{
 			try
 			{
-				HttpWebRequest httpWebRequest = (HttpWebRequest)((WriteDataAsyncDelegate)ar.AsyncState).EndInvoke(ar);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)ar.GetAwaiter().GetResult();
 				if (httpWebRequest == null)
 				{
 					return;
@@ -318,11 +317,11 @@ namespace MELDARIA.CommonLib.Net
 			}
 		}
 
-		private void WriteAuthenticatedDataCallback(IAsyncResult ar)
+		private void WriteAuthenticatedDataCallback(Task<WebRequest> ar)
 		{
 			try
 			{
-				HttpWebRequest httpWebRequest = (HttpWebRequest)((WriteAuthenticatedDataAsyncDelegate)ar.AsyncState).EndInvoke(ar);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)ar.GetAwaiter().GetResult();
 				if (httpWebRequest == null)
 				{
 					return;

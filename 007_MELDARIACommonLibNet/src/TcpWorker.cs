@@ -177,8 +177,14 @@ namespace MELDARIA.CommonLib.Net
                 int receiveSize
                     = networkStream.EndRead(ar);
 
-                // A read of zero bytes means the peer has closed, but the loop still issues
-                // another read and no Disconnected event is raised.
+                // A read of zero bytes means the peer has closed: the connection is closed here
+                // (Disconnected is raised) and no further read is issued.
+                if (receiveSize == 0)
+                {
+                    Disconnect(_host);
+                    return;
+                }
+
                 if (receiveSize > 0)
                 {
                     byte[] receiveData

@@ -105,14 +105,15 @@ namespace UnitScan
             }
             if (!hasDefaultProtocol)
             {
-                // Protocols added here are never passed to RegisterCallback, so their
-                // AnalyzeMessage results do not reach this service through the callback. Only
-                // protocols found by the DLL scan are registered.
-                _protocols.Add(new UnitScanProtocol.UnitScanProtocol());
+                IUnitScanProtocol protocol = new UnitScanProtocol.UnitScanProtocol();
+                protocol.RegisterCallback(this);
+                _protocols.Add(protocol);
             }
             if (!hasDefaultProtocolNX)
             {
-                _protocols.Add(new UnitScanProtocol_NX.UnitScanProtocol());
+                IUnitScanProtocol protocol = new UnitScanProtocol_NX.UnitScanProtocol();
+                protocol.RegisterCallback(this);
+                _protocols.Add(protocol);
             }
         }
         #endregion
@@ -129,8 +130,7 @@ namespace UnitScan
             {
                 foreach (IUnitScanProtocol protocol in _protocols)
                 {
-                    // A null result from Search is added to the list, and SendRequest's catch then
-                    // stops the remaining sends. Only NotifyReport filters out null.
+                    // A null result from Search is added to the list; SendRequest skips it.
                     SendData sendData = protocol.Search(_ipAddress.GetAddressBytes());
                     data.Add(sendData);
                 }
@@ -281,6 +281,11 @@ namespace UnitScan
                 // parse.
                 foreach (SendData sendData in data)
                 {
+                    // A protocol with no packet for this request (null) is skipped.
+                    if (sendData == null)
+                    {
+                        continue;
+                    }
                     HostInfo hostInfo = new HostInfo(sendData.DstIPAddress, sendData.DstPort);
                     _socket.Send(hostInfo, sendData.Data);
                    
@@ -305,6 +310,15 @@ namespace UnitScan
         #endregion
 
         #region constructor
+        /// <summary>
+        /// The protocols encode names as Shift_JIS (code page 932), which .NET (Core) offers only
+        /// once the code-pages provider is registered.
+        /// </summary>
+        static UnitScanService()
+        {
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+        }
+
         /// <summary>
         /// 建構子
         /// </summary>
@@ -481,9 +495,9 @@ namespace UnitScan
 
         void MELDARIA.CommonLib.Net.Interface.IUdpCallback.UdpNotifyEvent(MELDARIA.CommonLib.Net.Interface.IHostInfo host, MELDARIA.CommonLib.Net.UdpCallbackType type, object data)
         {
-            // Only CLIENT_INITIAL events that carry a byte array are treated as received packets.
+            // Only Received events that carry a byte array are treated as received packets.
             // Every protocol gets the same buffer and decides for itself whether it matches.
-            if (type == UdpCallbackType.CLIENT_INITIAL)
+            if (type == UdpCallbackType.Received)
             {
                 if (data is Byte[])
                 {

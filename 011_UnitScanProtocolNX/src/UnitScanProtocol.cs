@@ -514,9 +514,9 @@ namespace UnitScanProtocol_NX
                 Array.Copy(nameAry, 0, aryData, 19, nameAry.Length);
 
                 // "yyyy/MM/dd HH:mm:ss" is 19 ASCII bytes, so it fits the 20-byte field with a
-                // trailing zero. The slash follows the culture's date separator, so the text can
-                // vary with the current culture.
-                byte[] timeAry = Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
+                // trailing zero. The invariant culture keeps the slash and colon whatever the
+                // current culture.
+                byte[] timeAry = Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture));
                 Array.Copy(timeAry, 0, aryData, 51, timeAry.Length);
 
                 // The port is written high byte first. BitConverter gives 2 bytes only when
