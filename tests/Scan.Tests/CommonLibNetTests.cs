@@ -98,10 +98,9 @@ namespace Scan.Tests
             data.AddPostData(new CgiStringToFormUrlEncoded("ip", "192.0.2.10"));
             worker.Post(new CgiHost(port, "/cgi-bin/set.cgi"), data, 5000);
 
-            Assert.True(server.Wait(10000));
-            Assert.Equal("POST /cgi-bin/set.cgi ip=192.0.2.10", server.Result);
             Assert.True(recorder.Message.Task.Wait(10000));
             Assert.Equal("OK 状態=OK", recorder.Message.Task.Result);
+            Assert.Equal("POST /cgi-bin/set.cgi ip=192.0.2.10", server.Result);
         }
 
         private class TcpRecorder : ITcpCallback
