@@ -10,8 +10,9 @@ using MELDARIA.CommonLib.Net.Interface;
 namespace MELDARIA.CommonLib.Net
 {
 	/// <summary>
-	/// Performs one request at a time, running the delegates on Task.Run (delegate BeginInvoke is
-	/// not supported on .NET Core). Results and errors go to the registered callbacks on thread-pool threads.
+	/// Performs one request at a time, running the delegates through Task.Run (.NET has no
+	/// delegate BeginInvoke). Results and errors go to the registered callbacks on thread-pool
+	/// threads.
 	/// </summary>
 	public class CgiWorker : ICgiResponsibility
 	{
