@@ -73,6 +73,10 @@ namespace DataClass
         /// when a frame cannot be read.
         /// </summary>
         public const ushort NoID = 65535;
+        /// <summary>
+        /// 未定義(コード無し)を表す値。列挙子の初期化子に使うため const。
+        /// </summary>
+        public const int UnDefine = -1;
         internal const string Sep = ", ";
 
         //////////////////////////////

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Xml.Linq;
 
 using Log;
 
@@ -151,6 +152,10 @@ namespace DataClass
         {
             yield break;
         }
+
+        // XML変換
+        public virtual IEnumerable<XElement> ToXml(bool child) { yield break; }
+        public virtual bool FromXml(bool child, params XElement[] elements) { return false; }
 
         protected static byte[] MakeFrame(ushort frameId, ushort length, params ushort[] signature)
         {

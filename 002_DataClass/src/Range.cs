@@ -4,11 +4,7 @@ using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
 using System.Windows;
-using Box;
-using Data;
-using IF;
 using Microsoft.Win32;
-using static Data.Resource.Data;
 
 namespace DataClass
 {

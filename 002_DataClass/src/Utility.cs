@@ -56,7 +56,7 @@ namespace DataClass
 		/// <summary>
 		/// IPアドレス/サブネットマスクバイト値を文字列に変換
 		/// </summary>
-		public static string ToBytesSplit( uint v ) => $"{( v >> 24 ) & 0xff}.{( v >> 16 ) & 0xff}.{( v >> 8 ) & 0xff}.{v & 0xff}";
+		public static string ToBytesSplit( this uint v ) => $"{( v >> 24 ) & 0xff}.{( v >> 16 ) & 0xff}.{( v >> 8 ) & 0xff}.{v & 0xff}";
 
 		/// <summary>
 		/// チェックサム算出
@@ -165,7 +165,7 @@ namespace DataClass
 		/// <typeparam name="T">値の型</typeparam>
 		/// <param name="value">変換する値</param>
 		/// <param name="def">変換不可の場合に返す値</param>
-		public static T ToValue<T>( string value , T def ) where T : struct
+		public static T ToValue<T>( this string value , T def = default ) where T : struct
 		{
 			var conv = System.ComponentModel.TypeDescriptor.GetConverter( typeof( T ) );
 			// IsValid is checked first so that invalid text returns def instead of throwing.
@@ -177,7 +177,7 @@ namespace DataClass
 		/// <typeparam name="T">列挙型名</typeparam>
 		/// <param name="value">変換する値</param>
 		/// <param name="def">変換不可の場合に返す値</param>
-		public static T ToEnum<T>( string value , T def ) where T : struct => System.Enum.TryParse( value , out T ret ) ? ret : def;
+		public static T ToEnum<T>( this string value , T def ) where T : struct => System.Enum.TryParse( value , out T ret ) ? ret : def;
 		/// <summary>
 		/// リソースサービスに混在しているアプリケーションシステムDLLと描画用DLLのバージョンが異なることによるアプリケーション例外を回避
 		/// </summary>

@@ -104,7 +104,7 @@ namespace DataClass
 			// except a format or version mismatch, which clears everything.
 			switch (ret)
 			{
-				case rcode.Success:
+				case rcode.Succeeded:
 					// A freshly loaded file counts as unmodified even if some frames were only
 					// partly valid.
 					IsModified = false;
@@ -159,8 +159,7 @@ namespace DataClass
 					}
 
 					break;
-				case rcode.NoFormat:
-				case rcode.InvalidVersion:
+				case rcode.Unsupported:
 					// The tables are emptied rather than left half filled from a file that could
 					// not be read.
 					Initialize();

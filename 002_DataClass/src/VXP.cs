@@ -124,14 +124,14 @@ namespace DataClass
 			try
 			{
 				var ret = vxp.Load(path, original);
-				if (ret == rcode.Success)
+				if (ret == rcode.Succeeded)
 				{
 					// A null callback means the new project is always taken.
 					if (callback == null || callback(vxp))
 					{
 						// Handlers are moved to the new instance before the old one is disposed,
 						// so listeners survive the swap.
-						Ins_.EventMigration(vxp);
+						Ins.EventMigration(vxp);
 						Ins_.Dispose();
 						Ins_ = vxp;
 						// Clearing the local stops the finally block from disposing the instance
@@ -162,13 +162,13 @@ namespace DataClass
 			var ret = base.Load(new AdditionalInfo(path) { Tag = new Map<string, object>() { { "original", original } } });
 			// After a load or save, VxpPath records the original path, not the path actually read
 			// or written; the two differ when a copy is used.
-			if (ret == rcode.Success) VxpPath = original;
+			if (ret == rcode.Succeeded) VxpPath = original;
 			return ret;
 		}
 		public rcode Save(string path, string original)
 		{
 			var ret = base.Save(new AdditionalInfo(path) { Tag = new Map<string, object>() { { "original", original } } });
-			if (ret == rcode.Success)
+			if (ret == rcode.Succeeded)
 			{
 				VxpPath = original;
 				foreach (var v in Systems)
@@ -343,7 +343,7 @@ namespace DataClass
 		protected override rcode AfterLoad(rcode ret, Map<ushort, Map<uint, DataFrame>> dfCache, AdditionalInfo p)
 		{
 			ret = base.AfterLoad(ret, dfCache, p);
-			if (ret == rcode.Success)
+			if (ret == rcode.Succeeded)
 			{
 				foreach (var frame in dfCache
 					.OrderByDescending(x => TagDependent.Vxp((VxpTag)x.Key))
@@ -431,7 +431,7 @@ namespace DataClass
 		protected override rcode AfterSave(rcode ret, AdditionalInfo p)
 		{
 			ret = base.AfterSave(ret, p);
-			if (ret == rcode.Success)
+			if (ret == rcode.Succeeded)
 			{	// チェックサムファイル作成
 				try
 				{

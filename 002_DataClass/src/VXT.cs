@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using static DataClass.vxt;
+using DataClass.vxt;
 
 namespace DataClass
 {
@@ -58,7 +58,7 @@ namespace DataClass
 					if (callback == null || callback(tmp)) {
 						// Listeners are moved from the old instance before it is disposed, so
 						// subscribers keep receiving events after the swap.
-						Ins_.EventMigration(tmp);
+						Ins.EventMigration(tmp);
 						Ins_.Dispose();
 						Ins_ = tmp;
 						// Clearing tmp keeps the finally block from disposing the instance that is
@@ -155,7 +155,7 @@ namespace DataClass
 				}
 				// A frame that loaded but did not validate cleanly marks the set as modified, so
 				// the repaired or dropped content is saved again.
-				if (dfCache.Any(x => x.Value.Any(y => y.Value.ValidateState != DataFrame.ValidationResult.Succeeded))) {
+				if (dfCache.Any(x => x.Value.Any(y => y.Value.ValidateState != DataFrame.ValidationResult.OK))) {
 					IsModified = true;
 				}
 				// Frames come from the loaded cache by tag key, so only a frame whose validation

@@ -269,6 +269,10 @@ namespace DataClass.vxd
 		/// <returns>[Viewer計ユニット設定]取得用FID</returns>
 		public override ushort FrameId => (ushort)Tag;
 		/// <summary>
+		/// フレーム参照辞書のキー(FID)
+		/// </summary>
+		public static ushort FrameIndex => (ushort)VxdTag.t0086_VX3000CT;
+		/// <summary>
 		/// 設定Key
 		/// </summary>
 		/// <returns>設定Key</returns>

@@ -93,6 +93,8 @@ namespace DataClass.vxd
 		{
 			return $"SystemName={this.SystemName}, AudioStreamPort={this.AudioStreamPort}, UnicastAudioStreamPort={this.UnicastAudioStreamPort}";
 		}
+		// Read only: loaded only through VXDsc, which never writes a file.
+		public override byte[] Serialize(AdditionalInfo p) => throw new System.NotSupportedException();
 		public override bool Deserialize(Tag tag, AdditionalInfo p)
 		{
 			if(tag.Payload.Length<this.MinPayloadSize) { throw new DataClassException(DMECode.PayloadLength); }

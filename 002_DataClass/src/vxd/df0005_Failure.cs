@@ -61,6 +61,8 @@ namespace DataClass.vxd
 		/// </summary>
 		public override ushort MinPayloadSize { get { return 1; } }
 
+		// Read only: loaded only through VXDsc, which never writes a file.
+		public override byte[] Serialize(AdditionalInfo p) => throw new NotSupportedException();
 		public override bool Deserialize(Tag tag, AdditionalInfo p)
 		{
 			if(tag.Payload.Length<this.MinPayloadSize) { throw new DataClassException(DMECode.PayloadLength); }

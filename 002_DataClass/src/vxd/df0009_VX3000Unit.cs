@@ -185,6 +185,10 @@ namespace DataClass.vxd
         /// </summary>
         public override ushort FrameId { get { return (ushort)Tag; } }
         /// <summary>
+        /// フレーム参照辞書のキー(フレームID)。
+        /// </summary>
+        public static ushort FrameIndex { get { return (ushort)VxdTag.t0009_VX3000Unit; } }
+        /// <summary>
         /// キー情報。
         /// </summary>
         public override uint Key { get { return GetKey(ID); } }
@@ -238,6 +242,8 @@ namespace DataClass.vxd
         /// <param name="tag">伝文のタグ情報。</param>
         /// <param name="p">DataFrameの入力時に必要となる追加情報。</param>
         /// <returns>成功した場合はTrue、失敗した場合はFalse。</returns>
+        // Read only: loaded only through VXDsc, which never writes a file.
+        public override byte[] Serialize(AdditionalInfo p) => throw new NotSupportedException();
         public override bool Deserialize(Tag tag, AdditionalInfo p)
         {
             //送り元:VX3000→パラメータファイル/テストプログラム

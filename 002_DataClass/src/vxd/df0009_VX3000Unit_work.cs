@@ -170,6 +170,15 @@ namespace DataClass.vxd
         }
 
         /// <summary>
+        /// 作業領域自身はフレームを持たない(IsSave=false)。PM・CTは各フレームが書き込む。
+        /// </summary>
+        public override byte[] Serialize(AdditionalInfo p) { return new byte[0]; }
+        /// <summary>
+        /// 作業領域に対応するタグは無いので読み込まない。
+        /// </summary>
+        public override bool Deserialize(Tag tag, AdditionalInfo p) { return false; }
+
+        /// <summary>
         /// DataFrameクラスのインスタンスのコピーを行う。
         /// </summary>
         /// <param name="src"></param>

@@ -150,6 +150,8 @@ namespace DataClass.vxd
             return string.Format("Name={0}", Name);
         }
 
+        // Read only: loaded only through VXDsc, which never writes a file.
+        public override byte[] Serialize(AdditionalInfo p) => throw new System.NotSupportedException();
         public override bool Deserialize(Tag tag, AdditionalInfo p)
         {
             if (tag.Payload.Length < MinPayloadSize) throw new DataClassException(DMECode.PayloadLength);

@@ -118,9 +118,11 @@ namespace DataClass.vxd
             return "Name=" + this.Name;
         }
 
+        // Read only: loaded only through VXDsc, which never writes a file.
+        public override byte[] Serialize(AdditionalInfo p) => throw new System.NotSupportedException();
         public override bool Deserialize(Tag tag, AdditionalInfo p)
         {
-            if (tag.Payload.Length < DataFrame.MinPayloadSize)
+            if (tag.Payload.Length < MinPayloadSize)
                 throw new DataClassException(DMECode.PayloadLength);
 
             this.ID = tag.Signature1;

@@ -14,9 +14,9 @@ namespace DataClass.vxd
     public class df0045_EmergencySequence : DataFrame
     {
         /// <summary>代替要求の初期値。</summary>
-        public static readonly Use DefUseAlternate = Use.NotUse;
+        public static readonly Use DefUseAlternate = Use.Unuse;
         /// <summary>詳細設定の初期値。</summary>
-        public static readonly Use DefAdvancedSetting = Use.NotUse;
+        public static readonly Use DefAdvancedSetting = Use.Unuse;
 
         /// <summary>
         /// 名称の初期値を取得または設定する値。

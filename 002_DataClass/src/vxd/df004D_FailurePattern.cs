@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using DataClass.VXD;
 using ResourceServiceLib.Properties;
 
 namespace DataClass.vxd

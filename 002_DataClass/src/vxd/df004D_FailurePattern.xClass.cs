@@ -1,4 +1,3 @@
-using DataClass.VXD;
 using ResourceServiceLib.Properties;
 using System;
 using System.Collections.Generic;

@@ -143,7 +143,7 @@ namespace DataClass.vxd
 
         public override bool Deserialize(Tag tag, AdditionalInfo p)
         {
-            if (tag.Payload.Length < DataFrame.MinPayloadSize)
+            if (tag.Payload.Length < MinPayloadSize)
                 throw new DataClassException(DMECode.PayloadLength);
 
             this.PatternID = tag.Signature1;

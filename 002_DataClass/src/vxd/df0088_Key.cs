@@ -46,7 +46,7 @@ namespace DataClass.vxd
         public static string GetDefName(UInt16 id)
         {
             // The displayed number is one-based, so ID 0 shows as key 1.
-            return string.Format("{0} {1}", Properties.Resources.UiName_CT_Key, 1 + id);
+            return string.Format("{0} {1}", ResourceServiceLib.Properties.Resources.UiName_CT_Key, 1 + id);
         }
 
         public static df0088_Key Create(SettingsBase owner, Tag tag, AdditionalInfo p)

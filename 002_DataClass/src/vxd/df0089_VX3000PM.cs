@@ -110,14 +110,14 @@ namespace DataClass.vxd
         #region 生成/解析関連
         public static string GetDefName(UInt16 vxId, UInt16 id)
         {
-            return GetDefName(Properties.Resources.UiEqu_VX3000PM, vxId, id);
+            return GetDefName(ResourceServiceLib.Properties.Resources.UiEqu_VX3000PM, vxId, id);
         }
 
         public static string GetDefName(string name, UInt16 vxId, UInt16 id)
         {
             // The id argument is not used in the name; only the VX number is appended in
             // parentheses.
-            return name + string.Format("({0}{1})", Properties.Resources.UiCommon_VX, vxId );
+            return name + string.Format("({0}{1})", ResourceServiceLib.Properties.Resources.UiCommon_VX, vxId );
         }
 
         public static UInt32 GetDefControlIp(UInt16 vxId, UInt16 id, ushort nwArea)

@@ -167,7 +167,7 @@ namespace DataClass.vxp {
 							var vxd = new VXDsc();
 							// The loaded object is kept only when Load reports OK. Any other code
 							// leaves the cache null and the state Failed.
-							Vxd_ = (SettingsBase.rcode)vxd.Load(VxdPath) == SettingsBase.rcode.OK ? vxd : null;
+							Vxd_ = (SettingsBase.rcode)vxd.Load(VxdPath) == SettingsBase.rcode.Succeeded ? vxd : null;
 							IsVxd = Vxd_ != null ? VxdState.Loaded : VxdState.Failed;
 						}
 						else {
@@ -202,7 +202,7 @@ namespace DataClass.vxp {
 								var vxd = new VXDsc();
 								var done = vxd.Load(VxdPath);
 								lock (vxdLock) {
-									Vxd_ = (SettingsBase.rcode)done == SettingsBase.rcode.OK ? vxd : null;
+									Vxd_ = (SettingsBase.rcode)done == SettingsBase.rcode.Succeeded ? vxd : null;
 									IsVxd = Vxd_ != null ? VxdState.Loaded : VxdState.Failed;
 								}
 							}
