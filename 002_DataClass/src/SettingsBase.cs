@@ -203,10 +203,12 @@ namespace DataClass
         }
         protected virtual bool AnalyzeHeader(byte[] header, AdditionalInfo p)
         {
-            // The ASCII signature begins at byte 32. A short read makes the length check fail.
+            // The ASCII signature begins at byte 32 and ends with a NUL, so a longer signature that
+            // starts with this one is refused. A short read makes the length check fail.
             if (
                 header.Length != HeaderLength
                 || Encoding.ASCII.GetString(header, 32, HeaderSig.Length) != HeaderSig
+                || header[32 + HeaderSig.Length] != 0
             ) return false;
 
             var ver = new VXVersion(header[0], header[1], header[2]);

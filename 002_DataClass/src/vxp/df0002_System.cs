@@ -149,10 +149,11 @@ namespace DataClass.vxp {
 				lock(vxdLock){
 					if (Vxd_ == null) {
 						// Waits at most 10 x 300 ms, about 3 seconds, for a load already in
-						// progress. If it is still loading after that, callers get null rather
+						// progress, releasing the lock meanwhile so the loader can store its
+						// result. If it is still loading after that, callers get null rather
 						// than a half-built object.
 						for (int i = 0; i < 10 && IsVxd == VxdState.Loading; ++i) {
-							Thread.Sleep(300);
+							Monitor.Wait(vxdLock, 300);
 						}
 						// Still and Failed fall through to a synchronous load, so reading this
 						// property after a failure tries the file again.

@@ -111,8 +111,8 @@ namespace DataClass.vxt
             // The payload starts at offset 12, after the frame header written by MakeFrame.
             var n = 12;
 
-            // Only the low byte of the ID is written, so NoItem and any value above 255 do not
-            // survive the write and read-back unchanged.
+            // Only the low byte of the ID is written; it is read back signed, so NoItem (-1)
+            // survives the write and read-back.
             n = DFHelper.SetValue(buf, n, UsedDayProgramID, sizeof(byte));
             return buf;
         }
@@ -126,9 +126,8 @@ namespace DataClass.vxt
             var buf = tag.Payload;
             var offset = 0;
 
-            // The byte is read without sign extension, so the field always comes back in the range
-            // 0 to 255.
-            UsedDayProgramID_ = buf[offset++];
+            // Read signed, so the stored NoItem (0xFF) comes back as -1.
+            UsedDayProgramID_ = (sbyte)buf[offset++];
             return true;
         }
 

@@ -364,8 +364,8 @@ namespace DataClass.vxt
             EndDayYear_ = System.BitConverter.ToUInt16(buf, offset); offset += sizeof(ushort);
             EndDayMonth_ = buf[offset++];
             EndDayDay_ = buf[offset++];
-            // It is read as an unsigned byte, so a stored NoItem does not read back as NoItem.
-            UsedDayProgramID_ = buf[offset++];
+            // Read signed, so the stored NoItem (0xFF) comes back as -1.
+            UsedDayProgramID_ = (sbyte)buf[offset++];
             return true;
         }
 
