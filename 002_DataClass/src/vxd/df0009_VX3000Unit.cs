@@ -236,14 +236,14 @@ namespace DataClass.vxd
                 ControlIp.ToString("X8"), Subnet.ToString("X8"), DefaultGateWay.ToString("X8"), Model);
         }
 
+        // Read only: loaded only through VXDsc, which never writes a file.
+        public override byte[] Serialize(AdditionalInfo p) => throw new NotSupportedException();
         /// <summary>
         /// バイナリフレームからクラスのインスタンスを生成する。
         /// </summary>
         /// <param name="tag">伝文のタグ情報。</param>
         /// <param name="p">DataFrameの入力時に必要となる追加情報。</param>
         /// <returns>成功した場合はTrue、失敗した場合はFalse。</returns>
-        // Read only: loaded only through VXDsc, which never writes a file.
-        public override byte[] Serialize(AdditionalInfo p) => throw new NotSupportedException();
         public override bool Deserialize(Tag tag, AdditionalInfo p)
         {
             //送り元:VX3000→パラメータファイル/テストプログラム

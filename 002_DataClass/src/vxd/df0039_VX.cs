@@ -238,14 +238,14 @@ namespace DataClass.vxd
                 + Convert.ToString(PmCout, 2).PadLeft(DataConst.MaxPmCout, '0') + ", RmCout=" + Convert.ToString(RmCout, 2).PadLeft(DataConst.MaxRm, '0');
         }
 
+        // Read only: loaded only through VXDsc, which never writes a file.
+        public override byte[] Serialize(AdditionalInfo p) => throw new NotSupportedException();
         /// <summary>
         /// バイナリフレームからクラスのインスタンスを生成する。
         /// </summary>
         /// <param name="tag">伝文のタグ情報。</param>
         /// <param name="p">DataFrameの入力時に必要となる追加情報。</param>
         /// <returns>成功した場合はTrue、失敗した場合はFalse。</returns>
-        // Read only: loaded only through VXDsc, which never writes a file.
-        public override byte[] Serialize(AdditionalInfo p) => throw new NotSupportedException();
         public override bool Deserialize(Tag tag, AdditionalInfo p)
         {
             if (tag.Payload.Length < MinPayloadSize) throw new DataClassException(DMECode.PayloadLength);
