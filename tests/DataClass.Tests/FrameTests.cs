@@ -26,7 +26,7 @@ namespace DataClass.Tests
                 .Where(x => x.SetMethod?.IsPublic == true && x.GetIndexParameters().Length == 0))
             {
                 var t = pi.PropertyType;
-                object v = t == typeof(string) ? "名前 {1}"
+                object v = t == typeof(string) ? "名前"
                     : t == typeof(bool) ? true
                     : t.IsEnum ? Enum.GetValues(t).Cast<object>().First(x => Convert.ToInt64(x) != 0)
                     : t.IsPrimitive ? Convert.ChangeType(1, t)
