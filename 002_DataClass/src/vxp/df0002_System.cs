@@ -149,10 +149,11 @@ namespace DataClass.vxp {
 				lock(vxdLock){
 					if (Vxd_ == null) {
 						// Waits at most 10 x 300 ms, about 3 seconds, for a load already in
-						// progress. If it is still loading after that, callers get null rather
+						// progress, releasing the lock meanwhile so the loader can store its
+						// result. If it is still loading after that, callers get null rather
 						// than a half-built object.
 						for (int i = 0; i < 10 && IsVxd == VxdState.Loading; ++i) {
-							Thread.Sleep(300);
+							Monitor.Wait(vxdLock, 300);
 						}
 						// Still and Failed fall through to a synchronous load, so reading this
 						// property after a failure tries the file again.
@@ -167,7 +168,7 @@ namespace DataClass.vxp {
 							var vxd = new VXDsc();
 							// The loaded object is kept only when Load reports OK. Any other code
 							// leaves the cache null and the state Failed.
-							Vxd_ = (SettingsBase.rcode)vxd.Load(VxdPath) == SettingsBase.rcode.OK ? vxd : null;
+							Vxd_ = (SettingsBase.rcode)vxd.Load(VxdPath) == SettingsBase.rcode.Succeeded ? vxd : null;
 							IsVxd = Vxd_ != null ? VxdState.Loaded : VxdState.Failed;
 						}
 						else {
@@ -202,7 +203,7 @@ namespace DataClass.vxp {
 								var vxd = new VXDsc();
 								var done = vxd.Load(VxdPath);
 								lock (vxdLock) {
-									Vxd_ = (SettingsBase.rcode)done == SettingsBase.rcode.OK ? vxd : null;
+									Vxd_ = (SettingsBase.rcode)done == SettingsBase.rcode.Succeeded ? vxd : null;
 									IsVxd = Vxd_ != null ? VxdState.Loaded : VxdState.Failed;
 								}
 							}
