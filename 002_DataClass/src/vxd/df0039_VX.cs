@@ -238,6 +238,8 @@ namespace DataClass.vxd
                 + Convert.ToString(PmCout, 2).PadLeft(DataConst.MaxPmCout, '0') + ", RmCout=" + Convert.ToString(RmCout, 2).PadLeft(DataConst.MaxRm, '0');
         }
 
+        // Read only: loaded only through VXDsc, which never writes a file.
+        public override byte[] Serialize(AdditionalInfo p) => throw new NotSupportedException();
         /// <summary>
         /// バイナリフレームからクラスのインスタンスを生成する。
         /// </summary>
