@@ -1,4 +1,3 @@
-using Helper.Service;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
