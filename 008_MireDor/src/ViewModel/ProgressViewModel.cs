@@ -87,7 +87,7 @@ namespace MireDor.ViewModel
             start();
             MELDARIAEquipments.Clear();
             unitScanService.Search(searchCount, searchInterval);
-            finishAfter(searchTime);
+            _ = finishAfter(searchTime);
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace MireDor.ViewModel
                     unitScanService.Write(equipment.ToScannedUnitInfo());
                 }
             }
-            finishAfter(ackTimeout);
+            _ = finishAfter(ackTimeout);
         }
 
         public void CommandLampTest(IList selectedItems)
@@ -131,7 +131,7 @@ namespace MireDor.ViewModel
                     unitScanService.CtrlReq(equipment.ToScannedUnitInfo(), CtrlCommand.Reset);
                 }
             }
-            finishAfter(ackTimeout);
+            _ = finishAfter(ackTimeout);
         }
 
         private void start()
@@ -155,7 +155,7 @@ namespace MireDor.ViewModel
             return new UnitScan.UnitScanService(mainViewModel.selectedIPv4Address, Dispatcher.CurrentDispatcher);
         }
 
-        private async void finishAfter(int milliseconds)
+        private async Task finishAfter(int milliseconds)
         {
             if (SendAction != SendActions.SendAction_Search && waitingEquipments.Count == 0)
             {
