@@ -185,6 +185,10 @@ namespace DataClass.vxd
         /// </summary>
         public override ushort FrameId { get { return (ushort)Tag; } }
         /// <summary>
+        /// フレーム参照辞書のキー(フレームID)。
+        /// </summary>
+        public static ushort FrameIndex { get { return (ushort)VxdTag.t0009_VX3000Unit; } }
+        /// <summary>
         /// キー情報。
         /// </summary>
         public override uint Key { get { return GetKey(ID); } }
@@ -232,6 +236,8 @@ namespace DataClass.vxd
                 ControlIp.ToString("X8"), Subnet.ToString("X8"), DefaultGateWay.ToString("X8"), Model);
         }
 
+        // Read only: loaded only through VXDsc, which never writes a file.
+        public override byte[] Serialize(AdditionalInfo p) => throw new NotSupportedException();
         /// <summary>
         /// バイナリフレームからクラスのインスタンスを生成する。
         /// </summary>
