@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using ClassLibrary;
-using VX3000;
 using System.IO;
 using System.Windows;
 

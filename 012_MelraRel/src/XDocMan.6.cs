@@ -235,7 +235,7 @@ namespace MelraRel
                 // never do.
                 if (Instance == this)
                 {
-                    MissmatchChecker.Instance.Check(InvalidSetting.InvalidType.VXD);
+                    MissmatchChecker.Instance.Check(SettingPage.InvalidSetting.InvalidType.VXD);
                 }
             }
         }

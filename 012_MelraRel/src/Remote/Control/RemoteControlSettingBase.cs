@@ -9,9 +9,8 @@ using MelraRel.Remote.Windows.Control;
 using MiveMex.Log;
 using MelraRel;
 using System.Windows;
-using VX3000;
 using System.Threading;
-using Vx3000DataSettingManager = VX3000.Vx3000DataSettingManager;
+using Vx3000DataSettingManager = MelraRel.Vx3000DataSettingManager;
 
 namespace MelraRel.Remote.Control
 {
