@@ -341,16 +341,16 @@ namespace ClassLibrary
                 // フォーカスが外れたときの数値を検証して補正する 
                 double dValidateValue;
                 sMessage = GetValidateMessage(dValue, out dValidateValue);
+            }
 
-                // エラー解除 
-                if (string.IsNullOrEmpty(sMessage))
-                {
-                    ClearError("SingleValueString");
-                }
-                else
-                {
-                    SetError("SingleValueString", sMessage);
-                }
+            // エラー解除 
+            if (string.IsNullOrEmpty(sMessage))
+            {
+                ClearError("SingleValueString");
+            }
+            else
+            {
+                SetError("SingleValueString", sMessage);
             }
 
             // ViewModelのHasErrorの結果を返す

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using ResourceServiceLib;
-using ResourceServiceLib.Managers;
 
 namespace ClassLibrary
 {

@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using ResourceServiceLib.Properties;
 
 namespace ClassLibrary
 {
@@ -72,6 +74,15 @@ namespace ClassLibrary
             }
         }
         #endregion IDataErrorInfo
+
+        /// <summary>
+        /// 範囲外はメッセージを返し、dValidateValueに範囲内へ補正した値を返す
+        /// </summary>
+        protected static string ValidateRange(double dValue, double dMin, double dMax, out double dValidateValue)
+        {
+            dValidateValue = Math.Min(Math.Max(dValue, dMin), dMax);
+            return (dValidateValue == dValue) ? string.Empty : Resources.UiSoundAdj_Msg_ValueIsInvalid;
+        }
     }
 
 }

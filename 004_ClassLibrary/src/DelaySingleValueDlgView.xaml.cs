@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using ResourceServiceLib;
-using ResourceServiceLib.Managers;
 
 namespace ClassLibrary
 {
@@ -185,14 +184,14 @@ namespace ClassLibrary
             {
                 double dValidateValue;
                 strMessage = GetValidateMessage(dValue, out dValidateValue);
-                if (String.IsNullOrEmpty(strMessage))
-                {
-                    ClearError("SingleValueString");
-                }
-                else
-                {
-                    SetError("SingleValueString", strMessage);
-                }
+            }
+            if (String.IsNullOrEmpty(strMessage))
+            {
+                ClearError("SingleValueString");
+            }
+            else
+            {
+                SetError("SingleValueString", strMessage);
             }
 
             // HasError includes errors left by earlier checks that were not cleared.

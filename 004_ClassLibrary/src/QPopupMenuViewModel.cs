@@ -206,7 +206,7 @@ namespace ClassLibrary
             new QMenuItemViewModel("1.559" , 33 , 7, 0),
             new QMenuItemViewModel("1.606" , 34 , 7, 0),
             new QMenuItemViewModel("1.607" , 35 , 7, 0),
-            new QMenuItemViewModel("1.616" , 36 , 7, 0),
+            new QMenuItemViewModel("1.618" , 36 , 7, 0),
             new QMenuItemViewModel("1.687" , 37 , 7, 0),
             new QMenuItemViewModel("1.692" , 38 , 7, 0),
             new QMenuItemViewModel("1.719" , 39 , 7, 0),
@@ -338,17 +338,17 @@ namespace ClassLibrary
         {
             get
             {
-                // Undefined, Parallel and any kind not listed get the Fine list, so this getter
-                // never returns null.
+                // PEQ, APF and any kind not listed get the Fine list, so this getter never returns
+                // null.
                 switch (DataMan.FilterKind)
                 {
-                    case FILTERKIND.Undefined:
-                    case FILTERKIND.Parallel:
+                    case FILTERKIND.PEQ:
+                    case FILTERKIND.APF:
                         return _FineQMenuList;
                     case FILTERKIND.Notch:
                         return _NotchQMenuList;
-                    case FILTERKIND.Dual:
-                    case FILTERKIND.Prism:
+                    case FILTERKIND.HPF12:
+                    case FILTERKIND.LPF12:
                         return _CoarseQMenuList;
                     default:
                         return _FineQMenuList;

@@ -176,14 +176,14 @@ namespace ClassLibrary
                 double dValidateValue;
                 strMessage = GetValidateMessage(dValue, out dValidateValue);
 
-                if (string.IsNullOrEmpty(strMessage))
-                {
-                    ClearError(nameof(SingleValueString));
-                }
-                else
-                {
-                    SetError(nameof(SingleValueString), strMessage);
-                }
+            }
+            if (string.IsNullOrEmpty(strMessage))
+            {
+                ClearError(nameof(SingleValueString));
+            }
+            else
+            {
+                SetError(nameof(SingleValueString), strMessage);
             }
 
             // The result uses HasError, which may also include errors set elsewhere, not only this

@@ -48,9 +48,9 @@ namespace ClassLibrary
                     new TypeMenuItemViewModel(nameof(Resources.UiSoundAdj_Item_Filter_Type_LPF6), (int)FILTERKIND.LPF6),
                     new TypeMenuItemViewModel(nameof(Resources.UiSoundAdj_Item_Filter_Type_HPF12), (int)FILTERKIND.HPF12),
                     new TypeMenuItemViewModel(nameof(Resources.UiSoundAdj_Item_Filter_Type_LPF12), (int)FILTERKIND.LPF12),
-                    new TypeMenuItemViewModel(nameof(Resources.UiSoundAdj_Item_Filter_Type_LowShelving), (int)FILTERKIND.LowShelving),
-                    new TypeMenuItemViewModel(nameof(Resources.UiSoundAdj_Item_Filter_Type_HighShelving), (int)FILTERKIND.HighShelving),
-                    new TypeMenuItemViewModel(nameof(Resources.UiSoundAdj_Item_Filter_Type_AllPass), (int)FILTERKIND.AllPass),
+                    new TypeMenuItemViewModel(nameof(Resources.UiSoundAdj_Item_Filter_Type_LowShelving), (int)FILTERKIND.LoShelving),
+                    new TypeMenuItemViewModel(nameof(Resources.UiSoundAdj_Item_Filter_Type_HighShelving), (int)FILTERKIND.HiShelving),
+                    new TypeMenuItemViewModel(nameof(Resources.UiSoundAdj_Item_Filter_Type_AllPass), (int)FILTERKIND.APF),
                     new TypeMenuItemViewModel(nameof(Resources.UiSoundAdj_Item_Filter_Type_Notch), (int)FILTERKIND.Notch),
                     new TypeMenuItemViewModel(nameof(Resources.UiSoundAdj_Item_Filter_Type_HornEQ), (int)FILTERKIND.HornEQ),
                 };
@@ -102,10 +102,10 @@ namespace ClassLibrary
                 // RefreshCheck does.
                 switch (DataMan.SQKind)
                 {
-                    case SoundQualityKind.Input:
+                    case SoundQualityKind.AnalogInput:
                         return _InputTypeMenuList;
 
-                    case SoundQualityKind.Output:
+                    case SoundQualityKind.SoundQualityOut:
                         return _OutputTypeMenuList;
 
                     default:
