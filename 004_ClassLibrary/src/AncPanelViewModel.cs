@@ -5,9 +5,20 @@ namespace ClassLibrary
     /// <summary>
     /// ANCパネルのViewModel
     /// </summary>
-    public class AncPanelViewModel
+    public class AncPanelViewModel : ViewModelBase
     {
+        private bool _AdvanceMode;
+
         public ObservableCollection<AncViewModel> Anc { get; private set; } = new ObservableCollection<AncViewModel>();
+
+        /// <summary>
+        /// 詳細設定モード（Ctrl+Shift+Aで切替え）
+        /// </summary>
+        public bool AdvanceMode
+        {
+            get { return _AdvanceMode; }
+            set { _AdvanceMode = value; OnPropertyChanged("AdvanceMode"); }
+        }
     }
 
     /// <summary>
