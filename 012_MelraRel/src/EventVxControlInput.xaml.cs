@@ -163,7 +163,7 @@ namespace MelraRel
                         default:
                             break;
                     }
-                    return ((PcDataSetting.Instance.SettingMode == SettingMode.eListener) ? (false) : (true));
+                    return ((PcDataSetting.Instance.SettingMode == SettingMode.Simple) ? (false) : (true));
                 }
 
                 /// <summary>
@@ -373,7 +373,7 @@ namespace MelraRel
                         case EventFunc.ePowerOn_Pulse:
                         case EventFunc.eInputVolumeReduce:
                         case EventFunc.eInputVolumeAdjust:
-                            return ((PcDataSetting.Instance.SettingMode == SettingMode.eListener) ? (false) : (true));
+                            return ((PcDataSetting.Instance.SettingMode == SettingMode.Simple) ? (false) : (true));
                         default:
                             break;
                     }

@@ -495,7 +495,7 @@ namespace MelraRel
 			labelFreeName.Tag = UnitID;
 
 			VxText tb = null;
-			if (PcDataSetting.Instance.SettingMode == SettingMode.Edit)
+			if (PcDataSetting.Instance.SettingMode == SettingMode.Normal)
 			{
 				tb = new VxText();
 				labelFreeName.MouseDown += (x, y) =>
@@ -534,7 +534,7 @@ namespace MelraRel
 			}
 
 			StackPanel areaPanel = null;
-			if (PcDataSetting.Instance.SettingMode == SettingMode.Edit)
+			if (PcDataSetting.Instance.SettingMode == SettingMode.Normal)
 			{
 				areaPanel = new StackPanel();
 				areaPanel.HorizontalAlignment = HorizontalAlignment.Left;
@@ -998,7 +998,7 @@ namespace MelraRel
 				labelPanel.Children.Add(labelFreeName);
 
 				VxText tb = null;
-				if (PcDataSetting.Instance.SettingMode == SettingMode.Edit)
+				if (PcDataSetting.Instance.SettingMode == SettingMode.Normal)
 				{
 					tb = new VxText();
 					labelFreeName.MouseDown += (x, y) =>
@@ -1137,7 +1137,7 @@ namespace MelraRel
 				labelPanel.Children.Add(labelFreeName);
 
 				VxText tb = null;
-				if (PcDataSetting.Instance.SettingMode == SettingMode.Edit)
+				if (PcDataSetting.Instance.SettingMode == SettingMode.Normal)
 				{
 					tb = new VxText();
 					labelFreeName.MouseDown += (x, y) =>

@@ -361,13 +361,13 @@ namespace MelraRel
             foreach (var id in ids)
             {
                 var xrm = CreateDefaultRMUnitTag(model, unitId, id, connect, extRmCount);
-                if (Mode == SettingMode.Offsite)
+                if (Mode == SettingMode.Simple)
                 {
                     xrm.SetAttributeValue("RMType", AppConst.RmType_Normal);
                     if (model == AppConst.RmModel_300X)
                         xrm.SetAttributeValue("AUX", 7);
 
-                    // In offsite mode the mixing setting of kind 11 gets fixed fade, mixing,
+                    // In Simple mode the mixing setting of kind 11 gets fixed fade, mixing,
                     // reduction and volume defaults.
                     System.Xml.Linq.XElement xGroupZone = xrm.Elements("MixingSetting").FirstOrDefault(y => y.Attribute("Kind")?.Value == 11.ToString());
                     if (xGroupZone != null)

@@ -24,9 +24,9 @@ namespace MelraRel.CommonCtrl.Pattern
             switch (kind)
             {
                 case eInputSourceKind.eSource_Ev:
-                    // Ev is written only in Vx3000 mode. In any other mode the caller's default is
+                    // Ev is written only in Normal mode. In any other mode the caller's default is
                     // returned.
-                    return mode == SettingMode.Vx3000 ? AppConst.InputSourceKind_Ev : defValue;
+                    return mode == SettingMode.Normal ? AppConst.InputSourceKind_Ev : defValue;
 
                 case eInputSourceKind.eSource_AnalogIn:
                     return AppConst.InputSourceKind_AnalogIn;
@@ -48,9 +48,9 @@ namespace MelraRel.CommonCtrl.Pattern
         }
         public static eInputSourceKind XmlValueToeInputSourceKind(String kind, SettingMode mode, eInputSourceKind defValue = eInputSourceKind.eUnknown)
         {
-            // Ev is recognised only in Vx3000 mode. Otherwise the value falls through to the later
+            // Ev is recognised only in Normal mode. Otherwise the value falls through to the later
             // checks and usually ends at defValue.
-            if(mode == SettingMode.Vx3000 && kind == AppConst.InputSourceKind_Ev)
+            if(mode == SettingMode.Normal && kind == AppConst.InputSourceKind_Ev)
             {
                 return eInputSourceKind.eSource_Ev;
             }
