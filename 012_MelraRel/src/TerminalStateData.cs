@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using UnitStateConst;
+using static MelraRel.UnitStateConst;
 
 namespace MelraRel
 {
@@ -57,13 +57,5 @@ namespace MelraRel
             if (logic) { result |= TerminalType.logicalEnable; }
             return result;
         }
-    }
-
-    /// <summary>
-    /// 集合状態等のデータ群
-    /// </summary>
-    /// <remarks>Fault設定データ</remarks>
-    public class UnitStateFaultDataBuilder
-    {
     }
 }

@@ -194,9 +194,9 @@ namespace MelraRel
                     // The status index comes from a different lookup than the setting index, and
                     // it is used without a -1 check.
                     int index = XDocManMant.getAmpStatusIndex((int)ItemType);
-                    // Any value other than noError shows error, overriding the blank result even
+                    // Any value other than none shows error, overriding the blank result even
                     // for unused amplifiers.
-                    if (UnitStateFaultData.AmpErrorStateList[index] != UnitStateConst.AmpErrorState.noError)
+                    if (UnitStateFaultData.AmpErrorStateList[index] != UnitStateConst.AmpErrorState.none)
                     {
                         result = ResourceServiceLib.Properties.Resources.UiUnitStatus_Status_error;
                     }
@@ -239,13 +239,13 @@ namespace MelraRel
             this.InitializeComponent();
         }
         /// <summary>
-        /// Row count follows the unit type: eVx3024F has 4 amplifiers, eVx3008F has 3 and eVx3016F
+        /// Row count follows the unit type: eVx3004F has 4 amplifiers, eVx3008F has 3 and eVx3016F
         /// has 2. Any other type gives an empty grid.
         /// </summary>
         private ObservableCollection<DataSource> buildDataList(int unitId)
         {
             ObservableCollection<DataSource> dataList = new ObservableCollection<DataSource>();
-            if (this.UnitStateFaultData.SettingUnit.UnitType == UnitStateConst.eUnitType.eVx3024F)
+            if (this.UnitStateFaultData.SettingUnit.UnitType == UnitStateConst.eUnitType.eVx3004F)
             {
                 dataList.Add(new DataSource() { ItemType = UnitStateConst.Amp.ItemType.amp1, UnitStateFaultData = UnitStateFaultData });
                 dataList.Add(new DataSource() { ItemType = UnitStateConst.Amp.ItemType.amp2, UnitStateFaultData = UnitStateFaultData });

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using XDocMan;
+using static MelraRel.XDocMan;
 
 namespace MelraRel
 {
@@ -117,14 +117,14 @@ namespace MelraRel
         }
 
         /// <summary>
-        /// The row count follows the configured unit type. eVx3024F gives four rows (amp1 to amp4),
+        /// The row count follows the configured unit type. eVx3004F gives four rows (amp1 to amp4),
         /// eVx3008F three, and eVx3016F two. Any other type gives an empty list. Rows are built
         /// once at load, so a later change of the configured unit type does not add or remove rows.
         /// </summary>
         private ObservableCollection<DataSource> buildDataList(int unitId)
         {
             ObservableCollection<DataSource> result = new ObservableCollection<DataSource>();
-            if (UnitStateFaultData.SettingUnit.UnitType == UnitStateConst.eUnitType.eVx3024F)
+            if (UnitStateFaultData.SettingUnit.UnitType == UnitStateConst.eUnitType.eVx3004F)
             {
                 result.Add(new DataSource
                 {

@@ -229,7 +229,7 @@ namespace MelraRel
                         if (UnitStateFaultData.PmCurrentList != null
                             && ID < UnitStateFaultData.PmCurrentList.Count
                             && UnitStateFaultData.PmCurrentList[(int)ID]
-                            && UnitStateFaultData.PmErrorStateList.Any(x => x != UnitStateConst.PmErrorState.Normal))
+                            && UnitStateFaultData.PmErrorStateList.Any(x => x != UnitStateConst.PmErrorState.none))
                         {
                             result = ResourceService.Resources.UiUnitStatus_Status_PMUnicastError;
                         }

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using XDocMan;
+using static MelraRel.XDocMan;
 
 namespace MelraRel
 {

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using ResourceServiceLib;
 using ResourceServiceLib.Properties;
-using XDocMan;
+using static MelraRel.XDocMan;
 
 namespace MelraRel
 {

@@ -198,9 +198,9 @@ namespace MelraRel
                     { retVal = ResourceServiceLib.Properties.Resources.UiUnitStatus_Status_Normal; }
 
                     int index = getIndex(ItemType);
-                    // An entry other than ErrorState.None overrides both Blank and Normal. An
+                    // An entry other than ControlInputErrorState.none overrides both Blank and Normal. An
                     // unused input, or one read while FailureCheck is off, still shows the error.
-                    if ((UnitStateFaultData.ControlInputErrorStateList[index] != ErrorState.None))
+                    if ((UnitStateFaultData.ControlInputErrorStateList[index] != ControlInputErrorState.none))
                     { retVal = ResourceServiceLib.Properties.Resources.UiUnitStatus_Status_error; }
                     // Receives the final text on every read, so it sees the same value the grid
                     // shows.

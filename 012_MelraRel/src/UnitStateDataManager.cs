@@ -411,7 +411,7 @@ namespace MelraRel
                                         case MelraRel.Remote.Data.CmdBuilder.GetAmpConfig.ReceiveCmd.eAmpTypeCode.VX_300LO:
                                             return XDocMan.AmpType.amp300LO;
                                         default:
-                                        case MelraRel.Remote.Data.CmdBuilder.GetAmpConfig.ReceiveCmd.eAmpTypeCode.Unknown:
+                                        case MelraRel.Remote.Data.CmdBuilder.GetAmpConfig.ReceiveCmd.eAmpTypeCode.unknown:
                                             return XDocMan.AmpType.None;
                                     }
                                 };
@@ -500,8 +500,8 @@ namespace MelraRel
                             // Kind 0 entries are chime numbers and kind 1 entries are syllable
                             // numbers. A HashSet keeps each number once when the unit reports it
                             // more than once.
-                            chimeErrorStateList = failure.DataFailure.Ev.Where(ev => ev.Kind == 0).Select(ev => ev.No);
-                            syllableErrorStateList = failure.DataFailure.Ev.Where(ev => ev.Kind == 1).Select(ev => ev.No);
+                            chimeErrorStateList = failure.DataFailure.Ev.Where(ev => ev.Kind == 0).Select(ev => (int)ev.No);
+                            syllableErrorStateList = failure.DataFailure.Ev.Where(ev => ev.Kind == 1).Select(ev => (int)ev.No);
                         }
                         datum.ChimeErrorStateList = new HashSet<int>(chimeErrorStateList);
                         datum.SyllableErrorStateList = new HashSet<int>(syllableErrorStateList);

@@ -154,7 +154,7 @@ namespace MelraRel
                             // Null chime or syllable lists count as no error, because ?.Any()
                             // yields null and null != true. The other lists below are read without
                             // this guard, so they must be non-null.
-                            if (UnitStateFaultData.SystemErrorState == UnitStateConst.SystemErrorState.Normal &&
+                            if (UnitStateFaultData.SystemErrorState == UnitStateConst.SystemErrorState.none &&
                                 UnitStateFaultData.ChimeErrorStateList?.Any() != true &&
                                 UnitStateFaultData.SyllableErrorStateList?.Any() != true)
                                 break;
@@ -172,11 +172,11 @@ namespace MelraRel
                                 status = ResourceServiceLib.Properties.Resources.UiUnitStatus_Status_error;
                             break;
                         case UnitStateConst.Detail.ItemType.stbInput:
-                            if (UnitStateFaultData.StbInputErrorState != UnitStateConst.StbInputErrorState.Normal)
+                            if (UnitStateFaultData.StbInputErrorState != UnitStateConst.StbInputErrorState.none)
                                 status = ResourceServiceLib.Properties.Resources.UiUnitStatus_Status_error;
                             break;
                         case UnitStateConst.Detail.ItemType.ds:
-                            if (UnitStateFaultData.DsErrorState != UnitStateConst.DsErrorState.Normal)
+                            if (UnitStateFaultData.DsErrorState != UnitStateConst.DsErrorState.none)
                                 status = ResourceServiceLib.Properties.Resources.UiUnitStatus_Status_error;
                             break;
                         case UnitStateConst.Detail.ItemType.amp:
@@ -184,7 +184,7 @@ namespace MelraRel
                                 status = ResourceServiceLib.Properties.Resources.UiUnitStatus_Status_error;
                             break;
                         case UnitStateConst.Detail.ItemType.svAmp:
-                            if (UnitStateFaultData.SvAmpErrorState != UnitStateConst.SvAmpErrorState.Normal)
+                            if (UnitStateFaultData.SvAmpErrorState != UnitStateConst.SvAmpErrorState.none)
                                 status = ResourceServiceLib.Properties.Resources.UiUnitStatus_Status_error;
                             break;
                         case UnitStateConst.Detail.ItemType.sp:
@@ -329,9 +329,9 @@ namespace MelraRel
             // type.
             foreach (var item in Enum.GetValues(typeof(UnitStateConst.Detail.ItemType)))
             {
-                // Units of type PILOT0_LCC get no external input row.
+                // VX-3004F units get no external input row.
                 if (((UnitStateConst.Detail.ItemType)item) == UnitStateConst.Detail.ItemType.externalInput
-                    && UnitStateFaultData.SettingUnit.UnitType == UNIT_KIND_DEFINE.PILOT0_LCC)
+                    && UnitStateFaultData.SettingUnit.UnitType == UnitStateConst.eUnitType.eVx3004F)
                     continue;
 
                 switch ((UnitStateConst.Detail.ItemType)item)
@@ -386,13 +386,13 @@ namespace MelraRel
             else if (e.PropertyName == nameof(this.UnitStateFaultData.SpErrorStateList))
                 itemtype = UnitStateConst.Detail.ItemType.sp;
             else if (e.PropertyName == nameof(this.UnitStateFaultData.RmErrorStateList)
-                     || e.PropertyName == nameof(this.UnitStateFaultData.RmTypeList)
+                     || e.PropertyName == nameof(this.UnitStateFaultData.SettingUnit.RmTypeList)
                      || e.PropertyName == nameof(this.UnitStateFaultData.RmExtCntCurrentList)
                      || e.PropertyName == nameof(this.UnitStateFaultData.RmTypeCurrentList)
                      || e.PropertyName == nameof(this.UnitStateFaultData.RmExtCntCurrentList))
                 itemtype = UnitStateConst.Detail.ItemType.rm;
             else if (e.PropertyName == nameof(this.UnitStateFaultData.ImErrorStateList)
-                     || e.PropertyName == nameof(this.UnitStateFaultData.IsolatorTypeList)
+                     || e.PropertyName == nameof(this.UnitStateFaultData.SettingUnit.IsolatorTypeList)
                      || e.PropertyName == nameof(this.UnitStateFaultData.ImTypeCurrentList)
                      || e.PropertyName == nameof(this.UnitStateFaultData.ImExtCntCurrentList))
                 itemtype = UnitStateConst.Detail.ItemType.im;

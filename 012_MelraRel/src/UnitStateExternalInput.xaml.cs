@@ -194,7 +194,7 @@ namespace MelraRel
 
                     int index = getIndex(ItemType);
                     // An error entry overrides both Blank and Normal, even for an unused input.
-                    if ((UnitStateFaultData.ExternalInputErrorStateList[index] != ErrorState.None) )
+                    if ((UnitStateFaultData.ExternalInputErrorStateList[index] != ExternalInputErrorState.none) )
                     { retVal = ResourceServiceLib.Properties.Resources.UiUnitStatus_Status_error; }
                     UpdateStatusOK(retVal);
                     return retVal;

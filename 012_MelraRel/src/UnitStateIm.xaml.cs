@@ -282,7 +282,7 @@ namespace MelraRel
 
                     // This check runs last so that an error overrides every earlier result,
                     // including Blank. ImErrorStateList must have an entry for each row ID.
-                    if (UnitStateFaultData.ImErrorStateList[(int)ID] != UnitStateConst.ImErrorStatus.Normal)
+                    if (UnitStateFaultData.ImErrorStateList[(int)ID] != UnitStateConst.ImErrorState.none)
                     {
                         result = ResourceService.Resources.UiUnitStatus_Status_error;
                     }

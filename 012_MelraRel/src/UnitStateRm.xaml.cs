@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using XDocMan;
+using static MelraRel.XDocMan;
 using static MelraRel.UnitStateConst.Rm;
 
 namespace MelraRel
