@@ -34,6 +34,26 @@ namespace MelraRel
         /// <summary>ログオンパスワード(Min～Max)</summary>
         public static readonly int MaxLogonPassword = 32;
 
+        /// <summary>設定XMLの要素名・属性名</summary>
+        public static readonly string VxElement = "VX3000System";
+        public static readonly string ID_ = "ID";
+        public static readonly string Kind_ = "Kind";
+        public static readonly string Enable_ = "Enable";
+        public static readonly string Zone_ = "Zone";
+        public static readonly string ExtNW_ = "ExtNW";
+        public static readonly string PatternKind_ = "PatternKind";
+        public static readonly string Function_ = "Function";
+        public static readonly string Mode_ = "Mode";
+        public static readonly string ControlOutput_ = "ControlOutput";
+        public static readonly string Data1_ = "Data1";
+        public static readonly string Data2_ = "Data2";
+        public static readonly string Data3_ = "Data3";
+        public static readonly string Data4_ = "Data4";
+        public static readonly string StatChimeEnable_ = "StatChimeEnable";
+        public static readonly string StartUserChimeNo_ = "StartUserChimeNo";
+        public static readonly string StopChimeEnable_ = "StopChimeEnable";
+        public static readonly string StopUserChimeNo_ = "StopUserChimeNo";
+
         /// <summary>未選択Id</summary>
         public static readonly int NoItemValue = -1;
         /// <summary>未選択</summary>

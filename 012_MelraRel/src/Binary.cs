@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using DataClass;
-using HLog;
 
 namespace MelraRel {
     public partial class XDocMan {

@@ -1,7 +1,6 @@
 using DataClass;
 using DataClass.vxd;
 using Helper;
-using PrisaNexCs_1;
 using System;
 using System.Collections.Generic;
 using System.Linq;

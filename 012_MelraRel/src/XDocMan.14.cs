@@ -37,7 +37,7 @@ namespace MelraRel
             }
             else
             {
-                SetVxDefaultPriorityTag(vxId + "");
+                SetVxDefaultPriorityTag(vxId + "", false);
             }
             // 該 PM 的 CPTN 的輸出的 PM 設為預設值
             HashSet<string> chArr = new HashSet<string>();
@@ -80,8 +80,8 @@ namespace MelraRel
                 // A GPTN is kept but disabled: its channel becomes NoItem and the pattern is set
                 // unused.
                 chArr.Add(item.Parent?.Parent?.Attribute("ID")?.Value);
-                item.SetAttributeValue("UnitID", NoItem);
-                item.SetAttributeValue("Channel", NoItem);
+                item.SetAttributeValue("UnitID", AppConst.NoItem);
+                item.SetAttributeValue("Channel", AppConst.NoItem);
                 item.Parent?.Parent?.SetAttributeValue("Enable", UnUse);
             }
             chArr.Remove(null);
@@ -122,7 +122,7 @@ namespace MelraRel
                             // Every field is reset so no stale data refers to the removed channel.
                             e.SetAttributeValue("Function", EvFuncUnused);
                             e.SetAttributeValue("Mode", DisableV);
-                            e.SetAttributeValue("ControlOutput", NoItem);
+                            e.SetAttributeValue("ControlOutput", AppConst.NoItem);
                             e.SetAttributeValue("Data1", DisableV);
                             e.SetAttributeValue("Data2", DisableV);
                             e.SetAttributeValue("Data3", DisableV);
@@ -154,7 +154,7 @@ namespace MelraRel
             // by hand are left untouched.
             if (controlIp != DefControlIp && (int)controlIp == (unchecked((int)DefControlIp) | ((14 + StringToInt(preArea, DefNetworkAreaID)) << 8) | (byte)(1 + i)))
             {
-                xVX3000.SetAttributeValue("ControlIp", ToBytesSplit(DefControlIp | (uint)(((14 + StringToInt(curArea, DefNetworkAreaID)) << 8) | (byte)(1 + i))));
+                xVX3000.SetAttributeValue("ControlIp", DataClass.Utility.ToBytesSplit(DefControlIp | (uint)(((14 + StringToInt(curArea, DefNetworkAreaID)) << 8) | (byte)(1 + i))));
             }
             // PM 的控制 IP 的網段有改變時
             var vxpm = Vxd.Vx[i]?.Pm;
@@ -351,7 +351,7 @@ namespace MelraRel
                 // disabled, the same reset used for PM removal.
                 item.SetAttributeValue("Function", EvFuncUnused);
                 item.SetAttributeValue("Mode", DisableV);
-                item.SetAttributeValue("ControlOutput", NoItem);
+                item.SetAttributeValue("ControlOutput", AppConst.NoItem);
                 item.SetAttributeValue("Data1", DisableV);
                 item.SetAttributeValue("Data2", DisableV);
                 item.SetAttributeValue("Data3", DisableV);

@@ -1,11 +1,7 @@
-using Common;
 using DataClass;
 using DataClass.vxp;
 using DataClass.vxd;
-using DataClass.voice;
 using Log;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -16,10 +12,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using MelraRel.Helper;
-using MelraRel.Helper.Debug;
-using MelraRel.Helper.VOICE;
-using MelraRel.Helper.VOICE.分類;
 
 namespace MelraRel
 {
@@ -83,7 +75,7 @@ namespace MelraRel
             // 優先設定のパターン種類毎の設定削除
             var patternIdRes = new HashSet<string>();
             (Xdoc.XPathSelectElements($"//{AppConst.VxElement}/SystemPreset/Pattern/BasePattern/" +
-                $"InputSource[@{AppConst.Kind_}='{AppConst.InputSourceKind_Ev}']/EV[@No='{evId}']").Select(e => e.Parent)).ToArray()
+                $"InputSource[@{AppConst.Kind_}='{AppConst.InputSourceKind_Ev}']/EV[@No='{evId}']").Select(e => e.Parent)).ToList()
                 .ForEach(e => { patternIdRes.Add(e.Parent?.Attribute(AppConst.ID_)?.Value!); e.Remove(); });
             // Parents without an ID attribute add null to the set; it is dropped here so
             // ResetBasePatternTag is never called with null.
@@ -180,7 +172,7 @@ namespace MelraRel
 
             // 定時放送設定のチャイムの設定削除
             Xdoc.XPathSelectElements($"//{AppConst.VxElement}/SystemPreset/Pattern/GeneralBroadcastPattern/" +
-                $"InputSource[@{AppConst.Kind_}='2']/Chime[@No='{id}']").ForEach(x =>
+                $"InputSource[@{AppConst.Kind_}='2']/Chime[@No='{id}']").ToList().ForEach(x =>
                 {
                     // The set collects owning pattern IDs, so each pattern is reset once even if
                     // several of its Chime entries match.
@@ -204,7 +196,7 @@ namespace MelraRel
                 $"or (@{AppConst.StopChimeEnable_}='{AppConst.RmChimeUse_UserChime}' and @{AppConst.StopUserChimeNo_}='{id}')]").Concat(
                     Xdoc.XPathSelectElements($"//{AppConst.VxElement}/SystemPreset/UnitConfig/VX-3000Unit/RMUnit/Chime/" +
                         $"Emergency[(@{AppConst.StatChimeEnable_}='{AppConst.RmChimeUse_UserChime}' and @{AppConst.StartUserChimeNo_}='{id}') " +
-                        $"or (@{AppConst.StopChimeEnable_}='{AppConst.RmChimeUse_UserChime}' and @{AppConst.StopUserChimeNo_}='{id}')]")).ForEach(x =>
+                        $"or (@{AppConst.StopChimeEnable_}='{AppConst.RmChimeUse_UserChime}' and @{AppConst.StopUserChimeNo_}='{id}')]")).ToList().ForEach(x =>
                         {
                             // Each slot is checked on its own; a General or Emergency element that
                             // matched on only one of start or stop keeps its other chime.

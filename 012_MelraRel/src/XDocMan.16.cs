@@ -1,8 +1,6 @@
 using ClassLibrary;
 using DataClass;
 using Log;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -433,11 +431,11 @@ namespace MelraRel
                     else
                     {
                         // 存在しないフェーズ情報を参照していないか検索
-                        eSeq.UseAlternate = Use.UnUse;
+                        eSeq.UseAlternate = Use.Unuse;
                         // A sequence with no phases at all is emptied. Its broadcast patterns are
                         // unlinked, and events that stop the sequence or one of its phases are
                         // cleared. Note that CT key events are not searched in this path.
-                        eSeq.AdvancedSetting = Use.UnUse;
+                        eSeq.AdvancedSetting = Use.Unuse;
                         eSeq.Phases.Clear();
                         foreach (var ebPattern in ebPatterns)
                         {

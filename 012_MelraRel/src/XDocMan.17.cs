@@ -26,13 +26,13 @@ namespace MelraRel
         {
             foreach (var e in Vxd.EmergencyBroadcastPattern.Values.Where(x => patternId == null || x?.ID.ToString() == patternId))
             {
-                if (e.Enable == Use.Enable)
+                if (e.Enable == Use.Use)
                 {
                     // The ushort cast of a negative Sequence (for example NoItem stored as a
                     // short) wraps to a large index. An enabled pattern is therefore expected to
                     // hold a real sequence number.
                     var sequence = Vxd.EmergencySequence[(ushort)e.Sequence];
-                    var allPhases = sequence?.Phases.Values.Where(x => x.Enable == Use.Enable);
+                    var allPhases = sequence?.Phases.Values.Where(x => x.Enable == Use.Use);
                     var allPhaseIds = allPhases?.Select(x => x.ID.ToString());
                     // The HashSet constructor throws when given null, so a missing sequence
                     // (allPhases null) fails here rather than being skipped. The same holds for
@@ -63,7 +63,7 @@ namespace MelraRel
                             if (output != null)
                             {
                                 var o = output.Output;
-                                if (o == SpeakerOutput.LocalSpeaker)
+                                if (o == SpeakerOutput.Zone)
                                 {
                                     var zone = output.Zone;
                                     if (zone != null)
@@ -210,7 +210,7 @@ namespace MelraRel
             foreach (var e in
                 Vxd.FailurePattern.Values
                 .Where(x => x.FailureMailNotice != null)
-                .Where(x => x.FailureMailNotice.SendKind == MailSendKind.Mail && (recipient == null || recipient == x.FailureMailNotice.SendTo.ToString()))
+                .Where(x => x.FailureMailNotice.SendKind == MailSendKind.Personal && (recipient == null || recipient == x.FailureMailNotice.SendTo.ToString()))
                 )
             {
                 patternIds.Add(e.ID.ToString());
@@ -648,7 +648,7 @@ namespace MelraRel
 
                 // New keys on an RM-500 remote default to Japanese, and every other model defaults
                 // to Off. The parent is created first so that its Model attribute can be read.
-                var l = (parent.Attribute("Model")?.Value == AppConst.RmModel_500) ? Language.Japanese : Language.Off;
+                var l = (parent.Attribute("Model")?.Value == AppConst.RmModel_500) ? Language.Japanese : Language.Default;
                 result = DefaultElement.UnitConfig_VX3000Unit_RMUnit_Key(keyId, l);
                 parent.Add(result);
             }

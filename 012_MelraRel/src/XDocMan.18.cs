@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using Helper;
 using Log;
-using Newtonsoft.Json;
 using ResourceServiceLib;
 using MelraRel.Properties;
 namespace MelraRel

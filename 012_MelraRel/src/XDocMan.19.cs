@@ -1,4 +1,3 @@
-using Newtonsoft.Json;
 using System.ComponentModel;
 using System.Xml.Linq;
 using System.Xml.XPath;

@@ -130,13 +130,13 @@ namespace MelraRel
 			{// 緊急放送連動停止
 				interlockCO = "";
 				// Text that does not parse falls back to UInt16.MaxValue as the index.
-				content1 = Vxd.EmergencySequence[Utility.ToValue<UInt16>(data1, UInt16.MaxValue)]?.Name;		// シーケンス名
+				content1 = Vxd.EmergencySequence[DataClass.Utility.ToValue<UInt16>(data1, UInt16.MaxValue)]?.Name;		// シーケンス名
 				return;
 			}
 			if (function.Equals(Resources.UiEvent_EmgSeqPhase_Change))
 			{// 緊急放送連動フェーズ変更
 				interlockCO = "";
-				content1 = Vxd.EmergencySequence[Utility.ToValue<UInt16>(data1, UInt16.MaxValue)]?.Name;		// 連動シーケンスNO
+				content1 = Vxd.EmergencySequence[DataClass.Utility.ToValue<UInt16>(data1, UInt16.MaxValue)]?.Name;		// 連動シーケンスNO
 				return;
 			}
 			if (function.Equals(Resources.UiEvent_EmgReset))
@@ -169,7 +169,7 @@ namespace MelraRel
 			{// 故障概要
 				polarity = "";
 				interlockCO = "";
-				content1 = Vxd.FailurePattern[Utility.ToValue<UInt16>(data1, UInt16.MaxValue)]?.Name;
+				content1 = Vxd.FailurePattern[DataClass.Utility.ToValue<UInt16>(data1, UInt16.MaxValue)]?.Name;
 				return;
 			}
 			if (function.Equals(Resources.UiEvent_FailOut_Reset))

@@ -6,9 +6,6 @@ using System.Xml.XPath;
 using DataClass;
 using DataClass.vxd;
 using Log;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using systemParams = DataClass.systemParams;
 
 namespace MelraRel {
     public partial class XDocMan : DispatcherObject, INotifyPropertyChanged {

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Windows.Threading;
 using DataClass;
 using ResourceServiceLib;
+using ResourceServiceLib.Properties;
 
 namespace MelraRel
 {
@@ -123,7 +124,7 @@ namespace MelraRel
             // "-1" is the sentinel for no pattern, and it is checked before any lookup.
             if (controlPatterID.Equals("-1"))
             {
-                return Properties.Resources.UiCommon_None;
+                return Resources.UiCommon_None;
             }
             else
             {
@@ -138,7 +139,7 @@ namespace MelraRel
             int.TryParse(controlPatterID, out iPatterID);
             if (controlPatterID.Equals("-1"))
             {
-                return Properties.Resources.UiCommon_None;
+                return Resources.UiCommon_None;
             }
             else
             {
@@ -174,7 +175,7 @@ namespace MelraRel
         {
             if (recipientID.Equals("-1"))
             {
-                return Properties.Resources.UiCommon_None;
+                return Resources.UiCommon_None;
             }
             else
             {
@@ -185,7 +186,7 @@ namespace MelraRel
                 address = Utility.Cryptgraphy.Decrypt(address);
                 if (string.IsNullOrEmpty(address))
                 {
-                    return Properties.Resources.UiCommon_None;
+                    return Resources.UiCommon_None;
                 }
 
                 if (string.IsNullOrEmpty(name))
@@ -204,7 +205,7 @@ namespace MelraRel
         {
             if (mailingListID.Equals("-1"))
             {
-                return Properties.Resources.UiCommon_None;
+                return Resources.UiCommon_None;
             }
             else
             {
@@ -356,11 +357,11 @@ namespace MelraRel
             string rtn = "";
 
             string model = GetVXModel(XVX3000Unit(vxID, "Model"));
-            if (model.Equals(Properties.Resources.UiAddUnit_VX_3004F))        // VX-3004F
+            if (model.Equals(Resources.UiAddUnit_VX_3004F))        // VX-3004F
             {
                 // In A/B-individual mode, channel ch is paired with ch+4 and the two names are
                 // joined. For example, channel 1 shows as "name1-name5".
-                if (getLineHowToUse(XVX3000Unit(vxID, "LineHowToUse")).Equals(Properties.Resources.UiAddUnit_UseABAsIndividual))
+                if (getLineHowToUse(XVX3000Unit(vxID, "LineHowToUse")).Equals(Resources.UiAddUnit_UseABAsIndividual))
                 {
                     int iCh = 0;
                     int.TryParse(ch, out iCh);
@@ -372,13 +373,13 @@ namespace MelraRel
                     rtn = Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + ch + "']", "Name", "");
                 }
             }
-            else if (model.Equals(Properties.Resources.UiAddUnit_VX_3008F))   // VX-3008F
+            else if (model.Equals(Resources.UiAddUnit_VX_3008F))   // VX-3008F
             {
                 // VX-3008F and VX-3016F show the whole output range of the unit as "first-last".
                 // Any other model returns an empty string.
                 rtn = getAudioOutName_3008_16_SoundAdj(vxID, ch, "7");
             }
-            else if (model.Equals(Properties.Resources.UiAddUnit_VX_3016F))   // VX-3016F
+            else if (model.Equals(Resources.UiAddUnit_VX_3016F))   // VX-3016F
             {
                 rtn = getAudioOutName_3008_16_SoundAdj(vxID, ch, "15");
             }
@@ -430,7 +431,7 @@ namespace MelraRel
         {
             if (ID.Equals("-1"))
             {
-                return Properties.Resources.UiEvent_NonBroadcast;
+                return Resources.UiEvent_NonBroadcast;
             }
             else
             {
@@ -446,10 +447,10 @@ namespace MelraRel
             switch (attr)
             {
                 case "0":
-                    rtn = Properties.Resources.UiEvent_PatternStop;
+                    rtn = Resources.UiEvent_PatternStop;
                     break;
                 case "1":
-                    rtn = Properties.Resources.UiEvent_Restoration;
+                    rtn = Resources.UiEvent_Restoration;
                     break;
             }
             return rtn;
@@ -460,7 +461,7 @@ namespace MelraRel
             string rtn = "";
             if (attr == "-1")
             {
-                rtn = Properties.Resources.UiEvent_NonRestorationNotify;
+                rtn = Resources.UiEvent_NonRestorationNotify;
             }
             else
             {
@@ -481,11 +482,11 @@ namespace MelraRel
             int.TryParse(controlOutputID, out iControlOutputID);
             iControlOutputID += 1;
             string model = GetVXModel(XVX3000Unit(vxID, "Model"));
-            if (model.Equals(Properties.Resources.UiAddUnit_VX_3016F))      // VX-3016Fの場合16入力
+            if (model.Equals(Resources.UiAddUnit_VX_3016F))      // VX-3016Fの場合16入力
             {
                 // On VX-3016F, an output that already uses its attenuator cannot be offered as a
                 // control output, and every output ID is checked.
-                if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + controlOutputID + "']", "AttenuatorUse", "")).Equals(Properties.Resources.UiCommon_Used))
+                if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + controlOutputID + "']", "AttenuatorUse", "")).Equals(Resources.UiCommon_Used))
                 {
                     return false;
                 }
@@ -494,7 +495,7 @@ namespace MelraRel
                     return true;
                 }
             }
-            else if (model.Equals(Properties.Resources.UiAddUnit_VX_3008F)) // VX-3008Fの場合8入力
+            else if (model.Equals(Resources.UiAddUnit_VX_3008F)) // VX-3008Fの場合8入力
             {
                 if (iControlOutputID > 8)
                 {
@@ -502,7 +503,7 @@ namespace MelraRel
                 }
                 else
                 {
-                    if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + controlOutputID + "']", "AttenuatorUse", "")).Equals(Properties.Resources.UiCommon_Used))
+                    if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + controlOutputID + "']", "AttenuatorUse", "")).Equals(Resources.UiCommon_Used))
                     {
                         return false;
                     }
@@ -523,7 +524,7 @@ namespace MelraRel
                 else
                 {
                     string lineHowToUse = getLineHowToUse(XVX3000Unit(vxID, "LineHowToUse"));
-                    if (lineHowToUse.Equals(Properties.Resources.UiAddUnit_UseABAsIndividual))    // A/Bを個別に使用の場合
+                    if (lineHowToUse.Equals(Resources.UiAddUnit_UseABAsIndividual))    // A/Bを個別に使用の場合
                     {
                         int individualControlOutputNo;
                         // In A/B-individual mode, odd 1-based outputs map to lines 1..4 and even
@@ -538,7 +539,7 @@ namespace MelraRel
                             individualControlOutputNo = iControlOutputID + (4 - ((int)iControlOutputID / 2));
                         }
                         string temp = (individualControlOutputNo - 1).ToString();
-                        if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + temp + "']", "AttenuatorUse", "")).Equals(Properties.Resources.UiCommon_Used))
+                        if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + temp + "']", "AttenuatorUse", "")).Equals(Resources.UiCommon_Used))
                         {
                             return false;
                         }
@@ -547,7 +548,7 @@ namespace MelraRel
                             return true;
                         }
                     }
-                    else if (lineHowToUse.Equals(Properties.Resources.UiAddUnit_UseABAsSame))    // A/Bを同じ系統として使用の場合
+                    else if (lineHowToUse.Equals(Resources.UiAddUnit_UseABAsSame))    // A/Bを同じ系統として使用の場合
                     {
                         // In A/B-same mode, each pair of outputs shares one line, so the line is
                         // ceil(n/2)-1. For example, outputs 3 and 4 both read line 1.
@@ -555,13 +556,13 @@ namespace MelraRel
                         // When the shared line uses only the A zone, the even output of the pair
                         // (the B side) is always usable. Only the A side follows the attenuator
                         // setting.
-                        if (getUse_VX3004F_AudioOut(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + temp + "']", "SpeakerLineUse", "")).Equals(Properties.Resources.UiAudioOutput_UseAZone) && iControlOutputID % 2 == 0)       // VX-3004Fの場合且つA/Bを同じ系統として使用且つAゾーンを使用の場合
+                        if (getUse_VX3004F_AudioOut(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + temp + "']", "SpeakerLineUse", "")).Equals(Resources.UiAudioOutput_UseAZone) && iControlOutputID % 2 == 0)       // VX-3004Fの場合且つA/Bを同じ系統として使用且つAゾーンを使用の場合
                         {
                             return true;
                         }
                         else
                         {
-                            if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + temp + "']", "AttenuatorUse", "")).Equals(Properties.Resources.UiCommon_Used))
+                            if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + temp + "']", "AttenuatorUse", "")).Equals(Resources.UiCommon_Used))
                             {
                                 return false;
                             }
@@ -599,13 +600,13 @@ namespace MelraRel
             int iControlOutputNo = iControlOutputID - 16;
             iControlOutputID += 1;
             string model = GetVXModel(XVX3000Unit(vxID, "Model"));
-            if (model.Equals(Properties.Resources.UiAddUnit_VX_3016F))      // VX-3016Fの場合16入力
+            if (model.Equals(Resources.UiAddUnit_VX_3016F))      // VX-3016Fの場合16入力
             {
                 return true;
             }
-            else if (model.Equals(Properties.Resources.UiAddUnit_VX_3008F)) // VX-3008Fの場合8入力
+            else if (model.Equals(Resources.UiAddUnit_VX_3008F)) // VX-3008Fの場合8入力
             {
-                if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + iControlOutputNo + "']", "LineInterlock", "")).Equals(Properties.Resources.UiCommon_Used))
+                if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + iControlOutputNo + "']", "LineInterlock", "")).Equals(Resources.UiCommon_Used))
                 {
                     return false;
                 }
@@ -614,10 +615,10 @@ namespace MelraRel
                     return true;
                 }
             }
-            else if (model.Equals(Properties.Resources.UiAddUnit_VX_3004F))        // VX-3004Fの場合4入力
+            else if (model.Equals(Resources.UiAddUnit_VX_3004F))        // VX-3004Fの場合4入力
             {
                 string lineHowToUse = getLineHowToUse(XVX3000Unit(vxID, "LineHowToUse"));
-                if (lineHowToUse.Equals(Properties.Resources.UiAddUnit_UseABAsIndividual))  // A/Bを個別に使用の場合
+                if (lineHowToUse.Equals(Resources.UiAddUnit_UseABAsIndividual))  // A/Bを個別に使用の場合
                 {
                     int individualControlOutputNo;
                     // Here the mapping is 0-based and the opposite of the ATT one: even numbers
@@ -631,7 +632,7 @@ namespace MelraRel
                     {
                         individualControlOutputNo = iControlOutputNo + (3 - ((int)iControlOutputNo / 2));
                     }
-                    if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + individualControlOutputNo + "']", "LineInterlock", "")).Equals(Properties.Resources.UiCommon_Used))
+                    if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + individualControlOutputNo + "']", "LineInterlock", "")).Equals(Resources.UiCommon_Used))
                     {
                         return false;
                     }
@@ -640,18 +641,18 @@ namespace MelraRel
                         return true;
                     }
                 }
-                else if (lineHowToUse.Equals(Properties.Resources.UiAddUnit_UseABAsSame))   // A/Bを同じ系統として使用の場合
+                else if (lineHowToUse.Equals(Resources.UiAddUnit_UseABAsSame))   // A/Bを同じ系統として使用の場合
                 {
                     // In A/B-same mode, both members of a pair read the same line, n/2. The
                     // evenness test below uses the 1-based ID, not this number.
                     int temp = (int)(iControlOutputNo / 2);
-                    if (getUse_VX3004F_AudioOut(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + temp + "']", "SpeakerLineUse", "")).Equals(Properties.Resources.UiAudioOutput_UseAZone) && iControlOutputID % 2 == 0)       // VX-3004Fの場合且つA/Bを同じ系統として使用且つAゾーンを使用の場合
+                    if (getUse_VX3004F_AudioOut(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + temp + "']", "SpeakerLineUse", "")).Equals(Resources.UiAudioOutput_UseAZone) && iControlOutputID % 2 == 0)       // VX-3004Fの場合且つA/Bを同じ系統として使用且つAゾーンを使用の場合
                     {
                         return true;
                     }
                     else
                     {
-                        if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + temp + "']", "LineInterlock", "")).Equals(Properties.Resources.UiCommon_Used))
+                        if (getUse(Instance.GetAttr(@"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + vxID + "']/AudioOutput[@ID='" + temp + "']", "LineInterlock", "")).Equals(Resources.UiCommon_Used))
                         {
                             return false;
                         }
@@ -673,10 +674,10 @@ namespace MelraRel
             switch (attr)
             {
                 case "0":
-                    rtn = Properties.Resources.UiCommon_None;
+                    rtn = Resources.UiCommon_None;
                     break;
                 case "1":
-                    rtn = Properties.Resources.UiEvent_InterlockingEmgMode;
+                    rtn = Resources.UiEvent_InterlockingEmgMode;
                     break;
             }
             return rtn;
@@ -696,9 +697,9 @@ namespace MelraRel
                 case "-1":
                     return "";
                 case "0":
-                    return Properties.Resources.UiEvent_SleepMode_NoTransition;
+                    return Resources.UiEvent_SleepMode_NoTransition;
                 default:
-                    return string.Format(Properties.Resources.UiEvent_SleepMode_TransitionTime, attr);
+                    return string.Format(Resources.UiEvent_SleepMode_TransitionTime, attr);
             }
         }
     }

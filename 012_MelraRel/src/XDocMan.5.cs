@@ -198,17 +198,17 @@ namespace MelraRel
 		{
 			return XSystemPreset()?.Element("Event");
 		}
-		public IEnumerable<XElement> XVXEvent(UnitType kind = UnitType.VX300)
+		public IEnumerable<XElement> XVXEvent(DataClass.UnitType kind = DataClass.UnitType.VX)
 		{
 			// Kind is stored as the decimal text of the unit type's sbyte value, so an enum member
-			// with value 3 matches only Kind="3". Callers that omit kind get VX300 units only.
+			// with value 3 matches only Kind="3". Callers that omit kind get VX units only.
 			return XEvent()?.Elements("VXEvent").Where(x => x.Attribute("Kind")?.Value == ((sbyte)kind).ToString()) ?? XEmpty;
 		}
-		public XElement XVXEvent(string id, UnitType kind = UnitType.VX300)
+		public XElement XVXEvent(string id, DataClass.UnitType kind = DataClass.UnitType.VX)
 		{
 			return XVXEvent(kind).FirstOrDefault(x => x.Attribute("ID")?.Value == id);
 		}
-		public string XVXEvent(string id, string attr, UnitType kind = UnitType.VX300)
+		public string XVXEvent(string id, string attr, DataClass.UnitType kind = DataClass.UnitType.VX)
 		{
 			return XVXEvent(id, kind)?.Attribute(attr)?.Value;
 		}
@@ -217,7 +217,7 @@ namespace MelraRel
 		{
 			// Control input, RM, CT and PM events are always looked up under VX300 units. The same
 			// ID under another unit kind is never found here.
-			return XVXEvent(id, UnitType.VX300)?.Elements("ControlInputEvent") ?? XEmpty;
+			return XVXEvent(id, DataClass.UnitType.VX)?.Elements("ControlInputEvent") ?? XEmpty;
 		}
 		public XElement XControlInputEvent(string vxid, string id)
 		{
@@ -242,7 +242,7 @@ namespace MelraRel
 
 		public IEnumerable<XElement> XRMEvent(string id)
 		{
-			return XVXEvent(id, UnitType.VX300)?.Elements("RMEvent") ?? XEmpty;
+			return XVXEvent(id, DataClass.UnitType.VX)?.Elements("RMEvent") ?? XEmpty;
 		}
 		public XElement XRMEvent(string vxid, string id)
 		{
@@ -306,7 +306,7 @@ namespace MelraRel
 
 		public IEnumerable<XElement> XCTEvent(string id)
 		{
-			return XVXEvent(id, UnitType.VX300)?.Elements("CTEvent") ?? XEmpty;
+			return XVXEvent(id, DataClass.UnitType.VX)?.Elements("CTEvent") ?? XEmpty;
 		}
 		public XElement XCTEvent(string vxid, string id)
 		{
@@ -365,7 +365,7 @@ namespace MelraRel
 
 		public IEnumerable<XElement> XPMEvent(string id)
 		{
-			return XVXEvent(id, UnitType.VX300)?.Elements("PMEvent") ?? XEmpty;
+			return XVXEvent(id, DataClass.UnitType.VX)?.Elements("PMEvent") ?? XEmpty;
 		}
 		public XElement XPMEvent(string vxid, string id)
 		{

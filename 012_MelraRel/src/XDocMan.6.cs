@@ -235,7 +235,7 @@ namespace MelraRel
                 // never do.
                 if (Instance == this)
                 {
-                    MissmatchChecker.Instance.Check(InvalidSetting.InvalidType.VXD);
+                    MissmatchChecker.Instance.Check(SettingPage.InvalidSetting.InvalidType.VXD);
                 }
             }
         }
@@ -534,7 +534,7 @@ namespace MelraRel
 
         public void Initialize(string pwrsply, uint vx3004f, uint vx3008f, uint vx3016f, bool update)
         {
-            this.SetInitializedDoc(this.GetInitializedDoc(pwrsply, vx3004f, vx3008f, vx3016f), true, update);
+            this.SetInitializedDoc(GetInitializedDoc(pwrsply, vx3004f, vx3008f, vx3016f), true, update);
         }
         /// <summary>
         /// 取り込んだドキュメントと、バイナリデータの設定
@@ -579,7 +579,7 @@ namespace MelraRel
 
                     // For the UT user, a Simple-mode file is loaded as Normal. The message names
                     // both modes.
-                    if (Helper.UserLogonManager.Ins.User == Helper.LogonUsers.UT && mode == SettingMode.Simple)
+                    if (Helper.UserLogonManager.Ins.User == Helper.LogonUsers.EndUser && mode == SettingMode.Simple)
                     {
                         modeName = String.Format( ResourceServiceLib.Properties.Resources.Message_Vxd_ModeDifference
                                         ,  ResourceServiceLib.Properties.Resources.UiModeMenu_Simple

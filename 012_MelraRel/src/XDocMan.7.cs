@@ -2,7 +2,6 @@ using DataClass;
 using DataClass.vxd;
 using Helper;
 using Log;
-using Newtonsoft.Json.Linq;
 using ResourceServiceLib;
 using System;
 using System.Collections.Generic;
@@ -317,7 +316,7 @@ namespace MelraRel
 
                 // The CRC covers only the binary file at path, and it is written as 8 lowercase
                 // hex digits in ASCII. Load reads this file back.
-                sum = Utility.CalcSumCheckCRC32(path);
+                sum = DataClass.Utility.CalcSumCheckCRC32(path);
                 using (StreamWriter w = new StreamWriter(Path.ChangeExtension(path, PathManager.SumDefExtension), false, System.Text.Encoding.ASCII))
                 {
                     w.WriteLine(sum.ToString("x8"));
@@ -464,7 +463,7 @@ namespace MelraRel
         {
             // This throws if doc is null or if the XPath selects anything other than attributes,
             // unlike GetAttr, which falls back to a default.
-            return doc.XPathEvaluate(path).Cast<XAttribute>().Select(attr => attr.Value);
+            return ((System.Collections.IEnumerable)doc.XPathEvaluate(path)).Cast<XAttribute>().Select(attr => attr.Value);
         }
 
         /// <summary>
@@ -634,9 +633,9 @@ namespace MelraRel
 
             // Only the RM-500 gets English key language, and the RM-500 also gets control inputs,
             // control outputs and its own element.
-            var language = model == AppConst.RmModel_500 ? Language.English : Language.Off;
+            var language = model == AppConst.RmModel_500 ? Language.English : Language.Default;
             // A model string that does not match falls back to RM300X when the key set is chosen.
-            var keys = DataConst.GetRmKeys(Utility.ToEnum(model, RMModel.RM300X), extRmCount, false);
+            var keys = DataConst.GetRmKeys(DataClass.Utility.ToEnum(model, RMModel.RM300X), extRmCount, false);
             foreach (byte key in keys)
             {
                 unit.Add(DefaultElement.UnitConfig_VX3000Unit_RMUnit_Key(key.ToString(), language));

@@ -17,7 +17,7 @@ using DataClass.vxd;
 
 using File = System.IO.File;
 using ResourceServiceLib.Properties;
-using DataClass.vx3000system;
+using XDocXPathHelp = System.Xml.XPath.Extensions;
 using System.Windows.Controls;
 
 #endregion Using Directives

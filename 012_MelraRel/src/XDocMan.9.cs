@@ -2,7 +2,6 @@ using DataClass;
 using DataClass.vxd;
 using Helper;
 using Log;
-using Newtonsoft.Json;
 using ResourceServiceLib;
 using System;
 using System.Collections.Generic;
@@ -14,7 +13,6 @@ using System.Windows.Forms;
 using System.Windows.Media;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Message = ResourceServiceLib.Message;
 using RectangleF = System.Drawing.RectangleF;
 
 namespace MelraRel

@@ -9,13 +9,8 @@ using DataClass;
 using ResourceServiceLib;
 using ResourceServiceLib.Properties;
 using ClassLibrary;
-using static MelraRel.BroadcastStatus;
-using ClassLibrary.vdef020;
 using System.Text;
-using static MelraRel.MakePatternClass;
-using static DataClass.con017_FaultStatus;
 using Microsoft.Win32;
-using Helper_Common;
 
 namespace MelraRel
 {
@@ -32,31 +27,6 @@ namespace MelraRel
         /// Unsaved-change flag for the settings tree.
         /// </summary>
         protected bool isModified;
-        #region Singletone Pattern
-
-        /// <summary>
-        /// Volatile makes a write of the reference by one thread visible to reads on other threads.
-        /// </summary>
-        private static volatile XDocMan instance;
-
-        public static XDocMan Instance
-        {
-            get
-            {
-                // Lazy creation with no lock. Two threads that both see null can each call
-                // ReadXDocument, and the last assignment wins.
-                if (instance == null)
-                {
-                    // The instance comes from ReadXDocument, so the first access loads the
-                    // settings file.
-                    instance = ReadXDocument();
-                }
-
-                return instance;
-            }
-        }
-
-        #endregion Singletone Pattern
 
         /// <summary>
         /// xml Change count

@@ -3,22 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using ResourceServiceLib.Properties;
 using DataClass;
-using DataClass._VX3000;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using DataClass._RM;
-using DataClass._Model;
-using DataClass._DCP;
 using System.ComponentModel;
 using System.Windows;
-using MelraRel.DumpService;
 using System.Xml.XPath;
 using System.Collections;
 using DataClass.vxd;
-using Vxd = DataClass.vxd.VxdManager;
-using V3M = DataClass.v3dManager;
-using Profile = ClassLibrary.AppConfig.Application;
-using DataClass._MELDARIA;
 
 namespace MelraRel
 {
@@ -275,7 +266,7 @@ namespace MelraRel
                 return ChangeRmModel(vxId, rmId, AppConst.RmModel_300X, true);
 
             rmUnit.SetAttributeValue("RKeyCount", ExtRm.ToString());
-            var keys = DataConst.GetRmKeys((rmUnit.Attribute("Model")?.Value).ToEnum(RMModel._300B), ExtRm, false).ToArray();
+            var keys = DataConst.GetRmKeys((rmUnit.Attribute("Model")?.Value).ToEnum(RMModel.RM300X), ExtRm, false).ToArray();
             var map = new HashSet<byte>(keys);
 
             // Keys not valid for the model and the new count are removed, then every valid key is
@@ -361,7 +352,7 @@ namespace MelraRel
             foreach (var id in ids)
             {
                 var xrm = CreateDefaultRMUnitTag(model, unitId, id, connect, extRmCount);
-                if (Mode == SettingMode.Offsite)
+                if (Mode == SettingMode.Simple)
                 {
                     xrm.SetAttributeValue("RMType", AppConst.RmType_Normal);
                     if (model == AppConst.RmModel_300X)
@@ -475,7 +466,7 @@ namespace MelraRel
                         var zoneType = GetZoneType(unitId, zone.Attribute("ID")?.Value);
                         // A and B zones take the sensor only when line interlock is on as well as
                         // the line being used.
-                        if (zoneType == ZoneTypeKind.AZone || zoneType == ZoneTypeKind.BZone)
+                        if (zoneType == ZoneTypeKind.LO || zoneType == ZoneTypeKind.LO_Others)
                         {
                             zone.SetAttributeValue("ANCSensor",
                                 useLine && zone.Attribute("LineInterlock")?.Value == AppConst.Use
