@@ -13,6 +13,40 @@ namespace MelraRel
   {
     protected partial class Binary
     {
+      protected void tag0000_VX3000System(XElement e, BinaryWriter bw)
+      {
+        saveLog($"0000, {e.Name}");
+        // The root: a container record with an empty body.
+        tagHeader(bw, tagId.e0000_VX3000System, 0, ushort.MaxValue, ushort.MaxValue, ushort.MaxValue, ushort.MaxValue);
+      }
+
+      protected void tag0001_MetaData(XElement e, BinaryWriter bw)
+      {
+        saveLog($"0001, {e.Name}");
+        if (!checkTag(e.Parent, "VX3000System")) { return; }
+        tagHeader(bw, tagId.e0001_MetaData, 0, ushort.MaxValue, ushort.MaxValue, ushort.MaxValue, ushort.MaxValue);
+      }
+
+      protected void tag0002_SettingDataVersion(XElement e, BinaryWriter bw)
+      {
+        saveLog($"0002, {e.Name}");
+        if (!checkTag(e.Parent, "MetaData")) { return; }
+        tagHeader(bw, tagId.e0002_SettingDataVersion, 3, ushort.MaxValue, ushort.MaxValue, ushort.MaxValue, ushort.MaxValue);
+        bw.Write(byte.Parse(e.Attribute("Major")?.Value ?? AppConst.SettingDataXmlVersion_Major.ToString()));
+        bw.Write(byte.Parse(e.Attribute("Minor")?.Value ?? AppConst.SettingDataXmlVersion_Minor.ToString()));
+        bw.Write(byte.Parse(e.Attribute("Revision")?.Value ?? AppConst.SettingDataXmlVersion_Revision.ToString()));
+      }
+
+      protected void tag0003_CreatedSoftVersion(XElement e, BinaryWriter bw)
+      {
+        saveLog($"0003, {e.Name}");
+        if (!checkTag(e.Parent, "MetaData")) { return; }
+        tagHeader(bw, tagId.e0003_CreatedSoftVersion, 3, ushort.MaxValue, ushort.MaxValue, ushort.MaxValue, ushort.MaxValue);
+        bw.Write(byte.Parse(e.Attribute("Major")?.Value ?? AppConst.SoftwareVersion_Major.ToString()));
+        bw.Write(byte.Parse(e.Attribute("Minor")?.Value ?? AppConst.SoftwareVersion_Minor.ToString()));
+        bw.Write(byte.Parse(e.Attribute("Revision")?.Value ?? AppConst.SoftwareVersion_Revision.ToString()));
+      }
+
       protected void tag0004_SystemPreset(XElement e, BinaryWriter bw)
       {
         saveLog($"0004, {e.Name}");

@@ -558,7 +558,7 @@ namespace MelraRel
                 saveLog(string.Format("0060, {0}", e.Name));
 
                 if (!checkTag(e.Parent, "InputSetting")) { return; }
-                tagHeader(bw, tagId.e0060_Volume, 3, ID(e.Parent, "ID"), ID(e, "ID"), 65535, 65535);
+                tagHeader(bw, tagId.e0060_Volume, 3, ID(e.Parent.Parent, "VX-UnitID"), ID(e.Parent, "InputChannel"), 65535, 65535);
                 // No default is given for these attributes, so a missing Enable or Volume passes
                 // null to Parse and throws instead of writing a default.
                 bw.Write(byte.Parse(e.Attribute("Enable")?.Value));

@@ -40,6 +40,9 @@ namespace MelraRel {
                             if(!read(br)) break;
 
                             log(string.Format("Load, {0:X04}", tagId_));
+                            // Frame records (failure patterns, CT/PM units, network areas,
+                            // emergency sequences...) go to the VXD through the cache.
+                            CacheDataFrame();
 
                             // The switch follows record order. A child record looks up its parent
                             // through the ids read with it, so the file is expected to list
@@ -222,7 +225,7 @@ namespace MelraRel {
                         // Reaching the end of the stream is not success on its own. The result
                         // depends on AfterLoad, which gets the collected cache and file info while
                         // they still exist. They are cleared in finally right after.
-                        return man_.Vxd.AfterLoad(dfCache_, p_) == SettingsBase.rcode.OK;
+                        return man_.Vxd.AfterLoad(dfCache_, p_) == SettingsBase.rcode.Succeeded;
                     }
                 }
                 catch(Exception ex) {
@@ -240,6 +243,136 @@ namespace MelraRel {
                     // A cache or state object left by an earlier load must not leak into the next
                     // one, so both are cleared on every exit path, including failures.
                     Log.DetailLog.Write("vxd : BinLoad end.");
+                }
+            }
+
+            /// <summary>
+            /// バイナリ形式で保存する
+            /// </summary>
+            public void BinSave(string path) {
+                try {
+                    Log.DetailLog.Write("vxd : BinSave start.");
+
+                    p_ = new AdditionalInfo(path) { Version = VXD.CurrentVersion };
+                    using(BinaryWriter bw = new BinaryWriter(File.Open(path, FileMode.Create, FileAccess.Write))) {
+                        saveHeader(bw);
+
+                        // Document order writes every parent before its children, the order the
+                        // loader needs.
+                        saveElement(man_.Xdoc.Root, bw);
+
+                        // Data kept only as VXD frames follows the document's records.
+                        man_.Vxd.SaveFrames(bw, p_);
+                    }
+                }
+                catch(Exception) {
+                    if(!string.IsNullOrEmpty(lastLog_)) {
+                        Log.DetailLog.Write("vxd save err : " + lastLog_);
+                    }
+                    throw;
+                }
+                finally {
+                    p_ = null;
+                    Log.DetailLog.Write("vxd : BinSave end.");
+                }
+            }
+
+            /// <summary>
+            /// 先頭ヘッダ部: file version at 0-2, tool version at 4-6, signature at 32.
+            /// </summary>
+            protected void saveHeader(BinaryWriter bw) {
+                var header = new byte[headerLen_];
+                header[0] = VXD.CurrentVersion.Major;
+                header[1] = VXD.CurrentVersion.Minor;
+                header[2] = VXD.CurrentVersion.Revision;
+                header[4] = SettingsBase.PcToolVersion.Major;
+                header[5] = SettingsBase.PcToolVersion.Minor;
+                header[6] = SettingsBase.PcToolVersion.Revision;
+                var sig = System.Text.Encoding.ASCII.GetBytes(binSignature);
+                Buffer.BlockCopy(sig, 0, header, 32, sig.Length);
+                bw.Write(header);
+            }
+
+            protected void saveElement(XElement e, BinaryWriter bw) {
+                Action<XElement, BinaryWriter> writer;
+                if(tagMap.TryGetValue(e.Name.LocalName, out writer)) {
+                    writer(e, bw);
+                }
+                logIndent_++;
+                logIndentStr_ = new string(' ', logIndent_ * 2);
+                foreach(var child in e.Elements()) {
+                    saveElement(child, bw);
+                }
+                logIndent_--;
+                logIndentStr_ = new string(' ', logIndent_ * 2);
+            }
+
+            protected void saveLog(string message) {
+                log(logIndentStr_ + message);
+            }
+
+            /// <summary>
+            /// True when e is the element the record expects; a misplaced element is logged and
+            /// skipped.
+            /// </summary>
+            protected bool checkTag(XElement e, string name) {
+                var ret = e != null && e.Name == name;
+                assert(ret, string.Format("{0} expected, {1}", name, e?.Name));
+                return ret;
+            }
+
+            /// <summary>
+            /// Record header: tag, four ids (ushort.MaxValue for the unset ones), payload length.
+            /// </summary>
+            protected void tagHeader(BinaryWriter bw, tagId tag, ushort length, params ushort[] ids) {
+                bw.Write((ushort)tag);
+                for(int i = 0; i < ids_.Length; ++i) {
+                    bw.Write(i < ids.Length ? ids[i] : ushort.MaxValue);
+                }
+                bw.Write(length);
+            }
+
+            /// <summary>
+            /// An id attribute as a record id; a missing attribute is the unset id.
+            /// </summary>
+            protected ushort ID(XElement e, string attr) {
+                var value = e?.Attribute(attr)?.Value;
+                if(value == null) return ushort.MaxValue;
+                return unchecked((ushort)int.Parse(value));
+            }
+
+            /// <summary>
+            /// Fixed-length field: data cut at length, or padded up to it with pad.
+            /// </summary>
+            protected void writeArray(BinaryWriter bw, byte[] data, int length, byte pad) {
+                var n = Math.Min(data?.Length ?? 0, length);
+                if(n > 0) bw.Write(data, 0, n);
+                for(int i = n; i < length; ++i) {
+                    bw.Write(pad);
+                }
+            }
+
+            protected void writeUtf32(BinaryWriter bw, string value, int length = utf32FixLen_, byte pad = 0) {
+                writeArray(bw, System.Text.Encoding.UTF32.GetBytes(value ?? string.Empty), length, pad);
+            }
+
+            protected void writeIPv4(BinaryWriter bw, string value) {
+                var parts = value.Split('.');
+                if(parts.Length != 4) throw error_;
+                foreach(var part in parts) {
+                    bw.Write(byte.Parse(part));
+                }
+            }
+
+            /// <summary>
+            /// Bit string into length bytes, the layout attr_Bit reads: the string's first
+            /// character is the top bit of the last byte. reverse takes the string from its end.
+            /// </summary>
+            protected void writeBits(BinaryWriter bw, string bits, int length, bool reverse) {
+                var s = reverse ? new string(bits.Reverse().ToArray()) : bits;
+                s = s.PadRight(length * 8, '0').Substring(0, length * 8);
+                for(int i = 0; i < length; ++i) {
+                    bw.Write(Convert.ToByte(s.Substring((length - 1 - i) * 8, 8), 2));
                 }
             }
 
@@ -636,6 +769,1249 @@ namespace MelraRel {
                 var p = 0;
                 elmDAUnit.SetAttributeValue("Model", attr_Byte(ref p));  // 0x1 1B モデル名称
                 elmDAUnit.SetAttributeValue("SpeakerLineVoltage", attr_Byte(ref p));  // 0x1 1B スピーカー回路電圧
+            }
+
+            protected void to000B_RMUnit() {
+                checkIds(2);
+
+                bool loaded;
+                var elmRMUnit = man_.InitUnitConfig_VX3000Unit_RMUnit(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmRMUnit.SetAttributeValue("ConnecotTo", attr_Byte(ref p));
+                elmRMUnit.SetAttributeValue("Model", attr_Byte(ref p));
+                elmRMUnit.SetAttributeValue("RKeyCount", attr_Byte(ref p));
+                elmRMUnit.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+                elmRMUnit.SetAttributeValue("RMType", attr_Byte(ref p));
+                elmRMUnit.SetAttributeValue("AUX", attr_Byte(ref p));
+                elmRMUnit.SetAttributeValue("UnselectOnBrcStart", attr_Byte(ref p));
+            }
+
+            protected void to000C_MixingSetting() {
+                checkIds(3);
+
+                bool loaded;
+                var elmMixingSetting = man_.InitUnitConfig_VX3000Unit_RMUnit_MixingSetting(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmMixingSetting.SetAttributeValue("Mixing", attr_Byte(ref p));
+                elmMixingSetting.SetAttributeValue("FadeoutTime", attr_Byte(ref p));
+                elmMixingSetting.SetAttributeValue("FadeinTime", attr_Byte(ref p));
+                elmMixingSetting.SetAttributeValue("ReductionValue", attr_SByte(ref p));
+                elmMixingSetting.SetAttributeValue("Volume", attr_SByte(ref p));
+            }
+
+            protected void to000D_TalkControl() {
+                checkIds(2);
+
+                bool loaded;
+                var elmTalkControl = man_.InitUnitConfig_VX3000Unit_RMUnit_TalkControl(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmTalkControl.SetAttributeValue("TalkType", attr_Byte(ref p));
+                elmTalkControl.SetAttributeValue("TalkTimeout", attr_Byte(ref p));
+            }
+
+            protected void to000E_Chime() {
+                checkIds(2);
+
+                bool loaded;
+                var elmChime = man_.InitUnitConfig_VX3000Unit_RMUnit_Chime(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmChime.SetAttributeValue("Volume", attr_SByte(ref p));
+                elmChime.SetAttributeValue("WaitTime", attr_SByte(ref p));
+            }
+
+            protected void to000F_General() {
+                checkIds(2);
+
+                bool loaded;
+                var elmGeneral = man_.InitUnitConfig_VX3000Unit_RMUnit_Chime_General(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmGeneral.SetAttributeValue("StatChimeEnable", attr_Byte(ref p));
+                elmGeneral.SetAttributeValue("Start", attr_SByte(ref p));
+                elmGeneral.SetAttributeValue("StopChimeEnable", attr_Byte(ref p));
+                elmGeneral.SetAttributeValue("Stop", attr_SByte(ref p));
+                elmGeneral.SetAttributeValue("StartUserChimeNo", attr_Int16(ref p));
+                elmGeneral.SetAttributeValue("StopUserChimeNo", attr_Int16(ref p));
+            }
+
+            protected void to0010_Emergency() {
+                checkIds(2);
+
+                bool loaded;
+                var elmEmergency = man_.InitUnitConfig_VX3000Unit_RMUnit_Chime_Emergency(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmEmergency.SetAttributeValue("StatChimeEnable", attr_Byte(ref p));
+                elmEmergency.SetAttributeValue("Start", attr_SByte(ref p));
+                elmEmergency.SetAttributeValue("StopChimeEnable", attr_Byte(ref p));
+                elmEmergency.SetAttributeValue("Stop", attr_SByte(ref p));
+                elmEmergency.SetAttributeValue("StartUserChimeNo", attr_Int16(ref p));
+                elmEmergency.SetAttributeValue("StopUserChimeNo", attr_Int16(ref p));
+            }
+
+            protected void to0011_Key() {
+                checkIds(3);
+
+                bool loaded;
+                var elmKey = man_.InitUnitConfig_VX3000Unit_RMUnit_Key(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmKey.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+            }
+
+            protected void to0012_AudioInput() {
+                checkIds(2);
+
+                bool loaded;
+                var elmAudioInput = man_.InitUnitConfig_VX3000Unit_AudioInput(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmAudioInput.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+            }
+
+            protected void to0013_AnalogInput() {
+                checkIds(2);
+
+                bool loaded;
+                var elmAnalogInput = man_.InitUnitConfig_VX3000Unit_AudioInput_AnalogInput(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmAnalogInput.SetAttributeValue("InputUse", attr_Byte(ref p));
+                elmAnalogInput.SetAttributeValue("Volume", attr_SByte(ref p));
+                elmAnalogInput.SetAttributeValue("Bind", attr_Byte(ref p));
+                elmAnalogInput.SetAttributeValue("Type", attr_Byte(ref p));
+                elmAnalogInput.SetAttributeValue("Mixing", attr_Byte(ref p));
+                elmAnalogInput.SetAttributeValue("FadeoutTime", attr_Byte(ref p));
+                elmAnalogInput.SetAttributeValue("FadeinTime", attr_Byte(ref p));
+                elmAnalogInput.SetAttributeValue("ReductionValue", attr_SByte(ref p));
+            }
+
+            protected void to0014_AudioOutput() {
+                checkIds(2);
+
+                bool loaded;
+                var elmAudioOutput = man_.InitUnitConfig_VX3000Unit_AudioOutput(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmAudioOutput.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+                elmAudioOutput.SetAttributeValue("SpeakerLineUse", attr_Byte(ref p));
+                elmAudioOutput.SetAttributeValue("AttenuatorUse", attr_Byte(ref p));
+                elmAudioOutput.SetAttributeValue("EndofLineUnitUse", attr_Byte(ref p));
+                elmAudioOutput.SetAttributeValue("ANCSensor", attr_SByte(ref p));
+                elmAudioOutput.SetAttributeValue("IsolatorLink", attr_Byte(ref p));
+                elmAudioOutput.SetAttributeValue("LineInterlock", attr_Byte(ref p));
+            }
+
+            protected void to0015_ControlInput() {
+                checkIds(2);
+
+                bool loaded;
+                var elmControlInput = man_.InitUnitConfig_VX3000Unit_ControlInput(ids(0), ids(1), ids(1), out loaded);
+
+                var p = 0;
+                elmControlInput.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+            }
+
+            protected void to0016_ControlOutput() {
+                checkIds(2);
+
+                bool loaded;
+                var elmControlOutput = man_.InitUnitConfig_VX3000Unit_ControlOutput(ids(0), ids(1), ids(1), out loaded);
+
+                var p = 0;
+                elmControlOutput.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+                elmControlOutput.SetAttributeValue("ControlType", attr_Byte(ref p));
+                elmControlOutput.SetAttributeValue("PulseWidth", attr_Byte(ref p));
+            }
+
+            protected void to0017_VX3016F() {
+                checkIds(1);
+
+                bool loaded;
+                var elmVX3016F = man_.InitUnitConfig_VX3000Unit_VX3016F(ids(0), out loaded);
+
+                var p = 0;
+                elmVX3016F.SetAttributeValue("Use2BusMode", attr_Byte(ref p));
+            }
+
+            protected void to0018_VX3008F() {
+                checkIds(1);
+
+                bool loaded;
+                var elmVX3008F = man_.InitUnitConfig_VX3000Unit_VX3008F(ids(0), out loaded);
+
+                var p = 0;
+                elmVX3008F.SetAttributeValue("Ch1SpeakerCount", attr_Byte(ref p));
+                elmVX3008F.SetAttributeValue("Ch2SpeakerCount", attr_Byte(ref p));
+            }
+
+            protected void to0019_AmpScope() {
+                checkIds(2);
+
+                bool loaded;
+                var elmAmpScope = man_.InitUnitConfig_VX3000Unit_VX3008F_AmpScope(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmAmpScope.SetAttributeValue("Amp1Zone", attr_Bit8(ref p, 8));
+                elmAmpScope.SetAttributeValue("Amp2Zone", attr_Bit8(ref p, 8));
+            }
+
+            protected void to0020_StandbyAMPSharing() {
+                checkIds(1);
+
+                bool loaded;
+                var elmStandbyAMPSharing = man_.InitUnitConfig_StandbyAMPSharing(ids(0), out loaded);
+
+                // Eight To slots; ushort.MaxValue marks an empty slot.
+                var p = 0;
+                for(int i = 0; i < 8; ++i) {
+                    var to = attr_UInt16(ref p);
+                    if(to == ushort.MaxValue) continue;
+                    man_.InitUnitConfig_StandbyAMPSharing_To(ids(0), to.ToString(), out loaded);
+                }
+            }
+
+            protected void to0021_Surveillance() {
+                bool loaded;
+                var elmSurveillance = man_.InitSurveillance(out loaded);
+            }
+
+            protected void to0022_Interval() {
+                checkIds(1);
+
+                bool loaded;
+                var elmInterval = man_.InitSurveillance_Interval(ids(0), out loaded);
+
+                var p = 0;
+                elmInterval.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmInterval.SetAttributeValue("StartHour", attr_Byte(ref p));
+                elmInterval.SetAttributeValue("Interval", attr_Byte(ref p));
+            }
+
+            protected void to0023_Unit() {
+                checkIds(1);
+
+                bool loaded;
+                var elmUnit = man_.InitSurveillance_Unit(ids(0), out loaded);
+
+                var p = 0;
+                elmUnit.SetAttributeValue("DS-LINK", attr_Byte(ref p));
+                elmUnit.SetAttributeValue("ANALOG-LINK", attr_Byte(ref p));
+                elmUnit.SetAttributeValue("LAN1", attr_Byte(ref p));
+                elmUnit.SetAttributeValue("LAN2", attr_Byte(ref p));
+                elmUnit.SetAttributeValue("DC-POWER", attr_Byte(ref p));
+                elmUnit.SetAttributeValue("StandbyInput", attr_Byte(ref p));
+                elmUnit.SetAttributeValue("ExtentionInput1", attr_Byte(ref p));
+                elmUnit.SetAttributeValue("ExtentionInput2", attr_Byte(ref p));
+            }
+
+            protected void to0024_AMP() {
+                checkIds(2);
+
+                bool loaded;
+                var elmAMP = man_.InitSurveillance_Unit_AMP(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmAMP.SetAttributeValue("Enable", attr_Byte(ref p));
+            }
+
+            protected void to0025_RM() {
+                checkIds(2);
+
+                bool loaded;
+                var elmRM = man_.InitSurveillance_Unit_RM(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmRM.SetAttributeValue("Enable", attr_Byte(ref p));
+            }
+
+            protected void to0026_ControlInput() {
+                checkIds(2);
+
+                bool loaded;
+                var elmControlInput = man_.InitSurveillance_Unit_ControlInput(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmControlInput.SetAttributeValue("Enable", attr_Byte(ref p));
+            }
+
+            protected void to0027_Zone() {
+                checkIds(2);
+
+                bool loaded;
+                var elmZone = man_.InitSurveillance_Unit_Zone(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmZone.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmZone.SetAttributeValue("Detail", attr_Bit8(ref p, 8));
+            }
+
+            protected void to0029_EVSetting() {
+                bool loaded;
+                var elmEVSetting = man_.InitEVSetting(out loaded);
+            }
+
+            protected void to002B_SyllableData() {
+                checkIds(1);
+
+                bool loaded;
+                var elmSyllableData = man_.InitEVSetting_SyllableData(ids(0), out loaded);
+
+                var p = 0;
+                elmSyllableData.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+                elmSyllableData.SetAttributeValue("Volume", attr_SByte(ref p));
+            }
+
+            protected void to002C_EVSource() {
+                checkIds(1);
+
+                bool loaded;
+                var elmEVSource = man_.InitEVSetting_EVSource(ids(0), out loaded);
+
+                var p = 0;
+                elmEVSource.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+                elmEVSource.SetAttributeValue("Type", attr_Byte(ref p));
+                elmEVSource.SetAttributeValue("Repeart", attr_Byte(ref p));
+                elmEVSource.SetAttributeValue("Mixing", attr_Byte(ref p));
+                elmEVSource.SetAttributeValue("FadeoutTime", attr_Byte(ref p));
+                elmEVSource.SetAttributeValue("FadeinTime", attr_Byte(ref p));
+                elmEVSource.SetAttributeValue("ReductionValue", attr_SByte(ref p));
+            }
+
+            protected void to002D_Syllable() {
+                checkIds(2);
+
+                bool loaded;
+                var elmSyllable = man_.InitEVSetting_EVSource_Syllable(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmSyllable.SetAttributeValue("Type", attr_Byte(ref p));
+                elmSyllable.SetAttributeValue("No", attr_Int16(ref p));
+                elmSyllable.SetAttributeValue("BlankTime", attr_Byte(ref p));
+            }
+
+            protected void to002E_Priority() {
+                bool loaded;
+                var elmPriority = man_.InitPriority(out loaded);
+            }
+
+            protected void to002F_PriorityControl() {
+                checkIds(1);
+
+                bool loaded;
+                var elmPriorityControl = man_.InitPriority_PriorityControl(ids(0), out loaded);
+
+                var p = 0;
+                elmPriorityControl.SetAttributeValue("Control", attr_UInt16(ref p));
+            }
+
+            protected void to0030_AnalogPriority() {
+                checkIds(2);
+
+                bool loaded;
+                var elmAnalogPriority = man_.InitPriority_AnalogPriority(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmAnalogPriority.SetAttributeValue("Value", attr_UInt16(ref p));
+            }
+
+            protected void to0031_EVPriority() {
+                checkIds(1);
+
+                bool loaded;
+                var elmEVPriority = man_.InitPriority_EVPriority(ids(0), out loaded);
+
+                var p = 0;
+                elmEVPriority.SetAttributeValue("Value", attr_UInt16(ref p));
+            }
+
+            protected void to0032_RMPriority() {
+                checkIds(2);
+
+                bool loaded;
+                var elmRMPriority = man_.InitPriority_RMPriority(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmRMPriority.SetAttributeValue("EmergencyMIC", attr_UInt16(ref p));
+                elmRMPriority.SetAttributeValue("GeneralMIC", attr_UInt16(ref p));
+                elmRMPriority.SetAttributeValue("GeneralAUX", attr_UInt16(ref p));
+            }
+
+            protected void to0034_Pattern() {
+                bool loaded;
+                var elmPattern = man_.InitPattern(out loaded);
+            }
+
+            protected void to0035_ZonePattern() {
+                checkIds(1);
+
+                bool loaded;
+                var elmZonePattern = man_.InitPattern_ZonePattern(ids(0), out loaded);
+
+                var p = 0;
+                elmZonePattern.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+            }
+
+            protected void to0036_VX() {
+                checkIds(2);
+
+                bool loaded;
+                var elmVX = man_.InitPattern_ZonePattern_VX(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmVX.SetAttributeValue("Zone", attr_Bit16(ref p, AppConst.ZoneMax));
+            }
+
+            protected void to0038_ControlOutputPattern() {
+                checkIds(1);
+
+                bool loaded;
+                var elmControlOutputPattern = man_.InitPattern_ControlOutputPattern(ids(0), out loaded);
+
+                var p = 0;
+                elmControlOutputPattern.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+            }
+
+            protected void to0039_VX() {
+                checkIds(2);
+
+                bool loaded;
+                var elmVX = man_.InitPattern_ControlOutputPattern_VX(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmVX.SetAttributeValue("No", attr_Bit32(ref p, AppConst.COutMax));
+                elmVX.SetAttributeValue("PMNo", attr_Bit16(ref p, (int)DataConst.MaxPmCout));
+                elmVX.SetAttributeValue("RMNo", attr_Bit8(ref p, (int)DataConst.MaxRm));
+            }
+
+            protected void to003B_BasePattern() {
+                checkIds(1);
+
+                bool loaded;
+                var elmBasePattern = man_.InitPattern_BasePattern(ids(0), out loaded);
+
+                var p = 0;
+                elmBasePattern.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+            }
+
+            protected void to003C_InputSource() {
+                checkIds(2);
+
+                string kind;
+                string[] param;
+                SoundNo.FromNo(ids_[1], out kind, out param);
+
+                bool loaded;
+                var elmInputSource = man_.InitPattern_BasePattern_InputSourceFromKind(ids(0), kind, param, out loaded);
+            }
+
+            protected void to003D_VX() {
+                checkIds(3);
+
+                string kind;
+                string[] param;
+                SoundNo.FromNo(ids_[1], out kind, out param);
+
+                bool loaded;
+                var elmVX = man_.InitPattern_BasePattern_InputSource_VX(ids(0), kind, ids(2), param, out loaded);
+
+                var p = 0;
+                elmVX.SetAttributeValue("Zone", attr_Bit16(ref p, AppConst.ZoneMax));
+            }
+
+            protected void to003F_GeneralBroadcastPattern() {
+                checkIds(1);
+
+                bool loaded;
+                var elmGeneralBroadcastPattern = man_.InitPattern_GeneralBroadcastPattern(ids(0), out loaded);
+
+                var p = 0;
+                elmGeneralBroadcastPattern.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+                elmGeneralBroadcastPattern.SetAttributeValue("Enable", attr_Byte(ref p));
+            }
+
+            protected void to0040_InputSource() {
+                // The source number is written even when it is unset, so only the pattern id is
+                // required.
+                checkIds(1);
+
+                string kind;
+                string[] param;
+                SoundNo.FromNo(ids_[1], out kind, out param);
+
+                bool loaded;
+                var elmSource = man_.InitPattern_GeneralBroadcastPattern_InputSource_XX(ids(0), kind, out loaded);
+                setInputSourceParam(elmSource, kind, param);
+            }
+
+            protected void to0041_OutputTarget() {
+                checkIds(1);
+
+                bool loaded;
+                var elmOutputTarget = man_.InitPattern_GeneralBroadcastPattern_OutputTarget(ids(0), out loaded);
+                elmOutputTarget.SetAttributeValue("Kind", ((short)ids_[2]).ToString());
+            }
+
+            protected void to0042_ZonePattern() {
+                checkIds(1);
+
+                bool loaded;
+                var elmZonePattern = man_.InitPattern_GeneralBroadcastPattern_OutputTarget_ZonePattern(ids(0), out loaded);
+                elmZonePattern.SetAttributeValue("No", ((short)ids_[2]).ToString());
+            }
+
+            protected void to0043_Zone() {
+                checkIds(1);
+
+                bool loaded;
+                var elmZone = man_.InitPattern_GeneralBroadcastPattern_OutputTarget_Zone(ids(0), out loaded);
+                elmZone.SetAttributeValue("UnitID", ((short)ids_[2]).ToString());
+
+                var p = 0;
+                elmZone.SetAttributeValue("Zone", attr_SByte(ref p));
+            }
+
+            protected void to0045_EmergencySequence() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0046_Phase() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0047_EmergencyBroadcastPattern() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0048_Phase() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0049_SoundOutput() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to004A_ZonePattern() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to004B_Zone() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to004D_FailurePattern() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to004E_FailureInput() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to004F_SystemFailure() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0050_VXUnitFailure() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0051_RMUnitFailure() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0052_AmpFailure() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0053_ZoneFailure() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0054_ExtFauilure() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0056_Event() {
+                bool loaded;
+                var elmEvent = man_.InitEvent(out loaded);
+            }
+
+            protected void to0057_VXEvent() {
+                checkIds(2);
+
+                bool loaded;
+                var elmVXEvent = man_.InitEvent_VXEvent(ids(0), ids(1), out loaded);
+            }
+
+            protected void to0058_ControlInputEvent() {
+                checkIds(3);
+
+                bool loaded;
+                var elmControlInputEvent = man_.InitEvent_VXEvent_ControlInputEvent(ids(0), ids(1), ids(2), out loaded);
+            }
+
+            protected void to0059_Content() {
+                checkIds(3);
+
+                bool loaded;
+                var elmContent = man_.InitEvent_VXEvent_ControlInputEvent_Content(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmContent.SetAttributeValue("Function", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
+                elmContent.SetAttributeValue("ControlOutput", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data1", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data2", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data3", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data4", attr_Int16(ref p));
+            }
+
+            protected void to005A_RMEvent() {
+                checkIds(2);
+
+                bool loaded;
+                var elmRMEvent = man_.InitEvent_VXEvent_RMEvent(ids(0), ids(1), out loaded);
+            }
+
+            protected void to005B_KeyEvent() {
+                checkIds(3);
+
+                bool loaded;
+                var elmKeyEvent = man_.InitEvent_VXEvent_RMEvent_KeyEvent(ids(0), ids(1), ids(2), out loaded);
+            }
+
+            protected void to005C_Content() {
+                checkIds(3);
+
+                bool loaded;
+                var elmContent = man_.InitEvent_VXEvent_RMEvent_KeyEvent_Content(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmContent.SetAttributeValue("Function", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
+                elmContent.SetAttributeValue("ControlOutput", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data1", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data2", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data3", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data4", attr_Int16(ref p));
+            }
+
+            protected void to005D_FailureLed() {
+                checkIds(2);
+
+                bool loaded;
+                var elmFailureLed = man_.InitEvent_VXEvent_FailureLed(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmFailureLed.SetAttributeValue("Pattern", attr_Int16(ref p));
+            }
+
+            protected void to005E_SoundSetting() {
+                checkIds(1);
+
+                bool loaded;
+                var elmSoundSetting = man_.InitSoundSetting(ids(0), out loaded);
+            }
+
+            protected void to005F_InputSetting() {
+                checkIds(2);
+
+                bool loaded;
+                var elmInputSetting = man_.InitSoundSetting_InputSetting(ids(0), ids(1), out loaded);
+            }
+
+            protected void to0060_Volume() {
+                checkIds(2);
+
+                bool loaded;
+                var elmVolume = man_.InitSoundSetting_InputSetting_Volume(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmVolume.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmVolume.SetAttributeValue("Volume", attr_Int16(ref p));
+            }
+
+            protected void to0061_Filter() {
+                checkIds(3);
+
+                bool loaded;
+                var elmFilter = man_.InitSoundSetting_InputSetting_Filter(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmFilter.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmFilter.SetAttributeValue("Type", attr_Byte(ref p));
+                elmFilter.SetAttributeValue("Freq", attr_UInt32(ref p));
+                elmFilter.SetAttributeValue("Gain", attr_Int16(ref p));
+                elmFilter.SetAttributeValue("Q_Index", attr_Byte(ref p));
+            }
+
+            protected void to0062_FBS() {
+                checkIds(2);
+
+                bool loaded;
+                var elmFBS = man_.InitSoundSetting_InputSetting_FBS(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmFBS.SetAttributeValue("Enable", attr_Byte(ref p));
+            }
+
+            protected void to0063_VOX() {
+                checkIds(2);
+
+                bool loaded;
+                var elmVOX = man_.InitSoundSetting_InputSetting_VOX(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmVOX.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmVOX.SetAttributeValue("Threshold", attr_Int16(ref p));
+                elmVOX.SetAttributeValue("Hysteresis", attr_Int16(ref p));
+                elmVOX.SetAttributeValue("Holdtime", attr_Byte(ref p));
+                elmVOX.SetAttributeValue("ControlOutput", attr_Int16(ref p));
+                elmVOX.SetAttributeValue("PatternKind", attr_Byte(ref p));
+                elmVOX.SetAttributeValue("Zone", attr_UInt16(ref p));
+            }
+
+            protected void to0064_Comp() {
+                checkIds(2);
+
+                bool loaded;
+                var elmComp = man_.InitSoundSetting_InputSetting_Comp(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmComp.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmComp.SetAttributeValue("Threshold", attr_Int16(ref p));
+                elmComp.SetAttributeValue("Ratio", attr_Byte(ref p));
+                elmComp.SetAttributeValue("KneeType", attr_Byte(ref p));
+                elmComp.SetAttributeValue("Attacktime", attr_Byte(ref p));
+                elmComp.SetAttributeValue("Releasetime", attr_Byte(ref p));
+                elmComp.SetAttributeValue("Gain", attr_Int16(ref p));
+            }
+
+            protected void to0065_OutputSetting() {
+                checkIds(2);
+
+                bool loaded;
+                var elmOutputSetting = man_.InitSoundSetting_OutputSetting(ids(0), ids(1), out loaded);
+            }
+
+            protected void to0066_Volume() {
+                checkIds(2);
+
+                bool loaded;
+                var elmVolume = man_.InitSoundSetting_OutputSetting_Volume(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmVolume.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmVolume.SetAttributeValue("Volume", attr_Int16(ref p));
+            }
+
+            protected void to0067_BGMOffset() {
+                checkIds(2);
+
+                bool loaded;
+                var elmBGMOffset = man_.InitSoundSetting_OutputSetting_BGMOffset(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmBGMOffset.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmBGMOffset.SetAttributeValue("Volume", attr_Int16(ref p));
+            }
+
+            protected void to0068_ANC() {
+                checkIds(2);
+
+                bool loaded;
+                var elmANC = man_.InitSoundSetting_InputSetting_ANC(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmANC.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmANC.SetAttributeValue("Sampletime", attr_Byte(ref p));
+                elmANC.SetAttributeValue("MaxLevel", attr_Int16(ref p));
+                elmANC.SetAttributeValue("MinLevel", attr_Int16(ref p));
+                elmANC.SetAttributeValue("GainRatio", attr_Byte(ref p));
+                elmANC.SetAttributeValue("AdjustZero", attr_Int16(ref p));
+                elmANC.SetAttributeValue("Freq1", attr_UInt16(ref p));
+                elmANC.SetAttributeValue("Freq2", attr_UInt16(ref p));
+                elmANC.SetAttributeValue("Freq3", attr_UInt16(ref p));
+            }
+
+            protected void to0069_Filter() {
+                checkIds(3);
+
+                bool loaded;
+                var elmFilter = man_.InitSoundSetting_OutputSetting_Filter(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmFilter.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmFilter.SetAttributeValue("Type", attr_Byte(ref p));
+                elmFilter.SetAttributeValue("Freq", attr_UInt32(ref p));
+                elmFilter.SetAttributeValue("Gain", attr_Int16(ref p));
+                elmFilter.SetAttributeValue("Q_Index", attr_Byte(ref p));
+            }
+
+            protected void to006A_Comp() {
+                checkIds(2);
+
+                bool loaded;
+                var elmComp = man_.InitSoundSetting_OutputSetting_Comp(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmComp.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmComp.SetAttributeValue("Threshold", attr_Int16(ref p));
+                elmComp.SetAttributeValue("Ratio", attr_Byte(ref p));
+                elmComp.SetAttributeValue("KneeType", attr_Byte(ref p));
+                elmComp.SetAttributeValue("Attacktime", attr_Byte(ref p));
+                elmComp.SetAttributeValue("Releasetime", attr_Byte(ref p));
+                elmComp.SetAttributeValue("Gain", attr_Int16(ref p));
+            }
+
+            protected void to006B_Delay() {
+                checkIds(2);
+
+                bool loaded;
+                var elmDelay = man_.InitSoundSetting_OutputSetting_Delay(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmDelay.SetAttributeValue("Enable", attr_Byte(ref p));
+                elmDelay.SetAttributeValue("Time", attr_UInt32(ref p));
+            }
+
+            protected void to006C_ExtFauilure2() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to006D_ExtFauilure3() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to006E_ExtFauilure4() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to006F_Chime() {
+                checkIds(2);
+
+                bool loaded;
+                var elmChime = man_.InitPattern_GeneralBroadcastPattern_Chime(ids(0), out loaded);
+
+                var p = 0;
+                elmChime.SetAttributeValue("PreChime", attr_Int16(ref p));
+                elmChime.SetAttributeValue("PostChime", attr_Int16(ref p));
+                elmChime.SetAttributeValue("WaitTime", attr_SByte(ref p));
+            }
+
+            protected void to0070_ChimeSource() {
+                checkIds(1);
+
+                bool loaded;
+                var elmChimeSource = man_.InitEVSetting_ChimeSource(ids(0), out loaded);
+
+                var p = 0;
+                elmChimeSource.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+                elmChimeSource.SetAttributeValue("SyllableNo", attr_Int16(ref p));
+            }
+
+            protected void to0071_NetworkUnit() {
+                checkIds(1);
+
+                bool loaded;
+                var elmNetworkUnit = man_.InitUnitConfig_NetworkUnit(ids(0), out loaded);
+
+                var p = 0;
+                elmNetworkUnit.SetAttributeValue("Model", attr_SByte(ref p));
+                elmNetworkUnit.SetAttributeValue("ControlIp", attr_IPv4(ref p));
+                elmNetworkUnit.SetAttributeValue("MulticastIP", attr_IPv4(ref p));
+                elmNetworkUnit.SetAttributeValue("Subnet", attr_IPv4(ref p));
+                elmNetworkUnit.SetAttributeValue("DefaultGateWay", attr_IPv4(ref p));
+            }
+
+            protected void to0072_NetrowrkUnitEvent() {
+                checkIds(1);
+
+                bool loaded;
+                var elmNetrowrkUnitEvent = man_.InitEvent_NetrowrkUnitEvent(ids(0), out loaded);
+            }
+
+            protected void to0073_ZoneMonitorSetting() {
+                checkIds(2);
+
+                bool loaded;
+                var elmZoneMonitorSetting = man_.InitEvent_NetrowrkUnitEvent_ZoneMonitorSetting(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmZoneMonitorSetting.SetAttributeValue("NxPriority", attr_Byte(ref p));
+                elmZoneMonitorSetting.SetAttributeValue("VxZone", attr_Int16(ref p));
+            }
+
+            protected void to0074_ControlInputFailure() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0075_FailureMailNotice() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0076_MailNotice() {
+                bool loaded;
+                var elmMailNotice = man_.InitMailNotice(out loaded);
+
+                var p = 0;
+                elmMailNotice.SetAttributeValue("MailNoticeEnable", attr_Byte(ref p));
+            }
+
+            protected void to0077_SMTP() {
+                bool loaded;
+                var elmSMTP = man_.InitMailNotice_SMTP(out loaded);
+
+                var p = 0;
+                elmSMTP.SetAttributeValue("Port", attr_UInt16(ref p));
+            }
+
+            protected void to0078_DNS() {
+                bool loaded;
+                var elmDNS = man_.InitDNS(out loaded);
+
+                var p = 0;
+                elmDNS.SetAttributeValue("DNSServerIPAddress", attr_IPv4(ref p));
+            }
+
+            protected void to0079_NTP() {
+                bool loaded;
+                var elmNTP = man_.InitNTP(out loaded);
+
+                var p = 0;
+                elmNTP.SetAttributeValue("NTPServerAddress", attr_Ascii(ref p, AppConst.URIMaxLength));
+            }
+
+            protected void to007A_ReSending() {
+                bool loaded;
+                var elmReSending = man_.InitMailNotice_ReSending(out loaded);
+
+                var p = 0;
+                elmReSending.SetAttributeValue("Count", attr_Byte(ref p));
+                elmReSending.SetAttributeValue("Interval", attr_Byte(ref p));
+            }
+
+            protected void to007B_MailAddress() {
+                bool loaded;
+                var elmMailAddress = man_.InitMailNotice_MailAddress(out loaded);
+
+                var p = 0;
+                elmMailAddress.SetAttributeValue("Sender", attr_HexString(ref p, AppConst.MailMaxLength));
+            }
+
+            protected void to007C_Recipient() {
+                checkIds(1);
+
+                bool loaded;
+                var elmRecipient = man_.InitMailNotice_MailAddress_Recipient(ids(0), out loaded);
+
+                var p = 0;
+                elmRecipient.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+            }
+
+            protected void to007D_SMTPServerAddress() {
+                bool loaded;
+                var elmSMTPServerAddress = man_.InitMailNotice_SMTP_SMTPServerAddress(out loaded);
+
+                var p = 0;
+                elmSMTPServerAddress.SetAttributeValue("SMTPServerAddress", attr_Ascii(ref p, AppConst.URIMaxLength));
+            }
+
+            protected void to007E_SMTPUserID() {
+                bool loaded;
+                var elmSMTPUserID = man_.InitMailNotice_SMTP_SMTPUserID(out loaded);
+
+                var p = 0;
+                elmSMTPUserID.SetAttributeValue("UserID", attr_HexString(ref p, AppConst.MailMaxLength));
+            }
+
+            protected void to007F_SMTPPassword() {
+                bool loaded;
+                var elmSMTPPassword = man_.InitMailNotice_SMTP_SMTPPassword(out loaded);
+
+                var p = 0;
+                elmSMTPPassword.SetAttributeValue("Password", attr_HexString(ref p, AppConst.MailMaxLength));
+            }
+
+            protected void to0080_RecipientAddress() {
+                checkIds(1);
+
+                bool loaded;
+                var elmRecipientAddress = man_.InitMailNotice_MailAddress_Recipient_RecipientAddress(ids(0), out loaded);
+
+                var p = 0;
+                elmRecipientAddress.SetAttributeValue("Address", attr_HexString(ref p, AppConst.MailMaxLength));
+            }
+
+            protected void to0081_MailingList() {
+                checkIds(1);
+
+                bool loaded;
+                var elmMailingList = man_.InitMailNotice_MailingList(ids(0), out loaded);
+
+                var p = 0;
+                elmMailingList.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+                elmMailingList.SetAttributeValue("Recipient", attr_Bit(ref p, AppConst.MailingListIDCount));
+            }
+
+            protected void to0082_IsolateUnit() {
+                checkIds(2);
+
+                bool loaded;
+                var elmIsolateUnit = man_.InitUnitConfig_VX3000Unit_IsolateUnit(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmIsolateUnit.SetAttributeValue("ConnecotTo", attr_Byte(ref p));
+            }
+
+            protected void to0083_Isolator() {
+                checkIds(2);
+
+                bool loaded;
+                var elmIsolator = man_.InitSurveillance_Unit_Isolator(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmIsolator.SetAttributeValue("Enable", attr_Byte(ref p));
+            }
+
+            protected void to0084_IsolateFailure() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0085_InterlockingEmergencyModePattern() {
+                bool loaded;
+                var elmInterlockingEmergencyModePattern = man_.InitPattern_InterlockingEmergencyModePattern(out loaded);
+
+                var p = 0;
+                elmInterlockingEmergencyModePattern.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+                elmInterlockingEmergencyModePattern.SetAttributeValue("FunctionEnable", attr_Byte(ref p));
+                elmInterlockingEmergencyModePattern.SetAttributeValue("COutPattern", attr_Int16(ref p));
+            }
+
+            protected void to0086_VX3000CT() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0087_Volume() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0088_Key() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0089_VX3000PM() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to008A_AudioInputForPM() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to008B_AnalogInput() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to008C_ControlInput() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to008D_ControlOutput() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to008E_ChimePriority() {
+                checkIds(1);
+
+                bool loaded;
+                var elmChimePriority = man_.InitPriority_ChimePriority(ids(0), out loaded);
+
+                var p = 0;
+                elmChimePriority.SetAttributeValue("Value", attr_UInt16(ref p));
+            }
+
+            protected void to008F_CTEvent() {
+                checkIds(2);
+
+                bool loaded;
+                var elmCTEvent = man_.InitEvent_VXEvent_CTEvent(ids(0), ids(1), out loaded);
+            }
+
+            protected void to0090_VolumeEvent() {
+                checkIds(3);
+
+                bool loaded;
+                var elmVolumeEvent = man_.InitEvent_VXEvent_CTEvent_VolumeEvent(ids(0), ids(1), ids(2), out loaded);
+            }
+
+            protected void to0091_Content() {
+                checkIds(3);
+
+                bool loaded;
+                var elmContent = man_.InitEvent_VXEvent_CTEvent_VolumeEvent_Content(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmContent.SetAttributeValue("Function", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
+                elmContent.SetAttributeValue("ControlOutput", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data1", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data2", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data3", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data4", attr_Int16(ref p));
+            }
+
+            protected void to0092_KeyEvent() {
+                checkIds(3);
+
+                bool loaded;
+                var elmKeyEvent = man_.InitEvent_VXEvent_CTEvent_KeyEvent(ids(0), ids(1), ids(2), out loaded);
+            }
+
+            protected void to0093_Content() {
+                checkIds(3);
+
+                bool loaded;
+                var elmContent = man_.InitEvent_VXEvent_CTEvent_KeyEvent_Content(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmContent.SetAttributeValue("Function", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
+                elmContent.SetAttributeValue("ControlOutput", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data1", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data2", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data3", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data4", attr_Int16(ref p));
+            }
+
+            protected void to0094_PMEvent() {
+                checkIds(2);
+
+                bool loaded;
+                var elmPMEvent = man_.InitEvent_VXEvent_PMEvent(ids(0), ids(1), out loaded);
+            }
+
+            protected void to0095_ControlInputEvent() {
+                checkIds(3);
+
+                bool loaded;
+                var elmControlInputEvent = man_.InitEvent_VXEvent_PMEvent_ControlInputEvent(ids(0), ids(1), ids(2), out loaded);
+            }
+
+            protected void to0096_Content() {
+                checkIds(3);
+
+                bool loaded;
+                var elmContent = man_.InitEvent_VXEvent_PMEvent_ControlInputEvent_Content(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmContent.SetAttributeValue("Function", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
+                elmContent.SetAttributeValue("ControlOutput", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data1", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data2", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data3", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data4", attr_Int16(ref p));
+            }
+
+            protected void to0097_NetworkArea() {
+                // VXD frame only: CacheDataFrame keeps the record for Vxd.AfterLoad.
+            }
+
+            protected void to0098_PMAnalogPriority() {
+                checkIds(2);
+
+                bool loaded;
+                var elmPMAnalogPriority = man_.InitPriority_PMAnalogPriority(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmPMAnalogPriority.SetAttributeValue("Value", attr_UInt16(ref p));
+            }
+
+            protected void to0099_ControlInput() {
+                checkIds(3);
+
+                bool loaded;
+                var elmControlInput = man_.InitUnitConfig_VX3000Unit_RMUnit_ControlInput(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmControlInput.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+            }
+
+            protected void to009A_ControlOutput() {
+                checkIds(3);
+
+                bool loaded;
+                var elmControlOutput = man_.InitUnitConfig_VX3000Unit_RMUnit_ControlOutput(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmControlOutput.SetAttributeValue("Name", attr_Utf32(ref p, 0x80));
+                elmControlOutput.SetAttributeValue("ControlType", attr_Byte(ref p));
+                elmControlOutput.SetAttributeValue("PulseWidth", attr_Byte(ref p));
+            }
+
+            protected void to009B_RM500() {
+                checkIds(2);
+
+                bool loaded;
+                var elmRM500 = man_.InitUnitConfig_VX3000Unit_RMUnit_RM500(ids(0), ids(1), out loaded);
+
+                var p = 0;
+                elmRM500.SetAttributeValue("BackLightOffTime", attr_Byte(ref p));
+                elmRM500.SetAttributeValue("KeyClickSound", attr_Byte(ref p));
+                elmRM500.SetAttributeValue("MicDisplayLed", attr_Byte(ref p));
+                elmRM500.SetAttributeValue("KeyLockStatus", attr_Byte(ref p));
+                elmRM500.SetAttributeValue("LanguageSelect", attr_Byte(ref p));
+            }
+
+            protected void to009C_ControlInputEvent() {
+                checkIds(3);
+
+                bool loaded;
+                var elmControlInputEvent = man_.InitEvent_VXEvent_RMEvent_ControlInputEvent(ids(0), ids(1), ids(2), out loaded);
+            }
+
+            protected void to009D_Content() {
+                checkIds(3);
+
+                bool loaded;
+                var elmContent = man_.InitEvent_VXEvent_RMEvent_ControlInputEvent_Content(ids(0), ids(1), ids(2), out loaded);
+
+                var p = 0;
+                elmContent.SetAttributeValue("Function", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
+                elmContent.SetAttributeValue("ControlOutput", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data1", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data2", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data3", attr_Int16(ref p));
+                elmContent.SetAttributeValue("Data4", attr_Int16(ref p));
+            }
+
+            protected void toF000_DebugOption() {
+                bool loaded;
+                var elmDebugOption = man_.InitDebugOption(out loaded);
+
+                var p = 0;
+                elmDebugOption.SetAttributeValue("AmpTypeFault", attr_Byte(ref p));
+            }
+
+            /// <summary>
+            /// Sets the source element's attributes from SoundNo.FromNo's parameters.
+            /// </summary>
+            protected static void setInputSourceParam(XElement source, string kind, string[] param) {
+                if(source == null) return;
+                string[] names;
+                if(kind == AppConst.InputSourceKind_Ev || kind == AppConst.InputSourceKind_Chime) names = new[] { XDef.Ev_No };
+                else if(kind == AppConst.InputSourceKind_AnalogIn) names = new[] { XDef.Analog_UnitID, XDef.Analog_Channel };
+                else if(kind == AppConst.InputSourceKind_RmAux) names = new[] { XDef.RM_VX_UnitID, XDef.RM_RM_UnitID };
+                else if(kind == AppConst.InputSourceKind_NwUnit) names = new[] { XDef.ExtNW_ID, XDef.ExtNW_Channel };
+                else return;
+                for(int i = 0; i < names.Length && i < param.Length; ++i) {
+                    source.SetAttributeValue(names[i], param[i]);
+                }
             }
         }
 
