@@ -237,7 +237,7 @@ namespace MelraRel
             }
             // Extension failures have no validity filter here, so every entry in every failure
             // pattern is reinitialized.
-            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.ExtFauilure))
+            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.ExtFauilures))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();  // 拡張ユニット故障
