@@ -193,7 +193,7 @@ namespace MelraRel
             }
 
             // 緊急放送パターン
-            foreach (var so in Vxd.EmergencyBroadcastPattern.Values.SelectMany(x => x.SoundOutput))
+            foreach (var so in Vxd.EmergencyBroadcastPattern.Values.SelectMany(x => x.Phases.Values.Select(y => y.Output).Where(y => y?.Zone != null)))
                 so.Zone.Initialize();
 
             //----------------------------------------------------
@@ -210,27 +210,27 @@ namespace MelraRel
             }
             // Every valid RM unit failure entry is reinitialized, whichever unit it belongs to.
             // The same applies to the amp, zone, control input and isolate failures below.
-            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.RMUnitFailure).Where(x => x?.IsValid == true))
+            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.RMUnitFailure.Values).Where(x => x?.IsValid == true))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();  // RMユニット故障
             }
-            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.AmpFailure).Where(x => x?.IsValid == true))
+            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.AmpFailure.Values).Where(x => x?.IsValid == true))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();  // アンプ故障
             }
-            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.ZoneFailure).Where(x => x?.IsValid == true))
+            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.ZoneFailure.Values).Where(x => x?.IsValid == true))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();  // ゾーン故障
             }
-            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.ControlInputFailure).Where(x => x?.IsValid == true))
+            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.ControlInputFailure.Values).Where(x => x?.IsValid == true))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();  // 制御入力監視故障
             }
-            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.IsolateFailure).Where(x => x?.IsValid == true))
+            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.IsolateFailure.Values).Where(x => x?.IsValid == true))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();   // 増設機器分断故障

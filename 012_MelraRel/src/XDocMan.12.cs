@@ -121,7 +121,7 @@ namespace MelraRel
 
             #region EmergencyBroadcastPattern/SoundOutput/Zone
 
-            foreach(var zone in Vxd.EmergencyBroadcastPattern.Values.SelectMany(row => row.SoundOutput))
+            foreach(var zone in Vxd.EmergencyBroadcastPattern.Values.SelectMany(row => row.Phases.Values.Select(y => y.Output).Where(y => y?.Zone != null)))
                 zone.Zone.Initialize();
 
             #endregion
@@ -132,7 +132,7 @@ namespace MelraRel
 
             // Rows without a Zone are skipped. Every other failure pattern has its bit cleared, or
             // is fully initialised when the whole unit goes.
-            foreach(var z in Vxd.FailurePattern.Values.Select(row => row.Zone).Where(z => z != null))
+            foreach(var z in Vxd.FailurePattern.Values.Select(row => row.ZoneFailure[vxId]).Where(z => z != null))
             {
                 re.Add(z.PatternID.ToString());
                 if(bitPos == -1)
