@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using System.Xml.Linq;
@@ -111,6 +112,298 @@ namespace MelraRel
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// 設定内容のCSV形式の行を作る (SaveSetting_CsvFormat)。
+        /// One title row per settings page, then one row per item with the labels the settings
+        /// pages show.
+        /// </summary>
+        private List<List<string>> GetCsvFormat()
+        {
+            var rows = new List<List<string>>();
+            Action<string[]> row = cells => rows.Add(new List<string>(cells));
+            // A missing attribute is written as an empty cell.
+            Func<XElement, string, string> a = (e, name) => e?.Attribute(name)?.Value ?? "";
+
+            #region 基本設定
+            row(new[] { Resources.UiViewMenu_BasicSetting });
+            var preset = XSystemPreset();
+            foreach (var name in new[] { "Name", "AudioStreamPort", "UnitControlPort", "PcToolPort", "MulticastIP", "PcRemoteControlPort", "AudioPacketSize", "ModbusPort", "UnicastAudiotStreamPort" })
+            {
+                row(new[] { name, a(preset, name) });
+            }
+            row(new[] { "DetectEnable", getUse(a(XFailure(), "DetectEnable")) });
+            row(new[] { "AutoRestoration", getOnOff(a(XFailure(), "AutoRestoration")) });
+            row(new[] { "ContinueOnBlackout", getOnOff(a(XGeneralBroadcast(), "ContinueOnBlackout")) });
+            row(new[] { "EvRestartOnZoneAdded", getOnOff(a(XGeneralBroadcast(), "EvRestartOnZoneAdded")) });
+            row(new[] { "SleepMode", getSleepModeTransitionTime(a(XGeneralBroadcast(), "SleepMode")) });
+            row(new[] { "BroadcastEnable", getEnableDisable(a(XEmergecyBroadcast(), "BroadcastEnable")) });
+            row(new[] { "EmergecyEvAfterEmergecyRM", getOnOff(a(XEmergecyBroadcast(), "EmergecyEvAfterEmergecyRM")) });
+            row(new[] { "EmergencyWarningIsEmg", getOnOff(a(XEmergecyBroadcast(), "EmergencyWarningIsEmg")) });
+            foreach (var e in XInterval())
+            {
+                row(new[] { "Interval", a(e, "ID"), getEnableDisable(a(e, "Enable")), getIntervalDate(a(e, "StartHour")), getSVInterval(a(e, "Interval")) });
+            }
+            #endregion
+
+            #region 機器構成
+            row(new[] { Resources.UiViewMenu_ConfigSetting });
+            foreach (var vx in XVX3000Unit())
+            {
+                var vxId = a(vx, "ID");
+                var unitName = getVXUnitName_ID(vxId);
+                var is3004 = a(vx, "Model") == AppConst.VXModel_3004;
+                row(new[] { unitName, a(vx, "SystemName"), a(vx, "ControlIp"), a(vx, "Subnet"), a(vx, "DefaultGateWay"), getLineHowToUse(a(vx, "LineHowToUse")), getUse(a(vx, "UseStandbyAMP")) });
+                foreach (var e in XDAUnit(vxId))
+                {
+                    row(new[] { unitName, getAMPChannel(a(e, "ID")), getAMPModel(a(e, "Model")), getAMPWattage(a(e, "Model")) });
+                }
+                foreach (var e in XAudioInput(vxId))
+                {
+                    var id = a(e, "ID");
+                    var ain = e.Element("AnalogInput");
+                    row(new[] { unitName, a(e, "Name"), getAudioInputPurpose(vxId, id), getEnablePhamtomPowerSource(vxId, id), getEVSourceType(a(ain, "Type")),
+                        getVolume(a(ain, "Volume")), getMixing(a(ain, "Mixing")), getFadetime(a(ain, "FadeoutTime")), getFadetime(a(ain, "FadeinTime")) });
+                }
+                foreach (var e in XAudioOutput(vxId))
+                {
+                    var id = a(e, "ID");
+                    row(new[] { unitName, is3004 ? getVX3004F_SpeakerLineName(id) : id, a(e, "Name"),
+                        is3004 ? getUse_VX3004F_AudioOut(a(e, "SpeakerLineUse")) : getUse(a(e, "SpeakerLineUse")),
+                        getUse(a(e, "AttenuatorUse")), getUse(a(e, "LineInterlock")) });
+                }
+                foreach (var e in XControlInput(vxId))
+                {
+                    row(new[] { unitName, Resources.UiName_CIN + a(e, "ID"), a(e, "Name") });
+                }
+                foreach (var e in XControlOutput(vxId))
+                {
+                    var id = a(e, "ID");
+                    row(new[] { unitName, Resources.UiName_COUT + id, a(e, "Name"), getTerminalControl(a(e, "ControlType")), getPulseWidth(a(e, "PulseWidth")),
+                        EnableControlOutput_ATTsetting(vxId, id) ? string.Empty : Resources.UiName_ATT,
+                        EnableControlOutput_InterlockingControlOutput(vxId, id) ? string.Empty : Resources.UiName_ZONE });
+                }
+                foreach (var e in XRMUnit(vxId))
+                {
+                    var chime = e.Element("Chime");
+                    row(new[] { unitName, Resources.UiName_RM + a(e, "ID"), a(e, "Name"), getRMModel(a(e, "Model")), getRMType(a(e, "RMType")),
+                        getTalkControl(a(e.Element("TalkControl"), "TalkType")), getChimeWait(a(chime, "WaitTime")) });
+                }
+                foreach (var e in XIsolateUnit(vxId))
+                {
+                    row(new[] { unitName, getIsolatorID(a(e, "ID")), a(e, "ConnecotTo") });
+                }
+            }
+            #endregion
+
+            #region 監視設定
+            row(new[] { Resources.UiViewMenu_SvSetting });
+            foreach (var unit in XUnit())
+            {
+                var unitName = getVXUnitName_ID(a(unit, "ID"));
+                row(new[] { unitName, getUse(a(unit, "DS-LINK")), getUse(a(unit, "ANALOG-LINK")), getUse(a(unit, "LAN1")), getUse(a(unit, "LAN2")),
+                    getUse(a(unit, "DC-POWER")), getUse(a(unit, "StandbyInput")), getUse(a(unit, "ExtentionInput1")), getUse(a(unit, "ExtentionInput2")) });
+                foreach (var e in unit.Elements())
+                {
+                    row(new[] { unitName, e.Name.LocalName, a(e, "ID"), getUse(a(e, "Enable")), e.Name == "Zone" ? getZoneFailureDetail(a(e, "Detail").PadLeft(8, '0')) : string.Empty });
+                }
+            }
+            #endregion
+
+            #region EV登録
+            row(new[] { Resources.UiViewMenu_EvRegist });
+            foreach (var e in XSyllableData())
+            {
+                row(new[] { a(e, "ID"), a(e, "Name"), getVolume(a(e, "Volume")) });
+            }
+            foreach (var e in XEVSource())
+            {
+                row(new[] { a(e, "ID"), a(e, "Name"), getEVSourceType(a(e, "Type")), getEVRepeat(a(e, "Repeart")), getMixing(a(e, "Mixing")),
+                    getFadetime(a(e, "FadeoutTime")), getFadetime(a(e, "FadeinTime")) });
+                foreach (var s in e.Elements("Syllable"))
+                {
+                    row(new[] { a(e, "Name"), a(s, "ID"), getSyllableType(a(s, "Type")), a(s, "No"), getEVBlankTime(a(s, "BlankTime")) });
+                }
+            }
+            foreach (var e in XChimeSource())
+            {
+                row(new[] { Resources.UiName_Chime, a(e, "ID"), a(e, "Name") });
+            }
+            #endregion
+
+            #region 優先設定
+            row(new[] { Resources.UiViewMenu_PrioritySetting });
+            foreach (var e in XPriorityControl())
+            {
+                row(new[] { a(e, "Value"), getPrioritize_FirstLast(a(e, "Control")) });
+            }
+            #endregion
+
+            #region パターン設定
+            row(new[] { Resources.UiViewMenu_PatternSetting });
+            foreach (var e in XControlOutputPattern())
+            {
+                row(new[] { Resources.UiName_Controloutputpattern, getNumber_ControlOutputPattern(a(e, "ID")), getControlOutputPattern(a(e, "ID")) });
+            }
+            foreach (var bp in XBasePattern())
+            {
+                var bpId = a(bp, "ID");
+                foreach (var vx in XVX3000Unit())
+                {
+                    var vxId = a(vx, "ID");
+                    foreach (var ao in XAudioOutput(vxId))
+                    {
+                        row(new[] { a(bp, "Name"), getVXUnitName_ID(vxId), a(ao, "Name"), getBasePattern_Zone_AudioName(bpId, vxId, a(ao, "ID")) });
+                    }
+                }
+            }
+            foreach (var e in XGeneralBroadcastPattern())
+            {
+                var chime = e.Element("Chime");
+                row(new[] { Resources.UiName_Generalpattern, a(e, "ID"), a(e, "Name"), getEnableDisable(a(e, "Enable")),
+                    chime == null ? string.Empty : getChimeID(a(chime, "PreChime")), chime == null ? string.Empty : getChimeID(a(chime, "PostChime")),
+                    chime == null ? string.Empty : getChimeWait(a(chime, "WaitTime")) });
+            }
+            foreach (var seq in Vxd.EmergencySequence.Values.OrderBy(x => x.Key))
+            {
+                foreach (var phase in seq.Phases.Values.Where(x => x.Enable == Use.Use).OrderBy(x => x.Key))
+                {
+                    row(new[] { Resources.UiName_Emergencysequence, seq.Name, phase.ID.ToString(), getEVMessageID(phase.MessageID.ToString()),
+                        getEmergencyPhaseTransitionTime(phase.TransitionMinute.ToString(), phase.TransitionSecond.ToString()) });
+                }
+            }
+            foreach (var ebp in Vxd.EmergencyBroadcastPattern.Values.OrderBy(x => x.Key))
+            {
+                row(new[] { Resources.UiName_Emergencypattern, ebp.ID.ToString(), getEmergencyBroadcastPattern(ebp.ID.ToString()) });
+            }
+            foreach (var e in XSystemPreset()?.Element("Pattern")?.Elements("InterlockingEmergencyModePattern") ?? XEmpty)
+            {
+                row(new[] { Resources.UiName_InterlockingEmgMode, a(e, "Name"), getInterlockingEmergencyMode(a(e, "FunctionEnable")), getControlOutputPattern(a(e, "COutPattern")) });
+            }
+            foreach (var fp in Vxd.FailurePattern.Values.OrderBy(x => x.Key))
+            {
+                var notice = fp.FailureMailNotice;
+                var sendTo = notice == null ? AppConst.NoItem : notice.SendTo.ToString();
+                row(new[] { Resources.UiName_Failureoutputpattern, fp.Name, getControlKind(((int)fp.ControlKind).ToString()),
+                    notice == null ? string.Empty : getMailSendToKind(((int)notice.SendKind).ToString()),
+                    notice?.SendKind == MailSendKind.MailingList ? getFailureMailNotice_MailingList(sendTo) : getFailureMailNotice_IndividualAddress(sendTo) });
+                foreach (var ext in fp.ExtFauilures.Where(x => x?.IsValid == true))
+                {
+                    row(new[] { fp.Name, ext.Type.ToString(), ext.UnitID.ToString(), ext.CinID.ToString() });
+                }
+            }
+            #endregion
+
+            #region イベント設定
+            row(new[] { Resources.UiViewMenu_EventSetting });
+            foreach (var vxEvent in XVXEvent())
+            {
+                var vxId = a(vxEvent, "ID");
+                var unitName = getVXUnitName_ID(vxId);
+                foreach (var e in vxEvent.Elements("ControlInputEvent").Where(x => x.Element("Content") != null))
+                {
+                    getContent123_EventSetting(e, out var polarity, out var interlockCO, out var content1, out var content2, out var content3);
+                    row(new[] { unitName, Resources.UiName_CIN + a(e, "ID"), polarity, interlockCO, content1, content2, content3 });
+                }
+                foreach (var rm in vxEvent.Elements("RMEvent"))
+                {
+                    foreach (var e in rm.Elements("KeyEvent").Where(x => x.Element("Content") != null))
+                    {
+                        getContent123_EventSetting(e, out var polarity, out var interlockCO, out var content1, out var content2, out var content3);
+                        row(new[] { unitName, Resources.UiName_RM + a(rm, "ID"), Resources.UiName_KEY + a(e, "ID"), interlockCO, content1, content2, content3 });
+                    }
+                }
+                foreach (var e in vxEvent.Elements("FailureLed"))
+                {
+                    var type = getFailureLedType(a(e, "ID"));
+                    row(new[] { unitName, type, getFailureLedContent(type, a(e, "Pattern")) });
+                }
+            }
+            foreach (var nw in XEvent()?.Elements("NetrowrkUnitEvent") ?? XEmpty)
+            {
+                foreach (var e in nw.Elements("ZoneMonitorSetting"))
+                {
+                    var vxZone = a(e, "VxZone");
+                    row(new[] { a(nw, "ID"), getNxZone(a(e, "NxZone")), getVXUnitName_ID(getVXID_fromVxZone(vxZone)), getZoneNo_fromVxZone(vxZone) });
+                }
+            }
+            #endregion
+
+            #region タイマー設定
+            row(new[] { Resources.UiViewMenu_TimerSetting });
+            foreach (var day in VXT.Ins.DayProgramList.Values.OrderBy(x => x.Key))
+            {
+                foreach (var content in day.DayProgramContent.Values.Where(x => x.IsValid).OrderBy(x => x.Key))
+                {
+                    getContent123_TimerSetting(content, out var interlockCO, out var content1, out var content2, out var content3);
+                    row(new[] { day.DayProgramName, string.Format("{0:D2}:{1:D2}:{2:D2}", content.StartTimeHour, content.StartTimeMinute, content.StartTimeSecond),
+                        interlockCO, content1, content2, content3 });
+                }
+            }
+            #endregion
+
+            #region 音質調整
+            row(new[] { Resources.UiViewMenu_SoundAdjSetting });
+            foreach (var ss in XSoundSetting())
+            {
+                var vxId = a(ss, "VX-UnitID");
+                foreach (var input in ss.Elements("InputSetting"))
+                {
+                    var name = getAudioInName_SoundAdj(vxId, a(input, "InputChannel"));
+                    var volume = input.Element("Volume");
+                    row(new[] { getVXUnitName_ID(vxId), name, "Volume", getOnOff_SoundAdj(a(volume, "Enable")), getGain_SoundAdj(a(volume, "Volume")) });
+                    foreach (var f in input.Elements("Filter"))
+                    {
+                        var type = getEffectType_SoundAdj(a(f, "Type"));
+                        row(new[] { getVXUnitName_ID(vxId), name, "Filter", getOnOff_SoundAdj(a(f, "Enable")), type, getFreq_SoundAdj(a(f, "Freq")), getGain_SoundAdj(a(f, "Gain")), getQvalue(type, a(f, "Q_Index")) });
+                    }
+                    var vox = input.Element("VOX");
+                    if (vox != null)
+                    {
+                        row(new[] { getVXUnitName_ID(vxId), name, "VOX", getOnOff_SoundAdj(a(vox, "Enable")), getHoldtime_SoundAdj(a(vox, "Holdtime")), getPatternKind_SoundAdj(a(vox, "PatternKind")) });
+                    }
+                    var comp = input.Element("Comp");
+                    if (comp != null)
+                    {
+                        row(new[] { getVXUnitName_ID(vxId), name, "Comp", getOnOff_SoundAdj(a(comp, "Enable")), getRatio_SoundAdj(a(comp, "Ratio")), getKneeType_SoundAdj(a(comp, "KneeType")),
+                            getAttackTime_SoundAdj(a(comp, "Attacktime")), getReleaseTime_SoundAdj(a(comp, "Releasetime")) });
+                    }
+                    var anc = input.Element("ANC");
+                    if (anc != null)
+                    {
+                        row(new[] { getVXUnitName_ID(vxId), name, "ANC", getOnOff_SoundAdj(a(anc, "Enable")), getSampleTime_SoundAdj(a(anc, "Sampletime")), getAncRatio_SoundAdj(a(anc, "GainRatio")) });
+                    }
+                }
+                foreach (var output in ss.Elements("OutputSetting"))
+                {
+                    var name = getAudioOutName_SoundAdj(vxId, a(output, "OutputChannel"));
+                    var volume = output.Element("Volume");
+                    row(new[] { getVXUnitName_ID(vxId), name, "Volume", getOnOff_SoundAdj(a(volume, "Enable")), getGain_SoundAdj(a(volume, "Volume")) });
+                    var delay = output.Element("Delay");
+                    if (delay != null)
+                    {
+                        row(new[] { getVXUnitName_ID(vxId), name, "Delay", getOnOff_SoundAdj(a(delay, "Enable")), getDelaytime_SoundAdj(a(delay, "Time")) });
+                    }
+                }
+            }
+            #endregion
+
+            #region メール設定
+            row(new[] { Resources.UiViewMenu_MailSetting });
+            row(new[] { "MailNoticeEnable", getEnableDisable(XMailNotice("MailNoticeEnable") ?? "") });
+            row(new[] { "ReSending", getMailResendingCount(XReSending("Count") ?? ""), getMailResendingInterval(XReSending("Interval") ?? "") });
+            foreach (var e in XRecipient())
+            {
+                row(new[] { a(e, "ID"), getFailureMailNotice_IndividualAddress(a(e, "ID")) });
+            }
+            foreach (var e in XMailingList())
+            {
+                row(new[] { Resources.UiName_MailingList, a(e, "ID"), getFailureMailNotice_MailingList(a(e, "ID")) });
+            }
+            #endregion
+
+            return rows;
         }
 
         /// <summary>
