@@ -113,13 +113,12 @@ namespace MelraRel
             patternIdRes.Clear();
 
             // 緊急シーケンスの初期化
-            foreach (var phase in Instance.Vxd.EmergencySequence.Values.SelectMany(x => x.Phases.Values).Where(x => x.EvType == 0 && x.MessageID.ToString() == evId))
+            foreach (var phase in Instance.Vxd.EmergencySequence.Values.SelectMany(x => x.Phases.Values).Where(x => x.MessageID.ToString() == evId))
             {
                 // This set holds phase IDs, not pattern IDs, and those IDs are passed on as
                 // emergency sequence IDs.
                 patternIdRes.Add(phase.ID.ToString());
-                // Only phases with EvType 0 refer to an event message; phases of other types are
-                // left untouched.
+                // A phase's message is an EV message, so it is cleared.
                 phase.MessageID = (short)DataConst.NoItem;
             }
 

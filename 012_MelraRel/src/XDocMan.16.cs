@@ -81,7 +81,7 @@ namespace MelraRel
                     var pIdList = new HashSet<string>();
                     // Only failure patterns that use an output pattern as their status output, and
                     // target this number, are unlinked.
-                    foreach (var fp in Vxd.FailurePattern.Values.Where(f => f.StatusOutputTarget == noInt && f.StatusOutput == AppConst.FwStsCheckModeUseOutputPattern.ToUint8()))
+                    foreach (var fp in Vxd.FailurePattern.Values.Where(f => f.StatusOutputTarget == noInt && f.StatusOutputEnable))
                     {
                         // A HashSet is used so that each failure pattern is reset only once, even
                         // if it is matched more than once.

@@ -664,6 +664,23 @@ namespace MelraRel
             return XVX30_APRI;
         }
 
+        /// <summary>
+        /// Keyed by ID and No like AnalogPriority.
+        /// </summary>
+        public XElement InitPriority_ExtNWAudioPriority(string unitID, string no, out bool created)
+        {
+            XElement XVX30_NPRI = Xdoc?.XPathSelectElement(string.Format(
+                "//VX3000System/SystemPreset/Priority/ExtNWAudioPriority[@ID='{0}' and @No='{1}']", unitID, no));
+            created = XVX30_NPRI == null;
+            if (XVX30_NPRI == null)
+            {
+                XVX30_NPRI = DefaultElement.Priority_ExtNWAudioPriority(unitID, no);
+                bool savedChanges;
+                InitPriority(out savedChanges).Add(XVX30_NPRI);
+            }
+            return XVX30_NPRI;
+        }
+
         public XElement InitPriority_EVPriority(string id, out bool created)
         {
             XElement XVX30_EV = Xdoc?.XPathSelectElement(string.Format(

@@ -491,6 +491,11 @@ namespace MelraRel
         /// </summary>
         public static IEnumerable<XElement> XEmpty = Enumerable.Empty<XElement>();
 
+        /// <summary>
+        /// XPath of the document root.
+        /// </summary>
+        public static readonly string XPathVX3000System = "//VX3000System";
+
         #endregion
 
 
