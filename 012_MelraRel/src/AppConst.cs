@@ -1480,7 +1480,7 @@ namespace MelraRel
             // names below.
             switch (lng)
             {
-                case Language.JP:
+                case Language.Japanese:
                     if (key == AppConst.EventRmKey_Talk)
                     {
                         return title ? Resources.UiRMKeyTitle_JP_Talk : Resources.UiRMKeyDefName_JP_Talk;
@@ -1507,7 +1507,7 @@ namespace MelraRel
                     }
                     break;
 
-                case Language.EN:
+                case Language.English:
                     if (key == AppConst.EventRmKey_Talk)
                     {
                         return title ? Resources.UiRMKeyTitle_EN_Talk : Resources.UiRMKeyDefName_EN_Talk;

@@ -189,6 +189,36 @@ namespace MelraRel {
         }
 
         /// <summary>
+        /// アンプに接続されたスピーカー回線をアンプ構成に合わせる
+        /// On a VX-3004F used with A/B as one line, output (amp - 1) is driven by amp ampId: a
+        /// 300LO amp drives only the A zone, any other amp the whole line, and with no amp the
+        /// line is unused (the rule ChangeVxABLineSetting applies). An unused line also has its
+        /// line options turned off when resetOptions is set.
+        /// </summary>
+        public void ResetSpeakerRelatedToAmp(string unitId, int ampId, bool resetOptions = true) {
+            var vxel = this.XVX3000Unit(unitId);
+            if (vxel?.Attribute("Model")?.Value != AppConst.VXModel_3004 || vxel.Attribute("LineHowToUse")?.Value == AppConst.UseAsIndividual) {
+                return;
+            }
+
+            var aout = vxel.Elements("AudioOutput").FirstOrDefault(x => AttrToInt(x, "ID") == ampId - AppConst.AmpMinRangeStart);
+            if (aout == null) {
+                return;
+            }
+
+            var model = vxel.Elements("DAUnit").FirstOrDefault(x => AttrToInt(x, "ID") == ampId)?.Attribute("Model")?.Value;
+            var use = model == null ? AppConst.UnUse : model == AppConst.AMPModel_300LO ? AppConst.UseAZone : AppConst.Use;
+            aout.SetAttributeValue("SpeakerLineUse", use);
+
+            if (use == AppConst.UnUse && resetOptions) {
+                aout.SetAttributeValue("LineInterlock", AppConst.UnUse);
+                aout.SetAttributeValue("AttenuatorUse", AppConst.UnUse);
+                aout.SetAttributeValue("EndofLineUnitUse", AppConst.UnUse);
+                aout.SetAttributeValue("IsolatorLink", AppConst.UnUse);
+            }
+        }
+
+        /// <summary>
         /// 相互場外スピーカーの紐づいてるVXを取得する
         /// </summary>
         /// <param name="unitId"></param>

@@ -1087,7 +1087,7 @@ namespace MelraRel
 
             // Control inputs under an RM exist only on the RM-500. Any other model loses them, and
             // so does an out-of-range ID.
-            if (rmModel != RMModel._500
+            if (rmModel != RMModel.RM500
                 || RangeCheck(confId, 0, DataConst.GetMaxRmCIn(rmModel) - 1))
             {
                 log("Invalid ID." + args(rmModel, confId));
@@ -1102,7 +1102,7 @@ namespace MelraRel
             var confId = e.Attribute("ID")?.Value;
             var rmModel = (e.Parent?.Attribute("Model")?.Value).ToEnum<RMModel>(RMModel.Unknown);
 
-            if (rmModel != RMModel._500
+            if (rmModel != RMModel.RM500
                 || RangeCheck(confId, 0, DataConst.GetMaxRmCOut(rmModel) - 1))
             {
                 log("Invalid ID." + args(rmModel, confId));
@@ -1121,7 +1121,7 @@ namespace MelraRel
         {
             var rmModel = (e.Parent?.Attribute("Model")?.Value).ToEnum<RMModel>(RMModel.Unknown);
 
-            if (rmModel != RMModel._500)
+            if (rmModel != RMModel.RM500)
             {
                 log("Invalid Model." + args(rmModel));
                 e.Remove();
@@ -1131,10 +1131,10 @@ namespace MelraRel
 
             if (Reset(e.Attribute("BackLightOffTime"), DataConst.BackLightOffTime.Default.ToString(),
                         x => DataConst.BackLightOffTime.Contains((x?.Value).ToValue<sbyte>(sbyte.MinValue)))
-                | EnumCheck<Use>(e.Attribute("KeyClickSound"), ((byte)Use.On).ToString())
-                | EnumCheck<Use>(e.Attribute("MicDisplayLed"), ((byte)Use.On).ToString())
-                | EnumCheck<Use>(e.Attribute("KeyLockStatus"), ((byte)Use.Off).ToString())
-                | EnumCheck<Use>(e.Attribute("LanguageSelect"), ((byte)Use.Off).ToString())
+                | EnumCheck<Use>(e.Attribute("KeyClickSound"), ((byte)Use.Use).ToString())
+                | EnumCheck<Use>(e.Attribute("MicDisplayLed"), ((byte)Use.Use).ToString())
+                | EnumCheck<Use>(e.Attribute("KeyLockStatus"), ((byte)Use.Unuse).ToString())
+                | EnumCheck<Use>(e.Attribute("LanguageSelect"), ((byte)Use.Unuse).ToString())
             )
                 modified = true;
         }
@@ -1342,6 +1342,29 @@ namespace MelraRel
                     AppConst.EvSourceType_Page, AppConst.EvSourceType_BGM))
             {
                 e.SetAttributeValue("No", AppConst.NoItem);
+                modified = true;
+                return;
+            }
+        }
+
+        private void c0040_InputSource_Analog(XElement e, ref bool modified)
+        {
+            var vx = e.Attribute("UnitID")?.Value;
+            var ch = e.Attribute("Channel")?.Value;
+
+            // A PM input channel is looked up under the unit's PM, any other under the unit itself.
+            var ain = df008A_AudioInputForPM.FromAinID((ushort)XDocMan.StringToInt(ch, ushort.MaxValue));
+            var osrc = ain != ushort.MaxValue
+                ? doc.XVX3000PM(vx).Select(x => doc.XPmAnalogInput(vx, x.Attribute("ID")?.Value, ain.ToString())).FirstOrDefault(x => x != null)
+                : doc.XAnalogInput(vx, ch);
+
+            // The analog input must exist and have type Page or BGM, like the EV and RM sources.
+            if (osrc == null ||
+                ParamCheck(osrc.Attribute("Type")?.Value ?? AppConst.EvSourceType_Page,
+                    AppConst.EvSourceType_Page, AppConst.EvSourceType_BGM))
+            {
+                e.SetAttributeValue("UnitID", AppConst.NoItem);
+                e.SetAttributeValue("Channel", AppConst.NoItem);
                 modified = true;
                 return;
             }
@@ -1574,7 +1597,7 @@ namespace MelraRel
                 case EventFunc.RmLampTest:
                     {
                         var data3 = e.Attribute("Data3");
-                        if (EnumCheck<Use>(data3, ((byte)Use.Off).ToString()))
+                        if (EnumCheck<Use>(data3, ((byte)Use.Unuse).ToString()))
                             modified = true;
 
                         break;
