@@ -287,7 +287,8 @@ namespace MelraRel
                 var sendTo = notice == null ? AppConst.NoItem : notice.SendTo.ToString();
                 row(new[] { Resources.UiName_Failureoutputpattern, fp.Name, getControlKind(((int)fp.ControlKind).ToString()),
                     notice == null ? string.Empty : getMailSendToKind(((int)notice.SendKind).ToString()),
-                    notice?.SendKind == MailSendKind.MailingList ? getFailureMailNotice_MailingList(sendTo) : getFailureMailNotice_IndividualAddress(sendTo) });
+                    notice?.SendKind == MailSendKind.MailingList ? getFailureMailNotice_MailingList(sendTo)
+                        : notice?.SendKind == MailSendKind.Personal ? getFailureMailNotice_IndividualAddress(sendTo) : string.Empty });
                 foreach (var ext in fp.ExtFauilures.Where(x => x?.IsValid == true))
                 {
                     row(new[] { fp.Name, ext.Type.ToString(), ext.UnitID.ToString(), ext.CinID.ToString() });
