@@ -215,7 +215,7 @@ namespace MelraRel
 
 		public IEnumerable<XElement> XControlInputEvent(string id)
 		{
-			// Control input, RM, CT and PM events are always looked up under VX300 units. The same
+			// Control input, RM, CT and PM events are always looked up under VX units. The same
 			// ID under another unit kind is never found here.
 			return XVXEvent(id, DataClass.UnitType.VX)?.Elements("ControlInputEvent") ?? XEmpty;
 		}

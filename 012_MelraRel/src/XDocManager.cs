@@ -358,7 +358,7 @@ namespace MelraRel
                     if (model == AppConst.RmModel_300X)
                         xrm.SetAttributeValue("AUX", 7);
 
-                    // In offsite mode the mixing setting of kind 11 gets fixed fade, mixing,
+                    // In Simple mode the mixing setting of kind 11 gets fixed fade, mixing,
                     // reduction and volume defaults.
                     System.Xml.Linq.XElement xGroupZone = xrm.Elements("MixingSetting").FirstOrDefault(y => y.Attribute("Kind")?.Value == 11.ToString());
                     if (xGroupZone != null)
