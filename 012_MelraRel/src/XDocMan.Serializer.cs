@@ -1592,7 +1592,8 @@ namespace MelraRel {
             }
 
             protected void to006F_Chime() {
-                checkIds(2);
+                // The second id is the pattern's source number, unset when it has no source yet.
+                checkIds(1);
 
                 bool loaded;
                 var elmChime = man_.InitPattern_GeneralBroadcastPattern_Chime(ids(0), out loaded);
