@@ -339,7 +339,7 @@ namespace MelraRel
                         map.UnionWith(list
                             .Where(x => !map.Contains(x.Attribute("ID")?.Value))
                             .Select(x => XDocMan.Instance.Vxd.Vx[(ushort)XDocMan.AttrToInt(x, "ID", 0xffff)]?.Pm)
-                            .Where(x => x != null && x.AudioInput.Values.Any(y => y.AnalogInput?.ForUnicast == Use.On && y.AnalogInput?[areaid] == true))
+                            .Where(x => x != null && x.AudioInput.Values.Any(y => y.AnalogInput?.ForUnicast == Use.Use && y.AnalogInput?[areaid] == true))
                             .Select(x => x.VxID.ToString())
                         );
                         // Zone entries are "unitId,zone"; an entry is kept only when it has
@@ -384,7 +384,7 @@ namespace MelraRel
                                 var isEmRm = info.rmType_ == AppConst.RmType_Emergency || info.rmType_ == AppConst.RmType_Both;
                                 // Only keys that exist on the target model and key count are
                                 // pasted; a key ID over 255 wraps in the byte cast.
-                                var keyIds = new HashSet<byte>(DataConst.GetRmKeys(info.rmModel_.ToEnum(RMModel.RM_200SF), info.rmCount_, isEmRm));
+                                var keyIds = new HashSet<byte>(DataConst.GetRmKeys(info.rmModel_.ToEnum(RMModel.RM200SF), info.rmCount_, isEmRm));
                                 foreach (var strkeyEvent in copiedData_)
                                 {
                                     var keyEvent = XElement.Parse(strkeyEvent);
@@ -462,7 +462,7 @@ namespace MelraRel
                     return false;
                 }
                 var isModified = false;
-                foreach (var key in DataConst.GetRmKeys(info.rmModel_.ToEnum(RMModel.RM_200SF), info.rmCount_, false))
+                foreach (var key in DataConst.GetRmKeys(info.rmModel_.ToEnum(RMModel.RM200SF), info.rmCount_, false))
                 {
                     XDocMan.Instance.InitEvent_VXEvent_RMEvent_KeyEvent_Content(info.unitID_, info.rmID_, key.ToString(), out bool isXmlUpdated);
                     isModified |= isXmlUpdated;
@@ -573,7 +573,7 @@ namespace MelraRel
                     {
                         // In Sim mode no key is treated as the EMG key, so the EMG-key limits in
                         // IsAssignedFunc and the label in setFunctionList do not apply.
-                        return (PcDataSetting.Instance.SettingMode != SettingMode.Sim) && TermID == AppConst.EventRmKey_Emg;
+                        return (PcDataSetting.Instance.SettingMode != SettingMode.Simple) && TermID == AppConst.EventRmKey_Emg;
                     }
                 }
 
@@ -899,7 +899,7 @@ namespace MelraRel
 
                     switch (SelectedFunction)
                     {
-                        case AppConst.EvFuncRmPageBgmStart:
+                        case var f when f == AppConst.EvFuncRmPageBgmStart:
                             // On the Aux key only the station's own Aux source is offered,
                             // filtered by both unit and station; other keys list Aux sources of
                             // the whole unit.
@@ -939,7 +939,7 @@ namespace MelraRel
                                 SelectedContent2 = (content2List_ != null && content2List_.Count > 0) ? content2List_[0].Item2 : AppConst.DisableV;
                             }
                             break;
-                        case AppConst.EvFuncEmgEvBroadcast:
+                        case var f when f == AppConst.EvFuncEmgEvBroadcast:
                             if (value == AppConst.EmgEvBroadcast_Alert)
                             {
                                 content2List_ = sd_.GetContentList(ShareData.ContentType.eEVMessageAlertIDList);
@@ -955,7 +955,7 @@ namespace MelraRel
                                 SelectedContent2 = (content2List_ != null && content2List_.Count > 0) ? content2List_[0].Item2 : AppConst.DisableV;
                             }
                             break;
-                        case AppConst.EvFuncRmTalk:
+                        case var f when f == AppConst.EvFuncRmTalk:
                             if (value == AppConst.EventRmTalk_Pattern)
                             {
                                 content2List_ = sd_.OwnerDelegateList[(int)EventRmInput.RmDataSource.OwnerDataKey.ZonePatternNWAreaZoneInclude]?.Invoke(null) as ObservableCollection<Tuple<string, string>>;
@@ -1015,7 +1015,7 @@ namespace MelraRel
                     bool isRmEmgModel = sd_[ShareData.DelegateSig.eRmType] != AppConst.RmType_Normal;
                     // Despite its name, this is true when the setting mode is not Sim; every
                     // branch that tests it returns false in Sim mode.
-                    bool isRmSimModel = PcDataSetting.Instance.SettingMode != SettingMode.Sim;
+                    bool isRmSimModel = PcDataSetting.Instance.SettingMode != SettingMode.Simple;
                     // The Aux, All and Clear keys of the RM-500 accept only the narrow set of
                     // functions allowed below.
                     bool funcKeyNothingAssigned = IsAuxKey || IsAllKey || IsClearKey;

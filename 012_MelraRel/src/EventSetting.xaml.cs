@@ -4,11 +4,8 @@ using System.Windows.Controls;
 using System.Linq;
 
 using ClassLibrary;
-using ClassLibrary.util;
 using DataClass;
-using DataClass.util;
 using ResourceServiceLib.Properties;
-using MelraRel.SettingPage.Report;
 
 namespace MelraRel
 {

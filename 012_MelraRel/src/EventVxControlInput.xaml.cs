@@ -163,7 +163,7 @@ namespace MelraRel
                         default:
                             break;
                     }
-                    return ((PcDataSetting.Instance.SettingMode == SettingMode.eListener) ? (false) : (true));
+                    return ((PcDataSetting.Instance.SettingMode == SettingMode.Simple) ? (false) : (true));
                 }
 
                 /// <summary>
@@ -373,7 +373,7 @@ namespace MelraRel
                         case EventFunc.ePowerOn_Pulse:
                         case EventFunc.eInputVolumeReduce:
                         case EventFunc.eInputVolumeAdjust:
-                            return ((PcDataSetting.Instance.SettingMode == SettingMode.eListener) ? (false) : (true));
+                            return ((PcDataSetting.Instance.SettingMode == SettingMode.Simple) ? (false) : (true));
                         default:
                             break;
                     }
@@ -598,7 +598,7 @@ namespace MelraRel
                             // RM's own ID, so the copied list is keyed by remote module rather
                             // than by input number. An RMEvent without input 0 adds a null entry,
                             // which paste skips.
-                            copiedData_ = XDocMan.Instance.XVXEvent(eui.unitID_, DataClass.UnitType.eRMOfEv)
+                            copiedData_ = XDocMan.Instance.XVXEvent(eui.unitID_, DataClass.UnitType.VX)
                                 .Elements("RMEvent").Select(x =>
                                 {
                                     var ctrlIn = x.Elements("ControlInputEvent").FirstOrDefault(y => y.Attribute("ID")?.Value == "0");

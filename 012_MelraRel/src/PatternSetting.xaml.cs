@@ -5,8 +5,6 @@ using ResourceServiceLib.Properties;
 using ClassLibrary;
 
 using DataClass;
-using ClassLibrary.util;
-using MelraRel.SettingPage.Report;
 
 namespace MelraRel
 {

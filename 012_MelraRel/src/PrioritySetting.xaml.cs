@@ -1,10 +1,8 @@
 using ClassLibrary;
-using ClassLibrary.util;
 using DataClass;
 using ResourceServiceLib.Properties;
 using System.Windows;
 using System.Windows.Controls;
-using MelraRel.SettingPage.Report;
 
 namespace MelraRel
 {

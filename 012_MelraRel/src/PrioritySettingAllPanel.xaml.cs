@@ -1,8 +1,6 @@
 using ClassLibrary;
 using Helper;
-using ZenvobexDataBaseLib;
 using ResourceServiceLib;
-using Schedule;
 using System;
 using System.Collections.Generic;
 using System.Windows;

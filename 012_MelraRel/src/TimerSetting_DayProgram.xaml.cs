@@ -274,8 +274,8 @@ namespace MelraRel
             /// <returns></returns>
             protected List<ContentData> createTimerInputDataList()
             {
-                ushort startNo = AppConst.ContentIDRangeStart;
-                ushort count = AppConst.ContentIDCount;
+                ushort startNo = (ushort)AppConst.ContentIDRangeStart;
+                ushort count = (ushort)AppConst.ContentIDCount;
 
                 return Enumerable.Range(startNo, count).Select(x =>
                 {

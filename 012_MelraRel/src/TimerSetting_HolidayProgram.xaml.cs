@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
-using Utility;
 
 namespace MelraRel
 {
@@ -109,7 +108,7 @@ namespace MelraRel
             {
                 // A program that does not exist yet shows the list title plus its one-based
                 // number.
-                get { return VXT.Ins.HolidayProgramList[ID]?.HolidayProgramName ?? $"{Resources.UiName_HolidayProgramList} {ID + 1}"; }
+                get { return VXT.Ins.HolidayProgramList[ID]?.HolidayProgramName ?? $"{ResourceServiceLib.Properties.Resources.UiName_HolidayProgramList} {ID + 1}"; }
                 set { if (value != null) { VXT.Ins.aHolidayProgramList(ID).HolidayProgramName = value; VXT.Ins.IsModified = true; } RaisePropertyChanged(); }
             }
 
@@ -251,7 +250,7 @@ namespace MelraRel
                     ushort id = (ushort)i;
                     var txt = (id + 1).ToString();
                     if (IsDateValid(id) == false)
-                        txt += $" {Resources.UiTimer_Expired}";
+                        txt += $" {ResourceServiceLib.Properties.Resources.UiTimer_Expired}";
                     patternNoList.Add(new Tuple<string, string>(txt, id.ToString()));
                 }
 
@@ -262,7 +261,7 @@ namespace MelraRel
                 var list = new List<Tuple<string, string>>();
                 // "None" comes first and uses the disabled marker, so an unassigned program still
                 // matches an entry.
-                list.Add(new Tuple<string, string>(Resources.UiCommon_None, AppConst.DisableV));
+                list.Add(new Tuple<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_None, AppConst.DisableV));
                 for (ushort i = 0; i < (ushort)AppConst.DayProgramIDCount; i++)
                 {
                     if (VXT.Ins.DayProgramList[i]?.IsValid ?? false)
@@ -282,7 +281,7 @@ namespace MelraRel
                 var h = VXT.Ins.HolidayProgramList[ID];
                 if (h != null)
                 {
-                    if (MessageBox.Show(Resources.Message_InitializeSettings, ApplicationContext.Instance.ApplicationName,
+                    if (MessageBox.Show(ResourceServiceLib.Properties.Resources.Message_InitializeSettings, ApplicationContext.Instance.ApplicationName,
                         MessageBoxButton.OKCancel, MessageBoxImage.Information) != MessageBoxResult.OK)
                         return;
                     h.Initialize();

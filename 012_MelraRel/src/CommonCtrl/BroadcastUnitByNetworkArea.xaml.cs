@@ -40,7 +40,7 @@ namespace MelraRel.CommonCtrl {
             // are dropped. The result is null when DocMan is null.
             this.FromsList = this.DocMan?.XVX3000Unit()
                 .Attributes( "NetworkAreaID")
-                .Select( x => Utility.ToValue( x.Value, (ushort)0xffff))
+                .Select( x => DataClass.Utility.ToValue( x.Value, (ushort)0xffff))
                 .Where( x => (x!=(ushort)0xffff))
                 .Select( x => x)
                 .Distinct()							
@@ -64,7 +64,7 @@ namespace MelraRel.CommonCtrl {
 			if( this.FromsList == null) { return; }
 
 			// A non-numeric SourceNo gives -1, which clears every area's unit name.
-			int			lineup_index = Utility.ToValue( e.ToString(), -1);
+			int			lineup_index = DataClass.Utility.ToValue( e.ToString(), -1);
 
 			// Units grouped by area, each group ordered by unit ID.
 			var			map = this.DocMan.XVX3000Unit()

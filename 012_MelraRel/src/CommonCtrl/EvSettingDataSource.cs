@@ -605,7 +605,7 @@ namespace MelraRel.CommonCtrl
             this.contentListInfo_[kind] = this.createGeneralBroadcastPatternIDList(new AudioSource?());
             break;
           case EvSettingDataSource.ShareData.ContentType.eGeneralBroadcastPatternIDList_AUX:
-            this.contentListInfo_[kind] = this.createGeneralBroadcastPatternIDList(new AudioSource?(AudioSource.RmAux), param);
+            this.contentListInfo_[kind] = this.createGeneralBroadcastPatternIDList(new AudioSource?(AudioSource.Aux), param);
             break;
           case EvSettingDataSource.ShareData.ContentType.eGeneralBroadcastPatternIDList_Chime:
             this.contentListInfo_[kind] = this.createGeneralBroadcastPatternIDList(new AudioSource?(AudioSource.Chime));
@@ -740,7 +740,7 @@ namespace MelraRel.CommonCtrl
         var second1 = PatternUtility.ValidPmAudioInput().Where<df008A_AudioInputForPM>((Func<df008A_AudioInputForPM, bool>) (x =>
         {
           df008B_AnalogInput analogInput = x.AnalogInput;
-          return analogInput != null && analogInput.Type == EvType.EmgWarning;
+          return analogInput != null && analogInput.Type == EvType.Warning;
         })).Select(x => new
         {
           name = x.Name,
@@ -764,7 +764,7 @@ namespace MelraRel.CommonCtrl
         AudioSource? nullable = source;
         // Filtering by RM only happens when both the VX ID and the RM ID are given. Otherwise
         // every AUX pattern is listed.
-        if (nullable.HasValue && nullable.GetValueOrDefault() == AudioSource.RmAux && args.Length >= 2)
+        if (nullable.HasValue && nullable.GetValueOrDefault() == AudioSource.Aux && args.Length >= 2)
         {
           source1 = source1.Where<XElement>((Func<XElement, bool>) (x =>
           {
@@ -952,12 +952,12 @@ namespace MelraRel.CommonCtrl
           IEnumerable<df008A_AudioInputForPM> second1 = PatternUtility.ValidPmAudioInput().Where<df008A_AudioInputForPM>((Func<df008A_AudioInputForPM, bool>) (x =>
           {
             df008B_AnalogInput analogInput = x.AnalogInput;
-            return (analogInput == null || analogInput.Type != EvType.EmgWarning) && (XDocMan.Instance.XVX3000Unit(x.VxID.ToString(), "NetworkAreaID") ?? AppConst.DefNetworkArea) == myArea.ToString();
+            return (analogInput == null || analogInput.Type != EvType.Warning) && (XDocMan.Instance.XVX3000Unit(x.VxID.ToString(), "NetworkAreaID") ?? AppConst.DefNetworkArea) == myArea.ToString();
           }));
           IEnumerable<df008A_AudioInputForPM> second2 = PatternUtility.ValidPmAudioInput().Where<df008A_AudioInputForPM>((Func<df008A_AudioInputForPM, bool>) (x =>
           {
             df008B_AnalogInput analogInput = x.AnalogInput;
-            if ((analogInput == null || analogInput.Type != EvType.EmgWarning) && (XDocMan.Instance.XVX3000Unit(x.VxID.ToString(), "NetworkAreaID") ?? AppConst.DefNetworkArea) != myArea.ToString())
+            if ((analogInput == null || analogInput.Type != EvType.Warning) && (XDocMan.Instance.XVX3000Unit(x.VxID.ToString(), "NetworkAreaID") ?? AppConst.DefNetworkArea) != myArea.ToString())
             {
               if (analogInput != null && analogInput.ForUnicast == Use.Use)
                 return (analogInput.UnicastArea & (byte) (1 << myArea)) != 0;
@@ -987,7 +987,7 @@ namespace MelraRel.CommonCtrl
           df008B_AnalogInput analogInput = x.AnalogInput;
           // In this list without a unit, PM inputs with no analog settings are left out. The
           // area-filtered list above includes them.
-          return analogInput != null && analogInput.Type != EvType.EmgWarning;
+          return analogInput != null && analogInput.Type != EvType.Warning;
         }));
         return new ObservableCollection<Tuple<string, string>>(second3.Select(x => new
         {

@@ -615,7 +615,7 @@ namespace MelraRel.CommonCtrl.Pattern
 
                 public UnitData(Func<string> getPatternNo, int unitId) : base(getPatternNo)
                 {
-                    AttachedSource = new Accessor<string>(getAttachedSourceName, null);
+                    AttachedSource = new Accessor<string>(getAttachedSourceName, null, string.Empty);
                     VxID = (ushort)unitId;
                     UnitID = VxID.ToString();
                     XElement vx = XDocMan.Instance.XVX3000Unit(UnitID);
@@ -681,9 +681,9 @@ namespace MelraRel.CommonCtrl.Pattern
                         {
                             var dat = XDocMan.Instance.Vxd.Vx[(ushort)XDocMan.StringToInt(param[0])]?.Pm?.AudioInput[index];
                             var ain = dat?.AnalogInput;
-                            if (ain?.ForUnicast == Use.On)
+                            if (ain?.ForUnicast == Use.Use)
                             {
-                                return dat.AnalogInput[Utility.ToValue<byte>(MyArea, 255)];
+                                return dat.AnalogInput[DataClass.Utility.ToValue<byte>(MyArea, 255)];
                             }
                         }
                         return false;

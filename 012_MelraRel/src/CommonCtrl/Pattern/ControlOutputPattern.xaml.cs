@@ -10,10 +10,8 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using DataClass;
 using DataClass.vxp;
-using MelraRel.CommonCtrl.Pattern.Rs;
 using ResourceServiceLib.Properties;
 
-using DefaultElement = DataClass.DefaultElement;
 using ResourceServiceLib;
 using vxd = DataClass.vxd;
 

@@ -26,7 +26,7 @@ namespace MelraRel.CommonCtrl.Pattern
                 case eInputSourceKind.eSource_Ev:
                     // Ev is written only in Vx3000 mode. In any other mode the caller's default is
                     // returned.
-                    return mode == SettingMode.Vx3000 ? AppConst.InputSourceKind_Ev : defValue;
+                    return mode == SettingMode.Normal ? AppConst.InputSourceKind_Ev : defValue;
 
                 case eInputSourceKind.eSource_AnalogIn:
                     return AppConst.InputSourceKind_AnalogIn;
@@ -50,7 +50,7 @@ namespace MelraRel.CommonCtrl.Pattern
         {
             // Ev is recognised only in Vx3000 mode. Otherwise the value falls through to the later
             // checks and usually ends at defValue.
-            if(mode == SettingMode.Vx3000 && kind == AppConst.InputSourceKind_Ev)
+            if(mode == SettingMode.Normal && kind == AppConst.InputSourceKind_Ev)
             {
                 return eInputSourceKind.eSource_Ev;
             }
@@ -659,7 +659,7 @@ namespace MelraRel.CommonCtrl.Pattern
             // 取得vxp中相關連的pattern
             HashSet<DataClass.vxd.df004D_FailurePattern> rl = new HashSet<DataClass.vxd.df004D_FailurePattern>(vxp.RecentSystem?
                 .RsFailure?.Where(x => x.Value.Any(y => y.Value.RlPatternID != (UInt16)DataConst.NoItem &&
-                    vxp.Systems[y.Value.RlSystemID]?.Vxd?.SystemPreset?.Failure?.DetectEnable == Use.eUse))
+                    vxp.Systems[y.Value.RlSystemID]?.Vxd?.SystemPreset?.Failure?.DetectEnable == Use.Use))
                 .Select(x => xdoc.Vxd.aFailurePattern(x.Key))
                 .Where(x => x != null) ?? Enumerable.Empty<DataClass.vxd.df004D_FailurePattern>());
             // Forced entries and valid entries are joined and then sorted by ID. The HashSet

@@ -75,7 +75,7 @@ namespace MelraRel.CommonCtrl.Pattern
                     switch (item.IsVxd)
                     {
                         // VXD読み込み前の場合
-                        case DataClass.vxp.df0002_System.VxdState.Unload:
+                        case DataClass.vxp.df0002_System.VxdState.Still:
                             // Starts the background load. Its callback is marshalled to the UI
                             // dispatcher so that Name is raised again there and the next read
                             // reaches the Loaded branch.
@@ -159,7 +159,7 @@ namespace MelraRel.CommonCtrl.Pattern
                         switch (item.IsVxd)
                         {
                             // VXD読み込み前の場合
-                            case DataClass.vxp.df0002_System.VxdState.Unload:
+                            case DataClass.vxp.df0002_System.VxdState.Still:
                                 item.VxdDelayLoad(x =>
                                 {
                                     System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>

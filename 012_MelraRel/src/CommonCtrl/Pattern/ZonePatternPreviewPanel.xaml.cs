@@ -85,23 +85,23 @@ namespace MelraRel.CommonCtrl.Pattern
             string sname;
             string[] svals;
             SoundNo.FromNo(value, out sname, out svals);
-            AudioSource src = Utility.ToEnum<AudioSource>(sname, AudioSource.Unused);
-            if (src == AudioSource.VX1 || src == AudioSource.VX3000)
+            AudioSource src = DataClass.Utility.ToEnum<AudioSource>(sname, default(AudioSource));
+            if (src == AudioSource.AIn || src == AudioSource.Aux)
             {
                 // Maps each network area ID to the set of unit IDs in it. Units without a readable
                 // ID are dropped from the sets.
                 Map<byte, HashSet<ushort>> atrib = XDocMan.Instance.XVX3000Unit().ToLookup(x => (byte)XDocMan.AttrToInt(x, "NetworkAreaID", df0009_VX3000Unit.DefNetworkAreaID), x => (ushort)XDocMan.AttrToInt(x, "ID", ushort.MaxValue)).
                     ToMap(x => x.Key, x => new HashSet<ushort>(x.Where(y => y != ushort.MaxValue)));
-                ushort vxid = Utility.ToValue(svals[0], ushort.MaxValue);
+                ushort vxid = DataClass.Utility.ToValue(svals[0], ushort.MaxValue);
                 // The areas that contain the source's own unit are always reachable.
                 var list = atrib.Where(x => x.Value.Contains(vxid));
-                if (src == AudioSource.VX1)
+                if (src == AudioSource.AIn)
                 {
-                    ushort id = df008A_AudioInputForPM.FromAinID(Utility.ToValue(svals[1], ushort.MaxValue));
+                    ushort id = df008A_AudioInputForPM.FromAinID(DataClass.Utility.ToValue(svals[1], ushort.MaxValue));
                     if (id != ushort.MaxValue)
                     {
                         var ana = XDocMan.Instance.Vxd.Vx[vxid]?.Pm?.AudioInput[id]?.AnalogInput;
-                        if (ana?.ForUnicast == Use.To)
+                        if (ana?.ForUnicast == Use.Use)
                         {
                             // An analog input set for unicast also reaches every area its flags
                             // mark.
@@ -135,7 +135,7 @@ namespace MelraRel.CommonCtrl.Pattern
             // read as a binary string, so "101" gives 5, meaning zones 0 and 2 are selected. The
             // result is an empty array, never null, when no pattern is found.
             UnitList = XDocMan.Instance.XZonePattern(value)?.Elements("VX").Where(x => (x.Attribute("Zone")?.Value ?? AppConst.ZoneDefaultValue) != AppConst.ZoneDefaultValue).
-                Select(x => new UnitData(Utility.ToValue(x.Attribute("ID")?.Value, ushort.MaxValue), Convert.ToUInt16(x.Attribute("Zone")?.Value, 2))).OrderBy(x => x.VxID).
+                Select(x => new UnitData(DataClass.Utility.ToValue(x.Attribute("ID")?.Value, ushort.MaxValue), Convert.ToUInt16(x.Attribute("Zone")?.Value, 2))).OrderBy(x => x.VxID).
                 ToArray() ?? Enumerable.Empty<UnitData>().ToArray();
             // The new UnitData objects start as outputable, so the current source is applied again
             // before the list is shown.
@@ -207,7 +207,7 @@ namespace MelraRel.CommonCtrl.Pattern
                 // 0b0110 with outputs {0,1,2} in use and four zones gives None, Active, Active,
                 // Disable.
                 State_ = Enumerable.Range(0, (int)
-                    DataConst.GetMaxZone(Utility.ToEnum<VXModel>(Model, default(VXModel)), ABasIndividual)).
+                    DataConst.GetMaxZone(DataClass.Utility.ToEnum<VXModel>(Model, default(VXModel)), ABasIndividual)).
                     Select(x => aout.Contains(x) ? (((zone >> x) & 1) == 0 ? ZoneState.None : ZoneState.Active) : ZoneState.Disable).
                     ToArray();
                 Name = new Accessor<string>(getName, null, string.Empty);

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Xml.Linq;
 
 using ResourceServiceLib.Properties; // RM-3000で使用 (20221021)
-using MelraRel.SettingPage.PrioritySetting.Models;
 
 namespace MelraRel.SettingPage.PrioritySetting
 {
@@ -108,7 +107,7 @@ namespace MelraRel.SettingPage.PrioritySetting
             protected override string PriorityPath => $"//VX3000System/SystemPreset/Priority/ChimePriority[@ID='{unitID_}']";
 
             /// <summary>名称／タイプ</summary>
-            protected override string Type => ((byte)SysType.Chime).ToString();
+            protected override string Type => ((byte)EvType.General).ToString();
 
 
             /// <summary>ソース種別名称(表示用)を取得する。</summary>

@@ -46,7 +46,7 @@ namespace MelraRel.SettingPage.PrioritySetting
 		protected override void reconstructSourceList()
 		{
 			int rowNo = 0;
-			this.sourceList_ = createSourceList(ref rowNo);
+			this.SourceList = createSourceList(ref rowNo);
 		}
 
 		//---------------------------------------------------

@@ -10,7 +10,6 @@ using System.Xml.Linq;
 using DataClass;
 using DataClass.vxd;
 using ResourceServiceLib.Properties; // RM-3000で使用 (20221021)
-using MelraRel.SettingPage.PrioritySetting.Models;
 
 namespace MelraRel.SettingPage.PrioritySetting
 {
