@@ -630,7 +630,7 @@ namespace MelraRel
 
                 protected override void setFunctionList(bool updateSelect)
                 {
-                    var defFunc = EventFunc.None;
+                    var defFunc = EventFunc.Unused;
                     if (IsTalkKey)
                     {
                         defFunc = EventFunc.RmTalk;
@@ -1029,7 +1029,7 @@ namespace MelraRel
                     {
                         // "None" is never offered on a talk key, and on a Normal station it is
                         // also not offered on the EMG key.
-                        case EventFunc.None:
+                        case EventFunc.Unused:
                             return
                                 isRmEmgModel ?
                                 (!IsTalkKey)
@@ -1037,7 +1037,7 @@ namespace MelraRel
                                 (
                                     (!IsEmgKey && !IsTalkKey)
                                 );
-                        case EventFunc.Paging:
+                        case EventFunc.RmPageBgmStart:
                             return
                                 funcKeyNothingAssigned ?
                                 (false)
@@ -1058,8 +1058,8 @@ namespace MelraRel
                         // Sim mode, and never on a talk key or on the Aux, All, Clear or chime
                         // keys.
                         case EventFunc.BgmStart:
-                        case EventFunc.VoiceMonitor:
-                        case EventFunc.InputVolumeAdjustment:
+                        case EventFunc.RmVoiceMonitor:
+                        case EventFunc.InputVolumeAdjust:
                         case EventFunc.PowerOn:
                             return
                                 chimeKeyAssigned ?
@@ -1076,11 +1076,10 @@ namespace MelraRel
                                     (false)
                                 );
                         case EventFunc.BgmStop:
-                        case EventFunc.ControlInput:
-                        case EventFunc.ControlOutputStatusMonitor:
-                        case EventFunc.ControlOutputPulse:
-                        case EventFunc.ControlOutputLevel:
-                        case EventFunc.VxStatusMonitor:
+                        case EventFunc.RmControlInput:
+                        case EventFunc.RmControlOutput_Pulse:
+                        case EventFunc.RmControlOutput_Level:
+                        case EventFunc.RmStateMonitor:
                             return
                                 chimeKeyAssigned ?
                                 (false)
@@ -1098,28 +1097,23 @@ namespace MelraRel
                         // The general broadcast and area group paging functions ignore the mode
                         // and station type and are only kept off the EMG, talk, All and Clear
                         // keys.
-                        case EventFunc.GeneralBroadcasting:
-                        case EventFunc.AreaGroupPaging:
+                        case EventFunc.RmPagePatternStart:
+                        case EventFunc.RmPreliminarySelUnit:
                             return
                                 (!IsEmgKey && !IsTalkKey && !IsAllKey && !IsClearKey);
-                        case EventFunc.RmBgmStart:
-                        case EventFunc.RmBgmStop:
-                            return
-                                !IsEmgKey && !IsTalkKey && !IsAuxKey && !IsClearKey;
-                        case EventFunc.RmZpStart:
+                        case EventFunc.RmPreliminarySelPattern:
                             return
                                 !IsEmgKey && !IsTalkKey && !IsAuxKey && !IsAllKey;
                         // Emergency functions are offered on any station type outside Sim mode,
                         // except on the EMG, talk, Aux, All and Clear keys.
                         case EventFunc.EmgWarningSignal:
-                        case EventFunc.EmgZoneVolumeAdjustment:
-                        case EventFunc.EmgZpStart:
-                        case EventFunc.EmgZpStartStop:
-                        case EventFunc.EmgZpStop:
-                        case EventFunc.EmgManualControlStatus:
+                        case EventFunc.ZoneVolumeAdjust:
+                        case EventFunc.EmgPatternStart:
+                        case EventFunc.EmgPatternStartStop:
+                        case EventFunc.EmgPatternStop:
+                        case EventFunc.EmgManualControl:
                         case EventFunc.EmgSeqStop:
                         case EventFunc.EmgSeqPhaseStop:
-                        case EventFunc.EmgRmAssist:
                             return
                                 funcKeyNothingAssigned ?
                                 (false)
@@ -1131,12 +1125,10 @@ namespace MelraRel
                                 );
                         // The emergency EV functions are also kept off the RM-500 numbered keys
                         // through fiveOnly.
-                        case EventFunc.EmgEvRecover:
+                        case EventFunc.EmgRecover:
                         case EventFunc.EmgEvSilence:
                         case EventFunc.EmgEvBroadcast:
-                        case EventFunc.EmgEvAcknowledge:
-                        case EventFunc.EmgEv10Recover:
-                        case EventFunc.EmgNormalModeOnOff:
+                        case EventFunc.EmgAcknowledge:
                             return
                                 chimeKeyAssigned ?
                                 (false)

@@ -154,11 +154,11 @@ namespace MelraRel
                 /// </summary>
                 public override bool IsAssignedFunc(EventFunc func)
                 {
-                    if (func == EventFunc.eNull) { return true; }
+                    if (func == EventFunc.Unused) { return true; }
                     switch (func)
                     {
-                        case EventFunc.eBgmStart:
-                        case EventFunc.eBgmStop:
+                        case EventFunc.BgmStart:
+                        case EventFunc.BgmStop:
                             return true;
                         default:
                             break;
@@ -366,13 +366,13 @@ namespace MelraRel
                     // mode, and nothing else.
                     switch (func)
                     {
-                        case EventFunc.eNull:
-                        case EventFunc.eBgmStart:
-                        case EventFunc.eBgmStop:
+                        case EventFunc.Unused:
+                        case EventFunc.BgmStart:
+                        case EventFunc.BgmStop:
                             return true;
-                        case EventFunc.ePowerOn_Pulse:
-                        case EventFunc.eInputVolumeReduce:
-                        case EventFunc.eInputVolumeAdjust:
+                        case EventFunc.PowerOn_Pulse:
+                        case EventFunc.InputVolumeReduce:
+                        case EventFunc.InputVolumeAdjust:
                             return ((PcDataSetting.Instance.SettingMode == SettingMode.Simple) ? (false) : (true));
                         default:
                             break;
@@ -422,16 +422,16 @@ namespace MelraRel
                     // EventFunc is allowed on PM whenever VX allows it.
                     switch (func)
                     {
-                        case EventFunc.eEmgPatternStartStop:
-                        case EventFunc.eEmgPatternStop:
-                        case EventFunc.eEmgSeqStop:
-                        case EventFunc.eEmgSeqPhaseStop:
-                        case EventFunc.eEmgRecover:
-                        case EventFunc.eExternalFailureInput:
-                        case EventFunc.eFailureReset:
-                        case EventFunc.eTimeAdjust:
-                        case EventFunc.eMute:
-                        case EventFunc.ePowerOn_Level:
+                        case EventFunc.EmgPatternStartStop:
+                        case EventFunc.EmgPatternStop:
+                        case EventFunc.EmgSeqStop:
+                        case EventFunc.EmgSeqPhaseStop:
+                        case EventFunc.EmgRecover:
+                        case EventFunc.ExternalFailureInput:
+                        case EventFunc.FailureReset:
+                        case EventFunc.TimeAdjust:
+                        case EventFunc.EmgEvSilence:
+                        case EventFunc.PowerOn_Level:
                             return false;
                         default:
                             break;
@@ -634,7 +634,7 @@ namespace MelraRel
                                 // Every content attribute is overwritten, not only Function, so no
                                 // parameter from an unsupported function survives to be misread
                                 // under the unused function.
-                                x.SetAttributeValue("Function", (int)EventFunc.eNull);
+                                x.SetAttributeValue("Function", (int)EventFunc.Unused);
                                 x.SetAttributeValue("Mode", AppConst.DisableV);
                                 x.SetAttributeValue("ControlOutput", AppConst.NoItem);
                                 x.SetAttributeValue("Data1", AppConst.DisableV);

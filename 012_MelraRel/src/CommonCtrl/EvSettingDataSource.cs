@@ -396,11 +396,11 @@ namespace MelraRel.CommonCtrl
       {
         switch (func)
         {
-          case DataClass.EventFunc.Page_Pulse:
-          case DataClass.EventFunc.Page_Level:
+          case DataClass.EventFunc.PagePatternStart_Pulse:
+          case DataClass.EventFunc.PagePatternStart_Level:
             ObservableCollection<Tuple<string, string>> contentList1 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eGeneralBroadcastPatternIDList);
             return contentList1 != null && contentList1.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.Bgm_Output:
+          case DataClass.EventFunc.RmPagePatternStart:
             // With the AUX option, only page patterns sourced from this unit's RM are counted.
             if (option?.ToString() == AppConst.EventRmKey_Aux)
             {
@@ -409,45 +409,40 @@ namespace MelraRel.CommonCtrl
             }
             ObservableCollection<Tuple<string, string>> contentList3 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eGeneralBroadcastPatternIDList);
             return contentList3 != null && contentList3.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.TestPattern_Start:
-          case DataClass.EventFunc.TestPattern_Stop:
+          case DataClass.EventFunc.BgmStart:
+          case DataClass.EventFunc.BgmStop:
             ObservableCollection<Tuple<string, string>> contentList4 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eBasePatternIDList);
             return contentList4 != null && contentList4.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.BroadcastArea_Start:
-          case DataClass.EventFunc.BroadcastArea_Stop:
+          case DataClass.EventFunc.RmPreliminarySelPattern:
+          case DataClass.EventFunc.RmPreliminarySelUnit:
             // Either a zone pattern or a single zone is enough for this function to be usable.
             ObservableCollection<Tuple<string, string>> contentList5 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eZonePatternIDList);
             if (contentList5 != null && contentList5.Any<Tuple<string, string>>())
               return true;
             ObservableCollection<Tuple<string, string>> contentList6 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eVxAllEnableZoneList);
             return contentList6 != null && contentList6.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.ZoneVolumeSetting_ReduceLevel:
-          case DataClass.EventFunc.InputVolumeSetting_ReduceLevel:
+          case DataClass.EventFunc.ZoneVolumeReduce:
+          case DataClass.EventFunc.InputVolumeReduce:
+          case DataClass.EventFunc.InputVolumeAdjust:
             ObservableCollection<Tuple<string, string>> contentList7 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eVxAllEnableAudioInListExcludeEmgAndPm);
             return contentList7 != null && contentList7.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.Emg_PatternStart_Pulse:
-          case DataClass.EventFunc.Emg_PatternStop:
-          case DataClass.EventFunc.Emg_SequenceStop:
-          case DataClass.EventFunc.Emg_SequencePhaseStop:
-          case DataClass.EventFunc.Emg_WarningSignal:
+          case DataClass.EventFunc.EmgRecover:
+          case DataClass.EventFunc.EmgPatternStop:
+          case DataClass.EventFunc.EmgSeqStop:
+          case DataClass.EventFunc.EmgSeqPhaseStop:
+          case DataClass.EventFunc.EmgEvSilence:
+          case DataClass.EventFunc.EmgAcknowledge:
+          case DataClass.EventFunc.EmgManualControl:
             return XDocMan.Instance.XEmergecyBroadcast("BroadcastEnable") == AppConst.Use;
-          case DataClass.EventFunc.Emg_PatternStart_Level:
-          case DataClass.EventFunc.Emg_PatternStart_Start_Stop:
+          case DataClass.EventFunc.EmgPatternStart:
+          case DataClass.EventFunc.EmgPatternStartStop:
             if (XDocMan.Instance.XEmergecyBroadcast("BroadcastEnable") == AppConst.Use)
             {
               ObservableCollection<Tuple<string, string>> contentList8 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eEmergencyBroadcastPatternIDList);
               return contentList8 != null && contentList8.Any<Tuple<string, string>>();
             }
             return false;
-          case DataClass.EventFunc.Emg_Sequence_Start_Pulse:
-          case DataClass.EventFunc.Emg_Sequence_Start_Level:
-            if (XDocMan.Instance.XEmergecyBroadcast("BroadcastEnable") == AppConst.Use)
-            {
-              ObservableCollection<Tuple<string, string>> contentList9 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eEmergencySequenceIDList);
-              return contentList9 != null && contentList9.Any<Tuple<string, string>>();
-            }
-            return false;
-          case DataClass.EventFunc.Emg_EvBroadcast:
+          case DataClass.EventFunc.EmgEvBroadcast:
             if (XDocMan.Instance.XEmergecyBroadcast("BroadcastEnable") == AppConst.Use)
             {
               ObservableCollection<Tuple<string, string>> contentList10 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eEVMessageEvacuateIDList);
@@ -457,7 +452,7 @@ namespace MelraRel.CommonCtrl
               return contentList11 != null && contentList11.Any<Tuple<string, string>>();
             }
             return false;
-          case DataClass.EventFunc.Emg_WarningSignalInput:
+          case DataClass.EventFunc.EmgWarningSignal:
             ObservableCollection<Tuple<string, string>> contentList12 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eVxAudioInTypeEmgWarningIDList);
             if (contentList12 == null || !contentList12.Any<Tuple<string, string>>())
               return false;
@@ -466,7 +461,7 @@ namespace MelraRel.CommonCtrl
               return true;
             ObservableCollection<Tuple<string, string>> contentList14 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eVxAllEnableZoneList);
             return contentList14 != null && contentList14.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.Rm_FunctionKey_Aux:
+          case DataClass.EventFunc.RmPageBgmStart:
             if (option?.ToString() == AppConst.EventRmKey_Aux)
             {
               ObservableCollection<Tuple<string, string>> contentList15 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eRmAllAuxList, this[EvSettingDataSource.ShareData.DelegateSig.eUnitId], this[EvSettingDataSource.ShareData.DelegateSig.eRmId]);
@@ -480,10 +475,10 @@ namespace MelraRel.CommonCtrl
               return true;
             ObservableCollection<Tuple<string, string>> contentList18 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eRmAllAuxList, this[EvSettingDataSource.ShareData.DelegateSig.eUnitId]);
             return contentList18 != null && contentList18.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.Rm_Station_Monitor_Voice:
+          case DataClass.EventFunc.RmVoiceMonitor:
             ObservableCollection<Tuple<string, string>> contentList19 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eZonePatternIDListWithNon);
             return contentList19 != null && contentList19.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.Failure_Start:
+          case DataClass.EventFunc.FailureAccept:
             if (XDocMan.Instance.XFailure("DetectEnable") == AppConst.Use)
             {
               // Failure start from an RM or Ct also needs a failure pattern. The other owners need
@@ -496,35 +491,33 @@ namespace MelraRel.CommonCtrl
               return true;
             }
             return false;
-          case DataClass.EventFunc.Failure_Stop:
-          case DataClass.EventFunc.Failure_Reset:
+          case DataClass.EventFunc.FailureReset:
             return XDocMan.Instance.XFailure("DetectEnable") == AppConst.Use;
-          case DataClass.EventFunc.Failure_Input:
+          case DataClass.EventFunc.ExternalFailureInput:
             ObservableCollection<Tuple<string, string>> contentList21 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eZonePatternIDList);
             return contentList21 != null && contentList21.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.Failure_Output:
-          case DataClass.EventFunc.FailureMonitor_Zone:
+          case DataClass.EventFunc.ZoneVolumeAdjust:
             ObservableCollection<Tuple<string, string>> contentList22 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eVxAllEnableZoneList);
             return contentList22 != null && contentList22.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.SystemStateMonitor_Output:
-          case DataClass.EventFunc.PatternAudioOutput:
+          case DataClass.EventFunc.RmControlInput:
             ObservableCollection<Tuple<string, string>> contentList23 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eVxAllControlInputList);
             return contentList23 != null && contentList23.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.Rm_ControlOutputOn_Pulse:
-          case DataClass.EventFunc.PatternControl_Pulse:
-          case DataClass.EventFunc.PatternControl_Level:
+          case DataClass.EventFunc.RmControlOutput_Pulse:
+          case DataClass.EventFunc.RmControlOutput_Level:
             ObservableCollection<Tuple<string, string>> contentList24 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eControlOutputPatternIDList);
             return contentList24 != null && contentList24.Any<Tuple<string, string>>();
-          case DataClass.EventFunc.Rm_NormallyOff:
+          case DataClass.EventFunc.RmStateMonitor:
             ObservableCollection<Tuple<string, string>> contentList25 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eRmAllUnitList);
             return contentList25 != null && contentList25.Any<Tuple<string, string>>();
           case DataClass.EventFunc.Unused:
-          case DataClass.EventFunc.AnalogInputMonitor_Start:
-          case DataClass.EventFunc.ControlOutput_Pulse:
+          case DataClass.EventFunc.TimeAdjust:
+          case DataClass.EventFunc.RmLampTest:
+          case DataClass.EventFunc.RmPreliminarySelClear:
+          case DataClass.EventFunc.RmTalk:
             return true;
-          case DataClass.EventFunc.Rm_SleepModeIllumination_On:
-          case DataClass.EventFunc.Rm_SleepModeIllumination_Off:
-          case DataClass.EventFunc.Rm_SleepModeIllumination_Change:
+          case DataClass.EventFunc.PowerOn_Pulse:
+          case DataClass.EventFunc.PowerOn_Level:
+          case DataClass.EventFunc.PowerOn:
             return XDocMan.Instance.XGeneralBroadcast("SleepMode") == AppConst.Use;
           case DataClass.EventFunc.VolumeSetting_Input:
             ObservableCollection<Tuple<string, string>> contentList26 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eVxAllEnableAudioInListExcludePm);

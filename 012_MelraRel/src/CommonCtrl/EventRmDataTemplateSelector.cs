@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using EventRmInput.RmDataSource;
+using static MelraRel.EventRmInput.RmDataSource;
 
 namespace MelraRel.CommonCtrl {
     public class EventRmDataTemplateSelector : DataTemplateSelector {
@@ -31,13 +31,13 @@ namespace MelraRel.CommonCtrl {
             // Tag must hold a TemplateType, or this cast throws. Modes not listed get no template.
             var  tpMode  = (TemplateType)ccMe.Tag;
             switch( tpMode) {
-            case TemplateType.FUNCTION: 
+            case TemplateType.Function: 
                 return (DataTemplate)ccMe.FindResource( isTalk ? "TalkFunction" : "DefaultFunction" );
 
-            case TemplateType.PARAMETER:
-            case TemplateType.FUNCTION_PARAMETER:
-            case TemplateType.SPEED_DIAL:
-            case TemplateType.CHANNEL:
+            case TemplateType.COutPattern:
+            case TemplateType.Data1:
+            case TemplateType.Data2:
+            case TemplateType.Data3:
                 return (DataTemplate)ccMe.FindResource( isTalk ? "TalkParameter" : "DefaultParameter" );
             }
             return null;

@@ -64,7 +64,7 @@ namespace MelraRel.CommonCtrl.Pattern {
 					get {
 						// An absent Name attribute falls back to the localized mode name, or empty
 						// if that resource is null.
-						return XDocMan.Instance.GetAttr("//VX3000System/SystemPreset/Pattern/InterlockingEmergencyModePattern", "Name", Properties.Resources.UiName_InterlockingEmgMode ?? "");
+						return XDocMan.Instance.GetAttr("//VX3000System/SystemPreset/Pattern/InterlockingEmergencyModePattern", "Name", ResourceServiceLib.Properties.Resources.UiName_InterlockingEmgMode ?? "");
 					}
 					set {
 						if (value != null && Name != value) {
@@ -134,16 +134,16 @@ namespace MelraRel.CommonCtrl.Pattern {
 
 				public ObservableCollection<Tuple<string, string>> createFunctionList() {
 					var lst = new ObservableCollection<Tuple<string, string>>();
-					lst.Add(new Tuple<string, string>(Properties.Resources.UiCommon_None, AppConst.UnUse));
+					lst.Add(new Tuple<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_None, AppConst.UnUse));
 					// The "Use" choice is offered only when at least one valid control-output
 					// pattern exists.
-					if (PatternUtility.ValidControlOutputPattern(null, null).Any()) lst.Add(new Tuple<string, string>(Properties.Resources.UiEvent_InterlockingEmgMode, AppConst.Use));
+					if (PatternUtility.ValidControlOutputPattern(null, null).Any()) lst.Add(new Tuple<string, string>(ResourceServiceLib.Properties.Resources.UiEvent_InterlockingEmgMode, AppConst.Use));
 					return lst;
 				}
 
 				public ObservableCollection<Tuple<string, string>> createControlOutputList(bool withNon) {
 					var lst = new ObservableCollection<Tuple<string, string>>();
-					if (withNon) lst.Add(new Tuple<string, string>(Properties.Resources.UiCommon_None, AppConst.NoItem));
+					if (withNon) lst.Add(new Tuple<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_None, AppConst.NoItem));
 					foreach (var p in PatternUtility.ValidControlOutputPattern(null, null)) {
 						var s = p.Attribute("ID")?.Value;
 						if (int.TryParse(s, out int id)) {

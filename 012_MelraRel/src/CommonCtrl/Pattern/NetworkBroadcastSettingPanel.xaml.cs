@@ -116,8 +116,8 @@ namespace MelraRel.CommonCtrl.Pattern {
 				return (w + (w >> 4)) & 0x0f;
 			};
 			int count = 0;
-			foreach (var pmi in XDocMan.Instance.Vxd.Vx[pmId]?.Pm?.AudioInput.Values.Where(x => x.AnalogInput?.ForUnicast == Use.Use) ?? Enumerable.Empty<vxd.df008A_AudioInputForPM>()) {
-				count += Pop(pmi.AnalogInput?.UnicastArea ?? vxd.df008B_AnalogInput.DefUnicastArea);
+			foreach (var pmi in XDocMan.Instance.Vxd.Vx[pmId]?.Pm?.AudioInput.Values.Where(x => x.AnalogInput?.ForUnicast == Use.Use) ?? Enumerable.Empty<DataClass.vxd.df008A_AudioInputForPM>()) {
+				count += Pop(pmi.AnalogInput?.UnicastArea ?? DataClass.vxd.df008B_AnalogInput.DefUnicastArea);
 				// Reaching the maximum, not exceeding it, already fails, so no further area may be
 				// added once the limit is hit.
 				if (count >= DataConst.MaxPmUnicastOutCh) return false;
@@ -154,7 +154,7 @@ namespace MelraRel.CommonCtrl.Pattern {
 			public bool Alternation { get; }
 
 			public string Name { get { return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DisplayName ?? string.Empty; } }
-			public string AudioIn { get { return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.AudioInput[ID]?.Name ?? vxd.df008A_AudioInputForPM.GetDefName(VxID, ID); } }
+			public string AudioIn { get { return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.AudioInput[ID]?.Name ?? DataClass.vxd.df008A_AudioInputForPM.GetDefName(VxID, ID); } }
 
 			public Accessor<bool> IsChekced { get; }
 			public Accessor<State> MyState { get; }

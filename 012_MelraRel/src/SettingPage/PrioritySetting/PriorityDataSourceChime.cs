@@ -107,7 +107,7 @@ namespace MelraRel.SettingPage.PrioritySetting
             protected override string PriorityPath => $"//VX3000System/SystemPreset/Priority/ChimePriority[@ID='{unitID_}']";
 
             /// <summary>名称／タイプ</summary>
-            protected override string Type => ((byte)EvType.General).ToString();
+            protected override string Type => ((byte)DataClass.EvType.General).ToString();
 
 
             /// <summary>ソース種別名称(表示用)を取得する。</summary>
