@@ -1,0 +1,78 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows.Controls;
+using DataClass;
+
+namespace MelraRel.CommonCtrl.Pattern
+{
+    /// <summary>
+    /// Failure output pattern page: picks a pattern, edits its name and shows its status output (VXD frame df004D).
+    /// </summary>
+    public partial class FailurePatternPanel : UserControl
+    {
+        public FailurePatternPanel()
+        {
+            InitializeComponent();
+            DataSource ds = new DataSource();
+            IsVisibleChanged += ds.IsVisibleChanged;
+            DataContext = ds;
+        }
+
+        public void SetPatternNo(string no)
+        {
+            (DataContext as DataSource)?.SetPatternNo(no);
+        }
+
+        public class DataSource : DataSourceBase
+        {
+            private string patternNo_;
+
+            /// <summary>
+            /// Display text counts from 1, the stored value from 0, as in BasePatternPanel.
+            /// </summary>
+            public ObservableCollection<Tuple<string, string>> PatternNoList { get; } = new ObservableCollection<Tuple<string, string>>(
+                Enumerable.Range(0, AppConst.FailurePatternMax).Select(i => new Tuple<string, string>((i + 1).ToString(), i.ToString())));
+
+            public string PatternNo
+            {
+                get => patternNo_;
+                set
+                {
+                    patternNo_ = value;
+                    RaisePropertyChanged("");
+                }
+            }
+
+            public string PatternName
+            {
+                get => XDocMan.Instance.Vxd.FailurePattern[ushort.Parse(patternNo_)]?.Name ?? DataClass.vxd.df004D_FailurePattern.GetDefName(ushort.Parse(patternNo_));
+                set
+                {
+                    // Setting the name creates the pattern's frame if it does not exist yet.
+                    XDocMan.Instance.Vxd.aFailurePattern(ushort.Parse(patternNo_)).Name = value;
+                    XDocMan.Instance.Vxd.IsModified = true;
+                    RaisePropertyChanged("PatternName");
+                }
+            }
+
+            public bool IsStatusOutputEnable
+            {
+                get => XDocMan.Instance.Vxd.FailurePattern[ushort.Parse(patternNo_)]?.StatusOutputEnable ?? false;
+            }
+
+            public DataSource()
+            {
+                PatternNo = PatternNoList.FirstOrDefault()?.Item2 ?? string.Empty;
+            }
+
+            public void SetPatternNo(string no)
+            {
+                // The flag is cleared first so that showing the page does not go back to a
+                // refresh of the old pattern.
+                propertyChangedDuringHide_ = false;
+                PatternNo = no;
+            }
+        }
+    }
+}

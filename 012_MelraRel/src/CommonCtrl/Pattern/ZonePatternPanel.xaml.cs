@@ -1,0 +1,73 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows.Controls;
+using DataClass;
+
+namespace MelraRel.CommonCtrl.Pattern
+{
+    /// <summary>
+    /// Zone pattern page: picks a zone pattern, edits its name and shows its zones.
+    /// </summary>
+    public partial class ZonePatternPanel : UserControl
+    {
+        public ZonePatternPanel()
+        {
+            InitializeComponent();
+            DataSource ds = new DataSource();
+            IsVisibleChanged += ds.IsVisibleChanged;
+            DataContext = ds;
+        }
+
+        public void SetPatternNo(string no)
+        {
+            (DataContext as DataSource)?.SetPatternNo(no);
+        }
+
+        public class DataSource : DataSourceBase
+        {
+            private string patternNo_;
+
+            /// <summary>
+            /// Display text counts from 1, the stored value from 0, as in BasePatternPanel.
+            /// </summary>
+            public ObservableCollection<Tuple<string, string>> PatternNoList { get; } = new ObservableCollection<Tuple<string, string>>(
+                Enumerable.Range(0, AppConst.ZonePatternMax).Select(i => new Tuple<string, string>((i + 1).ToString(), i.ToString())));
+
+            public string PatternNo
+            {
+                get => patternNo_;
+                set
+                {
+                    patternNo_ = value;
+                    RaisePropertyChanged("");
+                }
+            }
+
+            public string PatternName
+            {
+                get => XDocMan.Instance.XZonePattern(patternNo_, "Name") ?? DefaultElement.GetName(DefaultElement.eNames.eZonePattern, patternNo_);
+                set
+                {
+                    // Setting the name creates the ZonePattern element if it does not exist yet.
+                    XDocMan.Instance.InitPattern_ZonePattern(patternNo_, out bool c)?.SetAttributeValue("Name", value);
+                    XDocMan.Instance.IsModified = true;
+                    RaisePropertyChanged("PatternName");
+                }
+            }
+
+            public DataSource()
+            {
+                PatternNo = PatternNoList.FirstOrDefault()?.Item2 ?? string.Empty;
+            }
+
+            public void SetPatternNo(string no)
+            {
+                // The flag is cleared first so that showing the page does not go back to a
+                // refresh of the old pattern.
+                propertyChangedDuringHide_ = false;
+                PatternNo = no;
+            }
+        }
+    }
+}
