@@ -1,8 +1,9 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
-using DataClass;
 
 namespace MelraRel.CommonCtrl.Pattern
 {
@@ -64,6 +65,38 @@ namespace MelraRel.CommonCtrl.Pattern
             public DataSource()
             {
                 PatternNo = PatternNoList.FirstOrDefault()?.Item2 ?? string.Empty;
+            }
+
+            protected override void notifyPropertyChanged(object sender, PropertyChangedEventArgs e, bool ownerIsVisible)
+            {
+                if (ownerIsVisible)
+                {
+                    // A document change (new, open) returns to the first pattern; a language
+                    // change only refreshes the texts.
+                    if (sender is ApplicationContext)
+                    {
+                        PatternNo = PatternNoList.FirstOrDefault()?.Item2 ?? string.Empty;
+                    }
+                    else
+                    {
+                        RaisePropertyChanged("");
+                    }
+                }
+            }
+
+            protected override void notifyToVisible(object sender, DependencyPropertyChangedEventArgs e)
+            {
+                // The pattern goes back to the first entry only when something changed while
+                // hidden; SetPatternNo clears the flag, so a requested pattern is kept.
+                if (propertyChangedDuringHide_)
+                {
+                    PatternNo = PatternNoList.FirstOrDefault()?.Item2 ?? string.Empty;
+                }
+                else
+                {
+                    RaisePropertyChanged("");
+                }
+                base.notifyToVisible(sender, e);
             }
 
             public void SetPatternNo(string no)
