@@ -571,7 +571,7 @@ namespace MelraRel
                 {
                     get
                     {
-                        // In Sim mode no key is treated as the EMG key, so the EMG-key limits in
+                        // In Simple mode no key is treated as the EMG key, so the EMG-key limits in
                         // IsAssignedFunc and the label in setFunctionList do not apply.
                         return (PcDataSetting.Instance.SettingMode != SettingMode.Simple) && TermID == AppConst.EventRmKey_Emg;
                     }
@@ -1013,8 +1013,8 @@ namespace MelraRel
                     // Every station type other than Normal (Emergency and Both) counts as
                     // emergency-capable here.
                     bool isRmEmgModel = sd_[ShareData.DelegateSig.eRmType] != AppConst.RmType_Normal;
-                    // Despite its name, this is true when the setting mode is not Sim; every
-                    // branch that tests it returns false in Sim mode.
+                    // Despite its name, this is true when the setting mode is not Simple; every
+                    // branch that tests it returns false in Simple mode.
                     bool isRmSimModel = PcDataSetting.Instance.SettingMode != SettingMode.Simple;
                     // The Aux, All and Clear keys of the RM-500 accept only the narrow set of
                     // functions allowed below.
@@ -1055,7 +1055,7 @@ namespace MelraRel
                                     false
                                 );
                         // These functions are offered only on emergency-capable stations outside
-                        // Sim mode, and never on a talk key or on the Aux, All, Clear or chime
+                        // Simple mode, and never on a talk key or on the Aux, All, Clear or chime
                         // keys.
                         case EventFunc.BgmStart:
                         case EventFunc.RmVoiceMonitor:
@@ -1104,7 +1104,7 @@ namespace MelraRel
                         case EventFunc.RmPreliminarySelPattern:
                             return
                                 !IsEmgKey && !IsTalkKey && !IsAuxKey && !IsAllKey;
-                        // Emergency functions are offered on any station type outside Sim mode,
+                        // Emergency functions are offered on any station type outside Simple mode,
                         // except on the EMG, talk, Aux, All and Clear keys.
                         case EventFunc.EmgWarningSignal:
                         case EventFunc.ZoneVolumeAdjust:

@@ -150,7 +150,7 @@ namespace MelraRel
 
                 /// <summary>
                 /// Unused and BGM functions are always allowed. Every other function is refused
-                /// only in listener mode.
+                /// only in Simple mode.
                 /// </summary>
                 public override bool IsAssignedFunc(EventFunc func)
                 {
