@@ -362,7 +362,7 @@ namespace MelraRel
                 public override bool IsAssignedFunc(EventFunc func)
                 {
                     // RM inputs use an allow list: the unused function and BGM start and stop
-                    // always, the three power and input volume functions only outside listener
+                    // always, the three power and input volume functions only outside Simple
                     // mode, and nothing else.
                     switch (func)
                     {
