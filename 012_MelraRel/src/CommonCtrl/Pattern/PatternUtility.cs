@@ -24,7 +24,7 @@ namespace MelraRel.CommonCtrl.Pattern
             switch (kind)
             {
                 case eInputSourceKind.eSource_Ev:
-                    // Ev is written only in Vx3000 mode. In any other mode the caller's default is
+                    // Ev is written only in Normal mode. In any other mode the caller's default is
                     // returned.
                     return mode == SettingMode.Normal ? AppConst.InputSourceKind_Ev : defValue;
 
@@ -48,7 +48,7 @@ namespace MelraRel.CommonCtrl.Pattern
         }
         public static eInputSourceKind XmlValueToeInputSourceKind(String kind, SettingMode mode, eInputSourceKind defValue = eInputSourceKind.eUnknown)
         {
-            // Ev is recognised only in Vx3000 mode. Otherwise the value falls through to the later
+            // Ev is recognised only in Normal mode. Otherwise the value falls through to the later
             // checks and usually ends at defValue.
             if(mode == SettingMode.Normal && kind == AppConst.InputSourceKind_Ev)
             {
