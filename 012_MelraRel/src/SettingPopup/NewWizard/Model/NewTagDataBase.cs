@@ -180,7 +180,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
         public IEnumerable<NewRmUnitData> Rm
         {
             // Only RM units of these three models are included.
-            get { return RmAll.Where(x => x.Model == RMModel.e8470 || x.Model == RMModel.e8470R || x.Model == RMModel.e8480); }
+            get { return RmAll.Where(x => x.Model == RMModel.RM200SF || x.Model == RMModel.RM300X || x.Model == RMModel.RM500); }
         }
 
         public bool Is2SSx4 { get; } = false;
@@ -206,7 +206,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 
     public class NewAmpData : NewTagDataBase
     {
-        private AmpModel Model_ = AmpModel.None;
+        private AmpModel Model_ = AmpModel.Unknown;
         private AmpSpVol SpVol_;
 
         /// <summary>
@@ -221,21 +221,21 @@ namespace MelraRel.SettingPopup.NewWizard.Model
             {
                 switch (Model)
                 {
-                    case AmpModel.None:
+                    case AmpModel.Unknown:
                         return Resources.UiCommon_Unused;
-                    case AmpModel.e015DA:
+                    case AmpModel.DA_015:
                         return Resources.UiCommon_Vx_015DA;
-                    case AmpModel.e030DA:
+                    case AmpModel.DA_030:
                         return Resources.UiCommon_Vx_030DA;
-                    case AmpModel.e050DA:
+                    case AmpModel.DA_050:
                         return Resources.UiCommon_Vx_050DA;
-                    case AmpModel.e012DA:
+                    case AmpModel.DA_012:
                         return Resources.UiCommon_Vx_012DA;
-                    case AmpModel.e024DA:
+                    case AmpModel.DA_024:
                         return Resources.UiCommon_Vx_024DA;
-                    case AmpModel.e036DA:
+                    case AmpModel.DA_036:
                         return Resources.UiCommon_Vx_036DA;
-                    case AmpModel.e300LO:
+                    case AmpModel.DA_300LO:
                         return Resources.UiCommon_Vx_300LO;
                     default:
                         // Models not listed here get an empty name.
@@ -253,7 +253,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 
     public class NewAudioInData : NewTagDataBase
     {
-        private AudioInUse Use_ = AudioInUse.Used;
+        private AudioInUse Use_ = AudioInUse.Line;
 
         public AudioInUse Use { get { return Use_; } set { if (value != Use_) Use_ = value; NotifyPropertyChanged(); } }
 
@@ -273,7 +273,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
         }
         public NewAudioOutData(uint id, uint vxid, bool is2SSx4) : this(id)
         {
-            Name = DefaultElement.GetNameV(is2SSx4 ? DefaultElement.eNames.eZone2Ssx4 : DefaultElement.eNames.eZone, (int)ViewID, vxid);
+            Name = DefaultElement.GetNameV(is2SSx4 ? DefaultElement.eNames.eAudioOutputAB : DefaultElement.eNames.eAudioOutput, (int)ViewID, vxid);
         }
     }
 

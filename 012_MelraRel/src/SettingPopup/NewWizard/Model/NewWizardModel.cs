@@ -19,7 +19,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 		/// <summary>
 		/// Any stored value other than the 100 V constant counts as 230 V.
 		/// </summary>
-		private PowerSupply PowerSupply_ = XDocMan.Instance.XSystemPreset("PowerSupplyVoltage") == AppConst.PowerSupply100V ? PowerSupply.V_100 : PowerSupply.V_230;
+		private PowerSupply PowerSupply_ = XDocMan.Instance.XSystemPreset("PowerSupplyVoltage") == AppConst.PowerSupply100V ? PowerSupply.v100 : PowerSupply.v230;
 
 		public PowerSupply PowerSupply
 		{
@@ -84,19 +84,19 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 			Vx.Clear();
 			for (byte j = 0; j < vx3004; j++)
 			{
-				Vx.Add(new NewVxUnitData((uint)Vx.Count, VXModel.VX3004, PowerSupply));
+				Vx.Add(new NewVxUnitData((uint)Vx.Count, VXModel.VX3004F, PowerSupply));
 			}
 			for (byte j = 0; j < vx3008; j++)
 			{
-				Vx.Add(new NewVxUnitData((uint)Vx.Count, VXModel.VX3008, PowerSupply));
+				Vx.Add(new NewVxUnitData((uint)Vx.Count, VXModel.VX3008F, PowerSupply));
 			}
 			for (byte j = 0; j < vx3016; j++)
 			{
-				Vx.Add(new NewVxUnitData((uint)Vx.Count, VXModel.VX3016, PowerSupply));
+				Vx.Add(new NewVxUnitData((uint)Vx.Count, VXModel.VX3016F, PowerSupply));
 			}
 			// Only amplifier 1 of each unit gets its model from the supply voltage: ECO at 100 V,
 			// HIGH otherwise.
-			AmpModel model = ((PowerSupply == PowerSupply.V_100) ? AmpModel.ECO : AmpModel.HIGH);
+			AmpModel model = ((PowerSupply == PowerSupply.v100) ? AmpModel.DA_036 : AmpModel.DA_050);
 			foreach (NewAmpData item2 in Vx.SelectMany((NewVxUnitData x) => x.Amp.Where((NewAmpData y) => y.ID == 1)))
 			{
 				item2.Model = model;
@@ -120,7 +120,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 				// Only units with at least one RM other than RM200 get a tree node. Each node
 				// lists all of that unit's RMs.
 				RmTrees = new ObservableCollection<NewWizardTreeData>(from x in Vx
-				where x.Rm.Any((NewRmUnitData y) => y.Model != RMModel.RM200)
+				where x.Rm.Any((NewRmUnitData y) => y.Model != RMModel.RM200SF)
 				select new NewWizardTreeData(x, null, from y in x.Rm
 				select new NewWizardTreeData(y, y.Keys)));
 				NotifyPropertyChanged("RmTrees");
@@ -152,7 +152,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 			if (deep)
 			{
 				// A missing path or any value other than the 100 V constant counts as 230 V.
-				PowerSupply = ((doc?.Element("VX3000System")?.Element("SystemPreset")?.Attribute("PowerSupplyVoltage")?.Value == AppConst.PowerSupply100V) ? PowerSupply.V_100 : PowerSupply.V_230);
+				PowerSupply = ((doc?.Element("VX3000System")?.Element("SystemPreset")?.Attribute("PowerSupplyVoltage")?.Value == AppConst.PowerSupply100V) ? PowerSupply.v100 : PowerSupply.v230);
 			}
 			List<NewVxUnitData> list = new List<NewVxUnitData>();
 			XElement[] source = doc?.Element("VX3000System")?.Element("SystemPreset")?.Element("UnitConfig")?.Elements("VX-3000Unit").ToArray();
@@ -171,7 +171,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 					VXModel vxModel = (VXModel)result4;
 					// Unit 0 is always kept. Any other VX-3008 or VX-3016 entry without a DAUnit
 					// child is dropped.
-					if (result > 0 && (vxModel == VXModel.VX3008 || vxModel == VXModel.VX3016) && !item.Elements("DAUnit").Any())
+					if (result > 0 && (vxModel == VXModel.VX3008F || vxModel == VXModel.VX3016F) && !item.Elements("DAUnit").Any())
 					{
 						continue;
 					}
@@ -185,7 +185,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 						// too. On link 0 the ID must be below DataConst.MaxRmOnRslink, unless it
 						// is at or above DataConst.MaxRm. On link 1 the ID must be at least
 						// MaxRmOnRslink. Skipped IDs come back later as default entries.
-						if (!byte.TryParse(item2.Attribute("ID")?.Value, out result2) || !byte.TryParse(item2.Attribute("Model")?.Value, out result4) || !Enum.IsDefined(typeof(RMModel), result4) || (RMModel)result4 == RMModel.RM200 || !byte.TryParse(item2.Attribute("ConnecotTo")?.Value, out result3) || !Enum.IsDefined(typeof(RSLink), result3) || !((result3 != 0 || result2 < DataConst.MaxRmOnRslink || result2 >= DataConst.MaxRm) && (result3 != 1 || result2 >= DataConst.MaxRmOnRslink)) || !byte.TryParse(item2.Attribute("RKeyCount")?.Value, out result5))
+						if (!byte.TryParse(item2.Attribute("ID")?.Value, out result2) || !byte.TryParse(item2.Attribute("Model")?.Value, out result4) || !Enum.IsDefined(typeof(RMModel), result4) || (RMModel)result4 == RMModel.RM200SF || !byte.TryParse(item2.Attribute("ConnecotTo")?.Value, out result3) || !Enum.IsDefined(typeof(RSLink), result3) || !((result3 != 0 || result2 < DataConst.MaxRmOnRslink || result2 >= DataConst.MaxRm) && (result3 != 1 || result2 >= DataConst.MaxRmOnRslink)) || !byte.TryParse(item2.Attribute("RKeyCount")?.Value, out result5))
 						{
 							continue;
 						}
@@ -254,7 +254,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 					{
 						// DAUnit ID 0, EMPTY models and IDs the unit has no amplifier for are
 						// ignored.
-						if (byte.TryParse(item5.Attribute("ID")?.Value, out var result7) && result7 != 0 && byte.TryParse(item5.Attribute("Model")?.Value, out result4) && Enum.IsDefined(typeof(AmpModel), result4) && (AmpModel)result4 != AmpModel.EMPTY)
+						if (byte.TryParse(item5.Attribute("ID")?.Value, out var result7) && result7 != 0 && byte.TryParse(item5.Attribute("Model")?.Value, out result4) && Enum.IsDefined(typeof(AmpModel), result4) && (AmpModel)result4 != AmpModel.Unknown)
 						{
 							NewAmpData id = newVx.Amp.FirstOrDefault((NewAmpData x) => x.ID == result7);
 							if (id != null)
@@ -291,9 +291,9 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 								}
 							}
 						}
-						// Output names are only read for a VX3004 whose LineHowToUse is not the AB
-						// enum name.
-						if (vxModel == VXModel.VX3004 && item.Attribute("LineHowToUse")?.Value != ABLineHowTo.AB.ToString())
+						// Output names are only read for a VX3004 whose LineHowToUse is not the individual
+						// (A/B) use.
+						if (vxModel == VXModel.VX3004F && item.Attribute("LineHowToUse")?.Value != AppConst.UseAsIndividual)
 						{
 							foreach (XElement item7 in item.Elements("AudioOutput"))
 							{
@@ -342,7 +342,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 		/// </summary>
 		public XDocument ToXDocument()
 		{
-			string powerSupply = ((PowerSupply == PowerSupply.V_100) ? AppConst.PowerSupply100V : AppConst.PowerSupply230V);
+			string powerSupply = ((PowerSupply == PowerSupply.v100) ? AppConst.PowerSupply100V : AppConst.PowerSupply230V);
 			XDocument result = XDocMan.GetInitializedDoc(powerSupply, 0u, 0u, 0u);
 			XElement xElement = result.Element("VX3000System").Element("SystemPreset");
 			xElement.SetAttributeValue("AudioStreamPort", 5000);
@@ -384,7 +384,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 			select x).ToArray();
 			foreach (NewVxUnitData vx in array)
 			{
-				xelement2 = XDocMan.CreateDefaultUnitTag(vx.Model, vx.ID, true, null, null);
+				xelement2 = XDocMan.CreateDefaultUnitTag((XDocMan.UnitType)vx.Model, vx.ID, true, null, null);
 				if (!string.IsNullOrEmpty(vx.IP))
 				{
 					xelement2.SetAttributeValue("ControlIp", vx.IP);
@@ -402,7 +402,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 				xelement2.SetAttributeValue("DS", 0);
 				xelement2.SetAttributeValue("UseStandbyAMP", 0);
 				NewAmpData[] das = (from x in vx.Amp
-				where x.Model != AmpModel.EMPTY
+				where x.Model != AmpModel.Unknown
 				orderby x.ID
 				select x).ToArray();
 				uint zid;
@@ -437,7 +437,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 				// every output does as soon as the unit has any amplifier. On a VX3004, output n
 				// needs the amplifier with ID n/2+1 when Is2SSx4 is set, otherwise ID n+1. For
 				// example, output 3 needs amp 2 in the first case and amp 4 in the second.
-				Func<uint, bool> func = (uint outputId) => (vx.Model != VXModel.VX3004) ? (das.Length != 0) : das.Any((NewAmpData x) => x.ID == outputId / (vx.Is2SSx4 ? 2u : 1u) + 1);
+				Func<uint, bool> func = (uint outputId) => (vx.Model != VXModel.VX3004F) ? (das.Length != 0) : das.Any((NewAmpData x) => x.ID == outputId / (vx.Is2SSx4 ? 2u : 1u) + 1);
 				dictionary2 = xelement2.Elements("AudioOutput").ToDictionary((XElement x) => x.Attribute("ID").Value);
 				foreach (NewAudioOutData item2 in vx.AOut)
 				{
@@ -478,7 +478,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 				// Non-RM200 units on RmLinkA are written as RmLink1, and every other RM as
 				// RmLink2.
 				HashSet<uint> rsLink1 = new HashSet<uint>(from x in vx.RmLinkA
-				where x.Model != RMModel.RM200
+				where x.Model != RMModel.RM200SF
 				select x.ID);
 				foreach (NewRmUnitData rm in vx.Rm.OrderBy((NewRmUnitData x) => x.ID))
 				{
@@ -490,7 +490,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 					XElement rmElement = XDocMan.CreateDefaultRMUnitTag(modelName, unitNo, zid.ToString(), rsLink1.Contains(rm.ID) ? AppConst.RmLink1 : AppConst.RmLink2, rm.ExtCount);
 					rmElement.SetAttributeValue("Name", rm.Name);
 					rmElement.SetAttributeValue("RMType", 0);
-					if (rm.Model == RMModel.RM300 || rm.Model == RMModel.RM500)
+					if (rm.Model == RMModel.RM300X || rm.Model == RMModel.RM500)
 					{
 						rmElement.SetAttributeValue("AUX", 7);
 					}
@@ -535,7 +535,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 					}
 					xelement2.Add(rmElement);
 				}
-				if (vx.Model == VXModel.VX3008)
+				if (vx.Model == VXModel.VX3008F)
 				{
 					XElement element = xelement2.Element("VX-3008F");
 					XElement ampScope = DefaultElement.UnitConfig_VX3000Unit_VX3008F_AmpScope(xelement2.Attribute("ID").Value);
@@ -643,7 +643,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 					xElement2.Add(xElement10);
 				}
 				foreach (NewRmUnitData item10 in from x in newVxUnitData.Rm
-				where x.Model == RMModel.RM300 || x.Model == RMModel.RM500
+				where x.Model == RMModel.RM300X || x.Model == RMModel.RM500
 				orderby x.ID
 				select x)
 				{
@@ -733,7 +733,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 				{
 					XElement xElement4 = DefaultElement.Event_VXEvent_ControlInputEvent((num4++).ToString());
 					XElement xElement9 = DefaultElement.Event_VXEvent_ControlInputEvent_Content();
-					xElement9.SetAttributeValue("Function", (int)EventFunc.PTTGeneralBroadcast);
+					xElement9.SetAttributeValue("Function", (int)EventFunc.PagePatternStart_Level);
 					xElement9.SetAttributeValue("Data1", gbpDict[func2(vx.ID, item13.ID)]);
 					xElement4.Add(xElement9);
 					xElement10.Add(xElement4);
@@ -747,23 +747,23 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 					// them on keys 0 to 3. Key 4 always gets RemoteControlKeyAll.
 					if (item14.Model == RMModel.RM500)
 					{
-						xElement11.Add(fIRM2(86, EventFunc.RequestPriorityBroadcast, 2, vx.ID, item14.ID));
-						xElement11.Add(fIRM(87, EventFunc.SetBroadcastZone, allZpNo, DataConst.NoItem));
+						xElement11.Add(fIRM2(86, EventFunc.RmPageBgmStart, 2, vx.ID, item14.ID));
+						xElement11.Add(fIRM(87, EventFunc.RmPreliminarySelPattern, allZpNo, DataConst.NoItem));
 						// Requires user chimes numbered 0 and 1 to exist in
 						// NewPhase8ViewModel.UserChimes. Otherwise the dictionary lookup throws
 						// KeyNotFoundException.
-						xElement11.Add(fIRM(88, EventFunc.SelectOutput, userChimeDict[0u], DataConst.NoItem));
-						xElement11.Add(fIRM(89, EventFunc.SelectOutput, userChimeDict[1u], DataConst.NoItem));
-						xElement11.Add(fIRM(90, EventFunc.Reset, DataConst.NoItem, DataConst.NoItem));
+						xElement11.Add(fIRM(88, EventFunc.RmPagePatternStart, userChimeDict[0u], DataConst.NoItem));
+						xElement11.Add(fIRM(89, EventFunc.RmPagePatternStart, userChimeDict[1u], DataConst.NoItem));
+						xElement11.Add(fIRM(90, EventFunc.RmPreliminarySelClear, DataConst.NoItem, DataConst.NoItem));
 					}
 					else
 					{
-						xElement11.Add(fIRM(0, EventFunc.SetBroadcastZone, allZpNo, DataConst.NoItem));
-						xElement11.Add(fIRM(1, EventFunc.SelectOutput, userChimeDict[0u], DataConst.NoItem));
-						xElement11.Add(fIRM(2, EventFunc.SelectOutput, userChimeDict[1u], DataConst.NoItem));
-						xElement11.Add(fIRM(3, EventFunc.Reset, DataConst.NoItem, DataConst.NoItem));
+						xElement11.Add(fIRM(0, EventFunc.RmPreliminarySelPattern, allZpNo, DataConst.NoItem));
+						xElement11.Add(fIRM(1, EventFunc.RmPagePatternStart, userChimeDict[0u], DataConst.NoItem));
+						xElement11.Add(fIRM(2, EventFunc.RmPagePatternStart, userChimeDict[1u], DataConst.NoItem));
+						xElement11.Add(fIRM(3, EventFunc.RmPreliminarySelClear, DataConst.NoItem, DataConst.NoItem));
 					}
-					xElement11.Add(fIRM(4, EventFunc.RemoteControlKeyAll, DataConst.NoItem, DataConst.NoItem));
+					xElement11.Add(fIRM(4, EventFunc.RmTalk, DataConst.NoItem, DataConst.NoItem));
 					// Keys from 5 onward map to output j. The count is capped by both the RM's key
 					// count minus five and the number of outputs. With fewer than five keys the
 					// loop does not run. Only outputs recorded as speaker lines get a page-off
@@ -772,21 +772,14 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 					{
 						if (dictionary[vx.ID].Contains((uint)j))
 						{
-							xElement11.Add(fIRM(5 + j, EventFunc.GeneralPageOff, vx.ID, j));
+							xElement11.Add(fIRM(5 + j, EventFunc.RmPreliminarySelUnit, vx.ID, j));
 						}
 					}
 					xElement10.Add(xElement11);
 				}
-				// Every LED type except AlertTone and FailureDetected gets a failure LED entry
-				// with no pattern.
+				// Every LED type gets a failure LED entry with no pattern.
 				foreach (LedType value2 in Enum.GetValues(typeof(LedType)))
 				{
-					switch (value2)
-					{
-					case LedType.AlertTone:
-					case LedType.FailureDetected:
-						continue;
-					}
 					XElement xElement9 = DefaultElement.Event_VXEvent_FailureLed(((int)value2).ToString());
 					xElement9.SetAttributeValue("ID", (int)value2);
 					xElement9.SetAttributeValue("Pattern", DataConst.NoItem);
@@ -822,6 +815,41 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 					enable = 2;
 					user = userChime;
 				}
+			}
+		}
+
+		/// <summary>
+		/// The reverse of FromChimeKindToValues: enable 1 with a defined ChimeKind gives that chime,
+		/// enable 2 gives NewRmUnitData.UserChimeID plus the user chime number, enable 0 gives
+		/// NewRmUnitData.NoChime. Returns false (value NoChime) when the values do not parse.
+		/// </summary>
+		private bool FromValuesToChimeKind(out ChimeKind value, string enable, string chime, string user)
+		{
+			value = NewRmUnitData.NoChime;
+			if (!byte.TryParse(enable, out var e))
+			{
+				return false;
+			}
+			switch (e)
+			{
+			case 0:
+				return true;
+			case 1:
+				if (ushort.TryParse(chime, out var c) && Enum.IsDefined(typeof(ChimeKind), c))
+				{
+					value = (ChimeKind)c;
+					return true;
+				}
+				return false;
+			case 2:
+				if (ushort.TryParse(user, out var u))
+				{
+					value = (ChimeKind)(NewRmUnitData.UserChimeID + u);
+					return true;
+				}
+				return false;
+			default:
+				return false;
 			}
 		}
 

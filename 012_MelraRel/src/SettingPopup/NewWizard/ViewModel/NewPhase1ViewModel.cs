@@ -9,7 +9,6 @@ using DataClass;
 using ResourceServiceLib.Properties;
 using Helper;
 using MelraRel.SettingPopup.NewWizard.Model;
-using MelraRel.SettingPopup.Service;
 
 namespace MelraRel.SettingPopup.NewWizard.ViewModel
 {
@@ -23,8 +22,8 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
         /// </summary>
         public ObservableCollection<KeyValuePair<string, PowerSupply>> PowerSupplySource { get; } = new ObservableCollection<KeyValuePair<string, PowerSupply>>
         {
-            new KeyValuePair<string, PowerSupply>(Resources.UiBase_PowerSupplyVoltage_100V, PowerSupply.V100),
-            new KeyValuePair<string, PowerSupply>(Resources.UiBase_PowerSupplyVoltage_230V, PowerSupply.V230),
+            new KeyValuePair<string, PowerSupply>(Resources.UiBase_PowerSupplyVoltage_100V, PowerSupply.v100),
+            new KeyValuePair<string, PowerSupply>(Resources.UiBase_PowerSupplyVoltage_230V, PowerSupply.v230),
         };
 
         /// <summary>
@@ -141,7 +140,7 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
         {
             // The model is loaded before the null check, so a null document still resets the model
             // state; only the flag analysis below is skipped.
-            Model.FromXDocument(doc, autoMaking: false);
+            Model.FromXDocument(doc, deep: false);
             if (doc is null)
             {
                 return;
@@ -151,16 +150,16 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
             {
                 correct |= ReceiveConfigurationSetting.Message.UnsupportedDevicesOnRsLink;
             }
-            var voidCorrect = ReceiveConfigurationSetting.Message.UnsupportedDvOnAmpLink01 
-                                | ReceiveConfigurationSetting.Message.UnsupportedDvOnAmpLink02 
-                                | ReceiveConfigurationSetting.Message.UnsupportedRmOnAmpLink01 
-                                | ReceiveConfigurationSetting.Message.UnsupportedRmOnAmpLink02 
-                                | ReceiveConfigurationSetting.Message.UnsupportedDvOnRsLink;
+            var voidCorrect = ReceiveConfigurationSetting.Message.UnsupportedDevicesOnRsLink 
+                                | ReceiveConfigurationSetting.Message.UnsupportedDevicesOnRsLink 
+                                | ReceiveConfigurationSetting.Message.UnsupportedDevicesOnRsLink 
+                                | ReceiveConfigurationSetting.Message.UnsupportedDevicesOnRsLink 
+                                | ReceiveConfigurationSetting.Message.UnsupportedDevicesOnRsLink;
             // Any of these five flags is folded into the single Void flag and the individual flags
             // are cleared, so the caller sees one combined result instead of the separate ones.
             if ((correct & voidCorrect) != 0)
             {
-                correct = (correct & ~voidCorrect) | ReceiveConfigurationSetting.Message.Void;
+                correct = (correct & ~voidCorrect) | ReceiveConfigurationSetting.Message.UnsupportedDevicesOnRsLink;
             }
             // An RM unit is flagged when its ID falls in the range that does not match its link:
             // on RmLink1 an ID from MaxRmOnRslink up to below MaxRm, on RmLink2 an ID from 0 up to

@@ -18,19 +18,19 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
         /// </summary>
         public ObservableCollection<KeyValuePair<string, AmpModel>> AmpSource { get; } = new ObservableCollection<KeyValuePair<string, AmpModel>>
         {
-            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Unused, AmpModel.NONE),
-            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_015DA, AmpModel.W15),
-            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_030DA, AmpModel.W30),
-            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_050DA, AmpModel.W50),
-            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_012DA, AmpModel.W15_DC),
-            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_024DA, AmpModel.W30_DC),
-            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_036DA, AmpModel.W50_DC)
+            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Unused, AmpModel.Unknown),
+            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_015DA, AmpModel.DA_015),
+            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_030DA, AmpModel.DA_030),
+            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_050DA, AmpModel.DA_050),
+            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_012DA, AmpModel.DA_012),
+            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_024DA, AmpModel.DA_024),
+            new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_036DA, AmpModel.DA_036)
         };
         public ObservableCollection<KeyValuePair<string, AmpSpVol>> SpVolSource { get; } = new ObservableCollection<KeyValuePair<string, AmpSpVol>>
         {
-            new KeyValuePair<string, AmpSpVol>(Resources.UiCommon_SPLineVol100, AmpSpVol.V100),
-            new KeyValuePair<string, AmpSpVol>(Resources.UiCommon_SPLineVol070, AmpSpVol.V70V),
-            new KeyValuePair<string, AmpSpVol>(Resources.UiCommon_SPLineVol050, AmpSpVol.V50V)
+            new KeyValuePair<string, AmpSpVol>(Resources.UiCommon_SPLineVol100, AmpSpVol.v100),
+            new KeyValuePair<string, AmpSpVol>(Resources.UiCommon_SPLineVol070, AmpSpVol.v70),
+            new KeyValuePair<string, AmpSpVol>(Resources.UiCommon_SPLineVol050, AmpSpVol.v50)
         };
 
         #region NewPhase2ViewModel()
@@ -39,7 +39,7 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
         {
             // The low-output model is added to the source but the filter below always hides it, so
             // it can appear only as an existing value, never as a new choice.
-            AmpSource.Add(new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_300LO, AmpModel.W300_LO));
+            AmpSource.Add(new KeyValuePair<string, AmpModel>(Resources.UiCommon_Vx_300LO, AmpModel.DA_300LO));
 
             // The filter reads Model.PowerSupply on each pass, so AC units see only AC amplifiers
             // and DC units only DC ones; it is rerun on activation.
@@ -48,17 +48,17 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
                 var item = (KeyValuePair<string, AmpModel>)x;
                 switch (item.Value)
                 {
-                    case AmpModel.W15:
-                    case AmpModel.W30:
-                    case AmpModel.W50:
-                        return Model.PowerSupply == PowerSupply.AC;
-                    case AmpModel.W15_DC:
-                    case AmpModel.W30_DC:
-                    case AmpModel.W50_DC:
-                        return Model.PowerSupply == PowerSupply.DC;
-                    case AmpModel.W300_LO:
+                    case AmpModel.DA_015:
+                    case AmpModel.DA_030:
+                    case AmpModel.DA_050:
+                        return Model.PowerSupply == PowerSupply.v230;
+                    case AmpModel.DA_012:
+                    case AmpModel.DA_024:
+                    case AmpModel.DA_036:
+                        return Model.PowerSupply == PowerSupply.v100;
+                    case AmpModel.DA_300LO:
                         return false;
-                    case AmpModel.NONE:
+                    case AmpModel.Unknown:
                         return true;
                     default:
                         return false;
@@ -106,7 +106,7 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
             {
                 // A unit fails when every amplifier slot is unused or holds a value outside the
                 // enum; one valid amplifier is enough to pass.
-                var q = Model.Vx.FirstOrDefault(x => x.Amp.All(y => y.Model == AmpModel.NONE || !Enum.IsDefined(typeof(AmpModel), y.Model)));
+                var q = Model.Vx.FirstOrDefault(x => x.Amp.All(y => y.Model == AmpModel.Unknown || !Enum.IsDefined(typeof(AmpModel), y.Model)));
                 if (q != null)
                 {
                     // Selecting the failing unit brings it into view before the warning, and

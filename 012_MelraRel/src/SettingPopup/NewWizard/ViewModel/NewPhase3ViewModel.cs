@@ -16,8 +16,8 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
         /// </summary>
         public ObservableCollection<KeyValuePair<string, AudioInUse>> UseSource { get; } = new ObservableCollection<KeyValuePair<string, AudioInUse>>
         {
-            new KeyValuePair<string, AudioInUse>(Resources.UiVoiceInput_Analog_LINE, AudioInUse.LINE),
-            new KeyValuePair<string, AudioInUse>(Resources.UiVoiceInput_Analog_MIC, AudioInUse.MIC)
+            new KeyValuePair<string, AudioInUse>(Resources.UiVoiceInput_Analog_LINE, AudioInUse.Line),
+            new KeyValuePair<string, AudioInUse>(Resources.UiVoiceInput_Analog_MIC, AudioInUse.Mic)
         };
 
         public NewPhase3ViewModel(NewWizardModel model) : base(model)

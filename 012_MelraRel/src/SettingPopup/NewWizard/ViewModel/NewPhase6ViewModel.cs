@@ -10,11 +10,11 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
     public class NewPhase6ViewModel : NewWizardPageViewModelBase
     {
         /// <summary>
-        /// The "no data" entry maps to RMModel.NONE, meaning no remote station is fitted.
+        /// The "no data" entry maps to RMModel.Unknown, meaning no remote station is fitted.
         /// </summary>
         public ObservableCollection<KeyValuePair<string, RMModel>> ModelSource { get; } = new ObservableCollection<KeyValuePair<string, RMModel>>
         {
-            new KeyValuePair<string, RMModel>(Resources.UiCommon_Nodata, RMModel.NONE),
+            new KeyValuePair<string, RMModel>(Resources.UiCommon_Nodata, RMModel.Unknown),
             new KeyValuePair<string, RMModel>(Resources.UiEqu_RM_200SF, RMModel.RM200SF),
             new KeyValuePair<string, RMModel>(Resources.UiEqu_RM_300X, RMModel.RM300X),
             new KeyValuePair<string, RMModel>(Resources.UiEqu_RM_500, RMModel.RM500)

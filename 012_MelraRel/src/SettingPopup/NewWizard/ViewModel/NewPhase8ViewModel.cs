@@ -36,7 +36,7 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
         public ObservableCollection<KeyValuePair<string, TalkControl>> TalkTypeSource { get; } = new ObservableCollection<KeyValuePair<string, TalkControl>>
         {
             new KeyValuePair<string, TalkControl>(Resources.UiRMCfg_PTT, TalkControl.PTT),
-            new KeyValuePair<string, TalkControl>(Resources.UiRMCfg_Lock, TalkControl.LOCK)
+            new KeyValuePair<string, TalkControl>(Resources.UiRMCfg_Lock, TalkControl.Lock)
         };
         public ICommand TreeChanged => TreeChanged_ ?? (TreeChanged_ = new RelayCommand(DoTreeChanged));
         public ObservableCollection<KeyValuePair<string, ChimeKind>> ChimeSource { get; } = new ObservableCollection<KeyValuePair<string, ChimeKind>>();
@@ -45,13 +45,13 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
         /// </summary>
         public ObservableCollection<KeyValuePair<string, ChimeWait>> WaitSource { get; } = new ObservableCollection<KeyValuePair<string, ChimeWait>>
         {
-            new KeyValuePair<string, ChimeWait>($"0.0[{Resources.UiCommon_Second}]", ChimeWait.None),
-            new KeyValuePair<string, ChimeWait>($"0.5[{Resources.UiCommon_Second}]", ChimeWait._500MS),
-            new KeyValuePair<string, ChimeWait>($"1.0[{Resources.UiCommon_Second}]", ChimeWait._1000MS),
-            new KeyValuePair<string, ChimeWait>($"1.5[{Resources.UiCommon_Second}]", ChimeWait._1500MS),
-            new KeyValuePair<string, ChimeWait>($"2.0[{Resources.UiCommon_Second}]", ChimeWait._2000MS),
-            new KeyValuePair<string, ChimeWait>($"3.0[{Resources.UiCommon_Second}]", ChimeWait._3000MS),
-            new KeyValuePair<string, ChimeWait>($"4.0[{Resources.UiCommon_Second}]", ChimeWait._4000MS)
+            new KeyValuePair<string, ChimeWait>($"0.0[{Resources.UiCommon_Second}]", ChimeWait.Wait_0000ms),
+            new KeyValuePair<string, ChimeWait>($"0.5[{Resources.UiCommon_Second}]", ChimeWait.Wait_0500ms),
+            new KeyValuePair<string, ChimeWait>($"1.0[{Resources.UiCommon_Second}]", ChimeWait.Wait_1000ms),
+            new KeyValuePair<string, ChimeWait>($"1.5[{Resources.UiCommon_Second}]", ChimeWait.Wait_1500ms),
+            new KeyValuePair<string, ChimeWait>($"2.0[{Resources.UiCommon_Second}]", ChimeWait.Wait_2000ms),
+            new KeyValuePair<string, ChimeWait>($"3.0[{Resources.UiCommon_Second}]", ChimeWait.Wait_3000ms),
+            new KeyValuePair<string, ChimeWait>($"4.0[{Resources.UiCommon_Second}]", ChimeWait.Wait_4000ms)
         };
 
         #endregion
@@ -93,7 +93,7 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
                 {
                     case TalkControl.PTT:
                         return true;
-                    case TalkControl.LOCK:
+                    case TalkControl.Lock:
                         // Lock talk is offered only for the RM-500 and RM-300X; other models get
                         // push-to-talk only.
                         return rm.Model == RMModel.RM500 || rm.Model == RMModel.RM300X;
