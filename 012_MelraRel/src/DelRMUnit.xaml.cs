@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using MelraRel.XmlTool;
 
 namespace MelraRel
 {

@@ -5,6 +5,7 @@ using ResourceServiceLib.Properties;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -18,10 +19,8 @@ using Microsoft.Win32;
 using Log;
 using DataClass;
 using Helper;
-using MelraRel.XmlTool;
 using ClassLibrary;
 using MireDor;
-using MessageBox = Helper.MessageBox;
 
 #endregion
 
