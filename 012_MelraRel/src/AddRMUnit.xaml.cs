@@ -22,8 +22,9 @@ namespace MelraRel
         {
             DataContext = new DataSource();
             InitializeComponent();
-            model_.ItemsSource = new[] { RMModel.RM200SF, RMModel.RM300X, RMModel.RM500 }
+            KeyValuePair<string, string>[] models = new[] { RMModel.RM200SF, RMModel.RM300X, RMModel.RM500 }
                 .Select(x => new KeyValuePair<string, string>(DataConst.GetRmModelName(x), ((int)x).ToString())).ToArray();
+            model_.ItemsSource = models;
             updateExSwitchNum();
         }
 
@@ -37,11 +38,13 @@ namespace MelraRel
         /// </summary>
         private void updateExSwitchNum()
         {
-            if (!(DataContext is DataSource ds) || extSwitch_ == null)
+            var ds = DataContext as DataSource;
+            if (ds == null || extSwitch_ == null)
             {
                 return;
             }
-            var model = DataClass.Utility.ToEnum(model_.SelectedValue as string, RMModel.RM300X);
+            string value = model_.SelectedValue as string;
+            RMModel model = DataClass.Utility.ToEnum(value, RMModel.RM300X);
             ds.cmbExSwitchNumSource = new ObservableCollection<KeyValuePair<string, int>>(
                 Enumerable.Range(DataConst.GetMinRmExt(model), DataConst.GetMaxRmExt(model) - DataConst.GetMinRmExt(model) + 1)
                 .Select(x => new KeyValuePair<string, int>(x.ToString(), x)));

@@ -18,13 +18,16 @@ namespace MelraRel
         public AddVXUnit()
         {
             InitializeComponent();
-            model_.ItemsSource = new[] { AppConst.VXModel_3004, AppConst.VXModel_3008, AppConst.VXModel_3016 }
+            KeyValuePair<string, string>[] models = new[] { AppConst.VXModel_3004, AppConst.VXModel_3008, AppConst.VXModel_3016 }
                 .Select(x => new KeyValuePair<string, string>(AppConst.UnitModelName(x), x)).ToArray();
+            model_.ItemsSource = models;
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!int.TryParse(count_.Text, out var count) || count <= 0 || !(model_.SelectedValue is string model))
+            string text = count_.Text;
+            string model = model_.SelectedValue as string;
+            if (!int.TryParse(text, out int count) || count <= 0 || model == null)
             {
                 return;
             }

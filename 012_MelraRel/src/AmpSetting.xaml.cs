@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Controls;
-using ResourceServiceLib.Properties;
 
 namespace MelraRel
 {
@@ -78,9 +77,9 @@ namespace MelraRel
                             ID = x.Attribute("ID")?.Value,
                             Model = AppConst.AmpModelName(x.Attribute("Model")?.Value ?? XDocMan.Instance.DefAmpModel),
                             Wattage = AppConst.AmpWattage(x.Attribute("Model")?.Value ?? XDocMan.Instance.DefAmpModel),
-                            SpeakerLineVoltage = x.Attribute("SpeakerLineVoltage")?.Value == AppConst.AMPVolt_070 ? Resources.UiCommon_SPLineVol070
-                                           : x.Attribute("SpeakerLineVoltage")?.Value == AppConst.AMPVolt_050 ? Resources.UiCommon_SPLineVol050
-                                           : Resources.UiCommon_SPLineVol100,
+                            SpeakerLineVoltage = x.Attribute("SpeakerLineVoltage")?.Value == AppConst.AMPVolt_070 ? ResourceServiceLib.Properties.Resources.UiCommon_SPLineVol070
+                                           : x.Attribute("SpeakerLineVoltage")?.Value == AppConst.AMPVolt_050 ? ResourceServiceLib.Properties.Resources.UiCommon_SPLineVol050
+                                           : ResourceServiceLib.Properties.Resources.UiCommon_SPLineVol100,
                         })
                         .ToArray();
                 }

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows.Controls;
-using ResourceServiceLib.Properties;
 
 namespace MelraRel
 {
@@ -28,7 +27,7 @@ namespace MelraRel
                 get
                 {
                     return XDocMan.Instance.XSystemPreset("PowerSupplyVoltage") == AppConst.PowerSupply100V
-                        ? Resources.UiBase_PowerSupplyVoltage_100V : Resources.UiBase_PowerSupplyVoltage_230V;
+                        ? ResourceServiceLib.Properties.Resources.UiBase_PowerSupplyVoltage_100V : ResourceServiceLib.Properties.Resources.UiBase_PowerSupplyVoltage_230V;
                 }
             }
 

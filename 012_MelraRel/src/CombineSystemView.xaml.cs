@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using MainDataClass;
-using FailureParamGenerator;
 
 namespace MelraRel
 {
@@ -46,6 +44,21 @@ namespace MelraRel
 		{
 			InitializeComponent();
 			DataContext = new CombineSystemViewModel(this);
+		}
+
+		private void NewButton_Click(object sender, RoutedEventArgs e)
+		{
+			(DataContext as CombineSystemViewModel)?.DoNewSystem();
+		}
+
+		private void AddButton_Click(object sender, RoutedEventArgs e)
+		{
+			(DataContext as CombineSystemViewModel)?.DoAddSystem();
+		}
+
+		private void RemoveButton_Click(object sender, RoutedEventArgs e)
+		{
+			(DataContext as CombineSystemViewModel)?.DoRemoveSystem();
 		}
 	}
 

@@ -171,7 +171,7 @@ namespace MelraRel
 
             // VXDファイル(系統)を読込
             var filterText      = Resources.Vx3OpenFileDlgFilter;
-            var fileName        = DataClass.PcDataSetting.Instance.CurrentSettingPath;
+            var fileName        = PcDataSetting.Instance.CurrentSettingPath;
             try{
                 // This pre-selects the default file name in the same folder when the current
                 // setting is not a system file. Any path error is ignored and the original value
@@ -285,7 +285,7 @@ namespace MelraRel
                                 // reset to combination mode with an empty configuration.
                                 if( isChangedID == VXP.NoID ){
                                     p.MsgBox( Resources.UiCombine_Msg_NoValidVxd, ApplicationContext.Instance.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Exclamation );
-                                    ApplicationContext.Instance.InitializeVx3( null, (uint)df0001_PcSystem.RunMode.combination, 0, 0, false, true, true );
+                                    ApplicationContext.Instance.InitializeVx3( null, 1, 0, 0, false, true, true );
                                 }else{
                                     PathManager.Instance.Vx3FilePath    = VXP.Ins.Systems[isChangedID]?.VxdPath ?? string.Empty;
                                     ApplicationContext.Instance.RaisePropertyReseted();
@@ -297,7 +297,7 @@ namespace MelraRel
                             }
                         }else{
                             // PCの動作モードをシステム連係に戻す
-                            ApplicationContext.Instance.InitializeVx3( null, (uint)df0001_PcSystem.RunMode.combination, 0, 0, true, true, true );
+                            ApplicationContext.Instance.InitializeVx3( null, 1, 0, 0, true, true, true );
                             XDocMan.Instance.IsModified = true;
                             VXP.Ins.IsModified          = true;
                             VXT.Ins.IsModified          = true;
@@ -346,7 +346,7 @@ namespace MelraRel
                                     }
                                     deleteFunc( Path.Combine( msgDir, PathManager.MessageSumFileName ) );
                                     Directory.Delete( msgDir );
-                                    Directory.Delete( DataClass.Utility.PathGetParent( path ) );
+                                    Directory.Delete( DataClass.Utility.PathGetParent( path, false ) );
                                 }catch( Exception e2 ){
                                     Log.OperationLog.Write( string.Format( "SystemCombinationViewModel.DoRemoveSystem(). SystemNo.=[{0}]\n{1}", kv.Key, e2.ToString() ) );
                                 }
@@ -669,7 +669,7 @@ namespace MelraRel
                         var sys         = VXP.Ins.Systems[this.ID];
                         if( sys != null ){
                             switch( sys.IsVxd ){
-                            case df0002_System.VxdState.notLoadedState:
+                            case df0002_System.VxdState.Still:
                                 sys.VxdDelayLoad( ( df0002_System s ) =>
                                 {
                                     // userload完了待ち
@@ -679,7 +679,7 @@ namespace MelraRel
                                 } );
                                 name        = Resources.UiCombine_VXDGetting;
                                 break;
-                            case df0002_System.VxdState.loadingState:
+                            case df0002_System.VxdState.Loading:
                                 // While a load is in progress, the name is polled again about one
                                 // second later until the state changes.
                                 Task.Run( async()=>
@@ -691,7 +691,7 @@ namespace MelraRel
                                 } );
                                 name        = Resources.UiCombine_VXDGetting;
                                 break;
-                            case df0002_System.VxdState.haveVxdState:
+                            case df0002_System.VxdState.Loaded:
                                 name        = sys.Vxd?.SystemPreset?.SystemName;
                                 break;
                             default:
@@ -735,27 +735,27 @@ namespace MelraRel
                     var sys             = VXP.Ins.Systems[this.ID];
                     if( sys != null ){
                         switch( sys.IsVxd ){
-                        case df0002_System.VxdState.notLoadedState:
+                        case df0002_System.VxdState.Still:
                             sys.VxdDelayLoad( ( df0002_System s ) =>
                             {
                                 // userload完了待ち
                                 Application.Current.Dispatcher.BeginInvoke( new Action( ()=>this.RaisePropertyChanged( "IsDetectFailure" ) ) );
                             } );
                             break;
-                        case df0002_System.VxdState.loadingState:
+                        case df0002_System.VxdState.Loading:
                             Task.Run( async()=>
                             {
                                 await Task.Delay( 1000 );
                                 await Application.Current.Dispatcher.BeginInvoke( new Action( ()=>this.RaisePropertyChanged( "IsDetectFailure" ) ) );
                             } );
                             break;
-                        case df0002_System.VxdState.haveVxdState:
-                        case df0002_System.VxdState.failState:
+                        case df0002_System.VxdState.Loaded:
+                        case df0002_System.VxdState.Failed:
                             // A failed load counts as detection disabled. Such a system also loses
                             // its general fault flag, and the project is marked modified.
-                            var detectEnable= ( sys.IsVxd == df0002_System.VxdState.haveVxdState && sys.Vxd?.SystemPreset?.Failure?.DetectEnable == DataClass.Use.Use );
-                            if( ( detectEnable == false ) && ( sys.GeneralFault != Use.NotUse ) ){
-                                sys.GeneralFault    = Use.NotUse;
+                            var detectEnable= ( sys.IsVxd == df0002_System.VxdState.Loaded && sys.Vxd?.SystemPreset?.Failure?.DetectEnable == DataClass.Use.Use );
+                            if( ( detectEnable == false ) && ( sys.GeneralFault != Use.Unuse ) ){
+                                sys.GeneralFault    = Use.Unuse;
                                 VXP.Ins.IsModified      = true;
                                 RaisePropertyChanged( "IsGeneralFault" );
                             }

@@ -66,7 +66,7 @@ namespace MelraRel
 
                     // The tag reset runs even when the unit is not found in Vx.
                     XDocMan.Instance.Vxd.Vx[unitId]?.RemoveCt(ctId);
-                    XDocMan.Instance.ResetCtTag(unitId, ctId, true, PcDataSetting.Instance.SettingMode == DataClass.SettingMode.DeviceConnect);
+                    XDocMan.Instance.ResetCtTag(unitId, ctId, true, PcDataSetting.Instance.SettingMode == DataClass.SettingMode.Simple);
 
                     removedUnitIds.Add(chkGroup.UnitID.ToString());
 				}

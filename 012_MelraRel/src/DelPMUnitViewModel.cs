@@ -44,7 +44,7 @@ namespace MelraRel
                     var rmID = Convert.ToUInt16(x.RmID);
                     // A missing unit entry is skipped here, but its tag reset below still runs.
                     XDocMan.Instance.Vxd.Vx[vxID]?.RemovePm();
-                    XDocMan.Instance.ResetPmTag(vxID, rmID, true, PcDataSetting.Instance.SettingMode == DataClass.SettingMode.Admin);
+                    XDocMan.Instance.ResetPmTag(vxID, rmID, true, PcDataSetting.Instance.SettingMode == DataClass.SettingMode.Simple);
                     RemovedVxUnit.Add(pm.UnitID.ToString());
                 }
             }

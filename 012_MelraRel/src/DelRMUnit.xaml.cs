@@ -81,7 +81,7 @@ namespace MelraRel
 							chkel.Remove();
 							// Remote-control tags tied to the removed unit are reset in step with
 							// the removal.
-							XDocMan.Instance.ResetRemoconTag(group.UnitID as string, chk.RmID as string, true, PcDataSetting.Instance.SettingMode == SettingMode.Easy);
+							XDocMan.Instance.ResetRemoconTag(group.UnitID as string, chk.RmID as string, true, PcDataSetting.Instance.SettingMode == SettingMode.Simple);
 							Modified = true;
 							removedUnit.Add(group.UnitID as string);
 						}

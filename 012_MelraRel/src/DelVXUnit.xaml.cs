@@ -101,8 +101,8 @@ namespace MelraRel
                         e_.Remove();
                         var unit_id = chk.ID.ToString();
                         // Every tag of the unit is reset to blank. The last argument is true only
-                        // in Verification setting mode.
-                        XDocMan.Instance.ResetUnitTag(unit_id, exId, true, PcDataSetting.Instance.SettingMode == SettingMode.Verification); //ユニットのタグを全て空白で更新する。
+                        // in Simple setting mode.
+                        XDocMan.Instance.ResetUnitTag(unit_id, exId, true, PcDataSetting.Instance.SettingMode == SettingMode.Simple); //ユニットのタグを全て空白で更新する。
                         changed = true;
                         unitID.Add(unit_id);
                     }

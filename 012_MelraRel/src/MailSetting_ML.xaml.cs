@@ -8,7 +8,6 @@ using System.Collections.Generic;
 
 using ResourceServiceLib;
 using MelraRel.Utility;
-using MelraRel.ChecklistPage;
 	
 namespace MelraRel
 {

@@ -244,11 +244,10 @@ namespace MelraRel
                     // RM-200SF and unknown models have no AUX. Only RM-300X and RM-500 enable it.
                     switch (docMan_.XRMUnit(UnitID, RMUnitID, "Model"))
                     {
-                        case AppConst.RmModel_200SF:
+                        case var m when m == AppConst.RmModel_200SF:
                             return false;
 
-                        case AppConst.RmModel_300X:
-                        case AppConst.RmModel_500:
+                        case var m when m == AppConst.RmModel_300X || m == AppConst.RmModel_500:
                             return true;
 
                         default:
@@ -383,7 +382,7 @@ namespace MelraRel
                     var value = docMan_.XRM500(UnitID, RMUnitID, "LanguageSelect");
 
                     // A missing RM-500 element or attribute is shown as English.
-                    return value ?? ((byte) DataClass.Language.ENGLISH).ToString();
+                    return value ?? ((byte) DataClass.Language.English).ToString();
                 }
                 set
                 {
@@ -395,7 +394,7 @@ namespace MelraRel
 
                     rm500Element?.SetAttributeValue("LanguageSelect", value);
 
-                    var language = DataClass.Utility.ToEnum(value, DataClass.Language.ENGLISH);
+                    var language = DataClass.Utility.ToEnum(value, DataClass.Language.English);
                     // Changing the language overwrites every key's Name with the default name for
                     // that language, which discards any names the user typed.
                     foreach (var x in docMan_.XKey(UnitID, RMUnitID))
@@ -418,8 +417,8 @@ namespace MelraRel
                 {
                     return new System.Collections.ObjectModel.ObservableCollection<KeyValuePair<string, string>>(new[]
                     {
-                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiRm500Lang_English, ((byte) DataClass.Language.ENGLISH).ToString()),
-                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiRm500Lang_Japan, ((byte) DataClass.Language.JAPAN).ToString()),
+                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiRm500Lang_English, ((byte) DataClass.Language.English).ToString()),
+                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiRm500Lang_Japan, ((byte) DataClass.Language.Japanese).ToString()),
                     });
                 }
             }
@@ -459,8 +458,8 @@ namespace MelraRel
                 {
                     return new System.Collections.ObjectModel.ObservableCollection<KeyValuePair<string, string>>(
                         DataClass.DataConst.BackLightOffTime.ToDataSource(
-                            x => new KeyValuePair<string, string>(string.Format(x == DataClass.DataConst.BackLightOffTime.Off ? ResourceServiceLib.Properties.Resources.UiCommon_Off :
-                                    x == DataClass.DataConst.BackLightOffTime.AlwaysOn ? ResourceServiceLib.Properties.Resources.UiCommon_AlwaysOn :
+                            x => new KeyValuePair<string, string>(string.Format(x == DataClass.DataConst.BackLightOffTime[DataClass.Range<sbyte>.SP.OFF] ? ResourceServiceLib.Properties.Resources.UiCommon_Off :
+                                    x == DataClass.DataConst.BackLightOffTime[DataClass.Range<sbyte>.SP.ON] ? ResourceServiceLib.Properties.Resources.UiCommon_AlwaysOn :
                                     "{0}" + ResourceServiceLib.Properties.Resources.uiCommon_Minute, x), x.ToString()),
                             x => x));
                 }
@@ -479,7 +478,7 @@ namespace MelraRel
                         // Click sound and mic LED default to ON when the attribute is absent, and
                         // key lock defaults to OFF. These defaults are only for display and are
                         // not written to the XML.
-                        value = ((byte)DataClass.XmlType.ON).ToString();
+                        value = ((byte)DataClass.Use.Use).ToString();
                     }
 
                     return value;
@@ -504,8 +503,8 @@ namespace MelraRel
                 {
                     return new System.Collections.ObjectModel.ObservableCollection<KeyValuePair<string, string>>(new[]
                     {
-                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_On, ((byte) DataClass.XmlType.ON).ToString()),
-                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_Off, ((byte) DataClass.XmlType.OFF).ToString()),
+                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_On, ((byte) DataClass.Use.Use).ToString()),
+                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_Off, ((byte) DataClass.Use.Unuse).ToString()),
                     });
                 }
             }
@@ -520,7 +519,7 @@ namespace MelraRel
                     var value = docMan_.XRM500(UnitID, RMUnitID, "MicDisplayLed");
                     if (value == null)
                     {
-                        value = ((byte)DataClass.XmlType.ON).ToString();
+                        value = ((byte)DataClass.Use.Use).ToString();
                     }
 
                     return value;
@@ -545,8 +544,8 @@ namespace MelraRel
                 {
                     return new System.Collections.ObjectModel.ObservableCollection<KeyValuePair<string, string>>(new[]
                     {
-                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_On, ((byte) DataClass.XmlType.ON).ToString()),
-                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_Off, ((byte) DataClass.XmlType.OFF).ToString()),
+                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_On, ((byte) DataClass.Use.Use).ToString()),
+                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_Off, ((byte) DataClass.Use.Unuse).ToString()),
                     });
                 }
             }
@@ -561,7 +560,7 @@ namespace MelraRel
                     var value = docMan_.XRM500(UnitID, RMUnitID, "KeyLockStatus");
                     if (value == null)
                     {
-                        value = ((byte)DataClass.XmlType.OFF).ToString();
+                        value = ((byte)DataClass.Use.Unuse).ToString();
                     }
 
                     return value;
@@ -586,8 +585,8 @@ namespace MelraRel
                 {
                     return new System.Collections.ObjectModel.ObservableCollection<KeyValuePair<string, string>>(new[]
                     {
-                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_NotUsed, ((byte) DataClass.XmlType.OFF).ToString()),
-                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_Used, ((byte) DataClass.XmlType.ON).ToString()),
+                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_NotUsed, ((byte) DataClass.Use.Unuse).ToString()),
+                        new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiCommon_Used, ((byte) DataClass.Use.Use).ToString()),
                     });
                 }
             }
@@ -616,11 +615,11 @@ namespace MelraRel
                 // are formatted.
                 if(rmElem==null || rmElem.Attribute("Model")?.Value != AppConst.RmModel_500)
                 {
-                    language = DataClass.Language.INVALID;
+                    language = DataClass.Language.Default;
                 }
                 else
                 {
-                    language = DataClass.Utility.ToEnum(rmElem.Element("RM-500")?.Attribute("LanguageSelect")?.Value, DataClass.Language.ENGLISH);
+                    language = DataClass.Utility.ToEnum(rmElem.Element("RM-500")?.Attribute("LanguageSelect")?.Value, DataClass.Language.English);
                 }
 
                 // A missing RMUnit produces an empty list instead of throwing.

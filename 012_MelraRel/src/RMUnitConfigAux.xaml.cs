@@ -1,6 +1,5 @@
 using ClassLibrary;
 using Helper;
-using ZenvobexDataBaseLib;
 using ResourceServiceLib;
 using System;
 using System.Xml.Linq;
@@ -190,7 +189,7 @@ namespace MelraRel
                 {
                     if (value != null)
                     {
-                        XElement xe = docMan_.SetAttr("//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + unitId + "']" +
+                        var xe = docMan_.SetAttr("//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + unitId + "']" +
                         "/RMUnit[@ID='" + rmId + "']/MixingSetting[@Kind='" + AppConst.InputSourceKind_RmAux + "']", "Volume", value, false);
                     }
                     RaisePropertyChanged();

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Utility;
 
 namespace MelraRel
 {
@@ -133,14 +132,14 @@ namespace MelraRel
                     // are dropped; the rest are shown in ascending ID order.
                     this.ControlInputList = docMan_ // IDを取得し、整形して詰める
                                 .XRmControlInput(s, d)
-                                .Select(x => (ushort)x.AttrToInt("ID", 65535))
+                                .Select(x => (ushort)XDocMan.AttrToInt(x, "ID", 65535))
                                 .Where(x => x != 65535)
                                 .OrderBy(x => x)
                                 .Select(x => new ControlInput(VxID, RmID, x, docMan_))
                                 .ToArray();
                     this.ControlOutputList = docMan_
                                 .XRmControlOutput(s, d)
-                                .Select(x => (ushort)x.AttrToInt("ID", 65535))
+                                .Select(x => (ushort)XDocMan.AttrToInt(x, "ID", 65535))
                                 .Where(x => x != 65535)
                                 .OrderBy(x => x)
                                 .Select(x => new ControlOutput(VxID, RmID, x, docMan_))
@@ -267,8 +266,8 @@ namespace MelraRel
                 {
                     return new[]
                     {
-                        new KeyValuePair<string, TerminalControl>(Resources.UiCtrlOutput_Level, TerminalControl.Level),
-                        new KeyValuePair<string, TerminalControl>(Resources.UiCtrlOutput_Pulse, TerminalControl.Pulse),
+                        new KeyValuePair<string, TerminalControl>(ResourceServiceLib.Properties.Resources.UiCtrlOutput_Level, TerminalControl.Level),
+                        new KeyValuePair<string, TerminalControl>(ResourceServiceLib.Properties.Resources.UiCtrlOutput_Pulse, TerminalControl.Pulse),
                     };
                 }
                 public static KeyValuePair<string, byte>[] CreatePulseWidthList() 
@@ -276,7 +275,7 @@ namespace MelraRel
                     // Labels are one-based in seconds: stored value 0 is shown as "1" plus the
                     // seconds unit.
                     return DataConst.Rm500_PulseWidth
-                        .ToDataSource(x => new KeyValuePair<string, byte>($"{x + 1}{Resources.UiCommon_Second}", x))
+                        .ToDataSource(x => new KeyValuePair<string, byte>($"{x + 1}{ResourceServiceLib.Properties.Resources.UiCommon_Second}", x))
                         .ToArray();
                 }
             }

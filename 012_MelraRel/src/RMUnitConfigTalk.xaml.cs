@@ -420,10 +420,10 @@ namespace MelraRel
             {
                 get
                 {
-                    // The timeout row is collapsed in any setting mode other than UNDEF. Otherwise
+                    // The timeout row is collapsed in any setting mode other than Normal. Otherwise
                     // it is shown only for the lock talk type, and Hidden is used instead of
                     // Collapsed so the row keeps its space in the layout.
-                    if (PcDataSetting.Instance.SettingMode != SettingMode.UNDEF) { return Visibility.Collapsed; }
+                    if (PcDataSetting.Instance.SettingMode != SettingMode.Normal) { return Visibility.Collapsed; }
                     return this.TalkType == AppConst.RmTalkControl_Lock ? Visibility.Visible : Visibility.Hidden;
                 }
             }

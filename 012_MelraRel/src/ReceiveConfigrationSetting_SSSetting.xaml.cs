@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
-using MelraRel.Remote.Unit.RemoteUnit;
+using static MelraRel.Remote.Unit.RemoteUnit;
 
 namespace MelraRel
 {
@@ -72,6 +72,11 @@ namespace MelraRel
         /// <summary>
         /// The close item can only be greyed once the window handle exists after loading.
         /// </summary>
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ReceiveConfigurationSetting_SSSettingViewModel)?.DoOK();
+        }
+
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             IntPtr hMenu = GetSystemMenu(new WindowInteropHelper(this).Handle, false);

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
-using MelraRel.Remote.Unit.RemoteUnit;
+using static MelraRel.Remote.Unit.RemoteUnit;
 
 namespace MelraRel
 {
@@ -56,6 +56,11 @@ namespace MelraRel
         /// The window handle exists only once the window is loaded, so the close item is greyed
         /// here and not in the constructor. Graying alone does not block Alt+F4.
         /// </summary>
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ReceiveConfigurationSetting_CtSettingViewModel)?.DoOK();
+        }
+
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             IntPtr hMenu = GetSystemMenu(new WindowInteropHelper(this).Handle, false);

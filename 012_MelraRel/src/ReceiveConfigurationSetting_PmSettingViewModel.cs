@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using MelraRel.Remote.Unit.RemoteUnit;
+using static MelraRel.Remote.Unit.RemoteUnit;
 
 namespace MelraRel
 {

@@ -67,7 +67,7 @@ namespace MelraRel
                     {
                         switch (vxp.IsVxd)
                         {
-                            case DataClass.vxp.df0002_System.VxdState.None:
+                            case DataClass.vxp.df0002_System.VxdState.Still:
                                 // The first read starts a below-normal-priority load; its callback
                                 // raises Info on the UI thread so the binding reads the loaded
                                 // name.
@@ -98,7 +98,7 @@ namespace MelraRel
                                 // when the label is "No.".
                                 ret_str = vxp.Vxd?.SystemPreset?.SystemName;
                                 break;
-                            case DataClass.vxp.df0002_System.VxdState.LoadFailed:
+                            case DataClass.vxp.df0002_System.VxdState.Failed:
                             // Unknown states count as failures, which turns the row red through
                             // the IsLoadFailed trigger.
                             default:

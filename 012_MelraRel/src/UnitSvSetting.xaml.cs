@@ -560,35 +560,35 @@ namespace MelraRel
                     {
                         foreach (var s in failurePatterns.Where(x => x.SystemFailure?.DCPower == Use.Use).Select(x => x.SystemFailure))
                         {
-                            s.DCPower = Use.UnUse;
+                            s.DCPower = Use.Unuse;
                         }
                     }
                     if (dsLink)
                     {
                         foreach (var s in failurePatterns.Where(x => x.SystemFailure?.DsLink == Use.Use).Select(x => x.SystemFailure))
                         {
-                            s.DsLink = Use.UnUse;
+                            s.DsLink = Use.Unuse;
                         }
                     }
                     if (vxLink)
                     {
                         foreach (var s in failurePatterns.Where(x => x.SystemFailure?.VxLink == Use.Use).Select(x => x.SystemFailure))
                         {
-                            s.VxLink = Use.UnUse;
+                            s.VxLink = Use.Unuse;
                         }
                     }
                     if (dcFuse)
                     {
                         foreach (var s in failurePatterns.Where(x => x.SystemFailure?.DcFuse == Use.Use).Select(x => x.SystemFailure))
                         {
-                            s.DcFuse = Use.UnUse;
+                            s.DcFuse = Use.Unuse;
                         }
                     }
                     if (rmLink)
                     {
                         foreach (var s in failurePatterns.Where(x => x.SystemFailure?.RsLink == Use.Use).Select(x => x.SystemFailure))
                         {
-                            s.RsLink = Use.UnUse;
+                            s.RsLink = Use.Unuse;
                         }
                     }
                     // The failure-pattern tags are rebuilt after the flags change, and the pattern

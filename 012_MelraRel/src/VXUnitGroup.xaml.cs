@@ -303,25 +303,19 @@ namespace MelraRel
 			// イベントタイプ別処理
 			switch (e.Type)
 			{
-				// 音質調整対応（記憶部）
-				case SystemConfig.SystemConfigEventArgs.eEventType.SoundQualityAdjustEnable:
+				// 音質調整対応（記憶部）: 本体追加
+				case SystemConfig.SystemConfigEventArgs.eEventType.eVxAdd:
 					XDocMan.Instance.RaisePropertyChanged ("IsSoundQualityAdjustEnable");
 					break;
 
-				// UnitConfig情報変更
-				// ド・メルキ接続変更
-				// ISO-Unit設定有無変更
-				// 制御ユニット機器情報
-				// 機器設定情報
-				// EOL設定有無
-				// アッテネータ有無
-				case SystemConfig.SystemConfigEventArgs.eEventType.UnitConfig:
-				case SystemConfig.SystemConfigEventArgs.eEventType.DaisyChain:
-				case SystemConfig.SystemConfigEventArgs.eEventType.IsolatorUnitUse:
-				case SystemConfig.SystemConfigEventArgs.eEventType.VXUnitDevices:
-				case SystemConfig.SystemConfigEventArgs.eEventType.VXUnitAllInfo:
-				case SystemConfig.SystemConfigEventArgs.eEventType.EOLUnitConfig:
-				case SystemConfig.SystemConfigEventArgs.eEventType.AttenuatorUse:
+				// 本体の構成変更: 拡張本体の削除(親ID)、RM・PM・CTの追加と削除
+				case SystemConfig.SystemConfigEventArgs.eEventType.eVxRemove:
+				case SystemConfig.SystemConfigEventArgs.eEventType.eRmAdd:
+				case SystemConfig.SystemConfigEventArgs.eEventType.eRmRemove:
+				case SystemConfig.SystemConfigEventArgs.eEventType.ePmAdd:
+				case SystemConfig.SystemConfigEventArgs.eEventType.ePmRemove:
+				case SystemConfig.SystemConfigEventArgs.eEventType.eCtAdd:
+				case SystemConfig.SystemConfigEventArgs.eEventType.eCtRemove:
 					// 対象のUnitIDか
 					if (e.UnitIds.Contains (this.UnitID))
 					{
@@ -495,7 +489,7 @@ namespace MelraRel
 			labelFreeName.Tag = UnitID;
 
 			VxText tb = null;
-			if (PcDataSetting.Instance.SettingMode == SettingMode.Edit)
+			if (PcDataSetting.Instance.SettingMode == SettingMode.Normal)
 			{
 				tb = new VxText();
 				labelFreeName.MouseDown += (x, y) =>
@@ -534,7 +528,7 @@ namespace MelraRel
 			}
 
 			StackPanel areaPanel = null;
-			if (PcDataSetting.Instance.SettingMode == SettingMode.Edit)
+			if (PcDataSetting.Instance.SettingMode == SettingMode.Normal)
 			{
 				areaPanel = new StackPanel();
 				areaPanel.HorizontalAlignment = HorizontalAlignment.Left;
@@ -998,7 +992,7 @@ namespace MelraRel
 				labelPanel.Children.Add(labelFreeName);
 
 				VxText tb = null;
-				if (PcDataSetting.Instance.SettingMode == SettingMode.Edit)
+				if (PcDataSetting.Instance.SettingMode == SettingMode.Normal)
 				{
 					tb = new VxText();
 					labelFreeName.MouseDown += (x, y) =>
@@ -1137,7 +1131,7 @@ namespace MelraRel
 				labelPanel.Children.Add(labelFreeName);
 
 				VxText tb = null;
-				if (PcDataSetting.Instance.SettingMode == SettingMode.Edit)
+				if (PcDataSetting.Instance.SettingMode == SettingMode.Normal)
 				{
 					tb = new VxText();
 					labelFreeName.MouseDown += (x, y) =>

@@ -312,8 +312,8 @@ namespace MelraRel
                     ObservableCollection<KeyValuePair<string, string>> temp = new ObservableCollection<KeyValuePair<string, string>>();
                     temp.Add(new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiVoiceInput_Analog_LINE, AppConst.AnalogInputUse_LINE));
                     temp.Add(new KeyValuePair<string, string>(ResourceServiceLib.Properties.Resources.UiVoiceInput_Analog_MIC, AppConst.AnalogInputUse_MIC));
-                    // ANC is offered only in the default setting mode.
-                    if (PcDataSetting.Instance.SettingMode == SettingMode.Default)
+                    // ANC is offered only in the Normal setting mode.
+                    if (PcDataSetting.Instance.SettingMode == SettingMode.Normal)
                     {
                         // VX-3000 ユニットの XElement を取得
                         var unitXElement = XDocMan.Temp.Xdoc.XPathSelectElement("//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='" + this.UnitID + "' and @ID=@ExtendedParentID]");

@@ -357,8 +357,8 @@ namespace MelraRel
             {
                 get
                 {
-                    // This is visible only in VX_3000 mode with remote disabled.
-                    if (PcDataSetting.Instance.SettingMode != SettingMode.VX_3000 ||
+                    // This is visible only in Normal mode with remote disabled.
+                    if (PcDataSetting.Instance.SettingMode != SettingMode.Normal ||
                         PcDataSetting.Instance.RemoteEnable)
                     {
                         return Visibility.Hidden;

@@ -696,7 +696,7 @@ namespace MelraRel
                 => p.Phases?.Values.Where(IsZoneOutputPhase);
             private bool IsZoneOutputPhase(vxd.df0048_Phase x)
             {
-                if (x.Output?.Output == SpeakerOutput.On)
+                if (x.Output?.Output == SpeakerOutput.Zone)
                 {
                     if (x.Output?.Zone?.UnitID.ToString() == UnitID_)
                     {
