@@ -54,11 +54,12 @@ namespace MelraRel
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
             var ds = DataContext as DataSource;
-            if (ds == null || !ds.IsOkEnable || unit_.SelectedIndex < 0 || unit_.SelectedIndex >= ds.UnitInfos.Count)
+            int index = unit_.SelectedIndex;
+            if (ds == null || !ds.IsOkEnable || index < 0 || index >= ds.UnitInfos.Count)
             {
                 return;
             }
-            var unitId = ds.UnitInfos[unit_.SelectedIndex].ID.ToString();
+            string unitId = ds.UnitInfos[index].ID.ToString();
             var connect = (connector_.SelectedValue as int?) == 1 ? AppConst.RmLink2 : AppConst.RmLink1;
             var model = model_.SelectedValue as string ?? AppConst.RmModel_300X;
             var ext = extSwitch_.SelectedValue as int? ?? 0;

@@ -10,7 +10,6 @@ using System.Windows.Interactivity;
 
 using ResourceServiceLib;
 using ResourceServiceLib.Properties;
-using MelraRel.XmlTool;
 using ClassLibrary;
 using Log;
 using DataClass;

@@ -418,7 +418,7 @@ namespace MelraRel
 					try
 					{
 						SoundFileMan.WavFileResult wavFileResult = SoundFileMan.CheckWavFile(path);
-						if (wavFileResult == SoundFileMan.WavFileResult.OK)
+						if (wavFileResult == SoundFileMan.WavFileResult.Succeeded)
 						{
 							bool flag = true;
 							string text = "";

@@ -751,7 +751,7 @@ namespace MelraRel
                         // The default control IP depends on the owning VX's network area, which
                         // falls back to DefNetworkAreaID when unset.
                         var networkAreaID = (ushort)XDocMan.StringToInt(XDocMan.Instance.XVX3000Unit(VxID.ToString(), XAttr.VX3000Unit.NetworkAreaID), DataClass.vxd.df0009_VX3000Unit.DefNetworkAreaID);
-                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.ControlIp?.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.GetDefControlIp(VxID, PmID, networkAreaID).ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.ControlIp.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.GetDefControlIp(VxID, PmID, networkAreaID).ToBytesSplit();
                     }
                     set
                     {
@@ -777,7 +777,7 @@ namespace MelraRel
                 {
                     get
                     {
-                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.Subnet?.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefSubnet.ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.Subnet.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefSubnet.ToBytesSplit();
                     }
                     set
                     {
@@ -815,7 +815,7 @@ namespace MelraRel
                 {
                     get
                     {
-                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefDefaultGateWay.ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DefaultGateWay.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefDefaultGateWay.ToBytesSplit();
                     }
                     set
                     {
@@ -823,7 +823,7 @@ namespace MelraRel
                             && IP_STRING.IsMatch(value)
                             )
                         {
-                            var def = Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefDefaultGateWay.ToBytesSplit());
+                            var def = DataClass.Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DefaultGateWay.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefDefaultGateWay.ToBytesSplit());
                             uint server = Utility.IpToUint(value, def);
                             var pm = XDocMan.Instance.aPm(VxID);
                             if (pm != null)
@@ -892,7 +892,7 @@ namespace MelraRel
                     {
                         var networkAreaID = (ushort)XDocMan.StringToInt(XDocMan.Instance.XVX3000Unit(VxID.ToString(), XAttr.VX3000Unit.NetworkAreaID), DataClass.vxd.df0009_VX3000Unit.DefNetworkAreaID);
 
-                        return XDocMan.Instance.Vxd.Vx[VxID].Ct[CtID]?.ControlIp?.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.GetDefControlIp(VxID, CtID, networkAreaID).ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID].Ct[CtID]?.ControlIp.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.GetDefControlIp(VxID, CtID, networkAreaID).ToBytesSplit();
                     }
                     set
                     {
@@ -917,7 +917,7 @@ namespace MelraRel
                 {
                     get
                     {
-                        return XDocMan.Instance.Vxd.Vx[VxID].Ct[CtID]?.Subnet?.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefSubnet.ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID].Ct[CtID]?.Subnet.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefSubnet.ToBytesSplit();
                     }
                     set
                     {
@@ -955,7 +955,7 @@ namespace MelraRel
                 {
                     get
                     {
-                        return XDocMan.Instance.Vxd.Vx[VxID]?.Ct[CtID]?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefDefaultGateWay.ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID]?.Ct[CtID]?.DefaultGateWay.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefDefaultGateWay.ToBytesSplit();
                     }
                     set
                     {
@@ -963,7 +963,7 @@ namespace MelraRel
                             && IP_STRING.IsMatch(value)
                             )
                         {
-                            var def = Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Ct[CtID]?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefDefaultGateWay.ToBytesSplit());
+                            var def = DataClass.Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Ct[CtID]?.DefaultGateWay.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefDefaultGateWay.ToBytesSplit());
                             
                             uint server = Utility.IpToUint(value, def);
                             var ct = XDocMan.Instance.aCt(VxID, CtID);

@@ -247,7 +247,7 @@ namespace MelraRel
             Nullable<bool> resultSourceIpAddressSelection = dialogIPAddressSelection.viewModel.IsNecessary_SourceIPAddressSelection(PcDataSetting.Instance.SourceIPAddress);
             if (!resultSourceIpAddressSelection.HasValue)
             {
-                MessageBox.Show(this, new Language().Error_IpAddressNotFound, Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(this, new MireDor.Resource.Language().Error_IpAddressNotFound, Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             else
             {
@@ -280,11 +280,11 @@ namespace MelraRel
 
             if (RegistUnitList != null)
             {
-                textBlock_DetectionMessage.Text = new Language().Dialog_NumberOfFoundEquipments + RegistUnitList.Count().ToString();
+                textBlock_DetectionMessage.Text = new MireDor.Resource.Language().Dialog_NumberOfFoundEquipments + RegistUnitList.Count().ToString();
             }
             else
             {
-                textBlock_DetectionMessage.Text = new Language().Dialog_NumberOfFoundEquipments + "0";
+                textBlock_DetectionMessage.Text = new MireDor.Resource.Language().Dialog_NumberOfFoundEquipments + "0";
             }
         }
 
@@ -379,7 +379,7 @@ namespace MelraRel
             switch (ret)
             {
                 case ConfirmResult.Yes:
-                    if (ApplicationContext.Instance.SaveVx3(save: true))
+                    if (ApplicationContext.Instance.SaveVx3(saveAs: false))
                     {
                         if (receiveDataLoad())
                         {
@@ -454,7 +454,7 @@ namespace MelraRel
                     throw new Exception(ResourceServiceLib.Properties.Resources.UiInvalid_Content_RmIDError);
                 }
 
-                var doc = XDocMan.GetInitializedDoc(AppConst.PowerSupply230V);
+                var doc = XDocMan.GetInitializedDoc(AppConst.PowerSupply230V, 0, 0, 0);
 
                 VXD simpleVxd = null;
 
@@ -909,11 +909,11 @@ namespace MelraRel
                                 }
 
                                 rmExpansion = XDocMan.CreateDefaultRMUnitTag(
-                                    unitModel: rmModel,
-                                    slot: uc.GetUnitConfig.Id.ToString(),
-                                    id: rm.Id.ToString(),
-                                    rmLink: rmLink,
-                                    expansionUnitCount: rm.ExternalUnitCount);
+                                    model: rmModel,
+                                    unitId: uc.GetUnitConfig.Id.ToString(),
+                                    rmId: rm.Id.ToString(),
+                                    connect: rmLink,
+                                    extRmCount: rm.ExternalUnitCount);
 
                                 unit.Add(rmExpansion);
                                 break;
@@ -1006,7 +1006,7 @@ namespace MelraRel
                 {
                     if (vx300LoLinkerIdSet.Any(x => x.Value.Count > 0))
                     {
-                        var docMan = XDocMan.ForWork(doc);
+                        var docMan = XDocMan.ForWork(doc, null);
                         foreach (var item in vx300LoLinkerIdSet)
                         {
                             foreach (int i in item.Value)
