@@ -824,7 +824,7 @@ namespace MelraRel
                             )
                         {
                             var def = DataClass.Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DefaultGateWay.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefDefaultGateWay.ToBytesSplit());
-                            uint server = Utility.IpToUint(value, def);
+                            uint server = DataClass.Utility.IpToUint(value, def);
                             var pm = XDocMan.Instance.aPm(VxID);
                             if (pm != null)
                             {
@@ -965,7 +965,7 @@ namespace MelraRel
                         {
                             var def = DataClass.Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Ct[CtID]?.DefaultGateWay.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefDefaultGateWay.ToBytesSplit());
                             
-                            uint server = Utility.IpToUint(value, def);
+                            uint server = DataClass.Utility.IpToUint(value, def);
                             var ct = XDocMan.Instance.aCt(VxID, CtID);
                             if (ct != null)
                             {
