@@ -20,7 +20,7 @@ namespace PagesB.Tests
             // RM-300X: keys 0-3, talk key 4, then 10 own + 2 x 10 extension function keys from 5.
             Assert.Equal(DataConst.GetRmKeys(RMModel.RM300X, 2).Select(x => (uint)x), rm.Keys.Select(x => x.ID));
             Assert.Equal(new uint[] { 0, 1, 2, 3, 4 }, rm.Keys.Take(5).Select(x => x.ID));
-            Assert.Equal(35u, rm.Keys.Last().ID);
+            Assert.Equal(34u, rm.Keys.Last().ID);
         }
 
         [Fact]
