@@ -659,7 +659,7 @@ namespace MelraRel.CommonCtrl.Pattern
             // 取得vxp中相關連的pattern
             HashSet<DataClass.vxd.df004D_FailurePattern> rl = new HashSet<DataClass.vxd.df004D_FailurePattern>(vxp.RecentSystem?
                 .RsFailure?.Where(x => x.Value.Any(y => y.Value.RlPatternID != (UInt16)DataConst.NoItem &&
-                    vxp.Systems[y.Value.RlSystemID]?.Vxd?.SystemPreset?.Failure?.DetectEnable == Use.eUse))
+                    vxp.Systems[y.Value.RlSystemID]?.Vxd?.SystemPreset?.Failure?.DetectEnable == Use.Use))
                 .Select(x => xdoc.Vxd.aFailurePattern(x.Key))
                 .Where(x => x != null) ?? Enumerable.Empty<DataClass.vxd.df004D_FailurePattern>());
             // Forced entries and valid entries are joined and then sorted by ID. The HashSet
