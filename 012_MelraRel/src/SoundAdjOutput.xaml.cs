@@ -16,7 +16,7 @@ using ResourceServiceLib.Properties;
 using MelraRel.CommonCtrl.Pattern;
 using MelraRel.Remote.Control;
 using MelraRel.Remote.Control.CustRemoteCtrl.CommandKind;
-using MelraRel.Remote.Data.CmdBuilder;
+using static MelraRel.Remote.Data.CmdBuilder;
 
 namespace MelraRel
 {

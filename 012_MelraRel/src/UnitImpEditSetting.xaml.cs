@@ -10,7 +10,7 @@ using DataClass;
 using ResourceServiceLib.Properties;
 using MelraRel.UtlPage;
 using MelraRel.Remote.Unit;
-using MelraRel.Remote.Data.CmdBuilder;
+using static MelraRel.Remote.Data.CmdBuilder;
 
 namespace MelraRel
 {

@@ -411,7 +411,7 @@ namespace MelraRel
                                         case MelraRel.Remote.Data.CmdBuilder.GetAmpConfig.ReceiveCmd.eAmpTypeCode.VX_300LO:
                                             return XDocMan.AmpType.amp300LO;
                                         default:
-                                        case MelraRel.Remote.Data.CmdBuilder.GetAmpConfig.ReceiveCmd.eAmpTypeCode.Unknown:
+                                        case MelraRel.Remote.Data.CmdBuilder.GetAmpConfig.ReceiveCmd.eAmpTypeCode.unknown:
                                             return XDocMan.AmpType.None;
                                     }
                                 };

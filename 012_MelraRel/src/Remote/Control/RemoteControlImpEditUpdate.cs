@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using MelraRel.Remote.Data.CmdBuilder;
+using static MelraRel.Remote.Data.CmdBuilder;
 using MelraRel.Remote.Unit;
 using MelraRel.Remote.Windows;
 

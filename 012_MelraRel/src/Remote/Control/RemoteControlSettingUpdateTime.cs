@@ -8,7 +8,7 @@ using Helper.NetUtilities;
 using MelraRel.Remote.Unit;
 using MelraRel.Remote.Windows;
 using MelraRel.Remote.Data.CmdReceiver;
-using MelraRel.Remote.Data.CmdBuilder;
+using static MelraRel.Remote.Data.CmdBuilder;
 using Newtonsoft.Json;
 
 namespace MelraRel.Remote.Control

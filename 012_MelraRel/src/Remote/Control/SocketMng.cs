@@ -10,7 +10,6 @@ using System.Runtime.CompilerServices;						// CallerMemberName属性のため
 using static MelraRel.Remote.Data.CmdBuilder;
 using MelraRel.Remote.Unit;
 using System.Security;
-using VX300z.Definition;
 
 namespace MelraRel.Remote.Control
 {
@@ -299,7 +298,7 @@ namespace MelraRel.Remote.Control
                     // リモートメンテ経由接続.  リモートメンテ利用かつインストーラ権限
                     if (( PcDataSetting.Instance.RemoteEnable ) && ( Helper.UserLogonManager.Ins.IsInstaller )) {
                         tgtIp = Helper.RmtMntManager.Ins.RmtMnt_Ip.ToString();
-                        tgtPort = Helper.RmtMntManager.Ins.GetPortNo( IPAddress.Parse( _unit.IpAddress ), Helper.RmtMntManager.UseType.SD_Tool );
+                        tgtPort = Helper.RmtMntManager.Ins.GetPortNo( IPAddress.Parse( _unit.IpAddress ), Helper.RmtMntManager.UseType.Command );
                     } else {
                         tgtIp = _unit.IpAddress;
                         tgtPort = _unit.Port;

@@ -99,6 +99,16 @@ namespace MelraRel.Remote.Data
                     other
                 }
 
+                /// <summary>
+                /// ゾーン状態（State の1バイト）: 正常 / 短絡 / 断線 / 地絡 / インピーダンス異常 / 断線・短絡
+                /// </summary>
+                public const byte SP_NORMAL = 0;
+                public const byte SP_SHORT = 1;
+                public const byte SP_OPEN = 2;
+                public const byte SP_EARTH = 3;
+                public const byte SP_FAULT = 4;
+                public const byte SP_OPEN_SHORT = 5;
+
                 //--------------------------------------------
                 // プロパティ定義
                 //--------------------------------------------
@@ -561,6 +571,15 @@ namespace MelraRel.Remote.Data
                     /// <summary>検知なし</summary>
                     other
                 }
+
+                /// <summary>
+                /// RM接続状態（State[0]）: 接続 / 未接続 / 接続数超過 / ID重複 / 接続異常
+                /// </summary>
+                public const byte RM_CONNECT = VxCommandBaseClass.ReceiveCmd.RM_CONNECT;
+                public const byte RM_NON = VxCommandBaseClass.ReceiveCmd.RM_NON;
+                public const byte RM_OVER = VxCommandBaseClass.ReceiveCmd.RM_OVER;
+                public const byte RM_DUPLICATION = VxCommandBaseClass.ReceiveCmd.RM_DUPLICATION;
+                public const byte RM_ERROR = VxCommandBaseClass.ReceiveCmd.RM_ERROR;
 
                 //--------------------------------------------
                 // プロパティ定義

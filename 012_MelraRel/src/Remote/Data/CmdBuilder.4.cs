@@ -409,6 +409,14 @@ namespace MelraRel.Remote.Data {
                 }
                 #endregion
 
+                #region 接続状態（アイソレーター障害の Connect）
+                public const byte RM_CONNECT = 0;
+                public const byte RM_NON = 1;
+                public const byte RM_OVER = 2;
+                public const byte RM_DUPLICATION = 3;
+                public const byte RM_ERROR = 4;
+                #endregion
+
                 #region コンストラクタ
                 public ReceiveCmd( ResponseData receiveData ) {
                     this.ResponseData = receiveData;
@@ -437,12 +445,11 @@ namespace MelraRel.Remote.Data {
                 /// <summary>
                 /// Maps a reply code onto the enum only when it is a ushort and one of the defined
                 /// values. For example, 0x0907 gives busy_emg, while 0x0906 or a null ResponseData
-                /// gives other. Enum.IsDefined needs a value of the enum's underlying type or its
-                /// name, so a ushort passed here may throw rather than match.
+                /// gives other. Enum.IsDefined needs a value of the enum's underlying type (int).
                 /// </summary>
                 protected virtual eResponseCode analyzeData()
                     => this.ResponseData?.Response is ushort 
-                    && Enum.IsDefined( typeof( eResponseCode ), this.ResponseData.Response )
+                    && Enum.IsDefined( typeof( eResponseCode ), (int)this.ResponseData.Response )
                     ? (eResponseCode)this.ResponseData.Response
                     : eResponseCode.other;
 

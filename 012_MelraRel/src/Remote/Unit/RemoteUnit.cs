@@ -14,7 +14,7 @@ using MelraRel.Remote.Data;
 using MelraRel.Remote.Ftp;
 using MelraRel.Remote.SND;
 using MelraRel.Remote.Windows;
-using MelraRel.Remote.Data.CmdBuilder;
+using static MelraRel.Remote.Data.CmdBuilder;
 using System.Diagnostics;
 using Helper;
 using Log;
