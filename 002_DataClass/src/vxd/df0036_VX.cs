@@ -163,6 +163,8 @@ namespace DataClass.vxd
             return "Zone=" + Convert.ToString(Zone, 2);
         }
 
+        // Read only: loaded only through VXDsc, which never writes a file.
+        public override byte[] Serialize(AdditionalInfo p) => throw new NotSupportedException();
         /// <summary>
         /// バイナリフレームからクラスのインスタンスを生成する。
         /// </summary>
