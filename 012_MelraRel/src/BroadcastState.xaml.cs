@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using MelraRel.UtilPage.BroadcastSetting;
 using System.Xml.XPath;
-using RemoteDataControl;
+using static MelraRel.RemoteDataControl;
 using System.Collections.Specialized;
 
 namespace MelraRel
@@ -361,7 +361,7 @@ namespace MelraRel
                         var target = BroadcastingSoundData.OutputDataList.FirstOrDefault(o => ((o.UnitType == utype) && (o.Id == uid)));
                         if (target != null)
                         {
-                            if ((unit.UnitType == UnitStateConst.eUnitType.eVx300) &&
+                            if ((unit.UnitType == UnitStateConst.eUnitType.eVx3004F) &&
                                 (UtlPage.XDocManMant.Instance.XVX3000Unit(unit.UnitId, "LineHowToUse") == AppConst.UseAsIndividual))
                             {
                                 // On VX-3000 units whose lines are used individually, the display
@@ -960,8 +960,8 @@ namespace MelraRel
                                     BroadcastDataSource.BroadcastData.InputSourceType.rm,
                                     uid, rmid,
                                     (auxType == AppConst.EvSourceType_BGM) ?
-                                        BroadcastDataSourceRm.BroadcastDataRm.Mode.eAuxBGM :
-                                        BroadcastDataSourceRm.BroadcastDataRm.Mode.eAuxPage);
+                                        BroadcastDataSourceRm.BroadcastDataRm.Mode.eAUX_Bgm :
+                                        BroadcastDataSourceRm.BroadcastDataRm.Mode.eAUX_Page);
                         break;
                     case Remote.Data.CmdBuilder.OutputSound.SoundInfo.eKind.eNw:
                         data = new UnitStateDataManager.ResponseBroadcastingResponseData(

@@ -4,10 +4,9 @@ using Microsoft.Win32;
 using DataClass;
 using System.Xml.Serialization;
 
-using MentenanceWindowNotifyControl;
-using RemoteDataControl;
+using static MelraRel.MentenanceWindowNotifyControl;
+using static MelraRel.RemoteDataControl;
 
-using SettingFileClass;
 
 namespace MelraRel
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MelraRel.Remote.Unit;
 using ResourceServiceLib.Properties;
-using static MelraRel.FailureData;
 
 namespace MelraRel
 {

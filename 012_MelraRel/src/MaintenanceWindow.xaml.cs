@@ -1,8 +1,7 @@
 using DataClass;
 using System.Windows.Media.Animation;
 using MelraRel.Remote;
-using RemoteDataControl;
-using SettingFileClass;
+using static MelraRel.RemoteDataControl;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -1,4 +1,3 @@
-using ClassLibrary.Remote;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -147,7 +146,7 @@ namespace MelraRel
                 {
                     // The Config index comes from the unit's Id string. This loop runs without the
                     // list lock.
-                    systemData.Config[Helper.XDocMan.StringToInt(item.RemoteUnit.RemoteUnitSetting.Id, int.MaxValue)] = item.CurrentConfigData;
+                    systemData.Config[XDocMan.StringToInt(item.RemoteUnit.RemoteUnitSetting.Id, int.MaxValue)] = item.CurrentConfigData;
                 }
             }
 
@@ -509,6 +508,22 @@ namespace MelraRel
             _windwoEventNotifyControl.Add(item);
         }
 
+
+        /// <summary>
+        /// 取得データを、その種別を表示する登録ページすべてへ通知する（実行スレッド）
+        /// </summary>
+        public void notifyChangeData(RemoteDataControl.DataType type, object data)
+        {
+            // Finish 後は一覧が空なので通知しない
+            var controls = _windwoEventNotifyControl?.ToList();
+            if (controls != null)
+            {
+                foreach (var item in controls)
+                {
+                    item.notify(type, data);
+                }
+            }
+        }
 
         public MentenanceWindowNotifyControl FindControl(UIElement mentenanceWindow, MentenanceWindowNotifyControl.IChangeData iChangeData)
         {

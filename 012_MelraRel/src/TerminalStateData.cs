@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using UnitStateConst;
+using static MelraRel.UnitStateConst;
 
 namespace MelraRel
 {

@@ -155,7 +155,7 @@ namespace MelraRel
         {
             // On any failed result the whole grid is disabled and every row shows the error entry
             // (-1). That status also blanks the wattage and range columns.
-            var isError = ((ResultTypes)impInitData.Result != ResultTypes.Success);
+            var isError = (impInitData.Result != Remote.Windows.RemoteConst.eRemoteResult.Success);
             for (int zone = 0; zone < ZoneCount; zone++)
             {
                 // The lookup uses the display index. In the error branch a missing row would
