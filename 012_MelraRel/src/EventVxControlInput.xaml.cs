@@ -150,15 +150,15 @@ namespace MelraRel
 
                 /// <summary>
                 /// Unused and BGM functions are always allowed. Every other function is refused
-                /// only in listener mode.
+                /// only in Simple mode.
                 /// </summary>
                 public override bool IsAssignedFunc(EventFunc func)
                 {
-                    if (func == EventFunc.eNull) { return true; }
+                    if (func == EventFunc.Unused) { return true; }
                     switch (func)
                     {
-                        case EventFunc.eBgmStart:
-                        case EventFunc.eBgmStop:
+                        case EventFunc.BgmStart:
+                        case EventFunc.BgmStop:
                             return true;
                         default:
                             break;
@@ -362,17 +362,17 @@ namespace MelraRel
                 public override bool IsAssignedFunc(EventFunc func)
                 {
                     // RM inputs use an allow list: the unused function and BGM start and stop
-                    // always, the three power and input volume functions only outside listener
+                    // always, the three power and input volume functions only outside Simple
                     // mode, and nothing else.
                     switch (func)
                     {
-                        case EventFunc.eNull:
-                        case EventFunc.eBgmStart:
-                        case EventFunc.eBgmStop:
+                        case EventFunc.Unused:
+                        case EventFunc.BgmStart:
+                        case EventFunc.BgmStop:
                             return true;
-                        case EventFunc.ePowerOn_Pulse:
-                        case EventFunc.eInputVolumeReduce:
-                        case EventFunc.eInputVolumeAdjust:
+                        case EventFunc.PowerOn_Pulse:
+                        case EventFunc.InputVolumeReduce:
+                        case EventFunc.InputVolumeAdjust:
                             return ((PcDataSetting.Instance.SettingMode == SettingMode.Simple) ? (false) : (true));
                         default:
                             break;
@@ -422,16 +422,16 @@ namespace MelraRel
                     // EventFunc is allowed on PM whenever VX allows it.
                     switch (func)
                     {
-                        case EventFunc.eEmgPatternStartStop:
-                        case EventFunc.eEmgPatternStop:
-                        case EventFunc.eEmgSeqStop:
-                        case EventFunc.eEmgSeqPhaseStop:
-                        case EventFunc.eEmgRecover:
-                        case EventFunc.eExternalFailureInput:
-                        case EventFunc.eFailureReset:
-                        case EventFunc.eTimeAdjust:
-                        case EventFunc.eMute:
-                        case EventFunc.ePowerOn_Level:
+                        case EventFunc.EmgPatternStartStop:
+                        case EventFunc.EmgPatternStop:
+                        case EventFunc.EmgSeqStop:
+                        case EventFunc.EmgSeqPhaseStop:
+                        case EventFunc.EmgRecover:
+                        case EventFunc.ExternalFailureInput:
+                        case EventFunc.FailureReset:
+                        case EventFunc.TimeAdjust:
+                        case EventFunc.EmgEvSilence:
+                        case EventFunc.PowerOn_Level:
                             return false;
                         default:
                             break;
@@ -598,7 +598,7 @@ namespace MelraRel
                             // RM's own ID, so the copied list is keyed by remote module rather
                             // than by input number. An RMEvent without input 0 adds a null entry,
                             // which paste skips.
-                            copiedData_ = XDocMan.Instance.XVXEvent(eui.unitID_, DataClass.UnitType.eRMOfEv)
+                            copiedData_ = XDocMan.Instance.XVXEvent(eui.unitID_, DataClass.UnitType.VX)
                                 .Elements("RMEvent").Select(x =>
                                 {
                                     var ctrlIn = x.Elements("ControlInputEvent").FirstOrDefault(y => y.Attribute("ID")?.Value == "0");
@@ -634,7 +634,7 @@ namespace MelraRel
                                 // Every content attribute is overwritten, not only Function, so no
                                 // parameter from an unsupported function survives to be misread
                                 // under the unused function.
-                                x.SetAttributeValue("Function", (int)EventFunc.eNull);
+                                x.SetAttributeValue("Function", (int)EventFunc.Unused);
                                 x.SetAttributeValue("Mode", AppConst.DisableV);
                                 x.SetAttributeValue("ControlOutput", AppConst.NoItem);
                                 x.SetAttributeValue("Data1", AppConst.DisableV);

@@ -534,7 +534,7 @@ namespace MelraRel
 
         public void Initialize(string pwrsply, uint vx3004f, uint vx3008f, uint vx3016f, bool update)
         {
-            this.SetInitializedDoc(this.GetInitializedDoc(pwrsply, vx3004f, vx3008f, vx3016f), true, update);
+            this.SetInitializedDoc(GetInitializedDoc(pwrsply, vx3004f, vx3008f, vx3016f), true, update);
         }
         /// <summary>
         /// 取り込んだドキュメントと、バイナリデータの設定
