@@ -37,5 +37,28 @@ namespace MelraRel.UtlPage
                 .Select(e => RemoteUnitSetting.createRemoteUnit(e))
                 .ToList();
         }
+
+        /// <summary>
+        /// 機材状態のアンプ項目（0:amp1～3:amp4）から監視設定のAMP ID（1から）を返す。機種にないアンプは-1
+        /// </summary>
+        public static int getAmpSettingIndex(int itemType, UnitStateFaultData faultData)
+        {
+            int ampCount = 0;
+            switch (faultData?.SettingUnit?.UnitType)
+            {
+                case UnitStateConst.eUnitType.eVx3004F: ampCount = 4; break;
+                case UnitStateConst.eUnitType.eVx3008F: ampCount = 3; break;
+                case UnitStateConst.eUnitType.eVx3016F: ampCount = 2; break;
+            }
+            return (0 <= itemType && itemType < ampCount) ? itemType + 1 : -1;
+        }
+
+        /// <summary>
+        /// 機材状態のアンプ項目から故障状態一覧（アンプ順）の位置を返す
+        /// </summary>
+        public static int getAmpStatusIndex(int itemType)
+        {
+            return itemType;
+        }
     }
 }
