@@ -4,7 +4,6 @@ using System.Linq;
 using MelraRel.Remote.Data;
 using MelraRel.Remote.Unit;
 using System.Net;
-using MelraRel.Remote.Node;
 using System.Net.Mail;
 using System.Windows;
 

@@ -6,7 +6,6 @@ using MelraRel.Remote.Unit;
 using MelraRel.Remote.Data;
 using MelraRel.Remote.Windows;
 using MelraRel.Remote.Windows.Control;
-using MiveMex.Log;
 using MelraRel;
 using System.Windows;
 using System.Threading;

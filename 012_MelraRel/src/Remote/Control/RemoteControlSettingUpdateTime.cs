@@ -4,17 +4,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using ResourceServiceLib.Properties;
-using Helper.NetUtilities;
 using MelraRel.Remote.Unit;
 using MelraRel.Remote.Windows;
-using MelraRel.Remote.Data.CmdReceiver;
 using static MelraRel.Remote.Data.CmdBuilder;
 using Newtonsoft.Json;
 
 namespace MelraRel.Remote.Control
 {
     using Log;
-    using MelraRel.Packet_Capture;
 
     /// <summary>
     /// 配信・時刻更新

@@ -104,7 +104,7 @@ namespace MelraRel.Remote.Ftp
             if (PcDataSetting.Instance.RemoteEnable && UserLogonManager.Ins.IsInstaller)
             {
                 //ポートと転送先IPを設定
-                _remotePort = RmtMntManager.Ins.GetPortNo(address, RmtMntManager.UseType.FTP);
+                _remotePort = RmtMntManager.Ins.GetPortNo(address, RmtMntManager.UseType.FTP_Command);
                 // In remote mode the control connection goes to the redirecting service at
                 // RmtMnt_Ip, on the port it assigns for this device.
                 _remoteAddress = RmtMntManager.Ins.RmtMnt_Ip;

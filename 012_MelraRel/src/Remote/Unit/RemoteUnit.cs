@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using MelraRel.Remote.Control;
 using MelraRel.Remote.Data;
 using MelraRel.Remote.Ftp;
-using MelraRel.Remote.SND;
 using MelraRel.Remote.Windows;
 using static MelraRel.Remote.Data.CmdBuilder;
 using System.Diagnostics;
