@@ -288,6 +288,9 @@ namespace MelraRel.Remote.Control
     /// </summary>
     public class RemoteControlSettingConnection : RemoteControlSettingBase
     {
+        /// <summary>表示テキスト出力先</summary>
+        private Action<string> fsetDisplayontText;
+
         /// <summary>
         /// According to UMT
         /// Execute

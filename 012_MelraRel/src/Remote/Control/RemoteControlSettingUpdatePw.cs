@@ -143,7 +143,7 @@ namespace MelraRel.Remote.Control {
 					{
 						// Followers are marked canceled because nothing was sent to them; the
 						// leader's own row is left to executeAuth.
-						ProgressWorkerDialog.update(follower, ProgressWaitWorkerDialog.MessageType.canceled);
+						ProgressWorkerDialog.update(follower, 0, ProgressWaitWorkerDialog.MessageType.canceled);
 					}
 					// 処理中断（エラー）
 					DetailLog.Write("Auth error");

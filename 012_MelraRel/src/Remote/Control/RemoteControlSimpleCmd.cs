@@ -62,7 +62,7 @@ namespace MelraRel.Remote.Control
                 return getImpInitData(_ConnectleaderUnit, true);
             })
             {
-                Owner = Application.Current.Windows.OfType<MaintenanceWindow>().FirstOrDefault() ?? ApplicationContext.Instance.MainWindow,
+                Owner = (Window)Application.Current.Windows.OfType<MaintenanceWindow>().FirstOrDefault() ?? ApplicationContext.Instance.MainWindow,
             };
             ProgressWaitConnectionDialogWindow.ShowDialog();
             if (ProgressWaitConnectionDialogWindow.Error == null)
@@ -663,7 +663,7 @@ namespace MelraRel.Remote.Control
 
                                 ProgressWaitConnectionDialogWindow = new ProgressWaitDialog(_messageType);
                                 ProgressWaitConnectionDialogWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                                ProgressWaitConnectionDialogWindow.Owner = Application.Current.Windows.OfType<MaintenanceWindow>().FirstOrDefault() ?? ApplicationContext.Instance.MainWindow;
+                                ProgressWaitConnectionDialogWindow.Owner = (Window)Application.Current.Windows.OfType<MaintenanceWindow>().FirstOrDefault() ?? ApplicationContext.Instance.MainWindow;
                                 // ShowDialog blocks this dispatcher callback until Close runs.
                                 // Close is queued on the same dispatcher and runs inside the
                                 // dialog's nested message loop.

@@ -728,14 +728,14 @@ namespace MelraRel.Remote.Unit
                 {
                     //保全モード確認
                     DetailLog.Write("RemoteUnit.upload Call mentSystemUpdateStateExecute(true) Id={0}", this.RemoteUnitSetting.Id);
-                    VxCommandBaseClass.ReceiveCmd stateResult = SocketMng.mentSystemUpdateStateExecute(true);
-                    if (stateResult == null || stateResult.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.other)
+                    var stateResult = SocketMng.mentSystemUpdateStateExecute(true);
+                    if (stateResult == null || stateResult.ResponseCode == MentSystemUpdateState.ReceiveCmd.eResponseCode.other)
                     {
                         updateProgress(progress, ProgressWaitWorkerDialog.MessageType.fail_connection, 100);
                         DetailLog.Write("RemoteUnit.upload End error Id={0}", this.RemoteUnitSetting.Id);
                         return RemoteConst.eRemoteResult.UploadFail; //保全モード入れなかった
                     }
-                    if (stateResult.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.busy)
+                    if (stateResult.ResponseCode == MentSystemUpdateState.ReceiveCmd.eResponseCode.busy)
                     {
                         updateProgress(progress, ProgressWaitWorkerDialog.MessageType.busy, 100);
                         DetailLog.Write("RemoteUnit.upload End busy error Id={0}", this.RemoteUnitSetting.Id);
@@ -1154,7 +1154,7 @@ namespace MelraRel.Remote.Unit
                     Log.DetailLog.Write("RemoteUnit.executeSystemReset Call mentSettingUpdateExecute Id={0}", this.RemoteUnitSetting.Id);
 
                     var ret = SocketMng.mentSettingUpdateExecute();
-                    if (ret == null || ret.ResponseCode != VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                    if (ret == null || ret.ResponseCode != MentSettingUpdate.ReceiveCmd.eResponseCode.success)
                     {
                         Log.DetailLog.Write("RemoteUnit.executeSystemReset Error mentSettingUpdateExecute Id={0}", this.RemoteUnitSetting.Id);
                         updateProgress(progress, ProgressWaitWorkerDialog.MessageType.fail_reboot, 100);
@@ -1185,7 +1185,7 @@ namespace MelraRel.Remote.Unit
                 {
                     Log.DetailLog.Write("RemoteUnit.executeTimerReset Call mentTimerSettingUpdateExecute Id={0}", this.RemoteUnitSetting.Id);
                     var ret = SocketMng.mentTimerSettingUpdateExecute();
-                    if (ret == null || ret.ResponseCode != VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                    if (ret == null || ret.ResponseCode != MentTimerSettingUpdate.ReceiveCmd.eResponseCode.success)
                     {
                         Log.DetailLog.Write("RemoteUnit.executeTimerReset Error mentTimerSettingUpdateExecute Id={0}", this.RemoteUnitSetting.Id);
                         updateProgress(progress, ProgressWaitWorkerDialog.MessageType.fail_reboot, 100);
@@ -1695,7 +1695,7 @@ namespace MelraRel.Remote.Unit
 
             updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getSetting, 10);
             GetStateLeader.ReceiveCmd leader = this.SocketMng.getStateLeader();
-            if (leader != null && leader.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+            if (leader != null && leader.ResponseCode == GetStateLeader.ReceiveCmd.eResponseCode.success)
             {
                 unitId = (int)leader.UnitID;
                 isIPv6 = leader.IsIPv6;
@@ -1720,7 +1720,7 @@ namespace MelraRel.Remote.Unit
 
             updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getBroadcasting, 10);
             GetStateBasePattern.ReceiveCmd coll = this.SocketMng.getStateBasePattern();
-            if (coll != null && coll.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+            if (coll != null && coll.ResponseCode == GetStateBasePattern.ReceiveCmd.eResponseCode.success)
             {
                 basePatternId = coll.BasePatternNo;
                 ret = RemoteConst.eRemoteResult.Success;
@@ -1745,7 +1745,7 @@ namespace MelraRel.Remote.Unit
 
             updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getBroadcasting, 10);
             GetStateBroadcastingPattern.ReceiveCmd coll = this.SocketMng.getStateBroadcastingPattern(startPatternNo, count);
-            if (coll != null && coll.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+            if (coll != null && coll.ResponseCode == GetStateBroadcastingPattern.ReceiveCmd.eResponseCode.success)
             {
                 state = coll.State;
                 ret = RemoteConst.eRemoteResult.Success;
@@ -1770,7 +1770,7 @@ namespace MelraRel.Remote.Unit
 
             updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getBroadcasting, 10);
             GetStateEmergencyPattern.ReceiveCmd coll = this.SocketMng.getStateEmergencyPattern(startPatternNo, count);
-            if (coll != null && coll.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+            if (coll != null && coll.ResponseCode == GetStateEmergencyPattern.ReceiveCmd.eResponseCode.success)
             {
                 state = coll.State;
                 ret = RemoteConst.eRemoteResult.Success;
@@ -1792,7 +1792,7 @@ namespace MelraRel.Remote.Unit
 
             updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getBroadcasting, 10);
             GetStateEmergencySeq.ReceiveCmd coll = this.SocketMng.getStateEmergencySeq();
-            if (coll != null && coll.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+            if (coll != null && coll.ResponseCode == GetStateEmergencySeq.ReceiveCmd.eResponseCode.success)
             {
                 phase = coll.Phase;
                 ret = RemoteConst.eRemoteResult.Success;
@@ -1816,10 +1816,10 @@ namespace MelraRel.Remote.Unit
 
             updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getStateTerminal, 10);
             GetStateControlInputVx.ReceiveCmd coll = this.SocketMng.getStateControlInputVx(unitId);
-            if (coll != null && coll.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+            if (coll != null && coll.ResponseCode == GetStateControlInputVx.ReceiveCmd.eResponseCode.success)
             {
                 GetStateControlOutputVx.ReceiveCmd coll2 = this.SocketMng.getStateControlOutputVx(unitId);
-                if (coll2 != null && coll2.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                if (coll2 != null && coll2.ResponseCode == GetStateControlOutputVx.ReceiveCmd.eResponseCode.success)
                 {
                     input = coll.State;
                     output = coll2.State;
@@ -1843,10 +1843,10 @@ namespace MelraRel.Remote.Unit
 
             updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getStateTerminal, 10);
             GetStateControlInputNw.ReceiveCmd coll = this.SocketMng.getStateControlInputNw(unitId);
-            if (coll != null && coll.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+            if (coll != null && coll.ResponseCode == GetStateControlInputNw.ReceiveCmd.eResponseCode.success)
             {
                 GetStateControlOutputNw.ReceiveCmd coll2 = this.SocketMng.getStateControlOutputNw(unitId);
-                if (coll2 != null && coll2.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                if (coll2 != null && coll2.ResponseCode == GetStateControlOutputNw.ReceiveCmd.eResponseCode.success)
                 {
                     input = coll.State;
                     output = coll2.State;
@@ -1871,7 +1871,7 @@ namespace MelraRel.Remote.Unit
 
             updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getStateTerminal, 10);
             GetStateBroadcastingSoundVx.ReceiveCmd coll = this.SocketMng.getStateBroadcastingSoundVx(unitId);
-            if (coll != null && coll.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+            if (coll != null && coll.ResponseCode == GetStateBroadcastingSoundVx.ReceiveCmd.eResponseCode.success)
             {
                 sound = coll.Sound;
                 ret = RemoteConst.eRemoteResult.Success;
@@ -1894,7 +1894,7 @@ namespace MelraRel.Remote.Unit
 
             updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getStateTerminal, 10);
             GetStateBroadcastingSoundNw.ReceiveCmd coll = this.SocketMng.getStateBroadcastingSoundNw(unitId);
-            if (coll != null && coll.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+            if (coll != null && coll.ResponseCode == GetStateBroadcastingSoundNw.ReceiveCmd.eResponseCode.success)
             {
                 sound = coll.Sound;
                 ret = RemoteConst.eRemoteResult.Success;
@@ -1917,7 +1917,7 @@ namespace MelraRel.Remote.Unit
 
             updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getStateTerminal, 10);
             GetStateMainFailure.ReceiveCmd coll = this.SocketMng.getStateMainFailure(unitId);
-            if (coll != null && coll.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+            if (coll != null && coll.ResponseCode == GetStateMainFailure.ReceiveCmd.eResponseCode.success)
             {
                 state = coll.State;
                 ret = RemoteConst.eRemoteResult.Success;
@@ -1945,7 +1945,7 @@ namespace MelraRel.Remote.Unit
                 }
                 inMode = true;
                 MentTimeGet.ReceiveCmd cmd = SocketMng.getMentTime();
-                if (cmd == null || cmd.ResponseCode != VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                if (cmd == null || cmd.ResponseCode != MentTimeGet.ReceiveCmd.eResponseCode.success)
                 {
                     return ret;
                 }
@@ -2038,7 +2038,7 @@ namespace MelraRel.Remote.Unit
                 return true;
             }
             MentSystemUpdateState.ReceiveCmd stateResult = SocketMng.mentSystemUpdateStateExecute(isMentenance);
-            if (stateResult == null || stateResult.ResponseCode != VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+            if (stateResult == null || stateResult.ResponseCode != MentSystemUpdateState.ReceiveCmd.eResponseCode.success)
             {
                 updateProgress(progress, ProgressWaitWorkerDialog.MessageType.fail_connection, 100);
                 //保全モード入れなかった
@@ -2073,7 +2073,7 @@ namespace MelraRel.Remote.Unit
                 b = true;
 
                 MentTimeUpdate.ReceiveCmd cmd = SocketMng.updateMentTime(utcTime, timezone);
-                if (cmd == null || cmd.ResponseCode != VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                if (cmd == null || cmd.ResponseCode != MentTimeUpdate.ReceiveCmd.eResponseCode.success)
                 {
                     updateProgress(progress, ProgressWaitWorkerDialog.MessageType.fail_connection, 100);
                     return RemoteConst.eRemoteResult.ConnectFail;
@@ -2269,7 +2269,7 @@ namespace MelraRel.Remote.Unit
                     updateProgress(progress, ProgressWaitWorkerDialog.MessageType.busy, 100);
                     return ret;
                 }
-                else if (resultInit.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                else if (resultInit.ResponseCode == MentImpInit.ReceiveCmd.eResponseCode.success)
                 {
                     updateProgress(progress, ProgressWaitWorkerDialog.MessageType.mentImpInitExecute, 20);
                     //本測定実行中
@@ -2366,7 +2366,7 @@ namespace MelraRel.Remote.Unit
 
                 updateProgress(progress, ProgressWaitWorkerDialog.MessageType.mentImpInitExecute, 30);
                 MentImpClearValue.ReceiveCmd resultInit = SocketMng.mentImpClearValueExecute(zones);
-                if (resultInit != null && resultInit.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                if (resultInit != null && resultInit.ResponseCode == MentImpClearValue.ReceiveCmd.eResponseCode.success)
                 {
                     updateProgress(progress, ProgressWaitWorkerDialog.MessageType.complete, 100);
                     return RemoteConst.eRemoteResult.Success;
@@ -2546,7 +2546,7 @@ namespace MelraRel.Remote.Unit
 
                 updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getSetting, 30);
                 MentFaultGetZone.ReceiveCmd resultGetZone = SocketMng.mentFaultGetZoneExecute();
-                if (resultGetZone != null && resultGetZone.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                if (resultGetZone != null && resultGetZone.ResponseCode == MentFaultGetZone.ReceiveCmd.eResponseCode.success)
                 {
                     info = resultGetZone.Info;
                     updateProgress(progress, ProgressWaitWorkerDialog.MessageType.getSetting, 100);
@@ -2596,7 +2596,7 @@ namespace MelraRel.Remote.Unit
 
                 updateProgress(progress, ProgressWaitWorkerDialog.MessageType.mentFaultUpdateZoneExecute, 30);
                 MentFaultUpdateZone.ReceiveCmd resultEdit = SocketMng.mentFaultUpdateZoneExecute(info);
-                if (resultEdit != null && resultEdit.ResponseCode == VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                if (resultEdit != null && resultEdit.ResponseCode == MentFaultUpdateZone.ReceiveCmd.eResponseCode.success)
                 {
                     updateProgress(progress, ProgressWaitWorkerDialog.MessageType.mentFaultUpdateZoneExecute, 100);
                     return RemoteConst.eRemoteResult.Success;
@@ -2637,14 +2637,14 @@ namespace MelraRel.Remote.Unit
                 MentHistoryInit.ReceiveCmd result;
                 // Operation
                 result = SocketMng.mentHistoryInitExecute((int)AppConst.HistoryKind.Operation);
-                if (result == null || result.ResponseCode != VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                if (result == null || result.ResponseCode != MentHistoryInit.ReceiveCmd.eResponseCode.success)
                 {
                     return RemoteConst.eRemoteResult.RemoteFail;
                 }
 
                 // Fault
                 result = SocketMng.mentHistoryInitExecute((int)AppConst.HistoryKind.Fault);
-                if (result == null || result.ResponseCode != VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                if (result == null || result.ResponseCode != MentHistoryInit.ReceiveCmd.eResponseCode.success)
                 {
                     return RemoteConst.eRemoteResult.RemoteFail;
                 }
@@ -2869,7 +2869,7 @@ namespace MelraRel.Remote.Unit
                 for (int i = 0; i < 1; i++)
                 {
                     MentHistoryGet.ReceiveCmd result = SocketMng.mentHistoryGetExecute((int)AppConst.HistoryKind.Operation);
-                    if (result == null || result.ResponseCode != VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                    if (result == null || result.ResponseCode != MentHistoryGet.ReceiveCmd.eResponseCode.success)
                     {
                         return ret;
                     }
@@ -2889,7 +2889,7 @@ namespace MelraRel.Remote.Unit
                 for (int i = 0; i < 1; i++)
                 {
                     MentHistoryGet.ReceiveCmd result = SocketMng.mentHistoryGetExecute((int)AppConst.HistoryKind.Fault);
-                    if (result == null || result.ResponseCode != VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                    if (result == null || result.ResponseCode != MentHistoryGet.ReceiveCmd.eResponseCode.success)
                     {
                         return ret;
                     }
@@ -2957,7 +2957,7 @@ namespace MelraRel.Remote.Unit
                 while (true)
                 {
                     MentHistoryGet.ReceiveCmd result = SocketMng.mentHistoryGetExecute((int)AppConst.HistoryKind.Operation);
-                    if (result == null || result.ResponseCode != VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                    if (result == null || result.ResponseCode != MentHistoryGet.ReceiveCmd.eResponseCode.success)
                     {
                         return ret;
                     }
@@ -2977,7 +2977,7 @@ namespace MelraRel.Remote.Unit
                 while (true)
                 {
                     MentHistoryGet.ReceiveCmd result = SocketMng.mentHistoryGetExecute((int)AppConst.HistoryKind.Fault);
-                    if (result == null || result.ResponseCode != VxCommandBaseClass.ReceiveCmd.eResponseCode.success)
+                    if (result == null || result.ResponseCode != MentHistoryGet.ReceiveCmd.eResponseCode.success)
                     {
                         return ret;
                     }
