@@ -40,6 +40,7 @@ class UnitHandler(FTPHandler):
 authorizer = DummyAuthorizer()
 authorizer.add_user(sys.argv[2], sys.argv[3], sys.argv[1], perm="elradfmwMT")
 UnitHandler.authorizer = authorizer
+UnitHandler.auth_failed_timeout = 0
 server = FTPServer(("127.0.0.1", 0), UnitHandler)
 print(server.address[1], flush=True)
 server.serve_forever()
