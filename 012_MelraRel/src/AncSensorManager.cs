@@ -150,7 +150,7 @@ namespace MelraRel
 
                         //XXX: VXを意識したコードは、ここまでにして下さい。
                         var zoneType = doc_.GetZoneType(xel.Attribute("ID")?.Value, ch.ToString());
-                        if (zoneType == XDocMan.ZoneTypeKind.ContainsIAAmp || zoneType == XDocMan.ZoneTypeKind.Unused_IAAmp)
+                        if (zoneType == XDocMan.ZoneTypeKind.LO || zoneType == XDocMan.ZoneTypeKind.LO_Others)
                         {
                             //XXX: OCP出力なので、ユニット全体に一つの設定です。強制無しでも全体設定は出来ます。
                             xnode?.SetAttributeValue("ANCSensor", lineActive && xnode.Attribute("LineInterlock")?.Value == AppConst.Use ? value : AppConst.NoItem);

@@ -9,7 +9,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using ResourceServiceLib;
 using MelraRel.Remote.Control;
-using MelraRel.Remote.Data.CmdBuilder.AncGetValue;
+using static MelraRel.Remote.Data.CmdBuilder.AncGetValue;
 using MelraRel.UtlPage;
 using MelraRel.CommonCtrl.Pattern;
 
@@ -117,7 +117,7 @@ namespace MelraRel
                         // UpdateLineData(null), which shows the error text on enabled lines.
                         if (receiveDic?.TryGetValue(u.UnitID, out p) == true &&
                             p != null &&
-                            p.ResponseCode == ReceiveCmd_AncGetValue.ResParam.eResponse.eSuccess)
+                            p.ResponseCode == ReceiveCmd_AncGetValue.eResponseCode.success)
                         {
                             u.UpdateLineData(p);
                         }
@@ -326,7 +326,7 @@ namespace MelraRel
                         // the values leaves "error" shown.
                         sensorLv = ResourceServiceLib.Properties.Resources.UiMaint_ANCReference_Status_Error;
                         noizeLv = ResourceServiceLib.Properties.Resources.UiMaint_ANCReference_Status_Error;
-                        if (p != null && p.ResponseCode == ReceiveCmd_AncGetValue.ResParam.eResponse.eSuccess)
+                        if (p != null && p.ResponseCode == ReceiveCmd_AncGetValue.eResponseCode.success)
                         {
                             // 切り上げ
                             int data = (int)Math.Ceiling(p.SensorLv(RowIndex));

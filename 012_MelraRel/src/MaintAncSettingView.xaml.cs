@@ -73,6 +73,22 @@ namespace MelraRel
             }
         }
 
+        // 「測定」「最大」「最小」ボタン
+        private void Measure_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as MaintAncSettingViewModel)?.DoMeasure();
+        }
+
+        private void ApplyMax_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as MaintAncSettingViewModel)?.DoApplyMax();
+        }
+
+        private void ApplyMin_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as MaintAncSettingViewModel)?.DoApplyMin();
+        }
+
         private void ConnectChangeHandler(object sender, PropertyChangedEventArgs e )
         {
             if( e.PropertyName == "IsDisconnectEnable" ||

@@ -12,7 +12,7 @@ using MelraRel.CommonCtrl;
 using MelraRel.Remote;
 using MelraRel.Remote.Control;
 using MelraRel.Remote.Windows;
-using MelraRel.Remote.Data.CmdBuilder.AncMeasure;
+using static MelraRel.Remote.Data.CmdBuilder.AncMeasure;
 using MelraRel.UtlPage;
 using MelraRel.CommonCtrl.Pattern;
 

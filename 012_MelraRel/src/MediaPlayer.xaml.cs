@@ -1,7 +1,5 @@
 using Helper;
-using ZenvobexDataBaseLib;
 using ResourceServiceLib;
-using Schedule;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -233,14 +233,14 @@ namespace MelraRel
 
             public DataSource() : base()
             {
-                SoundQualityData volumeData = new SoundQualityData(SoundQualityKind.AnalogInput, VolumeType.Input);
+                SoundQualityData volumeData = new SoundQualityData(SoundQualityKind.AnalogInput, VolumeType.Volume);
                 volumeData.PropertyChanged += this.dataModel_NotifyPropertyChanged;
                 this.modelList_.Add(volumeData);
                 this.VolumeModel = new VolumeCtrlViewModel(volumeData);
 
                 for (int i = 0; i < AppConst.SoundQualityInFilterCount; i++)
                 {
-                    var filterData = new FilterData(SoundQualityKind.AnalogInput, i) { FilterKind = FILTERKIND.eFILTERKIND_PEAKING };
+                    var filterData = new FilterData(SoundQualityKind.AnalogInput, i) { FilterKind = FILTERKIND.PEQ };
                     filterData.PropertyChanged += this.dataModel_NotifyPropertyChanged;
 
                     this.modelList_.Add(filterData);
@@ -473,7 +473,7 @@ namespace MelraRel
                                 {
                                     // 制御出力はネットワークエリアを考慮しない
                                     // arIDは常にゼロもしくは未設定（ディスエーブル）
-                                    var area = Utility.ToMap(XDocMan.Instance.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
+                                    var area = DataClass.Utility.ToMap(XDocMan.Instance.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
                                     // Starts from the input's own unit area; unicast-enabled PM
                                     // inputs add every area flagged on their analog input.
                                     var myarea = new HashSet<string>() { area[vxid.ToString()] ?? AppConst.DisableV };
@@ -542,7 +542,7 @@ namespace MelraRel
 
                             if (XDocMan.Instance.IsNetworkAreaEnable)
                             {
-                                var area = Utility.ToMap(XDocMan.Instance.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
+                                var area = DataClass.Utility.ToMap(XDocMan.Instance.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
                                 var myarea = new HashSet<string>() { area[vxid.ToString()] ?? AppConst.DisableV };
 
                                 // チャンネルに対する疎通回路を合わせる
@@ -628,7 +628,7 @@ namespace MelraRel
                         int value = XDocMan.StringToInt(filter1.Attribute("Type")?.Value, int.MaxValue);
                         // Unknown or missing filter types fall back to peaking, so a corrupt value
                         // never produces an undefined enum.
-                        fd.FilterKind = (FILTERKIND)(typeof(FILTERKIND).IsEnumDefined(value) ? value : (int)FILTERKIND.eFILTERKIND_PEAKING);
+                        fd.FilterKind = (FILTERKIND)(typeof(FILTERKIND).IsEnumDefined(value) ? value : (int)FILTERKIND.PEQ);
                         fd.IsFilterOn = filter1.Attribute("Enable")?.Value == AppConst.Use;
 
                         if (uint.TryParse(filter1.Attribute("Freq")?.Value, out uint freq))
@@ -649,7 +649,7 @@ namespace MelraRel
                     }
                     else
                     {
-                        fd.FilterKind = FILTERKIND.eFILTERKIND_PEAKING;
+                        fd.FilterKind = FILTERKIND.PEQ;
                         fd.IsFilterOn = false;
                     }
                     fd.PropertyChanged += this.dataModel_NotifyPropertyChanged;
@@ -1286,8 +1286,8 @@ namespace MelraRel
                             message = ResourceServiceLib.Properties.Resources.UiSoundAdj_Message_ReflectEquipment_Failed;
                             icon = MessageBoxImage.Exclamation;
                             break;
-                        case Remote.Control.RemoteControlSoundQualityResult.Aborted:
-                        // Aborted, or any unexpected result, closes without a result message.
+                        case Remote.Control.RemoteControlSoundQualityResult.Canceled:
+                        // Canceled, or any unexpected result, closes without a result message.
                         default:
                             return;
                     }

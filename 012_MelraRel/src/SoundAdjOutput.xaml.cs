@@ -11,12 +11,10 @@ using System.Windows.Input;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using ClassLibrary;
-using Customized;
 using ResourceServiceLib.Properties;
 using MelraRel.CommonCtrl.Pattern;
 using MelraRel.Remote.Control;
-using MelraRel.Remote.Control.CustRemoteCtrl.CommandKind;
-using MelraRel.Remote.Data.CmdBuilder;
+using static MelraRel.Remote.Data.CmdBuilder;
 
 namespace MelraRel
 {
@@ -143,7 +141,7 @@ namespace MelraRel
                 for (int i = 0; i < AppConst.SoundQualityOutFilterCount; ++i)
                 {
                     FilterData fd = new FilterData(SoundQualityKind.SoundQualityOut, i);
-                    fd.FilterKind = FILTERKIND.THIRD_PARTY_HPF;
+                    fd.FilterKind = FILTERKIND.PEQ;
                     fd.PropertyChanged += dataModel_NotifyPropertyChanged;
                     modelList_.Add(fd);
                     // FilterViewModel の生成
@@ -406,7 +404,7 @@ namespace MelraRel
                         int kind = XDocMan.StringToInt(f.Attribute("Type")?.Value);
                         // An unknown stored type falls back to the default filter kind rather than
                         // throwing.
-                        fd.FilterKind = Enum.IsDefined(typeof(FILTERKIND), kind) ? (FILTERKIND)kind : FILTERKIND.THIRD_PARTY_HPF;
+                        fd.FilterKind = Enum.IsDefined(typeof(FILTERKIND), kind) ? (FILTERKIND)kind : FILTERKIND.PEQ;
                         fd.IsFilterOn = f.Attribute("Enable")?.Value == AppConst.Use;
                         uint freq;
                         // Attributes that fail to parse leave the previous value, which may come
@@ -430,7 +428,7 @@ namespace MelraRel
                     }
                     else
                     {
-                        fd.FilterKind = FILTERKIND.THIRD_PARTY_HPF;
+                        fd.FilterKind = FILTERKIND.PEQ;
                         fd.IsFilterOn = false;
                     }
                     fd.PropertyChanged += dataModel_NotifyPropertyChanged; // PP変更イベントを開始
@@ -820,7 +818,7 @@ namespace MelraRel
                     ctrl.OutDelay = new List<SoundQualityUpdateOutDelay.Param>();
                     ctrl.OutDelay.Add(new SoundQualityUpdateOutDelay.Param()
                     {
-                        VxID = vxid, OutputCH = ch, Enable = dd.IsDelayOn, Time = dd.Time
+                        VxID = vxid, OutputCH = ch, Enable = dd.IsDelayOn, Time = (ushort)dd.Time
                     });
                     switch (ctrl.Update())
                     {

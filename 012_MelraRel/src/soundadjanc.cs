@@ -12,7 +12,7 @@ using ClassLibrary;
 using ResourceServiceLib.Properties;
 using MelraRel.CommonCtrl.Pattern;
 using MelraRel.Remote.Control;
-using MelraRel.Remote.Data.CmdBuilder;
+using static MelraRel.Remote.Data.CmdBuilder;
 
 namespace MelraRel {
     public partial class SoundAdjAnc : System.Windows.Controls.UserControl {

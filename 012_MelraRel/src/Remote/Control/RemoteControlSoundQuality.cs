@@ -5,7 +5,7 @@ using System.Linq;
 
 using Log;
 using MelraRel.Remote.Data;
-using MelraRel.Remote.Data.CmdBuilder;
+using static MelraRel.Remote.Data.CmdBuilder;
 using MelraRel.Remote.Unit;
 using MelraRel.SettingPopup;
 using MelraRel.Remote.Windows;
