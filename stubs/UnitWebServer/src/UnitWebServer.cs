@@ -6,6 +6,8 @@
 //   GET /api/reset                           {"requiredTime":n}: seconds the unit needs to get ready
 //   GET /reset?delay=n, GET /api/reset?delay=n   restarts after n seconds; a received image is then in use
 // With an ID and password set, a request without the matching Basic authorization gets 401.
+// A port can be given instead: the unit as reached through a remote-maintenance relay, whose port
+// is worked out from the unit's number (012 FirmwareUpdateViewModelMnt).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,7 +20,7 @@ namespace UnitWebServer
 {
     public class UnitWebServer : IDisposable
     {
-        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly TcpListener listener;
         private readonly string authorization;
         private readonly int requiredTime;
         private byte[] receivedFirmware;
@@ -31,8 +33,9 @@ namespace UnitWebServer
         public int ResetDelay { get; private set; } = -1;
         public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
 
-        public UnitWebServer(string id = null, string password = null, int requiredTime = 0)
+        public UnitWebServer(string id = null, string password = null, int requiredTime = 0, int port = 0)
         {
+            listener = new TcpListener(IPAddress.Loopback, port);
             if (id != null)
                 authorization = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(id + ":" + password));
             this.requiredTime = requiredTime;
