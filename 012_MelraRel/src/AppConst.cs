@@ -34,6 +34,63 @@ namespace MelraRel
         /// <summary>ログオンパスワード(Min～Max)</summary>
         public static readonly int MaxLogonPassword = 32;
 
+        /// <summary>設定XMLの要素名・属性名</summary>
+        public static readonly string VxElement = "VX3000System";
+        public static readonly string ID_ = "ID";
+        public static readonly string Kind_ = "Kind";
+        public static readonly string Enable_ = "Enable";
+        public static readonly string Zone_ = "Zone";
+        public static readonly string ExtNW_ = "ExtNW";
+        public static readonly string PatternKind_ = "PatternKind";
+        public static readonly string Function_ = "Function";
+        public static readonly string Mode_ = "Mode";
+        public static readonly string ControlOutput_ = "ControlOutput";
+        public static readonly string Data1_ = "Data1";
+        public static readonly string Data2_ = "Data2";
+        public static readonly string Data3_ = "Data3";
+        public static readonly string Data4_ = "Data4";
+        public static readonly string StatChimeEnable_ = "StatChimeEnable";
+        public static readonly string StartUserChimeNo_ = "StartUserChimeNo";
+        public static readonly string StopChimeEnable_ = "StopChimeEnable";
+        public static readonly string StopUserChimeNo_ = "StopUserChimeNo";
+        public static readonly string IDAttr = "ID";
+        public static readonly string ATTR_ID = "ID";
+        public static readonly string ATTR_ExtendedParentID = "ExtendedParentID";
+        public static readonly string ATTR_PowerArea = "PowerArea";
+        public static readonly string ATTR_ConnecotTo = "ConnecotTo";
+        public static readonly string ATTR_ZONE = "Zone";
+        public static readonly string ATTR_PATTERN_KIND = "PatternKind";
+        public static readonly string EL_VX = "VX";
+        public static readonly string EL_INPUT_SETTING = "InputSetting";
+        public static readonly string EL_VOX = "VOX";
+        public static readonly string VXUnitVXModel = "VX-3000Unit";
+        public static readonly string VXUnitNWModel = "ExtNWAudioUnit";
+        public static readonly string VXUnitLineHowToUseAttr = "LineHowToUse";
+        public static readonly string VXUnitNetworkAreaIDAttr = "NetworkAreaID";
+        public static readonly string RMUnitTag = "RMUnit";
+        public static readonly string AudioInputTag = "AudioInput";
+        public static readonly string BindAttr = "Bind";
+        public static readonly string AudioOutputTag = "AudioOutput";
+        public static readonly string AudioOutputAttrSpeakerLineUse = "SpeakerLineUse";
+        public static readonly string AudioOutputAttrSpeakerAttenuatorUse = "AttenuatorUse";
+        public static readonly string AudioOutputAttrLineInterlock = "LineInterlock";
+        public static readonly string ControlOutputTag = "ControlOutput";
+        public static readonly string BasePatternTag = "BasePattern";
+        public static readonly string InputSourceTag = "InputSource";
+        public static readonly string GBInputSourceTag = "InputSource";
+        public static readonly string InputSourceAttrKind = "Kind";
+        public static readonly string GBEnable = "Enable";
+        public static readonly string VXTag = "VX";
+        public static readonly string VXAttrZone = "Zone";
+        public static readonly string VXAttrControlOutputNo = "No";
+        public static readonly string VXAttrPMNo = "PMNo";
+        public static readonly string VXAttrRMNo = "RMNo";
+        public static readonly string RecipientXPath = "//VX3000System/SystemPreset/MailNotice/MailAddress/Recipient";
+        public static readonly string RecipientAddressTag = "RecipientAddress";
+        public static readonly string MailAddressAddressAttr = "Address";
+        public static readonly string MailingListXPath = "//VX3000System/SystemPreset/MailNotice/MailingList";
+        public static readonly string MLRecipientAttr = "Recipient";
+
         /// <summary>未選択Id</summary>
         public static readonly int NoItemValue = -1;
         /// <summary>未選択</summary>
