@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using MelraRel.Remote.Unit;
 using MelraRel.Remote.Data;
 using MelraRel.Remote.Windows;
-using MelraRel.Remote.Windows.Control;
 using MelraRel;
 using System.Windows;
 using System.Threading;
@@ -504,7 +503,7 @@ namespace MelraRel.Remote.Control
         /// <returns></returns>
         protected RemoteConst.ConfirmResult showConnectErrorMessageDialog()
         {
-            return RemoteConfirmDialog.showDialog(RemoteConst.RemoteWindowType.showConnectErrorMessageDialog);
+            return RemoteConfirmDialog.show(RemoteConst.RemoteWindowType.showConnectErrorMessageDialog);
         }
 
         /// <summary>
@@ -513,7 +512,7 @@ namespace MelraRel.Remote.Control
         /// <returns></returns>
         protected RemoteConst.ConfirmResult showConfirmConnectionDialog()
         {
-            return RemoteConfirmDialog.showDialog(RemoteConst.RemoteWindowType.showConfirmConnectionDialog);
+            return RemoteConfirmDialog.show(RemoteConst.RemoteWindowType.showConfirmConnectionDialog);
         }
 
         /// <summary>
@@ -522,7 +521,7 @@ namespace MelraRel.Remote.Control
         /// <returns></returns>
         protected RemoteConst.ConfirmResult showConfirmBeforeUploadingDialog()
         {
-            return RemoteConfirmDialog.showDialog(RemoteConst.RemoteWindowType.showConfirmBeforeUploadingDialog);
+            return RemoteConfirmDialog.show(RemoteConst.RemoteWindowType.showConfirmBeforeUploadingDialog);
         }
 
         /// <summary>
@@ -531,7 +530,7 @@ namespace MelraRel.Remote.Control
         /// <returns></returns>
         protected RemoteConst.ConfirmResult showConfirmBeforeUploadingSaveCurrrentSettingDialog()
         {
-            return RemoteConfirmDialog.showDialog(RemoteConst.RemoteWindowType.showConfirmBeforeUploadingSaveCurrrentSettingDialog);
+            return RemoteConfirmDialog.show(RemoteConst.RemoteWindowType.showConfirmBeforeUploadingSaveCurrrentSettingDialog);
         }
 
         /// <summary>
@@ -540,7 +539,7 @@ namespace MelraRel.Remote.Control
         /// <returns></returns>
         protected RemoteConst.ConfirmResult showConfirmSaveSettingDialog()
         {
-            return RemoteConfirmDialog.showDialog(RemoteConst.RemoteWindowType.showConfirmSaveSettingDialog);
+            return RemoteConfirmDialog.show(RemoteConst.RemoteWindowType.showConfirmSaveSettingDialog);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using System.Windows;
 using ResourceServiceLib.Properties;
 
-namespace MelraRel.Remote.Windows.Control
+namespace MelraRel.Remote.Windows
 {
     /// <summary>
     /// リモート操作の確認ダイアログ（MessageBox で表示する）
@@ -11,7 +11,7 @@ namespace MelraRel.Remote.Windows.Control
         /// <summary>
         /// 種類に応じた確認ダイアログを表示する。OK/はい なら Yes、それ以外は No。
         /// </summary>
-        public static RemoteConst.ConfirmResult showDialog(RemoteConst.RemoteWindowType type)
+        public static RemoteConst.ConfirmResult show(RemoteConst.RemoteWindowType type)
         {
             string message;
             MessageBoxButton button = MessageBoxButton.OKCancel;
