@@ -24,8 +24,10 @@ namespace MelraRel.Remote.Windows
                     image = MessageBoxImage.Error;
                     break;
                 case RemoteConst.RemoteWindowType.showConfirmConnectionDialog:
-                    // 接続確認
-                    message = "Connect to the unit?";
+                    // 接続確認（リーダー接続に失敗したとき）
+                    message = Resources.Message_Network_Common_Fail_connection;
+                    button = MessageBoxButton.OK;
+                    image = MessageBoxImage.Warning;
                     break;
                 case RemoteConst.RemoteWindowType.showConfirmBeforeUploadingDialog:
                     // 設定値アップロード確認
