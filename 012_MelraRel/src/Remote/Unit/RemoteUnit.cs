@@ -2163,7 +2163,7 @@ namespace MelraRel.Remote.Unit
                     return RemoteConst.eRemoteResult.ConnectFail;
                 }
 
-                var check = true;
+                var check = oldPw == null;
                 if (oldPw != null)
                 {
                     //Check
