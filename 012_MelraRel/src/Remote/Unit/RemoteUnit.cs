@@ -2259,7 +2259,7 @@ namespace MelraRel.Remote.Unit
 
                 updateProgress(progress, ProgressWaitWorkerDialog.MessageType.mentImpInitExecute, 15);
                 MentImpInit.ReceiveCmd resultInit = SocketMng.mentImpInitExecute(zones);
-                if (resultInit == null || resultInit.ResponseCode == MentImpInit.ReceiveCmd.eResponseCode.invalidparameter || resultInit.ResponseCode == MentImpInit.ReceiveCmd.eResponseCode.invalidparameter)
+                if (resultInit == null || resultInit.ResponseCode == MentImpInit.ReceiveCmd.eResponseCode.invalidparameter || resultInit.ResponseCode == MentImpInit.ReceiveCmd.eResponseCode.other)
                 {
                     updateProgress(progress, ProgressWaitWorkerDialog.MessageType.fail_connection, 100);
                     return ret;
@@ -2322,6 +2322,7 @@ namespace MelraRel.Remote.Unit
                         }
                     }
                     updateProgress(progress, ProgressWaitWorkerDialog.MessageType.complete, 100);
+                    ret = RemoteConst.eRemoteResult.Success;
                 }
             }
             finally
