@@ -10,7 +10,7 @@ using DataClass.vxd;
 
 using ResourceServiceLib.Properties;
 
-using MelraRel.CommonCtrl.DataAccess;
+using VX300C_Phase = DataClass.vxd.df0048_Phase;
 using MelraRel.CommonCtrl.Pattern;
 
 namespace MelraRel.SettingPage.InvalidSetting

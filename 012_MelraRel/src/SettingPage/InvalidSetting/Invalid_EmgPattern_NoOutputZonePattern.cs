@@ -101,7 +101,7 @@ namespace MelraRel.SettingPage.InvalidSetting
                                                     select x.Attribute("ID")?.Value));
                 var atps = from ep in Vxd.Vxd.EmergencyBroadcastPattern.Values
                            from phs in ep?.Phases.Values
-                           where phs?.Output?.Output == SpeakerOutput.zone
+                           where phs?.Output?.Output == SpeakerOutput.Zone
                               && phs?.Output?.ZonePattern?.IsValid == true
                            select phs;
                 foreach (var atp in atps)

@@ -111,7 +111,7 @@ namespace MelraRel.SettingPage.InvalidSetting {
 					// never reported as a format error by this check.
 					if(File.Exists(path)) {
 						var err = SoundFileMan.CheckWavFile(path);
-						if(err != SoundFileMan.WavFileResult.Success) {
+						if(err != SoundFileMan.WavFileResult.Succeeded) {
 							list.Add(new Tuple<XElement, SoundFileMan.WavFileResult>(target, err));
 							if(any) break;
 						}

@@ -1,6 +1,6 @@
 using DataClass;
 using DataClass.vxd;
-using EventVxControlInput.CInDataSource;
+using static MelraRel.EventVxControlInput.CInDataSource;
 using ResourceServiceLib.Properties;
 using System;
 using System.Collections.Generic;

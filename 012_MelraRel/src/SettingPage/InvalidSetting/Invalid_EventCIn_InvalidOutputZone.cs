@@ -46,7 +46,7 @@ namespace MelraRel.SettingPage.InvalidSetting
             try
             {
                 List<XElement> list = new List<XElement>();
-                XElement[] vxevents = this.Vxd.XVXEvent(UnitType.Single).ToArray();
+                XElement[] vxevents = this.Vxd.XVXEvent(UnitType.VX).ToArray();
 
                 // 操作機ボタンアサインの中から"機能:エリア放送(警報音+スポット)" または"機能:エリア放送(警報音のみ)" かつ "機能:音源カテゴリ毎の出力ゾーン"
                 foreach (var item in vxevents.Elements("ControlInputEvent").Elements("Content")
@@ -65,7 +65,7 @@ namespace MelraRel.SettingPage.InvalidSetting
                     if (kind != AppConst.InputSourceKind_AnalogIn) continue;
 
                     // 音声系統選択の機器IDと音声入力リストで選んだ機器IDが違うか
-                    Map<string, string> rmNetAreaIdMap = Utility.ToMap(this.Vxd.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
+                    Map<string, string> rmNetAreaIdMap = DataClass.Utility.ToMap(this.Vxd.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
                     // An unknown unit ID in Data3 or data[0] throws here, and the catch below
                     // turns that into "no violation" for the whole check.
                     string outputNetAreaId = rmNetAreaIdMap[item.Attribute("Data3")?.Value];
@@ -73,14 +73,14 @@ namespace MelraRel.SettingPage.InvalidSetting
 
                     // If the input ID cannot be mapped, the per-area output check is skipped and
                     // the item counts as a violation.
-                    ushort ainid = df008A_AudioInputForPM.FromAinID(Utility.ToValue<ushort>(data[1], 0xffff));
+                    ushort ainid = df008A_AudioInputForPM.FromAinID(DataClass.Utility.ToValue<ushort>(data[1], 0xffff));
                     if (ainid != 0xffff)
                     {
-                        var ainputs = this.Vxd.Vxd.Vx[Utility.ToValue<ushort>(data[0], 0xffff)]?.Pm?.AudioInput[ainid]?.AnalogInput;
+                        var ainputs = this.Vxd.Vxd.Vx[DataClass.Utility.ToValue<ushort>(data[0], 0xffff)]?.Pm?.AudioInput[ainid]?.AnalogInput;
                         if (ainputs != null && ainputs.ForUnicast == DataClass.Use.Use)
                         {
                             // 指定されたエリアに出力する設定になっていれば正常
-                            if (ainputs[(byte)Utility.ToValue<ushort>(outputNetAreaId, 0xffff)]) continue;
+                            if (ainputs[(byte)DataClass.Utility.ToValue<ushort>(outputNetAreaId, 0xffff)]) continue;
                         }
                     }
 

@@ -87,7 +87,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 						// Data1から音出力情報を取得
 						string strUnitKind;
 						string[] param;
-						SoundNo.FromNo(Utility.ToValue<ushort>(content.Attribute("Data1")?.Value), out strUnitKind, out param);
+						SoundNo.FromNo(DataClass.Utility.ToValue<ushort>(content.Attribute("Data1")?.Value), out strUnitKind, out param);
 
 						// Data1の音出力がアナログ音入力だった場合、VXが入力しているVX、PM、DIを拾う
 						if (strUnitKind == AppConst.InputSourceKind_AnalogIn)
@@ -108,15 +108,15 @@ namespace MelraRel.SettingPage.InvalidSetting
 							// A value of ushort.MaxValue means the input number has no PM
 							// audio-input slot, so the unicast check is skipped and the event is
 							// reported.
-							ushort ainid = df008A_AudioInputForPM.FromAinID(Utility.ToValue<ushort>(param[1]));
+							ushort ainid = df008A_AudioInputForPM.FromAinID(DataClass.Utility.ToValue<ushort>(param[1]));
 							if (ainid != ushort.MaxValue)
 							{
-								df008B_AnalogInput ana = Vxd.Vxd.Vx[Utility.ToValue<ushort>(param[0])]?.Pm?.AudioInput[ainid]?.AnalogInput;
-								if (ana?.ForUnicast == Use.Using)
+								df008B_AnalogInput ana = Vxd.Vxd.Vx[DataClass.Utility.ToValue<ushort>(param[0])]?.Pm?.AudioInput[ainid]?.AnalogInput;
+								if (ana?.ForUnicast == Use.Use)
 								{
 									// The indexer is taken per area number of each active zone
 									// unit; any true entry means unicast delivers the sound there.
-									if (zoneUnits.Any(x => ana[(byte)Utility.ToValue<ushort>(areaMap[x])]))
+									if (zoneUnits.Any(x => ana[(byte)DataClass.Utility.ToValue<ushort>(areaMap[x])]))
 									{
 										// ユニキャスト出力先のエリアに含まれていれば無効としない
 										continue;

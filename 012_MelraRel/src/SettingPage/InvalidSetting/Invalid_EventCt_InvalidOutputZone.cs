@@ -46,10 +46,10 @@ namespace MelraRel.SettingPage.InvalidSetting
             try
             {
                 List<XElement> list = new List<XElement>();
-                XElement[] rmevents = this.Vxd.XVXEvent(UnitType.Single).Elements("CTEvent").Elements("KeyEvent").Elements("Content").ToArray();
+                XElement[] rmevents = this.Vxd.XVXEvent(UnitType.VX).Elements("CTEvent").Elements("KeyEvent").Elements("Content").ToArray();
                 // The map is built once here and shared by all three scans; a unit without
                 // NetworkAreaID counts as the default area.
-                Map<string, string> rmNetAreaIdMap = Utility.ToMap(this.Vxd.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
+                Map<string, string> rmNetAreaIdMap = DataClass.Utility.ToMap(this.Vxd.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
 
                 // リモコンボタンアサインの中から"機能:エリア放送(警報音+スポット)" または"機能:エリア放送(警報音のみ)" かつ "機能:音源カテゴリ毎の出力ゾーン"
                 foreach (var item in rmevents
@@ -70,14 +70,14 @@ namespace MelraRel.SettingPage.InvalidSetting
                     // check report no violation.
                     if (rmNetAreaIdMap[data[0]] == outputNetAreaId) continue;
 
-                    ushort ainid = df008A_AudioInputForPM.FromAinID(Utility.ToValue<ushort>(data[1], 0xffff));
+                    ushort ainid = df008A_AudioInputForPM.FromAinID(DataClass.Utility.ToValue<ushort>(data[1], 0xffff));
                     if (ainid != 0xffff)
                     {
-                        var ainputs = this.Vxd.Vxd.Vx[Utility.ToValue<ushort>(data[0], 0xffff)]?.Pm?.AudioInput[ainid]?.AnalogInput;
+                        var ainputs = this.Vxd.Vxd.Vx[DataClass.Utility.ToValue<ushort>(data[0], 0xffff)]?.Pm?.AudioInput[ainid]?.AnalogInput;
                         if (ainputs != null && ainputs.ForUnicast == DataClass.Use.Use)
                         {
                             // 指定されたエリアに出力する設定になっていれば正常
-                            if (ainputs[(byte)Utility.ToValue<ushort>(outputNetAreaId, 0xffff)]) continue;
+                            if (ainputs[(byte)DataClass.Utility.ToValue<ushort>(outputNetAreaId, 0xffff)]) continue;
                         }
                     }
 
@@ -100,11 +100,11 @@ namespace MelraRel.SettingPage.InvalidSetting
                         // holds the owning unit ID.
                         string rmareaid = rmNetAreaIdMap[item.Parent?.Parent?.Parent?.Attribute("ID")?.Value];
                         if (rmareaid == rmNetAreaIdMap[rmid]) continue;
-                        var pm = this.Vxd.Vxd.Vx[Utility.ToValue<ushort>(rmid, 0xffff)]?.Pm;
+                        var pm = this.Vxd.Vxd.Vx[DataClass.Utility.ToValue<ushort>(rmid, 0xffff)]?.Pm;
                         if (pm != null)
                         {
                             // リモコンのエリアに出力する設定かどうか
-                            byte area = (byte)Utility.ToValue<ushort>(rmareaid, 0xffff);
+                            byte area = (byte)DataClass.Utility.ToValue<ushort>(rmareaid, 0xffff);
                             // Monitoring across areas is accepted if any unicast analog input of
                             // the monitored unit outputs to the remote's area; a unit with no PM
                             // data counts as a violation.

@@ -36,10 +36,10 @@ namespace MelraRel.SettingPage.InvalidSetting
                 {
                     // 拡張ver.
 
-                    var events = Vxd.XVXEvent(UnitType.本体).ToArray();
+                    var events = Vxd.XVXEvent(UnitType.VX).ToArray();
 
                     // キーイベント、ボリュームイベントの各出力コンテンツ
-                    var contPath = Vxd.XVXEvent(UnitType.本体).Elements("CTEvent").Elements("KeyEvent").Elements("Content");
+                    var contPath = Vxd.XVXEvent(UnitType.VX).Elements("CTEvent").Elements("KeyEvent").Elements("Content");
                     // ユニットIDからエリア
                     var areaMap = Vxd.XVX3000Unit().ToMap(x => x.Attribute("ID")?.Value,
                         x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
@@ -84,7 +84,7 @@ namespace MelraRel.SettingPage.InvalidSetting
                                     if (ainId != ushort.MaxValue)
                                     {
                                         var ana = Vxd.Vxd.Vx[param[0].ToValue<ushort>(ushort.MaxValue)]?.Pm?.AudioInput[ainId]?.AnalogInput;
-                                        if (ana?.ForUnicast == Use.YES)
+                                        if (ana?.ForUnicast == Use.Use)
                                         {
                                             if (target.Any(x => ana[(byte)areaMap[x].ToValue<ushort>(ushort.MaxValue)]))
                                             {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using static DataClass.AppConst;
+using static MelraRel.AppConst;
 
 namespace MelraRel.SettingPage.InvalidSetting
 {

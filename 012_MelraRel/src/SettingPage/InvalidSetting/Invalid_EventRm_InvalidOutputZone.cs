@@ -33,10 +33,10 @@ namespace MelraRel.SettingPage.InvalidSetting
 			try
 			{
 				var errTars = new List<XElement>();
-				var contList = Vxd.XVXEvent( UnitType.VX3000 ).Elements( "RMEvent" ).Elements( "KeyEvent" ).Elements( "Content" ).ToArray();
+				var contList = Vxd.XVXEvent( UnitType.VX ).Elements( "RMEvent" ).Elements( "KeyEvent" ).Elements( "Content" ).ToArray();
 
 				// ユニットidとネットワークからゾーンnoを取得する辞書
-				var unitZones = Utility.ToMap(
+				var unitZones = DataClass.Utility.ToMap(
 					Vxd.XVX3000Unit(),
 					( x ) => x.Attribute( "ID" )?.Value,
 					( x ) => x.Attribute( "NetworkAreaID" )?.Value ?? AppConst.DefNetworkArea
@@ -47,7 +47,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 				{
 					string inputSource; string[] inputSourceSplitted;
 					// 音源設定から元を取得
-					SoundNo.FromNo( Utility.ToValue<ushort>( e.Attribute( "Data1" )?.Value, ushort.MaxValue ), out inputSource, out inputSourceSplitted );
+					SoundNo.FromNo( DataClass.Utility.ToValue<ushort>( e.Attribute( "Data1" )?.Value, ushort.MaxValue ), out inputSource, out inputSourceSplitted );
 					// Only local analog inputs are compared; other source kinds pass.
 					if ( inputSource == AppConst.InputSourceKind_AnalogIn )
 					{ // ローカルのアナログ入力
@@ -56,13 +56,13 @@ namespace MelraRel.SettingPage.InvalidSetting
 						string zone = unitZones[ e.Attribute( "Data3" )?.Value ];
 						if ( unitZones[ inputSourceSplitted[ 0 ] ] != zone )
 						{ // 出力と音源ゾーンが違う
-							var ainid = df008A_AudioInputForPM.FromAinID( Utility.ToValue<ushort>( inputSourceSplitted[ 1 ], ushort.MaxValue ) );
+							var ainid = df008A_AudioInputForPM.FromAinID( DataClass.Utility.ToValue<ushort>( inputSourceSplitted[ 1 ], ushort.MaxValue ) );
 							if ( ainid != ushort.MaxValue )
 							{
 								// アナログ入力チャンネル設定取得
-								var scAin = Vxd.Vxd.Vx[ Utility.ToValue<ushort>( inputSourceSplitted[ 0 ], ushort.MaxValue ) ]?.Pm?.AudioInput[ ainid ]?.AnalogInput;
+								var scAin = Vxd.Vxd.Vx[ DataClass.Utility.ToValue<ushort>( inputSourceSplitted[ 0 ], ushort.MaxValue ) ]?.Pm?.AudioInput[ ainid ]?.AnalogInput;
 								// 放送ゾーン設定が有効か
-								if ( scAin?.ForUnicast == Use.Use && ( scAin[ (byte)Utility.ToValue<ushort>( zone, ushort.MaxValue ) ] ) ) continue;
+								if ( scAin?.ForUnicast == Use.Use && ( scAin[ (byte)DataClass.Utility.ToValue<ushort>( zone, ushort.MaxValue ) ] ) ) continue;
 							}
 							errTars.Add( e );
 							if ( any && errTars.Any() ) break;
@@ -79,11 +79,11 @@ namespace MelraRel.SettingPage.InvalidSetting
 						string zone = unitZones[ e.Parent?.Parent?.Parent?.Attribute( "ID" )?.Value ];
 						if ( zone == unitZones[ vxid ] ) continue;
 
-						var scVx = Vxd.Vxd.Vx[ Utility.ToValue<ushort>( vxid, ushort.MaxValue ) ];
+						var scVx = Vxd.Vxd.Vx[ DataClass.Utility.ToValue<ushort>( vxid, ushort.MaxValue ) ];
 						var pm = scVx?.Pm;
 						if ( pm != null )
 						{
-							byte area = (byte)Utility.ToValue<ushort>( zone, ushort.MaxValue );
+							byte area = (byte)DataClass.Utility.ToValue<ushort>( zone, ushort.MaxValue );
 							// A different area is allowed if any analog input of the named unit is
 							// enabled for unicast in the phone's area.
 							if ( pm.AudioInput.Values.Any(

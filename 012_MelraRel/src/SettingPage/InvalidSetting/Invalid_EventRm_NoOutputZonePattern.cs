@@ -50,7 +50,7 @@ namespace MelraRel.SettingPage.InvalidSetting {
 				tar = null;
 				var list = new List<XElement>();
 				if(Vxd.IsNetworkAreaEnable) {
-					var rm = Vxd.XVXEvent(UnitType.TX_200).ToArray().Elements("RMEvent").Elements("KeyEvent").Elements("Content");
+					var rm = Vxd.XVXEvent(UnitType.VX).ToArray().Elements("RMEvent").Elements("KeyEvent").Elements("Content");
 					// VXIDとネットワークエリアの対応表
 					var areaMap = Vxd.XVX3000Unit().ToMap(x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
 					// 優先選択パターンのゾーン、ゾーンパターンの登録を確認
@@ -99,7 +99,7 @@ namespace MelraRel.SettingPage.InvalidSetting {
 							var param = new string[0];
 							// FromNo must fill param with the source VX ID first and the input
 							// number second, since both are indexed below without a length check.
-							SoundNo.FromNo(Utility.ToValue(ev.Attribute("Data1")?.Value, ushort.MaxValue), out string kind, out param);
+							SoundNo.FromNo(DataClass.Utility.ToValue(ev.Attribute("Data1")?.Value, ushort.MaxValue), out string kind, out param);
 							// 音源がAnalogInなら対応VXにユニキャストできるか
 							if(kind != AppConst.InputSourceKind_AnalogIn) continue;
 
@@ -110,14 +110,14 @@ namespace MelraRel.SettingPage.InvalidSetting {
 
 							// ushort.MaxValue marks an input number that has no analog input slot;
 							// such events fall through and are flagged.
-							var id = vxd.df008A_AudioInputForPM.FromAinID(Utility.ToValue(param[1], ushort.MaxValue));
+							var id = vxd.df008A_AudioInputForPM.FromAinID(DataClass.Utility.ToValue(param[1], ushort.MaxValue));
 							if(id != ushort.MaxValue) {
 								// Even when the areas differ, the event is accepted if the analog
 								// input is set for unicast and enabled for the area of one of the
 								// pattern's VX units.
-								var ana = Vxd.Vxd.Vx[Utility.ToValue(param[0], ushort.MaxValue)]?.Pm?.AudioInput[id]?.AnalogInput;
+								var ana = Vxd.Vxd.Vx[DataClass.Utility.ToValue(param[0], ushort.MaxValue)]?.Pm?.AudioInput[id]?.AnalogInput;
 								// 選択ゾーンパターンに属するVXの対象エリアに、放送が割り当てられているか
-								if(ana?.ForUnicast == Use.Use && vxs.Any(x => ana[(byte)Utility.ToValue(areaMap[x], ushort.MaxValue)])) {
+								if(ana?.ForUnicast == Use.Use && vxs.Any(x => ana[(byte)DataClass.Utility.ToValue(areaMap[x], ushort.MaxValue)])) {
 									continue;
 								}
 							}

@@ -119,18 +119,18 @@ namespace MelraRel.SettingPage.InvalidSetting {
 				foreach (df004D_FailurePattern pat in this.Vxd.Vxd.FailurePattern.Values) {
 					// Only valid external failure entries are checked; null entries are skipped.
 					foreach (df_ExtFauilure ext in pat.ExtFauilures.Where(x => x?.IsValid ?? false)) {
-						if (ext.Type == UnitType.NONE) {
+						if (ext.Type == UnitType.None) {
 							continue;
 						}
 						var externalInput = false;
-						// Only IN and PMCIN are checked against their input function; any other
-						// non-NONE type leaves externalInput false and flags the pattern.
+						// Only VX and PM inputs are checked against their input function; any other
+						// type leaves externalInput false and flags the pattern.
 						switch (ext.Type) {
-						case UnitType.IN:
+						case UnitType.VX:
 							externalInput = this.Vxd.XCInContent(ext.UnitID.ToString(), ext.CinID.ToString(), "Function") ==
 								AppConst.EvFuncExternalFailureInput;
 							break;
-						case UnitType.PMCIN:
+						case UnitType.PM:
 							// PMC inputs are looked up with a fixed "0" as the second key.
 							externalInput = this.Vxd.XPMCInContent(ext.UnitID.ToString(), "0", ext.CinID.ToString(), "Function") ==
 								AppConst.EvFuncExternalFailureInput;

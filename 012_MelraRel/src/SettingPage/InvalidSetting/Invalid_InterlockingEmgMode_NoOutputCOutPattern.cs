@@ -81,7 +81,7 @@ namespace MelraRel.SettingPage.InvalidSetting
                     "//VX3000System/SystemPreset/Pattern/InterlockingEmergencyModePattern");
                 // The value of FunctionEnable is read without a null check. A missing attribute
                 // throws, the catch below handles it, and the result is false.
-                if (inter != null && inter.Attribute("FunctionEnable").Value == DataClass.AppConst.Use)
+                if (inter != null && inter.Attribute("FunctionEnable").Value == AppConst.Use)
                 {
                     string test = inter.Attribute("COutPattern")?.Value;
                     // A missing COutPattern gives null, which is not in the set unless some valid

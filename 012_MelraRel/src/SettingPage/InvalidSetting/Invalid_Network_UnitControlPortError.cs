@@ -1,11 +1,12 @@
 using DataClass;
+using DataClass.vxd;
+using DataClass.vxp;
 using ResourceServiceLib;
 using ResourceServiceLib.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.XPath;
-using MelraRel.Request;
 
 namespace MelraRel.SettingPage.InvalidSetting
 {

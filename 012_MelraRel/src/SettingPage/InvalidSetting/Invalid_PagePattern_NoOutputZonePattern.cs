@@ -1,4 +1,5 @@
 using DataClass;
+using DataClass.vxd;
 using ResourceServiceLib;
 using ResourceServiceLib.Properties;
 using System;
@@ -8,7 +9,6 @@ using System.Windows.Controls;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using MelraRel.CommonCtrl.Pattern;
-using MelraRel.Request;
 
 namespace MelraRel.SettingPage.InvalidSetting
 {

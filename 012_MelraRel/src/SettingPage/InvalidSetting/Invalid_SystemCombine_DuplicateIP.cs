@@ -64,8 +64,8 @@ namespace MelraRel.SettingPage.InvalidSetting
                             iscurrent ? getPanelName(WindowCommandParam.systemSetting) : PanelName,
                             item.Item1,
                             item.Item5,
-                            Utility.ToBytesSplit(item.Item3),
-                            Utility.ToBytesSplit(item.Item4)
+                            DataClass.Utility.ToBytesSplit(item.Item3),
+                            DataClass.Utility.ToBytesSplit(item.Item4)
                         },
                         CorrectWay = Resources.UiMismatch_Jump,
                         CorrectInfo = new object[]
@@ -112,14 +112,14 @@ namespace MelraRel.SettingPage.InvalidSetting
                     var query = Vxd.XVX3000Unit().Select(x => new Tuple<ushort, ushort, UInt32, UInt32, String>(
                             current, 
                             (ushort)XDocMan.AttrToInt(x, "ID", int.MaxValue),
-                            Utility.IpToUint(x.Attribute("ControlIp")?.Value, 0),
-                            Utility.IpToUint(x.Attribute("Subnet")?.Value, 0),
+                            DataClass.Utility.IpToUint(x.Attribute("ControlIp")?.Value, 0),
+                            DataClass.Utility.IpToUint(x.Attribute("Subnet")?.Value, 0),
                             XDocMan.GetUnitName(x)))
                         .Concat(Vxd.XNetworkUnit().Select(x => new Tuple<ushort, ushort, UInt32, UInt32, String>(
                             current, 
                             (ushort)XDocMan.AttrToInt(x, "ID", int.MaxValue),
-                            Utility.IpToUint(x.Attribute("ControlIp")?.Value, 0),
-                            Utility.IpToUint(x.Attribute("Subnet")?.Value, 0),
+                            DataClass.Utility.IpToUint(x.Attribute("ControlIp")?.Value, 0),
+                            DataClass.Utility.IpToUint(x.Attribute("Subnet")?.Value, 0),
                             AppConst.FormattedTitle(Resources.UiAddExtUnit_NX_300, x.Attribute("ID")?.Value))))
                         .Concat(Vxd.Vxd.Pm.Select(x => new Tuple<ushort, ushort, UInt32, UInt32, String>(
                             current, x.VxID, x.ControlIp, x.Subnet, x.DisplayName)))

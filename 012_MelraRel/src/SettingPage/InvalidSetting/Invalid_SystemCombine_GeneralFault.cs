@@ -74,8 +74,8 @@ namespace MelraRel.SettingPage.InvalidSetting
                     // or in any other system's preset. The current system is read from Vxd and not
                     // from its Systems entry.
                     var isCurGene = Vxd.XFailure()?.Attribute("DetectEnable")?.Value == AppConst.Use ||
-                                    Vxp.Systems.Any(x => x.Key != current && x.Value.Vxd?.SystemPreset?.Failure?.DetectEnable == Use.USE);
-                    var query = Vxp.Systems.Values.Where(x => x.GeneralFault == Use.USE);
+                                    Vxp.Systems.Any(x => x.Key != current && x.Value.Vxd?.SystemPreset?.Failure?.DetectEnable == Use.Use);
+                    var query = Vxp.Systems.Values.Where(x => x.GeneralFault == Use.Use);
 
                     // If detection is on, exactly one system must own the general fault, so both
                     // zero and several are errors. If detection is off, no system may own it.

@@ -111,7 +111,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 							{
 								failureIDs = new HashSet<int>(
 									PatternUtility.ValidFailurePattern(Vxd, Vxp)
-										.Select(x => x.ID));
+										.Select(x => (int)x.ID));
 							}
 							if (!failureIDs.Contains((int)rltSys.RlPatternID))
 							{
@@ -124,7 +124,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 							// file was read, its failure detection is enabled and the linked
 							// pattern is valid; a missing file counts as unmatched.
 							var rltVxd = Vxp.Systems[rltSys.RlSystemID]?.Vxd;
-							if (rltVxd?.SystemPreset?.Failure?.DetectEnable == Use.Enable &&
+							if (rltVxd?.SystemPreset?.Failure?.DetectEnable == Use.Use &&
 								rltVxd.FailurePattern[(ushort)rltSys.RlPatternID]?.IsValid == true)
 							{
 								// 不整合ではない

@@ -36,13 +36,13 @@ namespace MelraRel.SettingPage.InvalidSetting
             {
                 if (Vxt.IsEnable == false) return false;
 
-                var caledar = new List<vxt.df0003_DayProgramContent>();
+                var caledar = new List<DataClass.vxt.df0003_DayProgramContent>();
                 var timer = Vxt.DayProgramList.Values
-                    .SelectMany(x => x.DayProgramContent.Values.Where(y => y.Function == EventFunc.PatternCtrl));
+                    .SelectMany(x => x.DayProgramContent.Values.Where(y => y.Function == EventFunc.BgmStart));
 
                 foreach (var bp in timer)
                 {
-                    // For pattern control, Data1 holds the base pattern ID. It is inserted
+                    // For a BGM start, Data1 holds the base pattern ID. It is inserted
                     // straight into the XPath predicate below.
                     var id = bp.Data1.ToString();
                     var valid = false;

@@ -111,9 +111,9 @@ namespace MelraRel.SettingPage.InvalidSetting
                     var checkList = new List<DataClass.vxt.df0003_DayProgramContent>();
 
                     //チェック対象であるパターンをすべて列挙する
-                    var targetList = this.Vxt.DayProgramList.Values.SelectMany(x=>x.DayProgramContent.Values.Where(y=>y.Function == EventFunc.PagePlay
-                                                                                                                  || y.Function == EventFunc.PageDirectCut
-                                                                                                                  || y.Function == EventFunc.Announce3P));
+                    var targetList = this.Vxt.DayProgramList.Values.SelectMany(x=>x.DayProgramContent.Values.Where(y=>y.Function == EventFunc.RmPagePatternStart
+                                                                                                                  || y.Function == EventFunc.PagePatternStart_Pulse
+                                                                                                                  || y.Function == EventFunc.PagePatternStart_Level));
                     var vxd = this.Vxd;
                     
                     //「ページパターン設定」に有効なパターンとして存在しないものを不正なパターンとしてチェックリストに加える

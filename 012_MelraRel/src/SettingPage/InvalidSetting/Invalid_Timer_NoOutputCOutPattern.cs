@@ -35,15 +35,15 @@ namespace MelraRel.SettingPage.InvalidSetting
                 // A disabled timer reports nothing, even if its entries point to missing patterns.
                 if (Vxt.IsEnable == false) return false;
 
-                var caledar = new List<vxt.df0003_DayProgramContent>();
+                var caledar = new List<DataClass.vxt.df0003_DayProgramContent>();
 
                 //カレンダーに使用されている制御出力種別を取得する
                 var useCoutPtn = Vxt.DayProgramList.Values
                     .SelectMany(x => x.DayProgramContent.Values.Where(y =>
-                       y.Function == EventFunc.SendCOut ||
-                       y.Function == EventFunc.PatternCtrl ||
-                       y.Function == EventFunc.CrosstalkRelay ||
-                       y.Function == EventFunc.WebGpioCtrl));
+                       y.Function == EventFunc.RmPagePatternStart ||
+                       y.Function == EventFunc.BgmStart ||
+                       y.Function == EventFunc.RmControlOutput_Level ||
+                       y.Function == EventFunc.RmControlOutput_Pulse));
 
                 //カレンダーに設定した制御出力種別が有効なパターン設定の値と一致するかどうか
                 var validPtn = new System.Collections.Generic.HashSet<string>(
@@ -54,17 +54,17 @@ namespace MelraRel.SettingPage.InvalidSetting
                 foreach (var ptn in useCoutPtn)
                 {
                     string id;
-                    // The pattern ID sits in a different field for each function. Control-output
-                    // and pattern-control use COutPattern. Crosstalk relay and web GPIO store it
+                    // The pattern ID sits in a different field for each function. Page-pattern
+                    // and BGM starts use COutPattern. Control-output level and pulse store it
                     // in Data1.
                     switch (ptn.Function)
                     {
-                        case EventFunc.SendCOut:
-                        case EventFunc.PatternCtrl:
+                        case EventFunc.RmPagePatternStart:
+                        case EventFunc.BgmStart:
                             id = ptn.COutPattern.ToString();
                             break;
-                        case EventFunc.CrosstalkRelay:
-                        case EventFunc.WebGpioCtrl:
+                        case EventFunc.RmControlOutput_Level:
+                        case EventFunc.RmControlOutput_Pulse:
                             id = ptn.Data1.ToString();
                             break;
                         default:

@@ -34,12 +34,12 @@ namespace MelraRel.SettingPage.InvalidSetting
                 // A disabled timer is never checked.
                 if (Vxt.IsEnable == false) return false;
 
-                var caledar = new List<vxt.df0003_DayProgramContent>();
+                var caledar = new List<DataClass.vxt.df0003_DayProgramContent>();
 
                 //カレンダーに用いられている放送ゾーンを取得する　※放送パターンのカレンダーに限る
                 var useZone = Vxt.DayProgramList.Values
                     .SelectMany(x => x.DayProgramContent.Values.Where(y =>
-                       (y.Function == EventFunc.BroadIP || y.Function == EventFunc.BroadWl) &&
+                       (y.Function == EventFunc.ZoneVolumeReduce || y.Function == EventFunc.ZoneVolumeAdjust) &&
                         y.Data3.ToString() == AppConst.EventPatternKind_Pattern));
 
                 //カレンダーに設定した放送ゾーンが有効なパターン設定の値と一致するかどうか

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using MelraRel.CommonCtrl.Pattern;
-using MelraRel.EventSetting.ValueObject;
 using ResourceServiceLib.Properties;
 
 namespace MelraRel.SettingPage.InvalidSetting
@@ -78,7 +77,7 @@ namespace MelraRel.SettingPage.InvalidSetting
                 // Only standalone units and extension parents are checked, meaning units whose ID
                 // equals ExtendedParentID. A unit is a candidate when every DAUnit it has is the
                 // standby amp, or when it has no DAUnit at all.
-                foreach (var e in Vxd.ValidVxUnit()
+                foreach (var e in PatternUtility.ValidVxUnit(Vxd)
                     .Where(x => x.Attribute("ID")?.Value == x.Attribute("ExtendedParentID")?.Value)
                     .Where(x => x.XPathSelectElement($"./DAUnit[@ID!='{AppConst.StandbyAmpID}']") == null)) // アップアンプがあるかのチェック：IDが共有アンプIDでないアンプ
                 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using MelraRel.CommonCtrl.Pattern;
-using MelraRel.EventSetting.ValueObject;
 using ResourceServiceLib.Properties;
 
 namespace MelraRel.SettingPage.InvalidSetting
@@ -77,7 +76,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 
                 // Only units with UseStandbyAMP set to Use are checked. A unit with no DAUnit at
                 // the standby ID is skipped and never counts as a hit.
-                foreach (var e in Vxd.ValidVxUnit().Where(x => x.Attribute("UseStandbyAMP")?.Value == AppConst.Use)) //　共有アンプを使う場合
+                foreach (var e in PatternUtility.ValidVxUnit(Vxd).Where(x => x.Attribute("UseStandbyAMP")?.Value == AppConst.Use)) //　共有アンプを使う場合
                 {
                     var sbyamp = e.XPathSelectElement($"./DAUnit[@ID='{AppConst.StandbyAmpID}']")?.Attribute("Model")?.Value;
                     if (sbyamp != null)

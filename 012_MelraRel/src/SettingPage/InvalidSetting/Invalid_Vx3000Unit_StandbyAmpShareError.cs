@@ -3,7 +3,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using MelraRel.CommonCtrl.Pattern;
-using MelraRel.EventSetting.ValueObject;
 using ResourceServiceLib.Properties;
 
 namespace MelraRel.SettingPage.InvalidSetting

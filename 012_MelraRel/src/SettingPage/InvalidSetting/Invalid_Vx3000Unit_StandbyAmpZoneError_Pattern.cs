@@ -286,10 +286,10 @@ namespace MelraRel.SettingPage.InvalidSetting
                     {
                         // Only valid patterns are checked, and a pattern whose sequence lookup
                         // gives null is skipped.
-                        df0045_EmergencySequence seq = Vxd.Vxd.EmergencySequence[pat.Sequence];
+                        df0045_EmergencySequence seq = Vxd.Vxd.EmergencySequence[(ushort)pat.Sequence];
                         if (seq != null)
                         {
-                            var phases = from p in pat.Phases.Values where p != null && p.Output?.Output == SpeakerOutput.ゾーン && p.Output?.Zone?.UnitID.ToString() == unitId && p.Output?.Zone?.Zone == 3 orderby p.ID
+                            var phases = from p in pat.Phases.Values where p != null && p.Output?.Output == SpeakerOutput.Zone && p.Output?.Zone?.UnitID.ToString() == unitId && p.Output?.Zone?.Zone == 3 orderby p.ID
                                          select p;
                             foreach (df0048_Phase phase in phases)
                             {
