@@ -1,20 +1,20 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
+using System.Xml.Linq;
 using DataClass;
+using MelraRel;
 using MelraRel.SettingPage.InvalidSetting;
+using MelraRel.Utility;
 using Xunit;
+using Res = ResourceServiceLib.Properties.Resources;
 
 namespace Mismatch.Tests
 {
     /// <summary>
-    /// Mismatch checks that read only the system combination (VXP) or the timer (VXT).
-    /// Every check's constructor passes through InvalidSetting(XDocMan, VXP, VXT), and XDocMan is a
-    /// WPF DispatcherObject whose assembly this host lacks: the check is made without running its
-    /// constructor and given its VXP/VXT where the constructor would put them.
+    /// Mismatch checks on the system combination (VXP), the timer (VXT) and the setting document's
+    /// XML, one check per group, run as the Warning page and the upload run them (Check(any, type)).
     /// </summary>
     public class CheckTests : IDisposable
     {
@@ -23,16 +23,10 @@ namespace Mismatch.Tests
         public CheckTests() { Directory.CreateDirectory(dir); }
         public void Dispose() { Directory.Delete(dir, true); }
 
-        static InvalidSetting Make(string name, VXP vxp = null, VXT vxt = null)
-        {
-            var type = typeof(InvalidSetting).Assembly.GetType("MelraRel.SettingPage.InvalidSetting." + name, true);
-            var check = (InvalidSetting)RuntimeHelpers.GetUninitializedObject(type);
-            typeof(InvalidSetting).GetField("Vxp_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(check, vxp);
-            typeof(InvalidSetting).GetField("Vxt_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(check, vxt);
-            return check;
-        }
-
         static object[] Column(InvalidSetting check, int index) => check.Content.Select(x => x.Content[index]).ToArray();
+
+        static XDocMan Doc(params XElement[] systemPreset) =>
+            new XDocMan { Xdoc = new XDocument(new XElement("VX3000System", new XElement("SystemPreset", systemPreset))) };
 
         static void WriteVxd(string path)
         {
@@ -45,6 +39,33 @@ namespace Mismatch.Tests
         }
 
         [Fact]
+        public void NetworkPorts_report_each_pair_of_clashing_ports()
+        {
+            var doc = Doc();
+            var vxp = new VXP();
+            vxp.aSystemPreset().Recent = 0;
+            vxp.aSystem(0);
+            var check = new Invalid_Network_UnitControlPortError(doc, vxp);
+            Assert.False(check.Check(false, InvalidType.ALL));
+
+            // The PC remote-control setting is the first of PcRemoteProtocolNum ports: the last one
+            // counts, the next one does not.
+            var sp = doc.Xdoc.Root.Element("SystemPreset");
+            sp.SetAttributeValue("PcRemoteControlPort", 6000);
+            sp.SetAttributeValue("ModbusPort", 6000 + AppConst.PcRemoteProtocolNum);
+            Assert.False(check.Check(false, InvalidType.ALL));
+            sp.SetAttributeValue("ModbusPort", 6000 + AppConst.PcRemoteProtocolNum - 1);
+            Assert.True(check.Check(false, InvalidType.ALL));
+            Assert.Equal(new object[] { Res.UiNet_Port_PcRemoteControl, Res.UiNet_Port_Modbus }, Column(check, 1));
+
+            // The combination's cooperation port is compared too.
+            sp.SetAttributeValue("ModbusPort", null);
+            vxp.aSystemPreset().CooperationPort = AppConst.PcToolPortDefault;
+            Assert.True(check.Check(false, InvalidType.ALL));
+            Assert.Equal(new object[] { Res.UiCombine_CooperationPort, Res.UiNet_Port_PcControl }, Column(check, 1));
+        }
+
+        [Fact]
         public void SystemCombine_reports_other_systems_whose_setting_file_is_missing()
         {
             var vxp = new VXP { VxpPath = Path.Combine(dir, "a.vxp") };
@@ -52,7 +73,7 @@ namespace Mismatch.Tests
             vxp.aSystem(0);
             vxp.aSystem(1);
             vxp.aSystem(2);
-            var check = Make("Invalid_SystemCombine_VxdNotExists", vxp);
+            var check = new Invalid_SystemCombine_VxdNotExists(vxp);
 
             // The open system (0) has no file of its own on disk and is not reported.
             WriteVxd(vxp.Systems[1].VxdPath);
@@ -79,13 +100,33 @@ namespace Mismatch.Tests
             Holiday(0, 1, 3);
             Holiday(1, 4, 5);
             Holiday(2, 10, 12);
-            var check = Make("Invalid_Timer_DuplicateHolidayProgram", vxt: vxt);
+            var check = new Invalid_Timer_DuplicateHolidayProgram(vxt);
             Assert.False(check.Check(false, InvalidType.ALL));
 
             // Sharing one day is an overlap; the list shows IDs from 1.
             Holiday(2, 5, 12);
             Assert.True(check.Check(false, InvalidType.ALL));
             Assert.Equal(new object[] { 2, 3 }, Column(check, 1));
+        }
+
+        [Fact]
+        public void MailingList_reports_lists_with_a_recipient_without_address()
+        {
+            // Recipient is read from the right: "01" is recipient 0, "11" recipients 0 and 1.
+            var doc = Doc(new XElement("MailNotice",
+                new XElement("MailAddress",
+                    new XElement("Recipient", new XAttribute("ID", 0), new XElement("RecipientAddress", new XAttribute("Address", "a"))),
+                    new XElement("Recipient", new XAttribute("ID", 1), new XElement("RecipientAddress", new XAttribute("Address", "b")))),
+                new XElement("MailingList", new XAttribute("ID", 0), new XAttribute("Recipient", "01")),
+                new XElement("MailingList", new XAttribute("ID", 1), new XAttribute("Recipient", "11")),
+                new XElement("MailingList", new XAttribute("ID", 2), new XAttribute("Recipient", "00"))));
+            var check = new Invalid_MailingList_Include_InvalidRecipient(doc);
+            Assert.False(check.Check(false, InvalidType.ALL));
+
+            // An address saved empty is stored encrypted: it counts as none.
+            doc.Xdoc.Root.Descendants("RecipientAddress").Last().SetAttributeValue("Address", Cryptgraphy.Empty);
+            Assert.True(check.Check(false, InvalidType.ALL));
+            Assert.Equal(new object[] { 2 }, Column(check, 1));
         }
     }
 }
