@@ -632,14 +632,6 @@ namespace MelraRel
         /// <summary>C-OUT設定初期値</summary>
         public static readonly string COutDefaultValue = string.Empty.PadLeft(COutMax, '0');
 
-        /// <summary>設定XMLの要素名・属性名(不整合チェック)</summary>
-        public static readonly string EL_VX = "VX";
-        public static readonly string EL_INPUT_SETTING = "InputSetting";
-        public static readonly string EL_VOX = "VOX";
-        public static readonly string ATTR_ExtendedParentID = "ExtendedParentID";
-        public static readonly string ATTR_PowerArea = "PowerArea";
-        public static readonly string ATTR_ConnecotTo = "ConnecotTo";
-
         /// <summary>EV-Remote設定</summary>
         public static readonly string COutRmDefaultValue = string.Empty.PadLeft((int)DataConst.MaxRm, '0');
 

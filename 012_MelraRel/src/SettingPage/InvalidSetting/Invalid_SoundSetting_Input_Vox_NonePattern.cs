@@ -131,23 +131,23 @@ namespace MelraRel.SettingPage.InvalidSetting
 				// set and for the network area map.
 				var zonePats = PatternUtility.ValidZonePattern(Vxd, Vxp).ToArray();
 
-				var zonePat = new HashSet<string>(zonePats.Select(x => x.Attribute(AppConst.ID_)?.Value));
-				var ctlOutList = new HashSet<string>(PatternUtility.ValidControlOutputPattern(Vxd, Vxp).Select(x => x.Attribute(AppConst.ID_)?.Value));
+				var zonePat = new HashSet<string>(zonePats.Select(x => x.Attribute(AppConst.ATTR_ID)?.Value));
+				var ctlOutList = new HashSet<string>(PatternUtility.ValidControlOutputPattern(Vxd, Vxp).Select(x => x.Attribute(AppConst.ATTR_ID)?.Value));
 				// A box-style zone key is (parent ID << 8) | zone ID in decimal. For example,
 				// parent 2 and zone 5 give 517, so a VOX Zone attribute must use the same packing
 				// to match.
-				var vxZone = new HashSet<string>(PatternUtility.ValidVxZone(Vxd).Select(x => ((XDocMan.StringToInt(x.Parent.Attribute(AppConst.ID_)?.Value, int.MaxValue) << 8) | XDocMan.StringToInt(x.Attribute(AppConst.ID_)?.Value, int.MaxValue)).ToString()));
+				var vxZone = new HashSet<string>(PatternUtility.ValidVxZone(Vxd).Select(x => ((XDocMan.StringToInt(x.Parent.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue) << 8) | XDocMan.StringToInt(x.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue)).ToString()));
 
 				Dictionary<string, HashSet<string>> UseVxNetAreaDic = null;
 				if (Vxd.IsNetworkAreaEnable)
 				{
-					var vxUnitNetAreaIDDic = DataClass.Utility.ToMap(Vxd.XVX3000Unit(), x => x.Attribute(AppConst.ID_)?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
+					var vxUnitNetAreaIDDic = DataClass.Utility.ToMap(Vxd.XVX3000Unit(), x => x.Attribute(AppConst.ATTR_ID)?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
 					// Each zone pattern ID maps to the network areas of the units whose zone value
 					// is not the default. A unit ID missing from vxUnitNetAreaDic throws here, and
 					// the catch then reports no invalid settings.
-					UseVxNetAreaDic = zonePats.ToDictionary(x => x.Attribute(AppConst.ID_)?.Value,
-					                                        x => new HashSet<string>(x.Elements(AppConst.EL_VX).Where(y => AppConst.ZoneDefaultValue != (y.Attribute(AppConst.Zone_)?.Value ?? AppConst.ZoneDefaultValue))
-							                                                                                      .Select(y => vxUnitNetAreaIDDic[y.Attribute(AppConst.ID_)?.Value])));
+					UseVxNetAreaDic = zonePats.ToDictionary(x => x.Attribute(AppConst.ATTR_ID)?.Value,
+					                                        x => new HashSet<string>(x.Elements(AppConst.EL_VX).Where(y => AppConst.ZoneDefaultValue != (y.Attribute(AppConst.ATTR_ZONE)?.Value ?? AppConst.ZoneDefaultValue))
+							                                                                                      .Select(y => vxUnitNetAreaIDDic[y.Attribute(AppConst.ATTR_ID)?.Value])));
 				}
 				var lstVoxPat = new List<XElement>();
 				foreach (var el in Vxd.XSoundSetting().Elements(AppConst.EL_INPUT_SETTING).Elements(AppConst.EL_VOX))
@@ -163,12 +163,12 @@ namespace MelraRel.SettingPage.InvalidSetting
 					}
 					else
 					{
-						var patKind = el.Attribute(AppConst.PatternKind_)?.Value;
+						var patKind = el.Attribute(AppConst.ATTR_PATTERN_KIND)?.Value;
 						if (AppConst.EventPatternKind_Pattern == patKind)
 						{
 							// ゾーンパターンによる起動
 
-							var zone = el.Attribute(AppConst.Zone_)?.Value;
+							var zone = el.Attribute(AppConst.ATTR_ZONE)?.Value;
 							if (!zonePat.Contains(zone))
 							{
 								lstVoxPat.Add(el);
@@ -213,7 +213,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 						{
 							// ボックス式による起動
 
-							if (!vxZone.Contains(el.Attribute(AppConst.Zone_)?.Value))
+							if (!vxZone.Contains(el.Attribute(AppConst.ATTR_ZONE)?.Value))
 							{
 								lstVoxPat.Add(el);
 							}
@@ -222,7 +222,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 								var unitId = (ushort)XDocMan.AttrToInt(el?.Parent?.Parent, "VX-UnitID", 65535);
 								// The upper byte of the packed Zone value is the parent unit ID,
 								// which is then looked up as a unit for its network area.
-								var zoneId = (ushort)((XDocMan.AttrToInt(el, AppConst.Zone_, int.MaxValue) >> 8) & 0xFF);
+								var zoneId = (ushort)((XDocMan.AttrToInt(el, AppConst.ATTR_ZONE, int.MaxValue) >> 8) & 0xFF);
 
 								var unitNetAreaID = Vxd.XVX3000Unit(unitId.ToString(), "NetworkAreaID");
 								if (null == unitNetAreaID) unitNetAreaID = AppConst.DefNetworkArea;

@@ -60,10 +60,10 @@ namespace MelraRel.SettingPage.InvalidSetting
 			var tar = CastedTarget;
 			if (null != tar)
 			{
-				foreach (var kv in tar.OrderBy(e => XDocMan.StringToInt(e.Value.Parent?.Attribute(AppConst.ID_)?.Value, int.MaxValue))
+				foreach (var kv in tar.OrderBy(e => XDocMan.StringToInt(e.Value.Parent?.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue))
 				                      .ThenBy(e => e.Key))
 				{
-					var unitId = XDocMan.StringToInt(kv.Value.Parent?.Attribute(AppConst.ID_)?.Value, int.MaxValue);
+					var unitId = XDocMan.StringToInt(kv.Value.Parent?.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue);
 
 					content.Add(new Detail
 					{
@@ -110,7 +110,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 				foreach (var va in Vxd.Xdoc.XPathSelectElements($"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@Model='{AppConst.VXModel_3008}' and @ID!=@ExtendedParentID]"))
 				{
 					// @ExtendedParentID に示す ID を持ったユニットの VX-3008F 要素を探す
-					var id = XDocMan.StringToInt(va.Attribute(AppConst.ID_)?.Value, int.MaxValue);
+					var id = XDocMan.StringToInt(va.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue);
 					// The parent counts only when its VX-3008F element has speakers on at least
 					// one channel. If no parent matches, the child is skipped.
 					var refer = Vxd.Xdoc.XPathSelectElement($"//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ID='{va.Attribute(AppConst.ATTR_ExtendedParentID)?.Value}']/VX-3008F[@Ch1SpeakerCount!='0' or @Ch2SpeakerCount!='0']");

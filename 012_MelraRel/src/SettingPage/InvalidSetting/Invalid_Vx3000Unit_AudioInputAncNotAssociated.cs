@@ -63,8 +63,8 @@ namespace MelraRel.SettingPage.InvalidSetting
 			{
 				foreach (var input in tar)
 				{
-					var unitId = XDocMan.StringToInt(input.Parent.Attribute(AppConst.ID_)?.Value, int.MaxValue);
-					var ainId = XDocMan.StringToInt(input.Attribute(AppConst.ID_)?.Value, int.MaxValue);
+					var unitId = XDocMan.StringToInt(input.Parent.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue);
+					var ainId = XDocMan.StringToInt(input.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue);
 
 					content.Add(new Detail
 					{
@@ -99,7 +99,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 				var lstInputs = new List<XElement>();
 				foreach (var unit in all)
 				{
-					var unitId = unit.Attribute(AppConst.ID_)?.Value;
+					var unitId = unit.Attribute(AppConst.ATTR_ID)?.Value;
 					// Units whose ID is not numeric are skipped, not reported.
 					if (!int.TryParse(unitId, out int id))
 						continue;
@@ -111,7 +111,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 					{
 						// int.Parse throws on a missing or non-numeric input ID, and the catch
 						// then reports nothing for the whole check.
-						var outputCh = ancSensorManager.AIn2OutCh(int.Parse(ain.Attribute(AppConst.ID_).Value));
+						var outputCh = ancSensorManager.AIn2OutCh(int.Parse(ain.Attribute(AppConst.ATTR_ID).Value));
 
 						// An input is associated only when some extension unit of this parent has
 						// a used speaker line whose ANCSensor equals the mapped channel. A mapping
@@ -131,8 +131,8 @@ namespace MelraRel.SettingPage.InvalidSetting
 
 				if (lstInputs.Any())
 				{
-					tar = lstInputs.OrderBy(x => XDocMan.AttrToInt(x.Parent, AppConst.ID_, int.MaxValue))
-					               .ThenBy(x => XDocMan.AttrToInt(x, AppConst.ID_, int.MaxValue));
+					tar = lstInputs.OrderBy(x => XDocMan.AttrToInt(x.Parent, AppConst.ATTR_ID, int.MaxValue))
+					               .ThenBy(x => XDocMan.AttrToInt(x, AppConst.ATTR_ID, int.MaxValue));
 					return true;
 				}
 			}

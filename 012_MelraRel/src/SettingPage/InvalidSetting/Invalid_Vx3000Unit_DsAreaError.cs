@@ -60,7 +60,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 			{
 				foreach (var unit in tar)
 				{
-					var unitId = XDocMan.StringToInt(unit.Attribute(AppConst.ID_)?.Value, int.MaxValue);
+					var unitId = XDocMan.StringToInt(unit.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue);
 
 					content.Add(new Detail
 					{
@@ -92,7 +92,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 				{
 					// @PowerArea がオーナユニットと異なるユニットを探す
 
-					string oid = unitOwner.Attribute(AppConst.ID_)?.Value;
+					string oid = unitOwner.Attribute(AppConst.ATTR_ID)?.Value;
 					string area = unitOwner.Attribute(AppConst.ATTR_PowerArea)?.Value;
 
 					// ExtendedParentID で指定された @ID のユニットを探す
@@ -112,7 +112,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 					// Results sort by owner ID and then by unit ID, so each owner's children
 					// appear together.
 					tar = lstDsArea.OrderBy(e => XDocMan.StringToInt(e.Attribute(AppConst.ATTR_ExtendedParentID)?.Value, int.MaxValue))
-								   .ThenBy(e => XDocMan.StringToInt(e.Attribute(AppConst.ID_)?.Value, int.MaxValue));
+								   .ThenBy(e => XDocMan.StringToInt(e.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue));
 					return true;
 				}
 			}

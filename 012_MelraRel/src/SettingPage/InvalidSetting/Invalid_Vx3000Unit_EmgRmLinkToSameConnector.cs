@@ -62,7 +62,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 				var lstUnitID = new HashSet<int>();
 				foreach (var rem in tar)
 				{
-					var unitId = XDocMan.StringToInt(rem.Parent?.Attribute(AppConst.ID_)?.Value, int.MaxValue);
+					var unitId = XDocMan.StringToInt(rem.Parent?.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue);
 
 					if (lstUnitID.Add(unitId))
 					{
@@ -120,8 +120,8 @@ namespace MelraRel.SettingPage.InvalidSetting
 
 				if (lstRm.Any())
 				{
-					tar = lstRm.OrderBy(e => XDocMan.StringToInt(e.Parent?.Attribute(AppConst.ID_)?.Value, int.MaxValue))
-							   .ThenBy(e => XDocMan.StringToInt(e.Attribute(AppConst.ID_)?.Value, int.MaxValue));
+					tar = lstRm.OrderBy(e => XDocMan.StringToInt(e.Parent?.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue))
+							   .ThenBy(e => XDocMan.StringToInt(e.Attribute(AppConst.ATTR_ID)?.Value, int.MaxValue));
 					return true;
 				}
 			}
