@@ -25,12 +25,13 @@ namespace MelraRel
 		}
 
 		/// <summary>
-		/// 現在の設定(XDocMan.Instance, VXP.Ins, VXT.Ins)に、typeかつerrLvの不整合が一つでもあるか
+		/// 現在の設定(XDocMan.Instance, VXP.Ins, VXT.Ins)に、typeかつerrLvの不整合が一つでもあるか。
+		/// ページと同じチェックを使うので、見つかった不整合(Upload用を含む)はページの再チェックでも残る
 		/// </summary>
 		/// <param name="continuity">falseなら前回の結果を消してからチェックする</param>
 		public static bool Any(InvalidType type, InvalidSetting.eErrorLevel errLv, bool continuity)
 		{
-			return DataSource.GetCheckList(null, null, null).Any(x => x.Check(true, type, errLv, continuity));
+			return DataSource.CheckList.Any(x => x.Check(true, type, errLv, continuity));
 		}
 
 		/// <summary>
@@ -57,21 +58,20 @@ namespace MelraRel
 		#region データソース
 		public class DataSource : DataSourceBase
 		{
+			private static List<InvalidSetting> checkList_ = null;
+
 			/// <summary>
-			/// すべてのチェック(各クラス一つずつ)
+			/// ページとAnyのチェック(各クラス一つずつ)。各チェックは現在のXDocMan.Instance/VXP.Ins/VXT.Insを読む
 			/// </summary>
-			private readonly List<InvalidSetting> checkList_;
+			internal static List<InvalidSetting> CheckList
+			{
+				get { return checkList_ ?? (checkList_ = GetCheckList(null, null, null)); }
+			}
 
 			/// <summary>
 			/// 不整合のあるチェック
 			/// </summary>
 			public ObservableCollection<InvalidSetting> ErrorList { get; private set; } = new ObservableCollection<InvalidSetting>();
-
-			public DataSource()
-			{
-				// null: 各チェックは現在のXDocMan.Instance/VXP.Ins/VXT.Insを読む
-				checkList_ = GetCheckList(null, null, null);
-			}
 
 			/// <summary>
 			/// 不整合チェックの一覧を作る。null の引数は、各チェックが共有インスタンスを読む
@@ -169,17 +169,17 @@ namespace MelraRel
 			/// <summary>
 			/// 不整合のあるチェックで一覧を作り直す
 			/// </summary>
-			/// <param name="recheck">trueならすべてのチェックをやり直す(Upload用のチェックは除く)</param>
+			/// <param name="recheck">trueならすべてのチェックをやり直す(Upload用のチェックは不整合が残っているものだけ)</param>
 			public void Refresh(bool recheck)
 			{
 				if (recheck)
 				{
-					foreach (var item in checkList_)
+					foreach (var item in CheckList)
 					{
-						item.Check(false, InvalidType.ALL, InvalidSetting.eErrorLevel.All, false);
+						item.Check(false, InvalidType.ALL, InvalidSetting.eErrorLevel.All, true);
 					}
 				}
-				ErrorList = new ObservableCollection<InvalidSetting>(checkList_.Where(x => x.IsErrorExist));
+				ErrorList = new ObservableCollection<InvalidSetting>(CheckList.Where(x => x.IsErrorExist));
 				RaisePropertyChanged("ErrorList");
 			}
 
