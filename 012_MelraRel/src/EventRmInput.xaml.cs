@@ -339,7 +339,7 @@ namespace MelraRel
                         map.UnionWith(list
                             .Where(x => !map.Contains(x.Attribute("ID")?.Value))
                             .Select(x => XDocMan.Instance.Vxd.Vx[(ushort)XDocMan.AttrToInt(x, "ID", 0xffff)]?.Pm)
-                            .Where(x => x != null && x.AudioInput.Values.Any(y => y.AnalogInput?.ForUnicast == Use.On && y.AnalogInput?[areaid] == true))
+                            .Where(x => x != null && x.AudioInput.Values.Any(y => y.AnalogInput?.ForUnicast == Use.Use && y.AnalogInput?[areaid] == true))
                             .Select(x => x.VxID.ToString())
                         );
                         // Zone entries are "unitId,zone"; an entry is kept only when it has
@@ -384,7 +384,7 @@ namespace MelraRel
                                 var isEmRm = info.rmType_ == AppConst.RmType_Emergency || info.rmType_ == AppConst.RmType_Both;
                                 // Only keys that exist on the target model and key count are
                                 // pasted; a key ID over 255 wraps in the byte cast.
-                                var keyIds = new HashSet<byte>(DataConst.GetRmKeys(info.rmModel_.ToEnum(RMModel.RM_200SF), info.rmCount_, isEmRm));
+                                var keyIds = new HashSet<byte>(DataConst.GetRmKeys(info.rmModel_.ToEnum(RMModel.RM200SF), info.rmCount_, isEmRm));
                                 foreach (var strkeyEvent in copiedData_)
                                 {
                                     var keyEvent = XElement.Parse(strkeyEvent);
@@ -462,7 +462,7 @@ namespace MelraRel
                     return false;
                 }
                 var isModified = false;
-                foreach (var key in DataConst.GetRmKeys(info.rmModel_.ToEnum(RMModel.RM_200SF), info.rmCount_, false))
+                foreach (var key in DataConst.GetRmKeys(info.rmModel_.ToEnum(RMModel.RM200SF), info.rmCount_, false))
                 {
                     XDocMan.Instance.InitEvent_VXEvent_RMEvent_KeyEvent_Content(info.unitID_, info.rmID_, key.ToString(), out bool isXmlUpdated);
                     isModified |= isXmlUpdated;
@@ -571,9 +571,9 @@ namespace MelraRel
                 {
                     get
                     {
-                        // In Sim mode no key is treated as the EMG key, so the EMG-key limits in
+                        // In Simple mode no key is treated as the EMG key, so the EMG-key limits in
                         // IsAssignedFunc and the label in setFunctionList do not apply.
-                        return (PcDataSetting.Instance.SettingMode != SettingMode.Sim) && TermID == AppConst.EventRmKey_Emg;
+                        return (PcDataSetting.Instance.SettingMode != SettingMode.Simple) && TermID == AppConst.EventRmKey_Emg;
                     }
                 }
 
@@ -630,7 +630,7 @@ namespace MelraRel
 
                 protected override void setFunctionList(bool updateSelect)
                 {
-                    var defFunc = EventFunc.None;
+                    var defFunc = EventFunc.Unused;
                     if (IsTalkKey)
                     {
                         defFunc = EventFunc.RmTalk;
@@ -899,7 +899,7 @@ namespace MelraRel
 
                     switch (SelectedFunction)
                     {
-                        case AppConst.EvFuncRmPageBgmStart:
+                        case var f when f == AppConst.EvFuncRmPageBgmStart:
                             // On the Aux key only the station's own Aux source is offered,
                             // filtered by both unit and station; other keys list Aux sources of
                             // the whole unit.
@@ -939,7 +939,7 @@ namespace MelraRel
                                 SelectedContent2 = (content2List_ != null && content2List_.Count > 0) ? content2List_[0].Item2 : AppConst.DisableV;
                             }
                             break;
-                        case AppConst.EvFuncEmgEvBroadcast:
+                        case var f when f == AppConst.EvFuncEmgEvBroadcast:
                             if (value == AppConst.EmgEvBroadcast_Alert)
                             {
                                 content2List_ = sd_.GetContentList(ShareData.ContentType.eEVMessageAlertIDList);
@@ -955,7 +955,7 @@ namespace MelraRel
                                 SelectedContent2 = (content2List_ != null && content2List_.Count > 0) ? content2List_[0].Item2 : AppConst.DisableV;
                             }
                             break;
-                        case AppConst.EvFuncRmTalk:
+                        case var f when f == AppConst.EvFuncRmTalk:
                             if (value == AppConst.EventRmTalk_Pattern)
                             {
                                 content2List_ = sd_.OwnerDelegateList[(int)EventRmInput.RmDataSource.OwnerDataKey.ZonePatternNWAreaZoneInclude]?.Invoke(null) as ObservableCollection<Tuple<string, string>>;
@@ -1013,9 +1013,9 @@ namespace MelraRel
                     // Every station type other than Normal (Emergency and Both) counts as
                     // emergency-capable here.
                     bool isRmEmgModel = sd_[ShareData.DelegateSig.eRmType] != AppConst.RmType_Normal;
-                    // Despite its name, this is true when the setting mode is not Sim; every
-                    // branch that tests it returns false in Sim mode.
-                    bool isRmSimModel = PcDataSetting.Instance.SettingMode != SettingMode.Sim;
+                    // Despite its name, this is true when the setting mode is not Simple; every
+                    // branch that tests it returns false in Simple mode.
+                    bool isRmSimModel = PcDataSetting.Instance.SettingMode != SettingMode.Simple;
                     // The Aux, All and Clear keys of the RM-500 accept only the narrow set of
                     // functions allowed below.
                     bool funcKeyNothingAssigned = IsAuxKey || IsAllKey || IsClearKey;
@@ -1029,7 +1029,7 @@ namespace MelraRel
                     {
                         // "None" is never offered on a talk key, and on a Normal station it is
                         // also not offered on the EMG key.
-                        case EventFunc.None:
+                        case EventFunc.Unused:
                             return
                                 isRmEmgModel ?
                                 (!IsTalkKey)
@@ -1037,7 +1037,7 @@ namespace MelraRel
                                 (
                                     (!IsEmgKey && !IsTalkKey)
                                 );
-                        case EventFunc.Paging:
+                        case EventFunc.RmPageBgmStart:
                             return
                                 funcKeyNothingAssigned ?
                                 (false)
@@ -1055,11 +1055,11 @@ namespace MelraRel
                                     false
                                 );
                         // These functions are offered only on emergency-capable stations outside
-                        // Sim mode, and never on a talk key or on the Aux, All, Clear or chime
+                        // Simple mode, and never on a talk key or on the Aux, All, Clear or chime
                         // keys.
                         case EventFunc.BgmStart:
-                        case EventFunc.VoiceMonitor:
-                        case EventFunc.InputVolumeAdjustment:
+                        case EventFunc.RmVoiceMonitor:
+                        case EventFunc.InputVolumeAdjust:
                         case EventFunc.PowerOn:
                             return
                                 chimeKeyAssigned ?
@@ -1076,11 +1076,10 @@ namespace MelraRel
                                     (false)
                                 );
                         case EventFunc.BgmStop:
-                        case EventFunc.ControlInput:
-                        case EventFunc.ControlOutputStatusMonitor:
-                        case EventFunc.ControlOutputPulse:
-                        case EventFunc.ControlOutputLevel:
-                        case EventFunc.VxStatusMonitor:
+                        case EventFunc.RmControlInput:
+                        case EventFunc.RmControlOutput_Pulse:
+                        case EventFunc.RmControlOutput_Level:
+                        case EventFunc.RmStateMonitor:
                             return
                                 chimeKeyAssigned ?
                                 (false)
@@ -1098,28 +1097,23 @@ namespace MelraRel
                         // The general broadcast and area group paging functions ignore the mode
                         // and station type and are only kept off the EMG, talk, All and Clear
                         // keys.
-                        case EventFunc.GeneralBroadcasting:
-                        case EventFunc.AreaGroupPaging:
+                        case EventFunc.RmPagePatternStart:
+                        case EventFunc.RmPreliminarySelUnit:
                             return
                                 (!IsEmgKey && !IsTalkKey && !IsAllKey && !IsClearKey);
-                        case EventFunc.RmBgmStart:
-                        case EventFunc.RmBgmStop:
-                            return
-                                !IsEmgKey && !IsTalkKey && !IsAuxKey && !IsClearKey;
-                        case EventFunc.RmZpStart:
+                        case EventFunc.RmPreliminarySelPattern:
                             return
                                 !IsEmgKey && !IsTalkKey && !IsAuxKey && !IsAllKey;
-                        // Emergency functions are offered on any station type outside Sim mode,
+                        // Emergency functions are offered on any station type outside Simple mode,
                         // except on the EMG, talk, Aux, All and Clear keys.
                         case EventFunc.EmgWarningSignal:
-                        case EventFunc.EmgZoneVolumeAdjustment:
-                        case EventFunc.EmgZpStart:
-                        case EventFunc.EmgZpStartStop:
-                        case EventFunc.EmgZpStop:
-                        case EventFunc.EmgManualControlStatus:
+                        case EventFunc.ZoneVolumeAdjust:
+                        case EventFunc.EmgPatternStart:
+                        case EventFunc.EmgPatternStartStop:
+                        case EventFunc.EmgPatternStop:
+                        case EventFunc.EmgManualControl:
                         case EventFunc.EmgSeqStop:
                         case EventFunc.EmgSeqPhaseStop:
-                        case EventFunc.EmgRmAssist:
                             return
                                 funcKeyNothingAssigned ?
                                 (false)
@@ -1131,12 +1125,10 @@ namespace MelraRel
                                 );
                         // The emergency EV functions are also kept off the RM-500 numbered keys
                         // through fiveOnly.
-                        case EventFunc.EmgEvRecover:
+                        case EventFunc.EmgRecover:
                         case EventFunc.EmgEvSilence:
                         case EventFunc.EmgEvBroadcast:
-                        case EventFunc.EmgEvAcknowledge:
-                        case EventFunc.EmgEv10Recover:
-                        case EventFunc.EmgNormalModeOnOff:
+                        case EventFunc.EmgAcknowledge:
                             return
                                 chimeKeyAssigned ?
                                 (false)

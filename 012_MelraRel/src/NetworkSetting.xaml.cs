@@ -39,7 +39,7 @@ namespace MelraRel
         /// <summary>
         /// The address text is four dot-separated digit groups of up to three digits each, and at
         /// most one of the groups may be empty. Setters combine it with IPAddress.TryParse or
-        /// Utility.IpToUint before storing.
+        /// DataClass.Utility.IpToUint before storing.
         /// </summary>
         public static Regex IP_STRING = new Regex(@"^\d{0,3}\.\d{1,3}\.\d{1,3}\.\d{1,3}$|^\d{1,3}\.\d{0,3}\.\d{1,3}\.\d{1,3}$|^\d{1,3}\.\d{1,3}\.\d{0,3}\.\d{1,3}$|^\d{1,3}\.\d{1,3}\.\d{1,3}\.\d{0,3}$");
 
@@ -751,13 +751,13 @@ namespace MelraRel
                         // The default control IP depends on the owning VX's network area, which
                         // falls back to DefNetworkAreaID when unset.
                         var networkAreaID = (ushort)XDocMan.StringToInt(XDocMan.Instance.XVX3000Unit(VxID.ToString(), XAttr.VX3000Unit.NetworkAreaID), DataClass.vxd.df0009_VX3000Unit.DefNetworkAreaID);
-                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.ControlIp?.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.GetDefControlIp(VxID, PmID, networkAreaID).ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.ControlIp.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.GetDefControlIp(VxID, PmID, networkAreaID).ToBytesSplit();
                     }
                     set
                     {
                         if (value != null && IP_STRING.IsMatch(value))
                         {
-                            uint server = Utility.IpToUint(value);
+                            uint server = DataClass.Utility.IpToUint(value);
                             // A conversion result of 0 is not stored.
                             if (server != 0)
                             {
@@ -777,7 +777,7 @@ namespace MelraRel
                 {
                     get
                     {
-                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.Subnet?.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefSubnet.ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.Subnet.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefSubnet.ToBytesSplit();
                     }
                     set
                     {
@@ -802,7 +802,7 @@ namespace MelraRel
                                 var pm = XDocMan.Instance.aPm(VxID);
                                 if (pm != null)
                                 {
-                                    pm.Subnet = Utility.IpToUint(value);
+                                    pm.Subnet = DataClass.Utility.IpToUint(value);
                                     XDocMan.Instance.Vxd.IsModified = true;
                                 }
                             }
@@ -815,7 +815,7 @@ namespace MelraRel
                 {
                     get
                     {
-                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefDefaultGateWay.ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DefaultGateWay.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefDefaultGateWay.ToBytesSplit();
                     }
                     set
                     {
@@ -823,8 +823,8 @@ namespace MelraRel
                             && IP_STRING.IsMatch(value)
                             )
                         {
-                            var def = Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefDefaultGateWay.ToBytesSplit());
-                            uint server = Utility.IpToUint(value, def);
+                            var def = DataClass.Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Pm?.DefaultGateWay.ToBytesSplit() ?? DataClass.vxd.df0089_VX3000PM.DefDefaultGateWay.ToBytesSplit());
+                            uint server = DataClass.Utility.IpToUint(value, def);
                             var pm = XDocMan.Instance.aPm(VxID);
                             if (pm != null)
                             {
@@ -892,13 +892,13 @@ namespace MelraRel
                     {
                         var networkAreaID = (ushort)XDocMan.StringToInt(XDocMan.Instance.XVX3000Unit(VxID.ToString(), XAttr.VX3000Unit.NetworkAreaID), DataClass.vxd.df0009_VX3000Unit.DefNetworkAreaID);
 
-                        return XDocMan.Instance.Vxd.Vx[VxID].Ct[CtID]?.ControlIp?.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.GetDefControlIp(VxID, CtID, networkAreaID).ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID].Ct[CtID]?.ControlIp.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.GetDefControlIp(VxID, CtID, networkAreaID).ToBytesSplit();
                     }
                     set
                     {
                         if (value != null && IP_STRING.IsMatch(value))
                         {
-                            uint server = Utility.IpToUint(value);
+                            uint server = DataClass.Utility.IpToUint(value);
                             if (server != 0)
                             {
                                 var ct = XDocMan.Instance.aCt(VxID, CtID);
@@ -917,7 +917,7 @@ namespace MelraRel
                 {
                     get
                     {
-                        return XDocMan.Instance.Vxd.Vx[VxID].Ct[CtID]?.Subnet?.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefSubnet.ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID].Ct[CtID]?.Subnet.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefSubnet.ToBytesSplit();
                     }
                     set
                     {
@@ -942,7 +942,7 @@ namespace MelraRel
                                 var ct = XDocMan.Instance.aCt(VxID, CtID);
                                 if (ct != null)
                                 {
-                                    ct.Subnet = Utility.IpToUint(value);
+                                    ct.Subnet = DataClass.Utility.IpToUint(value);
                                     XDocMan.Instance.Vxd.IsModified = true;
                                 }
                             }
@@ -955,7 +955,7 @@ namespace MelraRel
                 {
                     get
                     {
-                        return XDocMan.Instance.Vxd.Vx[VxID]?.Ct[CtID]?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefDefaultGateWay.ToBytesSplit();
+                        return XDocMan.Instance.Vxd.Vx[VxID]?.Ct[CtID]?.DefaultGateWay.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefDefaultGateWay.ToBytesSplit();
                     }
                     set
                     {
@@ -963,9 +963,9 @@ namespace MelraRel
                             && IP_STRING.IsMatch(value)
                             )
                         {
-                            var def = Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Ct[CtID]?.DefaultGateWay?.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefDefaultGateWay.ToBytesSplit());
+                            var def = DataClass.Utility.IpToUint(XDocMan.Instance.Vxd.Vx[VxID]?.Ct[CtID]?.DefaultGateWay.ToBytesSplit() ?? DataClass.vxd.df0086_VX3000CT.DefDefaultGateWay.ToBytesSplit());
                             
-                            uint server = Utility.IpToUint(value, def);
+                            uint server = DataClass.Utility.IpToUint(value, def);
                             var ct = XDocMan.Instance.aCt(VxID, CtID);
                             if (ct != null)
                             {
