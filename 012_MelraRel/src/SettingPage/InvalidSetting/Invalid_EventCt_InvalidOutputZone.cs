@@ -46,7 +46,7 @@ namespace MelraRel.SettingPage.InvalidSetting
             try
             {
                 List<XElement> list = new List<XElement>();
-                XElement[] rmevents = this.Vxd.XVXEvent(UnitType.Single).Elements("CTEvent").Elements("KeyEvent").Elements("Content").ToArray();
+                XElement[] rmevents = this.Vxd.XVXEvent(UnitType.VX).Elements("CTEvent").Elements("KeyEvent").Elements("Content").ToArray();
                 // The map is built once here and shared by all three scans; a unit without
                 // NetworkAreaID counts as the default area.
                 Map<string, string> rmNetAreaIdMap = DataClass.Utility.ToMap(this.Vxd.XVX3000Unit(), x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);

@@ -39,7 +39,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 		/// <inheritdoc />
 		public override string Description
 		{
-			get { return Properties.Resources.UiInvalid_Content_SpeakerSelectorOutputNone; }
+			get { return ResourceServiceLib.Properties.Resources.UiInvalid_Content_SpeakerSelectorOutputNone; }
 		}
 
 		/// <inheritdoc />
