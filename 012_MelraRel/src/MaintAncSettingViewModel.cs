@@ -84,7 +84,7 @@ namespace MelraRel
                 return;
             }
             // 「選択したチャンネルを測定し、測定結果に基づき調整を行います。」
-            if (RemoteConfirmDialog.show(RemoteConst.RemoteWindowType.Anc_showConfirmMeasureDialog) != MessageBoxResult.None)
+            if (RemoteConfirmDialog.show(RemoteConst.RemoteWindowType.Anc_showConfirmMeasureDialog) != RemoteConst.ConfirmResult.Yes)
             {
                 return;
             }
@@ -101,7 +101,7 @@ namespace MelraRel
                 return;
             }
             // 「測定を行い、音圧レベルを測定をもとに自動調整します。」
-            if (RemoteConfirmDialog.show(RemoteConst.RemoteWindowType.Anc_showConfirmApplyMaxLevelDialog) != MessageBoxResult.None)
+            if (RemoteConfirmDialog.show(RemoteConst.RemoteWindowType.Anc_showConfirmApplyMaxLevelDialog) != RemoteConst.ConfirmResult.Yes)
             {
                 return;
             }
@@ -116,7 +116,7 @@ namespace MelraRel
                 return;
             }
             // 「測定を行い、音圧レベルを測定をもとに自動調整します。」
-            if (RemoteConfirmDialog.show(RemoteConst.RemoteWindowType.Anc_showConfirmApplyMinLevelDialog) != MessageBoxResult.None)
+            if (RemoteConfirmDialog.show(RemoteConst.RemoteWindowType.Anc_showConfirmApplyMinLevelDialog) != RemoteConst.ConfirmResult.Yes)
             {
                 return;
             }

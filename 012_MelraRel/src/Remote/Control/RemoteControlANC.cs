@@ -26,7 +26,7 @@ namespace MelraRel.Remote.Control
     {
       Log.OperationLog.Write("ANC測定制御開始");
       //// 遠隔機器リストの作成
-      List<RemoteUnit> units = createRemoteUnits(param?.Select(x => x.VxID));
+      List<RemoteUnit> units = createRemoteUnits(param?.Select(x => (int)x.VxID));
       if (units == null || !units.Any())
       {
         return null;
