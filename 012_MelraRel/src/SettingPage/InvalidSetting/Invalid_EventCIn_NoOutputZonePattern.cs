@@ -112,7 +112,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 							if (ainid != ushort.MaxValue)
 							{
 								df008B_AnalogInput ana = Vxd.Vxd.Vx[DataClass.Utility.ToValue<ushort>(param[0])]?.Pm?.AudioInput[ainid]?.AnalogInput;
-								if (ana?.ForUnicast == Use.Using)
+								if (ana?.ForUnicast == Use.Use)
 								{
 									// The indexer is taken per area number of each active zone
 									// unit; any true entry means unicast delivers the sound there.

@@ -33,7 +33,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 			try
 			{
 				var errTars = new List<XElement>();
-				var contList = Vxd.XVXEvent( UnitType.VX3000 ).Elements( "RMEvent" ).Elements( "KeyEvent" ).Elements( "Content" ).ToArray();
+				var contList = Vxd.XVXEvent( UnitType.VX ).Elements( "RMEvent" ).Elements( "KeyEvent" ).Elements( "Content" ).ToArray();
 
 				// ユニットidとネットワークからゾーンnoを取得する辞書
 				var unitZones = DataClass.Utility.ToMap(

@@ -42,7 +42,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 		/// <inheritdoc />
 		public override string Description
 		{
-			get { return Properties.Resources.UiInvalid_Content_SoundSettingInVox_NoPattern; }
+			get { return ResourceServiceLib.Properties.Resources.UiInvalid_Content_SoundSettingInVox_NoPattern; }
 		}
 
 		/// <inheritdoc />
