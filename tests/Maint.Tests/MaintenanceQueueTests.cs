@@ -14,7 +14,9 @@ namespace Maint.Tests
 {
     // The maintenance window's request path: pages queue RemoteDataControl requests, one worker runs
     // them in order, and each result goes back to the caller and to every page registered for its type.
-    // No unit is connected here, so every fetch ends at once with no data (null / ConnectFail).
+    // No unit is connected here, so every fetch ends at once with no data (null / ConnectFail). The
+    // dispatch and BroadcastState tests touch ApplicationContext/XDocManMant (DispatcherObject) and
+    // BroadcastState's nested sources: they need the WindowsDesktop runtime.
     public class MaintenanceQueueTests
     {
         private static MentenanceContext.RemoteDataCmdExecutor.Cmd Cmd(DataType type, Action<DataType, object> action)
@@ -27,41 +29,41 @@ namespace Maint.Tests
             for (int i = 0; i < 100 && !condition(); i++) Thread.Sleep(50);
         }
 
+        // PanelData has no fetch, so this path stays clear of the WPF-based ApplicationContext.
         [Fact]
         public void QueueRunsRequestsOneAtATimeInOrderDropsAWaitingDuplicateAndFinishStopsIt()
         {
             var executor = new MentenanceContext.RemoteDataCmdExecutor();
-            var done = new List<DataType>();
+            var done = new List<string>();
             int running = 0, maxRunning = 0;
             var started = new ManualResetEventSlim();
             var gate = new ManualResetEventSlim();
-            Action<DataType, object> record = (type, data) =>
+            Action<DataType, object> record(string name) => (type, data) =>
             {
                 int now = Interlocked.Increment(ref running);
-                lock (done) { maxRunning = Math.Max(maxRunning, now); done.Add(type); }
+                lock (done) { maxRunning = Math.Max(maxRunning, now); done.Add(name); }
                 Thread.Sleep(20);
                 Interlocked.Decrement(ref running);
             };
 
-            executor.Enqueue(Cmd(DataType.PanelData, (t, d) => { started.Set(); gate.Wait(); record(t, d); }));
+            executor.Enqueue(Cmd(DataType.PanelData, (t, d) => { started.Set(); gate.Wait(); record("first")(t, d); }));
             Assert.True(started.Wait(5000));
-            executor.Enqueue(Cmd(DataType.eTime, record));
-            executor.Enqueue(Cmd(DataType.eTerminalData, record));
-            executor.Enqueue(Cmd(DataType.eTime, record));
+            executor.Enqueue(Cmd(DataType.PanelData, record("second")));
+            executor.Enqueue(Cmd(DataType.PanelData, record("duplicate")));
             gate.Set();
-            WaitFor(() => { lock (done) return done.Count >= 3; });
+            WaitFor(() => { lock (done) return done.Count >= 2; });
             Thread.Sleep(200);
 
             lock (done)
             {
-                Assert.Equal(new[] { DataType.PanelData, DataType.eTime, DataType.eTerminalData }, done);
+                Assert.Equal(new[] { "first", "second" }, done);
                 Assert.Equal(1, maxRunning);
             }
 
             executor.Finish();
-            executor.Enqueue(Cmd(DataType.PanelData, record));
+            executor.Enqueue(Cmd(DataType.PanelData, record("after finish")));
             Thread.Sleep(300);
-            lock (done) Assert.Equal(3, done.Count);
+            lock (done) Assert.Equal(2, done.Count);
         }
 
         private class Page : MentenanceWindowNotifyControl.IChangeData
