@@ -40,7 +40,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 		/// <inheritdoc />
 		public override string Description
 		{
-			get { return Properties.Resources.UiInvalid_Content_VxAudioInputAncNotAssociated; }
+			get { return ResourceServiceLib.Properties.Resources.UiInvalid_Content_VxAudioInputAncNotAssociated; }
 		}
 
 		/// <inheritdoc />

@@ -38,7 +38,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 		/// <inheritdoc />
 		public override string Description
 		{
-			get { return Properties.Resources.UiInvalid_Content_EmgRmOnSameRsLink; }
+			get { return ResourceServiceLib.Properties.Resources.UiInvalid_Content_EmgRmOnSameRsLink; }
 		}
 
 		/// <inheritdoc />
