@@ -4,11 +4,6 @@ using Microsoft.Win32;
 using DataClass;
 using System.Xml.Serialization;
 
-using MentenanceWindowNotifyControl;
-using RemoteDataControl;
-
-using SettingFileClass;
-
 namespace MelraRel
 {
     /// <summary>

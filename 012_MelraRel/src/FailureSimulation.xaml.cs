@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using MelraRel.Remote.Unit;
 using ResourceServiceLib.Properties;
-using static MelraRel.FailureData;
+using static MelraRel.Remote.Unit.RemoteUnit.SystemData.FailureData;
 
 namespace MelraRel
 {

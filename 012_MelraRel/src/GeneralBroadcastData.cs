@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using UnitStateConst;
+using static MelraRel.UnitStateConst;
 
 namespace MelraRel
 {

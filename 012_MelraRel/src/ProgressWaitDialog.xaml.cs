@@ -6,7 +6,7 @@ using System.Windows.Interop;
 
 namespace MelraRel
 {
-    public partial class ProgressWaitDialog
+    public partial class ProgressWaitDialog : Window
     {
         /// <summary>
         /// Graying the Close item of the system menu keeps the user from closing the dialog while
@@ -68,87 +68,87 @@ namespace MelraRel
             switch (type)
             {
                 case MessageType.Connection:
-                    msg = Resources.UiConnectWait_Lbl001;
+                    msg = ResourceServiceLib.Properties.Resources.UiConnectWait_Lbl001;
                     break;
 
                 case MessageType.ReceiveConfig:
-                    msg = Resources.Message_NetworkConfigRcv;
+                    msg = ResourceServiceLib.Properties.Resources.Message_NetworkConfigRcv;
                     break;
 
                 case MessageType.ImpGet:
-                    msg = Resources.Message_Network_Get_ImpedanceStatus;
+                    msg = ResourceServiceLib.Properties.Resources.Message_Network_Get_ImpedanceStatus;
                     break;
 
                 case MessageType.ImpInitialize:
-                    msg = Resources.UiInit_Message_Initializing;
+                    msg = ResourceServiceLib.Properties.Resources.UiInit_Message_Initializing;
                     break;
 
                 case MessageType.FileReading:
-                    msg = Resources.Message_NetworkReading2Reading;
+                    msg = ResourceServiceLib.Properties.Resources.Message_NetworkReading2Reading;
                     break;
 
                 case MessageType.FileWriting:
-                    msg = Resources.Message_NetworkWriting3Writing;
+                    msg = ResourceServiceLib.Properties.Resources.Message_NetworkWriting3Writing;
                     break;
 
                 case MessageType.PcInternalExecute:
-                    msg = Resources.Message_Network_PcInternal_Execute;
+                    msg = ResourceServiceLib.Properties.Resources.Message_Network_PcInternal_Execute;
                     break;
 
                 case MessageType.RMLabelWriting:
-                    msg = Resources.Message_RMLabelWriting;
+                    msg = ResourceServiceLib.Properties.Resources.Message_RMLabelWriting;
                     break;
 
                 case MessageType.MentenanceFileDownload:
-                    msg = Resources.Message_Get_Setting;
+                    msg = ResourceServiceLib.Properties.Resources.Message_Get_Setting;
                     break;
 
                 case MessageType.MentenanceGetSystem:
-                    msg = Resources.Message_Network_Get_SystemFailureStatus;
+                    msg = ResourceServiceLib.Properties.Resources.Message_Network_Get_SystemFailureStatus;
                     break;
 
                 case MessageType.MentenanceGetTerminal:
-                    msg = Resources.Message_Network_Get_Terminal;
+                    msg = ResourceServiceLib.Properties.Resources.Message_Network_Get_Terminal;
                     break;
 
                 case MessageType.MentenanceGetBroadcasting:
-                    msg = Resources.Message_Network_Get_Broadcasting;
+                    msg = ResourceServiceLib.Properties.Resources.Message_Network_Get_Broadcasting;
                     break;
 
                 case MessageType.GetTime:
-                    msg = Resources.Network_GetTime;
+                    msg = ResourceServiceLib.Properties.Resources.Network_GetTime;
                     break;
 
                 case MessageType.GetSummerTime:
-                    msg = Resources.UiMaint_Msg_SummerTime_Getting;
+                    msg = ResourceServiceLib.Properties.Resources.UiMaint_Msg_SummerTime_Getting;
                     break;
 
                 case MessageType.readHistoryFile:
-                    msg = Resources.UiLog_Message_HistoryReading;
+                    msg = ResourceServiceLib.Properties.Resources.UiLog_Message_HistoryReading;
                     break;
 
                 case MessageType.writeHistoryFile:
-                    msg = Resources.UiLog_Message_HistoryWriting;
+                    msg = ResourceServiceLib.Properties.Resources.UiLog_Message_HistoryWriting;
                     break;
 
                 case MessageType.AllHistory:
-                    msg = Resources.Message_Get_All_History;
+                    msg = ResourceServiceLib.Properties.Resources.Message_Get_All_History;
                     break;
 
                 case MessageType.AncMeasuredValueGetting:
-                    msg = Resources.UiMaint_ANCReference_Msg_Getting;
+                    msg = ResourceServiceLib.Properties.Resources.UiMaint_ANCReference_Msg_Getting;
                     break;
 
                 case MessageType.MailSendTestMail:
-                    msg = Resources.UiMail_SendTest_Msg_Sending;
+                    msg = ResourceServiceLib.Properties.Resources.UiMail_SendTest_Msg_Sending;
                     break;
 
                 case MessageType.MailReceiveMailLog:
-                    msg = Resources.UiMaint_MailLog_Receiving;
+                    msg = ResourceServiceLib.Properties.Resources.UiMaint_MailLog_Receiving;
                     break;
 
                 case MessageType.ReStart:
-                    msg = Resources.UiRemoteMaintenance_Rebooting;
+                    msg = ResourceServiceLib.Properties.Resources.UiRemoteMaintenance_Rebooting;
                     break;
             }
             return msg;

@@ -7,7 +7,7 @@ using MelraRel.UtlPage;
 using ClassLibrary;
 using DataClass;
 using System.Xml.XPath;
-using UnitStateConst;
+using static MelraRel.UnitStateConst;
 
 namespace MelraRel
 {
@@ -45,8 +45,7 @@ namespace MelraRel
         {
             get
             {
-                // EMPTY is treated the same as the 3008F and 3016F types.
-                if (UnitType == eUnitType.EMPTY ||
+                if (UnitType == eUnitType.eVx3004F ||
                     UnitType == eUnitType.eVx3008F ||
                     UnitType == eUnitType.eVx3016F)
                 {
