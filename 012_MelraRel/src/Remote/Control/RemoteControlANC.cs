@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows;
-using MelraRel.Remote.Data.CmdBuilder.AncGetValue;
-using MelraRel.Remote.Data.CmdBuilder.AncMeasure;
-using MelraRel.Remote.Data.CmdBuilder.VxCommandBaseClass;
+using static MelraRel.Remote.Data.CmdBuilder.AncGetValue;
+using static MelraRel.Remote.Data.CmdBuilder.AncMeasure;
+using static MelraRel.Remote.Data.CmdBuilder.VxCommandBaseClass;
 using MelraRel.Remote.Unit;
 using MelraRel.Remote.Windows;
 using MelraRel.UtlPage;
@@ -26,7 +26,7 @@ namespace MelraRel.Remote.Control
     {
       Log.OperationLog.Write("ANC測定制御開始");
       //// 遠隔機器リストの作成
-      List<RemoteUnit> units = createRemoteUnits(param?.Select(x => x.VxID));
+      List<RemoteUnit> units = createRemoteUnits(param?.Select(x => (int)x.VxID));
       if (units == null || !units.Any())
       {
         return null;
