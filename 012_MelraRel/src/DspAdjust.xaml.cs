@@ -4,10 +4,6 @@ using Microsoft.Win32;
 using DataClass;
 using System.Xml.Serialization;
 
-using static MelraRel.MentenanceWindowNotifyControl;
-using static MelraRel.RemoteDataControl;
-
-
 namespace MelraRel
 {
     /// <summary>
