@@ -2,7 +2,8 @@
 // a TCP listener on 127.0.0.1 (port 0) that greets first, then decodes each request frame with the program's own
 // codec (CmdBuilder.createResponseData) and answers by command id from Answers, a table the test can change. An
 // answer is computed from the request (AuthExecute compares the password it was given, AuthUpdate changes it).
-// An answer of null leaves the request unanswered (a silent unit); Reply.CloseSocket closes the connection.
+// An answer of null leaves the request unanswered (a silent unit); Reply.CloseSocket closes the connection;
+// Reply.Chunks sends bytes the test framed itself, one write per chunk (frames together, or a frame in parts).
 // It is no device emulator: only what a test sets up is answered, every other id gets response code 0 and no payload.
 using System;
 using System.Collections.Generic;
@@ -12,17 +13,17 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using MelraRel.Remote.Data;
 using static MelraRel.Remote.Data.CmdBuilder;
 
 namespace VxUnit
 {
-    /// <summary>One answer of the unit: its response code and payload, or a closed socket.</summary>
+    /// <summary>One answer of the unit: its response code and payload, a closed socket, or bytes to write as they are.</summary>
     public class Reply
     {
         public ushort Response;
         public byte[] Payload;
         public bool CloseSocket;
+        public byte[][] Chunks;
 
         public static Reply Ok(params byte[] payload) => new Reply { Payload = payload };
         public static Reply Code(ushort response) => new Reply { Response = response };
@@ -75,6 +76,7 @@ namespace VxUnit
         {
             using (client)
             {
+                client.NoDelay = true;
                 var stream = client.GetStream();
                 if (!Answer(stream, eCmdType.Greeting, null)) return;
                 var pending = new byte[0];
@@ -105,7 +107,15 @@ namespace VxUnit
             var reply = Answers.TryGetValue(id, out var answer) ? answer(request) : Reply.Ok();
             if (reply == null) return true;
             if (reply.CloseSocket) return false;
-            try { stream.Write(createFrame(id, reply.Response, reply.Payload)); }
+            try
+            {
+                foreach (var chunk in reply.Chunks ?? new[] { createFrame(id, reply.Response, reply.Payload) })
+                {
+                    stream.Write(chunk);
+                    stream.Flush();
+                    if (reply.Chunks != null) Thread.Sleep(200);
+                }
+            }
             catch (Exception) { return false; }
             return true;
         }
