@@ -106,18 +106,6 @@ namespace Remote.Tests
         }
 
         [Fact]
-        public void SendTestSendsTheRawFrameAndWaitsForItsId()
-        {
-            var cmd = new SendTestClass();
-            var raw = Hex("1092 0000 0000");
-
-            Assert.Same(raw, cmd.sendDataBuild(raw));
-            Assert.Equal(eCmdType.NOOP, cmd.CmdType);
-            var reply = Reply(eCmdType.NOOP, 0x0902);
-            Assert.Same(reply, cmd.receiveDataParser(reply).ResponseData);
-        }
-
-        [Fact]
         public void GreetingGivesTheFirmwareVersion()
         {
             var greeting = new Greeting().receiveDataParser(Reply(eCmdType.Greeting, 0, "0001 0008"));

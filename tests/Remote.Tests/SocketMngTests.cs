@@ -93,6 +93,21 @@ namespace Remote.Tests
             Assert.True(remote.IsConnect);
         }
 
+        // The raw send test (Send Test window): typed bytes go out as they are, and a reply with an id the
+        // program does not know comes back whole.
+        [Fact]
+        public void SendTestGetsTheRawReplyToItsOwnId()
+        {
+            using var unit = new StandInUnit();
+            unit.Answers[(eCmdType)0x1234] = r => Reply.Ok(r.PayloadData.Reverse().ToArray());
+            var remote = new RemoteUnit("3", "127.0.0.1", unit.Port);
+            remote.SocketMng.connect();
+
+            var reply = remote.SocketMng.SendTestExecute(new byte[] { 0x12, 0x34, 0, 0, 0, 2, 0xAB, 0xCD });
+            Assert.Equal(new byte[] { 0x12, 0x34, 0, 0, 0, 2, 0xCD, 0xAB }, reply.ResponseData.receive);
+            Assert.True(remote.IsConnect);
+        }
+
         [Fact]
         public void SilentOrClosingUnitGivesNullAndDropsTheConnection()
         {
