@@ -28,6 +28,14 @@ namespace MelraRel
         public static readonly int MaxCountHistoryOperation = 10000;
         /// <summary>フォルト履歴数</summary>
         public static readonly int MaxCountHistoryFault = 100;
+        /// <summary>履歴の種類（MentHistoryInit/MentHistoryGet で指定する）</summary>
+        public enum HistoryKind
+        {
+            /// <summary>操作ログ</summary>
+            Operation = 0,
+            /// <summary>異常ログ</summary>
+            Fault = 1,
+        }
         /// <summary>キー</summary>
         public static readonly string CommonKey = "COMMON_KEY_PLACEHOLDER";
 

@@ -17,10 +17,10 @@ using System.Xml.Serialization;
 
 using MelraRel.Remote.Data;
 using MelraRel.Remote.Unit;
+using MelraRel.Remote.Windows;
 using MelraRel.UtlPage.data;
-using MelraRel.UtlPage.data.HistoryDataBuilder;
+using static MelraRel.UtlPage.data.HistoryDataBuilder;
 using ClassLibrary;
-using ClassLibrary.Json;
 using MelraRel.UtlPage;
 using Type = MelraRel.UtlPage.data.HistoryDataBuilder.Type;
 
@@ -501,7 +501,7 @@ namespace MelraRel
 
                 Instance.AddHistory(receiveData, false);
 
-                if ((receiveData != null) && (receiveData.Result == RemoteUnit.CompletionCode.Normal))
+                if ((receiveData != null) && (receiveData.Result == RemoteConst.eRemoteResult.Success))
                 {
                     // 履歴データ保存
                     if (doWriteReceiveHistoryFile(saveFolderPath) == true)

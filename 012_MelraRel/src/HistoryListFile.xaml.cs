@@ -1,5 +1,5 @@
-using MentenanceWindowNotifyControl;
-using RemoteDataControl;
+using static MelraRel.MentenanceWindowNotifyControl;
+using static MelraRel.RemoteDataControl;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

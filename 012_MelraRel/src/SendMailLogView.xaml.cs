@@ -25,6 +25,18 @@ namespace MelraRel
         {
             (this.DataContext as SendMailLogViewModel)?.Dispose();
         }
+
+        //-----------------------------
+        private void receive_Click(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as SendMailLogViewModel)?.DoReceiveMailLog();
+        }
+
+        //-----------------------------
+        private void logList_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            (this.logList.SelectedItem as SendMailLogData)?.DoOpen();
+        }
     }
 
     //================================================
@@ -68,7 +80,7 @@ namespace MelraRel
             {
                 // Opens the log file with the application associated with it. Any failure is shown
                 // as a warning instead of being thrown.
-                System.Diagnostics.Process.Start(this.Path);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(this.Path) { UseShellExecute = true });
             }
             catch (System.Exception ex)
             {

@@ -4,15 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
-using MelraRel.LifeMonitoringFormat;
 using DataClass;
-using IoConfig;
-using MireDor.data;
-using MireDor.Utl;
-using MelraRel.eve;
-using MelraRel.eve.logic;
-using MelraRel.MasterAlarmPageData;
-using MelraRel.UtlPage.cmn;
 
 namespace MelraRel.UtlPage.data
 {

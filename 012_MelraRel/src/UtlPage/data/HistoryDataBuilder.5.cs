@@ -2,8 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using MelraRel.Classes.BusinessSetting;
-using MelraRel.Classes.SystemProperties;
 using ResSR = ResourceServiceLib.Properties.Resources;
 #endregion
 

@@ -35,7 +35,7 @@ namespace MelraRel.UtlPage.data
                     {
                         // Only a PM unicast error carries a second detail; every other combination
                         // returns an empty string.
-                        if (factorKind == Factor.eKind.VX3000PM && contents1Kind == Contents1.eKind.PmUnicastError)
+                        if (factorKind == Factor.eKind.VX_LINK && contents1Kind == Contents1.eKind.PmUnicastError)
                         {
                             // Shift binds tighter than &, so this takes bits 8 to 15 of value; for
                             // example 0x0305 gives 3, shown after the PMID label in parentheses.

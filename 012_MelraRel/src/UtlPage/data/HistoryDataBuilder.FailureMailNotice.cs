@@ -66,7 +66,7 @@ namespace MelraRel.UtlPage.data
 
                 /// <summary>
                 /// Maps the raw detail value of a mail-send history record to a failure reason.
-                /// Only a record whose factor is SendMail and whose first content is Result carries
+                /// Only a record whose factor is SendMail and whose first content is SendMail carries
                 /// a mail-send detail. Any other factor or content pair yields None, whatever the
                 /// value.
                 /// </summary>
@@ -75,10 +75,10 @@ namespace MelraRel.UtlPage.data
                     eKind ret = eKind.None;
                     try
                     {
-                        // Both conditions must hold. A Result record under another factor, or a
+                        // Both conditions must hold. A SendMail content under another factor, or a
                         // SendMail record with another content, stays None so that no mail reason
                         // is printed for it.
-                        if (factorKind == Factor.eKind.SendMail && contents1Kind == Contents1.eKind.Result)
+                        if (factorKind == Factor.eKind.SendMail && contents1Kind == Contents1.eKind.SendMail)
                         {
                             // Device codes 0 to 8 follow the order of the enum members, so 0 is
                             // Succeeded and 8 is Failed_MailFileError. A value outside 0..8,

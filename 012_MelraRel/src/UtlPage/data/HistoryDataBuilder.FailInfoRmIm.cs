@@ -863,16 +863,6 @@ namespace MelraRel.UtlPage.data
             /// </summary>
             public static partial class Contents1
             {
-                public enum eKind
-                {
-                    FaultInternalCommunication,
-                    FaultInternalPowerError,
-                    FaultSPLineError,
-                    FaultConnection,
-                    FaultModel,
-                    None = -1
-                }
-
                 static Dictionary<eKind, string> ResString;
                 static Contents1()
                 {
