@@ -1,8 +1,6 @@
 using ClassLibrary;
 using DataClass;
 using Log;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -83,7 +81,7 @@ namespace MelraRel
                     var pIdList = new HashSet<string>();
                     // Only failure patterns that use an output pattern as their status output, and
                     // target this number, are unlinked.
-                    foreach (var fp in Vxd.FailurePattern.Values.Where(f => f.StatusOutputTarget == noInt && f.StatusOutput == AppConst.FwStsCheckModeUseOutputPattern.ToUint8()))
+                    foreach (var fp in Vxd.FailurePattern.Values.Where(f => f.StatusOutputTarget == noInt && f.StatusOutputEnable))
                     {
                         // A HashSet is used so that each failure pattern is reset only once, even
                         // if it is matched more than once.
@@ -433,11 +431,11 @@ namespace MelraRel
                     else
                     {
                         // 存在しないフェーズ情報を参照していないか検索
-                        eSeq.UseAlternate = Use.UnUse;
+                        eSeq.UseAlternate = Use.Unuse;
                         // A sequence with no phases at all is emptied. Its broadcast patterns are
                         // unlinked, and events that stop the sequence or one of its phases are
                         // cleared. Note that CT key events are not searched in this path.
-                        eSeq.AdvancedSetting = Use.UnUse;
+                        eSeq.AdvancedSetting = Use.Unuse;
                         eSeq.Phases.Clear();
                         foreach (var ebPattern in ebPatterns)
                         {

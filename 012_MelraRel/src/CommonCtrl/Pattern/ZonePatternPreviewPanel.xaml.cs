@@ -85,8 +85,8 @@ namespace MelraRel.CommonCtrl.Pattern
             string sname;
             string[] svals;
             SoundNo.FromNo(value, out sname, out svals);
-            AudioSource src = DataClass.Utility.ToEnum<AudioSource>(sname, AudioSource.Unused);
-            if (src == AudioSource.VX1 || src == AudioSource.VX3000)
+            AudioSource src = DataClass.Utility.ToEnum<AudioSource>(sname, default(AudioSource));
+            if (src == AudioSource.AIn || src == AudioSource.Aux)
             {
                 // Maps each network area ID to the set of unit IDs in it. Units without a readable
                 // ID are dropped from the sets.
@@ -95,13 +95,13 @@ namespace MelraRel.CommonCtrl.Pattern
                 ushort vxid = DataClass.Utility.ToValue(svals[0], ushort.MaxValue);
                 // The areas that contain the source's own unit are always reachable.
                 var list = atrib.Where(x => x.Value.Contains(vxid));
-                if (src == AudioSource.VX1)
+                if (src == AudioSource.AIn)
                 {
                     ushort id = df008A_AudioInputForPM.FromAinID(DataClass.Utility.ToValue(svals[1], ushort.MaxValue));
                     if (id != ushort.MaxValue)
                     {
                         var ana = XDocMan.Instance.Vxd.Vx[vxid]?.Pm?.AudioInput[id]?.AnalogInput;
-                        if (ana?.ForUnicast == Use.To)
+                        if (ana?.ForUnicast == Use.Use)
                         {
                             // An analog input set for unicast also reaches every area its flags
                             // mark.
