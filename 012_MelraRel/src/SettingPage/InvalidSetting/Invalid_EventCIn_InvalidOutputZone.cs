@@ -46,7 +46,7 @@ namespace MelraRel.SettingPage.InvalidSetting
             try
             {
                 List<XElement> list = new List<XElement>();
-                XElement[] vxevents = this.Vxd.XVXEvent(UnitType.Single).ToArray();
+                XElement[] vxevents = this.Vxd.XVXEvent(UnitType.VX).ToArray();
 
                 // 操作機ボタンアサインの中から"機能:エリア放送(警報音+スポット)" または"機能:エリア放送(警報音のみ)" かつ "機能:音源カテゴリ毎の出力ゾーン"
                 foreach (var item in vxevents.Elements("ControlInputEvent").Elements("Content")

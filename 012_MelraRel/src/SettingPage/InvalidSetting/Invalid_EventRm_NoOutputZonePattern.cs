@@ -50,7 +50,7 @@ namespace MelraRel.SettingPage.InvalidSetting {
 				tar = null;
 				var list = new List<XElement>();
 				if(Vxd.IsNetworkAreaEnable) {
-					var rm = Vxd.XVXEvent(UnitType.TX_200).ToArray().Elements("RMEvent").Elements("KeyEvent").Elements("Content");
+					var rm = Vxd.XVXEvent(UnitType.VX).ToArray().Elements("RMEvent").Elements("KeyEvent").Elements("Content");
 					// VXIDとネットワークエリアの対応表
 					var areaMap = Vxd.XVX3000Unit().ToMap(x => x.Attribute("ID")?.Value, x => x.Attribute("NetworkAreaID")?.Value ?? AppConst.DefNetworkArea);
 					// 優先選択パターンのゾーン、ゾーンパターンの登録を確認
