@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -10,51 +9,18 @@ using Xunit;
 
 namespace RemoteOps.Tests
 {
-    // The unit's FTP side of upload, download and the mail log (RemoteUnit.upload/download/ReceiveMailList
-    // go through FTP.cs; RemoteUnit itself calls WPF types and does not run here), against the stand-in
-    // unit FTP server (stubs/UnitFtp) on 127.0.0.1. FTP keeps its port and password in static settings,
-    // so the tests of this class run one after another.
+    // The FTP client (FTP.cs) under upload, download and the mail log, against the stand-in unit FTP server
+    // (stubs/UnitFtp) on 127.0.0.1: login, transfers of the setting files, the file mask of the mail folder.
+    [Collection("UnitFtp")]
     public class UnitFtpTests : IDisposable
     {
-        private readonly string root_ = Path.Combine(Path.GetTempPath(), "unitftp-" + Guid.NewGuid().ToString("N"));
-        private readonly string password_ = Guid.NewGuid().ToString("N");
-        private readonly Process server_;
-
-        public UnitFtpTests()
-        {
-            foreach (var dir in new[] { "data", "Message", "mail" })
-            {
-                Directory.CreateDirectory(Path.Combine(root_, "A", dir));
-            }
-            var script = Path.Combine(RepoRoot(), "stubs", "UnitFtp", "unit_ftp.py");
-            server_ = Process.Start(new ProcessStartInfo("/usr/bin/python3")
-            {
-                ArgumentList = { script, root_, "ftp", password_ },
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                UseShellExecute = false,
-            });
-            FTP.FtpUsr = "ftp";
-            FTP.FtpPw = password_;
-            FTP.FtpPort = int.Parse(server_.StandardOutput.ReadLine());
-            FTP.FtpPath = "";
-        }
+        private readonly UnitFtpServer server_ = new UnitFtpServer();
+        private string root_ => server_.Root;
+        private string password_ => server_.Password;
 
         public void Dispose()
         {
-            server_.Kill();
-            server_.WaitForExit();
-            Directory.Delete(root_, true);
-        }
-
-        private static string RepoRoot()
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "stubs", "UnitFtp", "unit_ftp.py")))
-            {
-                dir = dir.Parent;
-            }
-            return dir.FullName;
+            server_.Dispose();
         }
 
         [Fact]
