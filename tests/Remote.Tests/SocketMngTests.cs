@@ -17,11 +17,15 @@ namespace Remote.Tests
     {
         private static byte[] Time(string text) => Encoding.ASCII.GetBytes(text);
 
+        // A unit from the settings at the stand-in's address and port; "0" is the leader.
+        private static RemoteUnit Unit(string id, int port) =>
+            new RemoteUnit(new RemoteUnitSetting(id, "unit", "127.0.0.1", "", "", "")) { Port = port };
+
         [Fact]
         public void ConnectWaitsForTheGreetingAndKeepsItsFirmwareVersion()
         {
             using var unit = new StandInUnit { MajorVer = 1, MinorVer = 6 };
-            var remote = new RemoteUnit("3", "127.0.0.1", unit.Port);
+            var remote = Unit("3", unit.Port);
 
             Assert.Equal(ConnectResult.Succeeded, remote.SocketMng.connect());
             Assert.True(remote.IsConnect);
@@ -37,7 +41,7 @@ namespace Remote.Tests
         {
             using var unit = new StandInUnit();
             unit.Answers[eCmdType.Greeting] = _ => Reply.Code(0x0902);
-            var remote = new RemoteUnit("3", "127.0.0.1", unit.Port);
+            var remote = Unit("3", unit.Port);
             Assert.Equal(ConnectResult.GreetingError, remote.SocketMng.connect());
             Assert.False(remote.IsConnect);
 
@@ -45,7 +49,7 @@ namespace Remote.Tests
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Assert.Equal(ConnectResult.Refused, new RemoteUnit("3", "127.0.0.1", port).SocketMng.connect());
+            Assert.Equal(ConnectResult.Refused, Unit("3", port).SocketMng.connect());
         }
 
         [Fact]
@@ -53,7 +57,7 @@ namespace Remote.Tests
         {
             using var unit = new StandInUnit { Password = "1234" };
             unit.Answers[eCmdType.MentTimeGet] = _ => Reply.Ok(Time("2026/01/01 12:00:00"));
-            var remote = new RemoteUnit("0", "127.0.0.1", unit.Port);
+            var remote = Unit("0", unit.Port);
             remote.SocketMng.connect();
 
             Assert.Equal(AuthExecute.ReceiveCmd.eResponseCode.fail, remote.SocketMng.authExecute("0000").ResponseCode);
@@ -74,7 +78,7 @@ namespace Remote.Tests
             {
                 Chunks = new[] { createFrame(eCmdType.MentImpGetState, 0, new byte[] { 0, 1 }).Concat(createFrame(eCmdType.MentTimeGet, 0, Time("12:00"))).ToArray() }
             };
-            var remote = new RemoteUnit("3", "127.0.0.1", unit.Port);
+            var remote = Unit("3", unit.Port);
             remote.SocketMng.connect();
 
             Assert.Equal("12:00", remote.SocketMng.getMentTime()?.TimerStr);
@@ -86,7 +90,7 @@ namespace Remote.Tests
             using var unit = new StandInUnit();
             var reply = createFrame(eCmdType.MentTimeGet, 0, Time("12:00"));
             unit.Answers[eCmdType.MentTimeGet] = _ => new Reply { Chunks = new[] { reply.Take(4).ToArray(), reply.Skip(4).ToArray() } };
-            var remote = new RemoteUnit("3", "127.0.0.1", unit.Port);
+            var remote = Unit("3", unit.Port);
             remote.SocketMng.connect();
 
             Assert.Equal("12:00", remote.SocketMng.getMentTime()?.TimerStr);
@@ -100,7 +104,7 @@ namespace Remote.Tests
         {
             using var unit = new StandInUnit();
             unit.Answers[(eCmdType)0x1234] = r => Reply.Ok(r.PayloadData.Reverse().ToArray());
-            var remote = new RemoteUnit("3", "127.0.0.1", unit.Port);
+            var remote = Unit("3", unit.Port);
             remote.SocketMng.connect();
 
             var reply = remote.SocketMng.SendTestExecute(new byte[] { 0x12, 0x34, 0, 0, 0, 2, 0xAB, 0xCD });
@@ -114,14 +118,14 @@ namespace Remote.Tests
             using var unit = new StandInUnit();
             unit.Answers[eCmdType.MentTimeGet] = _ => null;
             unit.Answers[eCmdType.MentTimeUpdate] = _ => Reply.Close;
-            var silent = new RemoteUnit("3", "127.0.0.1", unit.Port);
+            var silent = Unit("3", unit.Port);
             silent.SocketMng.connect();
             Assert.Null(silent.SocketMng.getMentTime());
             Assert.False(silent.IsConnect);
             // Nothing is sent while disconnected.
             Assert.Null(silent.SocketMng.getMentTime());
 
-            var closing = new RemoteUnit("3", "127.0.0.1", unit.Port);
+            var closing = Unit("3", unit.Port);
             closing.SocketMng.connect();
             Assert.Null(closing.SocketMng.updateMentTime("20260101120000", 0));
             Assert.False(closing.IsConnect);

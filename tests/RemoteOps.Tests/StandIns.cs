@@ -1,6 +1,7 @@
 // What RemoteUnit, its FTP client (Remote/Ftp) and its command channel (SocketMng) call in 012 outside them, for
 // running them on Linux. Test-only. 012's App, ApplicationContext and ProgressWaitWorkerDialog derive from WPF types,
 // and its PcDataSetting, AppConst, XDocMan and UnitStateDataManager hold or load WPF values; none of them loads here.
+// Remote.Tests links this file too.
 using System;
 using System.Collections.Generic;
 using System.IO;
