@@ -18,8 +18,8 @@ namespace UnitState.Tests
     // The unit status job: the unit's configuration and failure replies, parsed by CmdBuilder's command classes
     // (as RemoteUnit.getSystemData/getFailureData ask them, for unit 0), go into SystemData, and
     // UnitStateDataManager.updateUnitStateFaultDataList turns them into the flags the status pages show.
-    // SocketMng/RemoteUnit can't run here (their path reaches App/ApplicationContext, WPF types), so the replies
-    // are read off the stand-in unit's socket the way SocketMng reads them.
+    // RemoteUnit can't run here (it reaches App/ApplicationContext, WPF types), so the replies are read off the
+    // stand-in unit's socket the way SocketMng reads them.
     public class FaultDataTests
     {
         private sealed class Line : IDisposable
