@@ -2,21 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Xml.Linq;
 using MelraRel;
-using MelraRel.Remote.Unit;
-using MelraRel.UtlPage;
+using MelraRel.Remote.Control;
+using MelraRel.Remote.Windows;
 using Xunit;
-using static MelraRel.Remote.Data.CmdBuilder;
 using static MelraRel.RemoteDataControl;
 
 namespace Maint.Tests
 {
     // The maintenance window's request path: pages queue RemoteDataControl requests, one worker runs
     // them in order, and each result goes back to the caller and to every page registered for its type.
-    // No unit is connected here, so every fetch ends at once with no data (null / ConnectFail). The
-    // dispatch and BroadcastState tests touch ApplicationContext/XDocManMant (DispatcherObject) and
-    // BroadcastState's nested sources: they need the WindowsDesktop runtime.
+    // The unit fetches are the stand-in RemoteControlSimpleCmd (StandIns.cs), which hands back a set reply.
+    // BroadcastState's data sources are not tested here: they are nested in the WPF page, whose file
+    // needs most of the unit state model (RemoteUnit, UnitStateDataManager, BroadcastDataSource*,
+    // XDocManMant, the page's XAML elements) to compile.
     public class MaintenanceQueueTests
     {
         private static MentenanceContext.RemoteDataCmdExecutor.Cmd Cmd(DataType type, Action<DataType, object> action)
@@ -29,49 +28,51 @@ namespace Maint.Tests
             for (int i = 0; i < 100 && !condition(); i++) Thread.Sleep(50);
         }
 
-        // PanelData has no fetch, so this path stays clear of the WPF-based ApplicationContext.
         [Fact]
         public void QueueRunsRequestsOneAtATimeInOrderDropsAWaitingDuplicateAndFinishStopsIt()
         {
             var executor = new MentenanceContext.RemoteDataCmdExecutor();
-            var done = new List<string>();
+            var done = new List<DataType>();
             int running = 0, maxRunning = 0;
             var started = new ManualResetEventSlim();
             var gate = new ManualResetEventSlim();
-            Action<DataType, object> record(string name) => (type, data) =>
+            Action<DataType, object> record = (type, data) =>
             {
                 int now = Interlocked.Increment(ref running);
-                lock (done) { maxRunning = Math.Max(maxRunning, now); done.Add(name); }
+                lock (done) { maxRunning = Math.Max(maxRunning, now); done.Add(type); }
                 Thread.Sleep(20);
                 Interlocked.Decrement(ref running);
             };
 
-            executor.Enqueue(Cmd(DataType.PanelData, (t, d) => { started.Set(); gate.Wait(); record("first")(t, d); }));
+            // The first request holds the worker while the others queue up behind it.
+            executor.Enqueue(Cmd(DataType.PanelData, (t, d) => { started.Set(); gate.Wait(); record(t, d); }));
             Assert.True(started.Wait(5000));
-            executor.Enqueue(Cmd(DataType.PanelData, record("second")));
-            executor.Enqueue(Cmd(DataType.PanelData, record("duplicate")));
+            executor.Enqueue(Cmd(DataType.eTime, record));
+            executor.Enqueue(Cmd(DataType.eSystemData, record));
+            executor.Enqueue(Cmd(DataType.eTime, record));
+            executor.Enqueue(Cmd(DataType.eTerminalData, record));
             gate.Set();
-            WaitFor(() => { lock (done) return done.Count >= 2; });
+            WaitFor(() => { lock (done) return done.Count >= 4; });
             Thread.Sleep(200);
 
             lock (done)
             {
-                Assert.Equal(new[] { "first", "second" }, done);
+                Assert.Equal(new[] { DataType.PanelData, DataType.eTime, DataType.eSystemData, DataType.eTerminalData }, done);
                 Assert.Equal(1, maxRunning);
             }
 
             executor.Finish();
-            executor.Enqueue(Cmd(DataType.PanelData, record("after finish")));
+            executor.Enqueue(Cmd(DataType.eAllHistory, record));
             Thread.Sleep(300);
-            lock (done) Assert.Equal(2, done.Count);
+            lock (done) Assert.Equal(4, done.Count);
         }
 
         private class Page : MentenanceWindowNotifyControl.IChangeData
         {
             public List<(DataType, object)> Data = new List<(DataType, object)>();
             public List<bool> SettingFile = new List<bool>();
-            public void updateSettingFile(bool isGet) => SettingFile.Add(isGet);
-            public void changeData(DataType type, object data) => Data.Add((type, data));
+            public void updateSettingFile(bool isGet) { lock (SettingFile) SettingFile.Add(isGet); }
+            public void changeData(DataType type, object data) { lock (Data) Data.Add((type, data)); }
             public void changeLanguage() { }
             public void changeVisible(bool isVisible) { }
             public void ApplicationContextPropertyChanged(string property) { }
@@ -90,42 +91,35 @@ namespace Maint.Tests
                 MentenanceContext.Instance.Regist(null, both, new List<DataType> { DataType.eSettinfFile, DataType.eTerminalData, DataType.eTime });
                 MentenanceContext.Instance.Regist(null, time, new List<DataType> { DataType.eTime });
 
-                var callerGot = new List<DataType>();
-                new RemoteDataControl(DataType.eTerminalData, (type, data) => callerGot.Add(type)).getAction(false);
-                new RemoteDataControl(DataType.eSettinfFile, null).getAction(false);
+                var reply = new object();
+                RemoteControlSimpleCmd.Reply = reply;
+                RemoteControlSimpleCmd.Called.Clear();
+                var callerGot = new List<(DataType, object)>();
+                new RemoteDataControl(DataType.eTerminalData, (type, data) => callerGot.Add((type, data))).get();
+                WaitFor(() => { lock (both.Data) return both.Data.Count > 0; });
 
-                Assert.Equal(new[] { DataType.eTerminalData }, callerGot);
-                Assert.Equal(new[] { (DataType.eTerminalData, (object)null) }, terminal.Data);
-                Assert.Equal(new[] { (DataType.eTerminalData, (object)null) }, both.Data);
+                Assert.Equal(new[] { nameof(RemoteControlSimpleCmd.executeGetTerminalData) }, RemoteControlSimpleCmd.Called);
+                Assert.Equal(new[] { (DataType.eTerminalData, reply) }, callerGot);
+                Assert.Equal(new[] { (DataType.eTerminalData, reply) }, terminal.Data);
+                Assert.Equal(new[] { (DataType.eTerminalData, reply) }, both.Data);
                 Assert.Empty(time.Data);
-                // The settings file goes to updateSettingFile, false while no unit gave one.
-                Assert.Equal(new[] { false }, both.SettingFile);
+
+                // The settings file goes to updateSettingFile: true only when the unit gave it.
+                RemoteControlSimpleCmd.Reply = RemoteConst.eRemoteResult.Success;
+                new RemoteDataControl(DataType.eSettinfFile, null).get();
+                WaitFor(() => { lock (both.SettingFile) return both.SettingFile.Count > 0; });
+                RemoteControlSimpleCmd.Reply = RemoteConst.eRemoteResult.ConnectFail;
+                new RemoteDataControl(DataType.eSettinfFile, null).get();
+                WaitFor(() => { lock (both.SettingFile) return both.SettingFile.Count > 1; });
+
+                Assert.Equal(new[] { true, false }, both.SettingFile);
                 Assert.Empty(terminal.SettingFile);
+                Assert.Single(both.Data);
             }
             finally
             {
                 MentenanceContext.Instance.Finish();
             }
-        }
-
-        [Fact]
-        public void BroadcastStateBuildsPagingRowsFromAParsedStateReply()
-        {
-            XDocManMant.Instance.SetDoc(XDocument.Parse(
-                "<VX3000System><SystemPreset><Pattern><GeneralBroadcastPattern ID='11' Name='Lobby'/></Pattern></SystemPreset></VX3000System>"), false, null);
-
-            // Start pattern 10, two state bytes: pattern 10 idle, pattern 11 broadcasting.
-            byte[] payload = { 0x00, 0x0A, 0x00, 0x02, 0x00, 0x01 };
-            ushort id = (ushort)eCmdType.GetStateBroadcastingPattern;
-            byte[] frame = new byte[] { (byte)(id >> 8), (byte)id, 0, 0, 0, (byte)payload.Length }.Concat(payload).ToArray();
-            var reply = new GetStateBroadcastingPattern().receiveDataParser(createResponseData(frame, 0, out _, out _, false));
-
-            var source = BroadcastState.BusinessBroadcastDataSource.Instance;
-            source.initData(new RemoteUnit.BroadcastingData() { BroadcastingPattern = reply });
-
-            var row = Assert.Single(source.DataList);
-            Assert.Equal(12, row.No);
-            Assert.Equal("Lobby", row.State);
         }
     }
 }
