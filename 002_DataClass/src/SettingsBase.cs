@@ -12,13 +12,7 @@ namespace DataClass
     /// </summary>
     public abstract class SettingsBase : IDisposable
     {
-        public enum rcode : uint
-        {
-            Succeeded, Unsupported, Failed, FailedCallback,
-            // Other spellings the application's callers use for the same results.
-            OK = Succeeded, ok = Succeeded, success = Succeeded, SUCCEEDED = Succeeded,
-            FALL_BACK = Unsupported, FAILED_VALIDATE = FailedCallback,
-        }
+        public enum rcode : uint { Succeeded, Unsupported, Failed, FailedCallback }
 
         public static readonly VXVersion PcToolVersion;
         protected const int HeaderLength = 128;

@@ -611,14 +611,14 @@ namespace MelraRel
                     return (true);
                 }))
                 {
-                    case DataClass.SettingsBase.rcode.SUCCEEDED:
+                    case DataClass.SettingsBase.rcode.Succeeded:
                         // The remembered path is the user's file, not the working copy.
                         PcDataSetting.Instance.CurrentSettingPath = path;
                         RaisePropertyReseted();
                         UpdateMainWindowTitle();
                         break;
-                    case SettingsBase.rcode.FALL_BACK:
-                        // On FALL_BACK the same path is opened as a system file without
+                    case SettingsBase.rcode.Unsupported:
+                        // On Unsupported the same path is opened as a system file without
                         // refreshing, and the panel data is reset. An OtherSystemControl of Use is
                         // switched to UnUse and marked modified so the next save writes it.
                         OpenVxd(path, temporary, initload, false);
@@ -635,7 +635,7 @@ namespace MelraRel
                         RaisePropertyReseted();
                         UpdateMainWindowTitle();
                         break;
-                    case DataClass.SettingsBase.rcode.FAILED_VALIDATE:
+                    case DataClass.SettingsBase.rcode.FailedCallback:
                         throw (new ApplicationException(Resources.MsgInvalidData));
                     default:
                         throw (new ApplicationException(Resources.MsgInvalidData));
@@ -736,7 +736,7 @@ namespace MelraRel
                     return (true);
                 }))
                 {
-                    case SettingsBase.rcode.SUCCEEDED:
+                    case SettingsBase.rcode.Succeeded:
                         // During an initial load the current file path and setting path stay
                         // unchanged.
                         if (!initload)
@@ -750,9 +750,9 @@ namespace MelraRel
                             UpdateMainWindowTitle();
                         }
                         break;
-                    // Here FALL_BACK is treated as invalid data, unlike in OpenVxp.
-                    case DataClass.SettingsBase.rcode.FALL_BACK:
-                    case SettingsBase.rcode.FAILED_VALIDATE:
+                    // Here Unsupported is treated as invalid data, unlike in OpenVxp.
+                    case DataClass.SettingsBase.rcode.Unsupported:
+                    case SettingsBase.rcode.FailedCallback:
                     default:
                         throw (new ApplicationException(Resources.MsgInvalidData));
                 }
@@ -1090,7 +1090,7 @@ namespace MelraRel
                         errorrequest = new Tuple<object, Action<object>>(VXP.Ins.IsModified, x => { VXP.Ins.IsModified = (bool)x; });
                         // Any result other than SUCCEEDED becomes an exception so the rollback
                         // runs.
-                        if (VXP.Ins.Save(fileVxp, vxp) != VXP.rcode.SUCCEEDED) { throw (new ApplicationException()); }
+                        if (VXP.Ins.Save(fileVxp, vxp) != VXP.rcode.Succeeded) { throw (new ApplicationException()); }
                         errorStack.Push(errorrequest);
                     }
                     else

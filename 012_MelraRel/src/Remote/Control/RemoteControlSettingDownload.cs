@@ -153,7 +153,7 @@ namespace MelraRel.Remote.Control {
                         using( var vxp_source = new VXP()) {
                             // If the load fails, systems stays null and the download is treated as
                             // a single system.
-                            if( vxp_source.Load( temvxp) == SettingsBase.rcode.ok) {
+                            if( vxp_source.Load( temvxp) == SettingsBase.rcode.Succeeded) {
                                 systems = vxp_source.Systems.Values.ToArray();
                             }
                         }

@@ -114,7 +114,7 @@ namespace MelraRel.Remote.Control
                             VXP.Ins.IsModified = true;
                             // The combined VXP is saved only when some link changed. A failed save
                             // stops the whole upload before any unit is contacted.
-                            if (VXP.Ins.Save(vxp, VXP.Ins.VxpPath) != SettingsBase.rcode.success)
+                            if (VXP.Ins.Save(vxp, VXP.Ins.VxpPath) != SettingsBase.rcode.Succeeded)
                             {
                                 return false;
                             }
@@ -215,7 +215,7 @@ namespace MelraRel.Remote.Control
                                         // VX3ファイルを読み込みます。
                                         uint crc = xdoc.Load(vxd, false, false);
                                         // VXTファイルを読み込みます。
-                                        if (vxtins.Load(vxt) != SettingsBase.rcode.success)
+                                        if (vxtins.Load(vxt) != SettingsBase.rcode.Succeeded)
                                         {
                                             throw new ApplicationException(Resources.MsgInvalidData);
                                         }

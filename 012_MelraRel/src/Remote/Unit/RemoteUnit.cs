@@ -907,7 +907,7 @@ namespace MelraRel.Remote.Unit
                             UInt32 vxdSum;
                             if (ApplicationContext.GetSumValueFromSumFile(remoteSumPath, out vxdSum))
                             {
-                                if (vxtData.Load(remoteVxtPath) == DataClass.SettingsBase.rcode.OK)
+                                if (vxtData.Load(remoteVxtPath) == DataClass.SettingsBase.rcode.Succeeded)
                                 {
                                     var vxt = vxtData.Vx3000SystemConfig;
                                     if (vxt != null && vxt.Checksum == vxdSum)
