@@ -68,7 +68,6 @@ namespace History.Tests
             Assert.Empty(BinaryFileUtil.Instance.Load(Write("empty.v3l", header), HistoryDataManagerHeader));
         }
 
-        // HistoryDataManager.HISTORYDATA_HEADER_STR; HistoryDataManager itself can't be loaded here (its type references WPF).
-        private const string HistoryDataManagerHeader = "VX3000System";
+        private static readonly string HistoryDataManagerHeader = HistoryDataManager.HISTORYDATA_HEADER_STR;
     }
 }
