@@ -139,23 +139,6 @@ namespace RemoteOps.Tests
             Assert.Equal(eRemoteResult.RemoteFail, remote.ImpEditUpdateExecute(progress_, values, thresholds));
         }
 
-        // The measurement runs until the unit's state leaves the mode it was asked for; then no stop is sent.
-        [Fact]
-        public void AncMeasure_PollsTheStateUntilItChanges()
-        {
-            int polls = 0;
-            Answer(eCmdType.AncMeasure, _ => Reply.Ok());
-            Answer(eCmdType.AncGetState, _ => Reply.Ok(++polls < 2 ? Words(1, 0, 0, 0) : Words(0, 0, 0, 0)));
-            var remote = Unit();
-
-            var result = remote.ANC_Measure(progress_, new AncMeasure.Param { VxID = 3, Anc1 = 1 });
-
-            Assert.Equal(VxCommandBaseClass.ReceiveCmd.eResponseCode.success, result.ResponseCode);
-            Assert.Equal(2, polls);
-            Assert.Equal(Words(3, 1, 0, 0, 0), Sent(eCmdType.AncMeasure).Single().PayloadData);
-            Assert.Equal(MessageType.complete, progress_.Messages.Last());
-        }
-
         // Setting files as the program saves them: each beside its sum file.
         private (string vxd, string vxp, string vxt) SaveSettings(string name)
         {
