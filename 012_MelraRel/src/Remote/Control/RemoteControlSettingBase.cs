@@ -416,6 +416,7 @@ namespace MelraRel.Remote.Control
                             {
                                 case RemoteConst.eRemoteResult.Success:
                                 case RemoteConst.eRemoteResult.SuccessWarrning:
+                                case RemoteConst.eRemoteResult.UploadComplete:
                                     RemoteUnit.UploadInfo info = remoteResult.Parameter as RemoteUnit.UploadInfo;
                                     // An upload carrying neither Vxd nor Vxp is treated as timer
                                     // settings only: the unit gets a timer reset instead of a full
