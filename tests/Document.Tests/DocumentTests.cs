@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using MelraRel;
+using Xunit;
+
+namespace Document.Tests
+{
+    /// <summary>
+    /// The settings document's New (template -> document), Save and Open through the .vx3 binary.
+    /// </summary>
+    public class Vx3FileTests : IDisposable
+    {
+        readonly string path_ = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".vx3");
+
+        public void Dispose() { File.Delete(path_); }
+
+        /// <summary>New: the embedded template with one VX-3004F unit, as the main window's New makes it.</summary>
+        static XDocMan NewDoc()
+        {
+            var m = new XDocMan();
+            m.SetDoc(XDocMan.GetInitializedDoc(AppConst.PowerSupply230V, 1, 0, 0), false, null);
+            return m;
+        }
+
+        [Fact]
+        public void NewSaveOpen_GivesTheSameDocument()
+        {
+            var m = NewDoc();
+            m.InitDNS(out _).SetAttributeValue("DNSServerIPAddress", "10.20.30.40");
+            m.InitNTP(out _).SetAttributeValue("NTPServerAddress", "ntp.example.org");
+            var interval = m.InitSurveillance_Interval("0", out _);
+            interval.SetAttributeValue("Enable", AppConst.Use);
+            interval.SetAttributeValue("StartHour", "7");
+            var saved = new XDocument(m.Xdoc);
+
+            m.BinSave(path_);
+            var n = new XDocMan();
+            Assert.True(n.BinLoad(path_, false));
+
+            Assert.Equal(saved.ToString(), n.Xdoc.ToString());
+        }
+    }
+}
