@@ -41,5 +41,34 @@ namespace Document.Tests
 
             Assert.Equal(saved.ToString(), n.Xdoc.ToString());
         }
+    
+        [Fact]
+        public void FramesKeptOnlyInTheVxd_ComeBackAfterOpen()
+        {
+            var m = NewDoc();
+            m.Vxd.aEmergencySequence(1).Name = "Sequence one";
+            m.Vxd.aFailurePattern(2).Name = "Failure two";
+
+            m.BinSave(path_);
+            var n = new XDocMan();
+            Assert.True(n.BinLoad(path_, false));
+
+            Assert.Equal("Sequence one", n.Vxd.EmergencySequence[1].Name);
+            Assert.Equal("Failure two", n.Vxd.FailurePattern[2].Name);
+        }
+
+        [Fact]
+        public void TruncatedOrForeignFile_IsRefused()
+        {
+            NewDoc().BinSave(path_);
+            var bytes = File.ReadAllBytes(path_);
+
+            File.WriteAllBytes(path_, bytes.Take(100).ToArray());
+            Assert.False(new XDocMan().BinLoad(path_, false));
+
+            bytes[32] = (byte)'W';
+            File.WriteAllBytes(path_, bytes);
+            Assert.False(new XDocMan().BinLoad(path_, false));
+        }
     }
 }
