@@ -1,5 +1,6 @@
 using DataClass;
 using MelraRel;
+using ResourceServiceLib.Properties;
 using Xunit;
 
 namespace PagesB.Tests
@@ -11,13 +12,12 @@ namespace PagesB.Tests
     public class CombineSystemTests
     {
         [Fact]
-        public void GeneralFaultMovesToTheChosenSystemAndFailedSystemLosesIt()
+        public void GeneralFaultMovesToTheChosenSystemAndIsNeverCleared()
         {
             VXP.Ins.Initialize();
             VXP.Ins.aSystemPreset().Recent = 1;
-            var s1 = VXP.Ins.aSystem(1);
-            var s2 = VXP.Ins.aSystem(2);
-
+            VXP.Ins.aSystem(1);
+            VXP.Ins.aSystem(2);
             var row1 = new CombineSystemViewModel.SystemData(1);
             var row2 = new CombineSystemViewModel.SystemData(2);
 
@@ -28,17 +28,26 @@ namespace PagesB.Tests
             Assert.False(row2.IsGeneralFault);
             row1.IsGeneralFault = false;                // clearing is ignored: some system keeps the role
             Assert.True(row1.IsGeneralFault);
+        }
 
-            // System 2 is not the open one; its file failed to load: detection counts as off and
-            // a general fault flag it holds is dropped.
-            s1.GeneralFault = Use.Unuse;
+        [Fact]
+        public void SystemWhoseFileFailedToLoadLosesGeneralFault()
+        {
+            VXP.Ins.Initialize();
+            VXP.Ins.aSystemPreset().Recent = 1;
+            VXP.Ins.aSystem(1);
+            var s2 = VXP.Ins.aSystem(2);
             s2.GeneralFault = Use.Use;
             s2.IsVxd = DataClass.vxp.df0002_System.VxdState.Failed;
             VXP.Ins.IsModified = false;
+            var row2 = new CombineSystemViewModel.SystemData(2);
 
+            // System 2 is not the open one: detection counts as off and its general fault flag is dropped.
             Assert.False(row2.IsDetectFailure);
             Assert.Equal(Use.Unuse, s2.GeneralFault);
             Assert.True(VXP.Ins.IsModified);
+            Assert.Equal(Resources.UiCombine_VXDGettingError, row2.Name);
+            Assert.True(row2.IsLoadFailed);
         }
     }
 }
