@@ -31,21 +31,21 @@ namespace MelraRel.Remote.Windows
                     break;
                 case RemoteConst.RemoteWindowType.showConfirmBeforeUploadingDialog:
                     // 設定値アップロード確認
-                    message = "Upload the settings to the units?";
+                    message = Resources.Message_Remote_ConfirmUpload;
                     break;
                 case RemoteConst.RemoteWindowType.showConfirmBeforeUploadingSaveCurrrentSettingDialog:
                     // アップロード後に現在データを保存します
-                    message = "The current settings are saved after the upload. Continue?";
+                    message = Resources.Message_Remote_ConfirmUploadSaveCurrent;
                     image = MessageBoxImage.Warning;
                     break;
                 case RemoteConst.RemoteWindowType.Anc_showConfirmMeasureDialog:
                     // 選択したチャンネルを測定し、測定結果に基づき調整を行います。
-                    message = "The selected channels are measured and adjusted from the result. Continue?";
+                    message = Resources.Message_Anc_ConfirmMeasure;
                     break;
                 case RemoteConst.RemoteWindowType.Anc_showConfirmApplyMaxLevelDialog:
                 case RemoteConst.RemoteWindowType.Anc_showConfirmApplyMinLevelDialog:
                     // 測定を行い、音圧レベルを測定をもとに自動調整します。
-                    message = "The level is measured and adjusted automatically. Continue?";
+                    message = Resources.Message_Anc_ConfirmApplyLevel;
                     break;
                 default:
                     // 保存確認
