@@ -1358,8 +1358,11 @@ namespace MelraRel {
                 checkIds(3);
 
                 bool loaded;
-                var elmContent = man_.InitEvent_VXEvent_ControlInputEvent_Content(ids(0), ids(1), ids(2), out loaded);
+                setEventContent(man_.InitEvent_VXEvent_ControlInputEvent_Content(ids(0), ids(1), ids(2), out loaded));
+            }
 
+            // Every event's Content record: Function, Mode, ControlOutput and Data1 to Data4.
+            private void setEventContent(XElement elmContent) {
                 var p = 0;
                 elmContent.SetAttributeValue("Function", attr_Int16(ref p));
                 elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
@@ -1388,16 +1391,7 @@ namespace MelraRel {
                 checkIds(3);
 
                 bool loaded;
-                var elmContent = man_.InitEvent_VXEvent_RMEvent_KeyEvent_Content(ids(0), ids(1), ids(2), out loaded);
-
-                var p = 0;
-                elmContent.SetAttributeValue("Function", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
-                elmContent.SetAttributeValue("ControlOutput", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data1", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data2", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data3", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data4", attr_Int16(ref p));
+                setEventContent(man_.InitEvent_VXEvent_RMEvent_KeyEvent_Content(ids(0), ids(1), ids(2), out loaded));
             }
 
             protected void to005D_FailureLed() {
@@ -1853,16 +1847,7 @@ namespace MelraRel {
                 checkIds(3);
 
                 bool loaded;
-                var elmContent = man_.InitEvent_VXEvent_CTEvent_VolumeEvent_Content(ids(0), ids(1), ids(2), out loaded);
-
-                var p = 0;
-                elmContent.SetAttributeValue("Function", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
-                elmContent.SetAttributeValue("ControlOutput", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data1", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data2", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data3", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data4", attr_Int16(ref p));
+                setEventContent(man_.InitEvent_VXEvent_CTEvent_VolumeEvent_Content(ids(0), ids(1), ids(2), out loaded));
             }
 
             protected void to0092_KeyEvent() {
@@ -1876,16 +1861,7 @@ namespace MelraRel {
                 checkIds(3);
 
                 bool loaded;
-                var elmContent = man_.InitEvent_VXEvent_CTEvent_KeyEvent_Content(ids(0), ids(1), ids(2), out loaded);
-
-                var p = 0;
-                elmContent.SetAttributeValue("Function", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
-                elmContent.SetAttributeValue("ControlOutput", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data1", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data2", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data3", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data4", attr_Int16(ref p));
+                setEventContent(man_.InitEvent_VXEvent_CTEvent_KeyEvent_Content(ids(0), ids(1), ids(2), out loaded));
             }
 
             protected void to0094_PMEvent() {
@@ -1906,16 +1882,7 @@ namespace MelraRel {
                 checkIds(3);
 
                 bool loaded;
-                var elmContent = man_.InitEvent_VXEvent_PMEvent_ControlInputEvent_Content(ids(0), ids(1), ids(2), out loaded);
-
-                var p = 0;
-                elmContent.SetAttributeValue("Function", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
-                elmContent.SetAttributeValue("ControlOutput", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data1", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data2", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data3", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data4", attr_Int16(ref p));
+                setEventContent(man_.InitEvent_VXEvent_PMEvent_ControlInputEvent_Content(ids(0), ids(1), ids(2), out loaded));
             }
 
             protected void to0097_NetworkArea() {
@@ -1979,16 +1946,7 @@ namespace MelraRel {
                 checkIds(3);
 
                 bool loaded;
-                var elmContent = man_.InitEvent_VXEvent_RMEvent_ControlInputEvent_Content(ids(0), ids(1), ids(2), out loaded);
-
-                var p = 0;
-                elmContent.SetAttributeValue("Function", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Mode", attr_SByte(ref p));
-                elmContent.SetAttributeValue("ControlOutput", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data1", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data2", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data3", attr_Int16(ref p));
-                elmContent.SetAttributeValue("Data4", attr_Int16(ref p));
+                setEventContent(man_.InitEvent_VXEvent_RMEvent_ControlInputEvent_Content(ids(0), ids(1), ids(2), out loaded));
             }
 
             protected void toF000_DebugOption() {
