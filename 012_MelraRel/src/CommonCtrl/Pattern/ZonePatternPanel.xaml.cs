@@ -1,8 +1,3 @@
-using System;
-using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
 
 namespace MelraRel.CommonCtrl.Pattern
@@ -25,26 +20,8 @@ namespace MelraRel.CommonCtrl.Pattern
             (DataContext as DataSource)?.SetPatternNo(no);
         }
 
-        public class DataSource : DataSourceBase
+        public class DataSource : PatternPanelDataSource
         {
-            private string patternNo_;
-
-            /// <summary>
-            /// Display text counts from 1, the stored value from 0, as in BasePatternPanel.
-            /// </summary>
-            public ObservableCollection<Tuple<string, string>> PatternNoList { get; } = new ObservableCollection<Tuple<string, string>>(
-                Enumerable.Range(0, AppConst.ZonePatternMax).Select(i => new Tuple<string, string>((i + 1).ToString(), i.ToString())));
-
-            public string PatternNo
-            {
-                get => patternNo_;
-                set
-                {
-                    patternNo_ = value;
-                    RaisePropertyChanged("");
-                }
-            }
-
             public string PatternName
             {
                 get => XDocMan.Instance.XZonePattern(patternNo_, "Name") ?? DefaultElement.GetName(DefaultElement.eNames.eZonePattern, patternNo_);
@@ -57,49 +34,8 @@ namespace MelraRel.CommonCtrl.Pattern
                 }
             }
 
-            public DataSource()
+            public DataSource() : base(AppConst.ZonePatternMax)
             {
-                PatternNo = PatternNoList.FirstOrDefault()?.Item2 ?? string.Empty;
-            }
-
-            protected override void notifyPropertyChanged(object sender, PropertyChangedEventArgs e, bool ownerIsVisible)
-            {
-                if (ownerIsVisible)
-                {
-                    // A document change (new, open) returns to the first pattern; a language
-                    // change only refreshes the texts.
-                    if (sender is ApplicationContext)
-                    {
-                        PatternNo = PatternNoList.FirstOrDefault()?.Item2 ?? string.Empty;
-                    }
-                    else
-                    {
-                        RaisePropertyChanged("");
-                    }
-                }
-            }
-
-            protected override void notifyToVisible(object sender, DependencyPropertyChangedEventArgs e)
-            {
-                // The pattern goes back to the first entry only when something changed while
-                // hidden; SetPatternNo clears the flag, so a requested pattern is kept.
-                if (propertyChangedDuringHide_)
-                {
-                    PatternNo = PatternNoList.FirstOrDefault()?.Item2 ?? string.Empty;
-                }
-                else
-                {
-                    RaisePropertyChanged("");
-                }
-                base.notifyToVisible(sender, e);
-            }
-
-            public void SetPatternNo(string no)
-            {
-                // The flag is cleared first so that showing the page does not go back to a
-                // refresh of the old pattern.
-                propertyChangedDuringHide_ = false;
-                PatternNo = no;
             }
         }
     }
