@@ -381,7 +381,8 @@ namespace UnitScan
                 _searchSendCounter = count;
                 SendSearchRequest();
 
-                timer=new System.Timers.Timer(interval);
+                // interval is in seconds (IUnitScanService); the timer counts milliseconds.
+                timer=new System.Timers.Timer(interval * 1000);
 
                 timer.Elapsed += SearchTimerCallback;
                 timer.Enabled = true;
