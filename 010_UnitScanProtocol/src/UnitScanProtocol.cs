@@ -600,12 +600,10 @@ namespace UnitScanProtocol
 
 
                 //  Name
-                aryData = System.Text.Encoding.GetEncoding(932).GetBytes(unitInfo.Name);
-                // Name has 32 bytes at 36 to 67. An encoded name longer than 32 bytes spills into
-                // SystemName, and one long enough to pass the end of the buffer throws, making
-                // Write return null.
-                Array.Copy(aryData, 0, retProtocolMessage,
-                   36, aryData.Length);
+                // Name has 32 bytes at 36 to 67. A longer name is cut after its last whole
+                // character that fits, so it neither spills into SystemName nor splits a character.
+                System.Text.Encoding.GetEncoding(932).GetEncoder().Convert(unitInfo.Name.ToCharArray(), 0, unitInfo.Name.Length,
+                   retProtocolMessage, 36, 32, true, out _, out _, out _);
 
                 //  SystemName
                 aryData = System.Text.Encoding.GetEncoding(932).GetBytes(unitInfo.SystemName);

@@ -508,10 +508,10 @@ namespace UnitScanProtocol_NX
                 }
 
                 // ユーザ区分名
-                byte[] nameAry = Encoding.GetEncoding("Shift_JIS").GetBytes(unitInfo.Name);
-                // A Shift_JIS name longer than 32 bytes spills into the time field. Past the end
-                // of the buffer it throws, and the method returns null.
-                Array.Copy(nameAry, 0, aryData, 19, nameAry.Length);
+                // A Shift_JIS name longer than the 32-byte field is cut after its last whole
+                // character that fits, so it does not spill into the time field.
+                Encoding.GetEncoding("Shift_JIS").GetEncoder().Convert(unitInfo.Name.ToCharArray(), 0, unitInfo.Name.Length,
+                    aryData, 19, 32, true, out _, out _, out _);
 
                 // "yyyy/MM/dd HH:mm:ss" is 19 ASCII bytes, so it fits the 20-byte field with a
                 // trailing zero. The invariant culture keeps the slash and colon whatever the

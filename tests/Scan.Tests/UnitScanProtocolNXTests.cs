@@ -63,6 +63,17 @@ namespace Scan.Tests
             Assert.Equal(Magic(Loopback, d, 73), d[73..75]);
         }
 
+        [Fact]
+        public void Write_LongName_IsCutOnACharacterBoundary_TimeAndPortIntact()
+        {
+            CodePages();
+            byte[] d = NX(out _).Write(Loopback, Unit("A" + new string('ア', 30))).Data;   // 61 bytes in Shift_JIS
+
+            Assert.Equal(Encoding.GetEncoding("Shift_JIS").GetBytes("A" + new string('ア', 15)), d[19..50]);
+            Assert.Equal(0, d[50]);
+            Assert.Equal(Hex("1F90"), d[71..73]);
+        }
+
         private static byte[] Report(int length)
         {
             var d = new byte[length];

@@ -31,6 +31,17 @@ namespace Scan.Tests
                 "A5D2"), p.Write(Loopback, Unit("ユニット1")).Data);
         }
 
+        [Fact]
+        public void Write_LongName_IsCutOnACharacterBoundary_SystemNameIntact()
+        {
+            CodePages();
+            byte[] d = V1(out _).Write(Loopback, Unit("A" + new string('ア', 20))).Data;   // 41 bytes in Shift_JIS
+
+            Assert.Equal(Encoding.GetEncoding(932).GetBytes("A" + new string('ア', 15)), d[36..67]);
+            Assert.Equal(0, d[67]);
+            Assert.Equal(Hex("5359532D41" + new string('0', 54)), d[68..100]);   // SYS-A, 32 bytes
+        }
+
         private static byte[] Report()
         {
             var d = new byte[134];
