@@ -44,7 +44,7 @@ namespace MelraRel.SettingPopup.RmtMnt.View
                 IPAddress ip, subnet;
                 if (!IPAddress.TryParse(row.Ip, out ip) || !IPAddress.TryParse(row.Subnet, out subnet))
                 {
-                    MessageBox.Show(ResourceServiceLib.Properties.Resources.Finder_Error_IPAddress, ApplicationContext.Instance.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show(ResourceServiceLib.Properties.Resources.MsgInvalidData, ApplicationContext.Instance.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     dataGrid_.SelectedItem = row;
                     return;
                 }
