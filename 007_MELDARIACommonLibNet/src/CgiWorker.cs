@@ -38,6 +38,14 @@ namespace MELDARIA.CommonLib.Net
 		/// </summary>
 		private string encodingCodepage = "Shift_JIS";
 
+		/// <summary>
+		/// .NET (Core) offers Shift_JIS only once the code-pages provider is registered.
+		/// </summary>
+		static CgiWorker()
+		{
+			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+		}
+
 		public CgiWorker()
 		{
 			this._iCgiCallback = new ObservableCollection<ICgiCallback>();

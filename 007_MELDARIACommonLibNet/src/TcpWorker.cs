@@ -348,8 +348,7 @@ namespace MELDARIA.CommonLib.Net
                 TcpClient tcpClient
                     = (TcpClient)ar.AsyncState;
 
-                // Throws when the connect fails; the catch reports it, but the state stays
-                // PreparingToConnect and the worker does not reset on its own.
+                // Throws when the connect fails; the catch reports it and resets the worker to Idle.
                 tcpClient.EndConnect(ar);
 
                 if (!tcpClient.Connected)
@@ -373,6 +372,8 @@ namespace MELDARIA.CommonLib.Net
             catch (Exception e)
             {
                 TcpException(_host, e);
+                ProcessState = TcpWorkerState.Idle;
+                ClearVariable();
             }
         }
 

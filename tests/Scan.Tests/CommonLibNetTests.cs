@@ -144,6 +144,29 @@ namespace Scan.Tests
             Assert.True(SpinWait.SpinUntil(() => worker.ProcessState == TcpWorkerState.Idle, 5000));
         }
 
+        [Fact]
+        public void TcpWorker_AfterARefusedConnect_ConnectsToAListener()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var worker = new TcpWorker();
+            var recorder = new TcpRecorder();
+            worker.RegisterCallback(recorder);
+
+            worker.Connect(new HostInfo("127.0.0.1", closedPort));
+            Assert.True(SpinWait.SpinUntil(() => worker.ProcessState == TcpWorkerState.Idle, 5000));
+
+            listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var host = new HostInfo("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            worker.Connect(host);
+            Assert.True(recorder.Connected.Task.Wait(5000));
+            worker.Disconnect(host);
+            listener.Stop();
+        }
+
         /// <summary>Does what 009's UnitScanService does with a UDP event: a received datagram goes to
         /// every protocol.</summary>
         private class UdpRelay : IUdpCallback
