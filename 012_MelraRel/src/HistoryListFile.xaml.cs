@@ -78,8 +78,8 @@ namespace MelraRel
 
 
         /// <summary>
-        /// Enables All History only while connected. This class never raises PropertyChanged for
-        /// it, so the binding does not see later connection changes.
+        /// Enables All History only while connected. ApplicationContextPropertyChanged raises
+        /// PropertyChanged for it, so the binding follows connection changes.
         /// </summary>
         public bool IsButtonEnable
         {
@@ -105,7 +105,10 @@ namespace MelraRel
 
         public void changeVisible(bool isVisible) { }
 
-        public void ApplicationContextPropertyChanged(string property) { }
+        public void ApplicationContextPropertyChanged(string property)
+        {
+            this.OnPropertyChanged(nameof(IsButtonEnable));
+        }
 
         #endregion
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using System.Net.Mail;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -138,9 +139,17 @@ namespace MelraRel
         #endregion
 
         #region 接続
+        /// <summary>
+        /// 入力した宛先を接続先にする（空なら接続ボタンは無効）
+        /// </summary>
+        private void ipAddressText_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            string address = ipAddressText.Text.Trim();
+            MentenanceContext.Instance.SelectUnitSetting = (address == "") ? null : new RemoteUnitSetting("0", "", address, "", "", "");
+        }
+
         private void connect_Click(object sender, RoutedEventArgs e)
         {
-            MentenanceContext.Instance.SelectUnitSetting = new RemoteUnitSetting("0", "", ipAddressText.Text.Trim(), "", "", "");
             MentenanceContext.Instance.connectLeader();
         }
         #endregion
@@ -208,10 +217,28 @@ namespace MelraRel
         #endregion
 
         #region テストメール
+        /// <summary>
+        /// 接続先の設定ファイルのメール設定（SMTPサーバー、差出人、宛先）でテストメールを送る
+        /// </summary>
         private void testMail_Click(object sender, RoutedEventArgs e)
         {
-            var result = new RemoteControlMail().SendTestMail();
-            showResult(result != null && result.Code == RemoteControlMail.Result.ResultCode.Succeeded, result?.Detail);
+            var doc = XDocManMant.Instance;
+            var mail = new RemoteControlMail()
+            {
+                SmtpAddress = doc.XSMTP_ServerAddress(),
+                SmtpPort = XDocMan.StringToInt(doc.XSMTP("Port"), 0),
+                Sender = mailAddress(doc.XMailAddress("Sender")),
+                Recipient = doc.XRecipient().Select(x => mailAddress(x.Element("RecipientAddress")?.Attribute("Address")?.Value)).Where(x => x != null).ToArray(),
+            };
+            RemoteControlMail.Result.ShowResultMessage(mail.SendTestMail());
+        }
+
+        /// <summary>
+        /// 暗号化して保存されたアドレス（未設定・不正ならnull）
+        /// </summary>
+        private static MailAddress mailAddress(string encrypted)
+        {
+            return MailAddress.TryCreate(Utility.Cryptgraphy.Decrypt(encrypted), out MailAddress address) ? address : null;
         }
         #endregion
 

@@ -495,6 +495,9 @@ namespace MelraRel
             });
 
 
+            // メンテナンス用設定ドキュメント（DispatcherObject）はUIスレッドで作る
+            _ = UtlPage.XDocManMant.Instance;
+
             // A new executor means a new background worker that runs commands one at a time, in
             // queue order.
             _RemoteDataCmdExecutor = new RemoteDataCmdExecutor();
@@ -570,6 +573,9 @@ namespace MelraRel
                 // 通信メニューウィンドウの接続ボタン制御
                 this.OnPropertyChanged(nameof(IsMentenanceConnectEnable));
             }
+
+            // 登録ページすべてへ通知（名前が空なら言語切替）
+            _windwoEventNotifyControl?.ToList().ForEach(item => item.ApplicationContextPropertyChanged(propertyName));
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

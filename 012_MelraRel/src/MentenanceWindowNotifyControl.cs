@@ -78,6 +78,18 @@ namespace MelraRel
             }
         }
 
+        /// <summary>
+        /// ApplicationContextの変更をページへ通知（名前が空なら言語切替）
+        /// </summary>
+        public void ApplicationContextPropertyChanged(string propertyName)
+        {
+            if (string.IsNullOrEmpty(propertyName))
+            {
+                _iChangeData.changeLanguage();
+            }
+            _iChangeData.ApplicationContextPropertyChanged(propertyName);
+        }
+
         public void Finish()
         {
             stopTimer();
@@ -92,9 +104,11 @@ namespace MelraRel
             bool isVisible = (bool)e.NewValue;
             _iChangeData.changeVisible(isVisible);
 
+            // 表示時に一度ダイアログ付きで取得し（機材状態は他機器の構成取得と監視もここで始める）、
             // 表示中だけ、表示種別（設定ファイル以外）を定期的に取得する
             if (isVisible)
             {
+                request(true);
                 startTimer();
             }
             else
@@ -108,22 +122,27 @@ namespace MelraRel
             stopTimer();
             _timer = new DispatcherTimer();
             _timer.Interval = TimeSpan.FromMilliseconds(PcDataSetting.Instance.RemoteReceivePollingInterval);
-            _timer.Tick += (s, e) =>
-            {
-                if (MentenanceContext.Instance.ConnectUnitSetting == null)
-                {
-                    return;
-                }
-                foreach (var type in _displayDataTypeList)
-                {
-                    if (type != RemoteDataControl.DataType.eSettinfFile)
-                    {
-                        // 同じ種別が待ち行列にあれば実行側で捨てられる
-                        new RemoteDataControl(type, null).get();
-                    }
-                }
-            };
+            _timer.Tick += (s, e) => request(false);
             _timer.Start();
+        }
+
+        /// <summary>
+        /// 接続中なら、表示種別（設定ファイル以外）の取得を要求する
+        /// </summary>
+        private void request(bool isShow)
+        {
+            if (MentenanceContext.Instance.ConnectUnitSetting == null)
+            {
+                return;
+            }
+            foreach (var type in _displayDataTypeList)
+            {
+                if (type != RemoteDataControl.DataType.eSettinfFile)
+                {
+                    // 同じ種別が待ち行列にあれば実行側で捨てられる
+                    new RemoteDataControl(type, null).get(isShow);
+                }
+            }
         }
 
         private void stopTimer()

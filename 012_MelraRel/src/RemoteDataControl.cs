@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using MelraRel.Remote.Control;
 
 namespace MelraRel
@@ -56,7 +57,7 @@ namespace MelraRel
         }
 
         /// <summary>
-        /// 取得を実行し、呼び出し元、次にその種別を表示する登録ページへ結果を渡す（実行スレッド）
+        /// 取得を実行し、呼び出し元（画面のスレッド）、次にその種別を表示する登録ページ（実行スレッド）へ結果を渡す
         /// </summary>
         public void getAction(bool isShow)
         {
@@ -92,7 +93,11 @@ namespace MelraRel
                     break;
             }
 
-            _resultAction?.Invoke(_type, data);
+            // 呼び出し元への通知は画面のスレッドで行う
+            if (_resultAction != null)
+            {
+                Application.Current.Dispatcher.Invoke(() => _resultAction(_type, data));
+            }
             MentenanceContext.Instance.notifyChangeData(_type, data);
         }
     }

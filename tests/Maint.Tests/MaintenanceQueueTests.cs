@@ -73,9 +73,46 @@ namespace Maint.Tests
             public List<bool> SettingFile = new List<bool>();
             public void updateSettingFile(bool isGet) { lock (SettingFile) SettingFile.Add(isGet); }
             public void changeData(DataType type, object data) { lock (Data) Data.Add((type, data)); }
-            public void changeLanguage() { }
+            public int Languages;
+            public List<string> Properties = new List<string>();
+            public void changeLanguage() { Languages++; }
             public void changeVisible(bool isVisible) { }
-            public void ApplicationContextPropertyChanged(string property) { }
+            public void ApplicationContextPropertyChanged(string property) { Properties.Add(property); }
+        }
+
+        [Fact]
+        public void ResultActionRunsOnTheApplicationDispatcher()
+        {
+            var executor = new MentenanceContext.RemoteDataCmdExecutor();
+            var onDispatcher = new List<bool>();
+            executor.Enqueue(Cmd(DataType.eTime, (type, data) => { lock (onDispatcher) onDispatcher.Add(System.Windows.Application.Current.Dispatcher.Running); }));
+            WaitFor(() => { lock (onDispatcher) return onDispatcher.Count > 0; });
+            executor.Finish();
+
+            Assert.Equal(new[] { true }, onDispatcher);
+        }
+
+        [Fact]
+        public void ConnectionAndLanguageChangesReachEveryRegisteredPage()
+        {
+            var page = new Page();
+            MentenanceContext.Instance.Init();
+            try
+            {
+                MentenanceContext.Instance.Regist(null, page, new List<DataType>());
+
+                ApplicationContext.Instance.RaisePropertyChanged(nameof(ApplicationContext.IsConnectEnable));
+                Assert.Contains(nameof(ApplicationContext.IsConnectEnable), page.Properties);
+                Assert.Equal(0, page.Languages);
+
+                // ApplicationContext passes a language change on with an empty name.
+                ApplicationContext.Instance.RaisePropertyChanged("");
+                Assert.True(page.Languages > 0);
+            }
+            finally
+            {
+                MentenanceContext.Instance.Finish();
+            }
         }
 
         [Fact]

@@ -9,9 +9,12 @@ namespace System.Windows
     public delegate void DependencyPropertyChangedEventHandler(object sender, DependencyPropertyChangedEventArgs e);
     public class DependencyPropertyChangedEventArgs { public object NewValue { get; set; } }
     public class UIElement { public event DependencyPropertyChangedEventHandler IsVisibleChanged { add { } remove { } } }
+    public class Application { public static Application Current { get; } = new Application(); public Threading.Dispatcher Dispatcher { get; } = new Threading.Dispatcher(); }
 }
 namespace System.Windows.Threading
 {
+    /// <summary>Runs each callback at once; <see cref="Running"/> is true while it runs.</summary>
+    public class Dispatcher { public bool Running; public void Invoke(Action callback) { Running = true; try { callback(); } finally { Running = false; } } }
     public class DispatcherTimer { public TimeSpan Interval { get; set; } public event EventHandler Tick { add { } remove { } } public void Start() { } public void Stop() { } }
 }
 namespace MelraRel
@@ -23,12 +26,17 @@ namespace MelraRel
     {
         public enum ConnectStatusType { disconnected, connected }
         public static ApplicationContext Instance { get; } = new ApplicationContext();
-        public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
+        public event PropertyChangedEventHandler PropertyChanged;
+        public void RaisePropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         public ConnectStatusType ConnectStatus { get; set; }
         public bool IsDisconnectEnable { get; set; }
         public bool IsConnectEnable { get; set; }
         public uint FwVersion { get; set; } = uint.MaxValue;
     }
+}
+namespace MelraRel.UtlPage
+{
+    public class XDocManMant { public static XDocManMant Instance { get; } = new XDocManMant(); }
 }
 namespace MelraRel.Remote
 {
