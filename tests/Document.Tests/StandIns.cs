@@ -1,8 +1,8 @@
 // Test-only stand-ins for what the linked 012 settings document files (see the csproj) name besides
 // themselves: the WPF/WinForms types (which do not load on Linux), the 012 classes whose own files
-// reach WPF pages, and the XDocMan members of XDocMan.6/.8, which pull in the whole normalisation
+// reach WPF pages, and the XDocMan members of XDocMan.6/.8/.13, which pull in the whole normalisation
 // and validity check. Only the members the linked files use; bodies that are not on the path the
-// tests run are left empty. SetDoc, BinSave and BinLoad keep the steps of XDocMan.6/.8 that move the
+// tests run are left empty. SetDoc, ForWork, BinSave and BinLoad keep the steps of XDocMan.6/.8 that move the
 // document and frames (XmlToBin, Binary.BinSave, Binary.BinLoad, checkVersion), without the mode
 // question, normalisation and change notices.
 using System.Collections.Generic;
@@ -54,6 +54,8 @@ namespace MelraRel
             doc = xdoc;
             if (vxd == null) XmlToBin(doc, Vxd_); else Vxd = vxd;
         }
+        public static XDocMan ForWork(XDocument xdoc, VXD vxd) { var ret = new XDocMan(); ret.SetDoc(xdoc, false, vxd); return ret; }
+        public void ResetSpeakerRelatedToAmp(string unitId, int ampId, bool resetOptions = true) { }
         public void BinSave(string path) { new Binary(this).BinSave(path); }
         public bool BinLoad(string path, bool modeCheck)
         {
@@ -89,4 +91,16 @@ namespace MelraRel
         public void Save(string msgDir, bool forceSave) { }
     }
     public class SoundAdjInput { public class DataSource { public enum InputKind { VxAudioIn = 0x01, PmAudioIn = 0x02, RsLink = 0x04, Unknown = 0x00 } } }
+}
+namespace MelraRel.SettingPopup.NewWizard.ViewModel
+{
+    // The wizard's chime page (a WPF view model); ToXDocument reads only its user chimes. As in 012.
+    public class NewPhase8ViewModel
+    {
+        public static readonly System.Tuple<ushort, string>[] UserChimes =
+        {
+            new(0, ResourceServiceLib.Properties.Resources.DefaultUserChime1), new(1, ResourceServiceLib.Properties.Resources.DefaultUserChime2),
+            new(2, ResourceServiceLib.Properties.Resources.DefaultUserChime3), new(3, ResourceServiceLib.Properties.Resources.DefaultUserChime4)
+        };
+    }
 }

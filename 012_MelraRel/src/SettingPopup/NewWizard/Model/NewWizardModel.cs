@@ -356,11 +356,13 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 			xElement.SetAttributeValue("PowerSupplyVoltage", (int)PowerSupply);
 			xElement.SetAttributeValue("OtherSystemControl", 0);
 			xElement.SetAttributeValue("SimpleSettingMode", 1);
-			xElement.Element("Failure").SetAttributeValue("AutoRestoration", 0);
-			XElement xelement2 = xElement.Element("General_Broadcast");
+			// The template holds none of the elements below: they are made as a normal New makes them.
+			XDocMan newDoc = XDocMan.ForWork(result, null);
+			newDoc.InitFailure(out _).SetAttributeValue("AutoRestoration", 0);
+			XElement xelement2 = newDoc.InitGeneral_Broadcast(out _);
 			xelement2.SetAttributeValue("ContinueOnBlackout", 0);
 			xelement2.SetAttributeValue("EvRestartOnZoneAdded", 1);
-			xElement.Element("Emergecy_Broadcast").SetAttributeValue("BroadcastEnable", 0);
+			newDoc.InitEmergecy_Broadcast(out _).SetAttributeValue("BroadcastEnable", 0);
 			xelement2 = xElement.Element("DNS");
 			if (xelement2 == null)
 			{
@@ -569,7 +571,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 					}
 				}
 			}
-			xElement2 = xElement.Element("EVSetting");
+			xElement2 = newDoc.InitEVSetting(out _);
 			foreach (Tuple<ushort, string> item7 in NewPhase8ViewModel.UserChimes.OrderBy((Tuple<ushort, string> x) => x.Item1))
 			{
 				ushort item = item7.Item1;
@@ -589,7 +591,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 			// bits. Unit 2, input 3 gives 0x20003 = 131075. Input IDs must stay below 65536 or
 			// keys collide.
 			Func<uint, uint, uint> func2 = (uint vxid, uint ainid) => (vxid << 16) | ainid;
-			xElement2 = xElement.Element("Pattern");
+			xElement2 = newDoc.InitPattern(out _);
 			XElement xElement6 = DefaultElement.Pattern_ZonePattern(allZpNo);
 			xElement6.SetAttributeValue("Name", Resources.NewWizard_ZonePatternName_All);
 			foreach (KeyValuePair<uint, HashSet<uint>> zone in dictionary.OrderBy((KeyValuePair<uint, HashSet<uint>> x) => x.Key))
@@ -724,7 +726,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 				xElement8.Add(xElement9);
 				return xElement8;
 			};
-			xElement2 = xElement.Element("Event");
+			xElement2 = newDoc.InitEvent(out _);
 			foreach (NewVxUnitData vx in array)
 			{
 				XElement xElement10 = DefaultElement.Event_VXEvent("0", vx.ID.ToString());
