@@ -24,10 +24,16 @@ namespace MelraRel
         /// <summary>
         /// コンストラクタ
         /// </summary>
-        public EventVxControlInput()
+        public EventVxControlInput() : this(new CInDataSource())
+        {
+        }
+
+        /// <summary>
+        /// 行のデータソースを指定するコンストラクタ(EventCtInput がCTの行をこの画面で編集する)
+        /// </summary>
+        protected EventVxControlInput(EvSettingDataSource ds)
         {
             InitializeComponent();
-            var ds = new CInDataSource();
             this.IsVisibleChanged += ds.IsVisibleChanged;
             this.CommandBindings.Add(new CommandBinding(ApplicationContext.PrevNoClicked, ds.PrevNoCmdExecuted, ds.PrevNoCmdCanExecuted));
             this.CommandBindings.Add(new CommandBinding(ApplicationContext.NextNoClicked, ds.NextNoCmdExecuted, ds.NextNoCmdCanExecuted));
