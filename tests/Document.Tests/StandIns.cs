@@ -33,7 +33,46 @@ namespace System.Windows.Forms
         public void Dispose() { }
     }
 }
-namespace System.Windows.Controls { }
+namespace System.Windows
+{
+    public class DependencyPropertyChangedEventArgs : EventArgs { }
+    public delegate void DependencyPropertyChangedEventHandler(object sender, DependencyPropertyChangedEventArgs e);
+    public class RoutedEventArgs : EventArgs { }
+    public class Application { public static Application Current { get; } public Threading.Dispatcher Dispatcher { get; } }
+}
+namespace System.Windows.Threading
+{
+    public class Dispatcher { public object BeginInvoke(Delegate d) => null; }
+}
+namespace System.Windows.Input
+{
+    public class ExecutedRoutedEventArgs : EventArgs { public object Parameter { get; } }
+    public class CanExecuteRoutedEventArgs : EventArgs { public bool CanExecute { get; set; } }
+    public class RoutedCommand { }
+    public static class ApplicationCommands { public static RoutedCommand Copy { get; } = new(); public static RoutedCommand Paste { get; } = new(); }
+    public delegate void ExecutedRoutedEventHandler(object sender, ExecutedRoutedEventArgs e);
+    public delegate void CanExecuteRoutedEventHandler(object sender, CanExecuteRoutedEventArgs e);
+    public class CommandBinding
+    {
+        public CommandBinding(RoutedCommand c, ExecutedRoutedEventHandler e, CanExecuteRoutedEventHandler ce = null) { }
+    }
+}
+namespace System.Windows.Controls.Primitives
+{
+    public class ToggleButton { public bool? IsChecked { get; set; } public ContextMenu ContextMenu { get; set; } public object Tag { get; set; } }
+}
+namespace System.Windows.Controls
+{
+    public class UserControl
+    {
+        public event DependencyPropertyChangedEventHandler IsVisibleChanged { add { } remove { } }
+        public object DataContext { get; set; }
+        public Collections.Generic.List<Input.CommandBinding> CommandBindings { get; } = new();
+    }
+    public class MenuItem { public object Tag { get; set; } public Collections.IEnumerable Items { get; } = new object[0]; }
+    public class ContextMenu { public object DataContext { get; set; } public object PlacementTarget { get; set; } public bool IsOpen { get; set; } }
+    public class TabControl { public int SelectedIndex { get; set; } }
+}
 namespace MelraRel.Properties { }
 namespace MelraRel.SettingPage { }
 namespace MelraRel
@@ -48,6 +87,7 @@ namespace MelraRel
         public void RaisePropertyChanged(string propertyName = null) { }
         public void updateAmpEnable() { }
         public bool DoNormalization(bool validate = true) => true;
+        public DataClass.vxd.df0089_VX3000PM aPm(ushort vxId) => null;
         private static void AddXmlFromBin(XDocument doc, VXD vxd) { }
         public void SetDoc(XDocument xdoc, bool modeCheck, VXD vxd)
         {
@@ -70,12 +110,15 @@ namespace MelraRel
         public bool DetailLogOutput { get; }
         public bool VX3004F2SSx4Settings { get; }
         public bool SaveXmlSettingFile { get; }
+        public SettingMode SettingMode { get; set; }
     }
     public class ApplicationContext
     {
         public static ApplicationContext Instance { get; } = new ApplicationContext();
         public static bool GetSumValueFromSumFile(string sumfile, out uint value) { value = 0; return false; }
         public void RaisePropertyReseted() { }
+        public static System.Windows.Input.RoutedCommand PrevNoClicked { get; } = new();
+        public static System.Windows.Input.RoutedCommand NextNoClicked { get; } = new();
     }
     public static class PathManager
     {
@@ -88,5 +131,23 @@ namespace MelraRel
         public void Initialize(IEnumerable<string> ids, string messageDir) { }
         public void Save(string msgDir, bool forceSave) { }
     }
+    // The mail page's own parts besides its DataSource (MailSetting.xaml.cs).
+    public abstract class DataSourceBase
+    {
+        protected bool propertyChangedDuringHide_ = false;
+        public void RaisePropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) { }
+        public virtual void IsVisibleChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e) { }
+        protected virtual void notifyPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e, bool ownerIsVisible) { }
+        protected virtual void notifyToVisible(object sender, System.Windows.DependencyPropertyChangedEventArgs e) { }
+    }
+    public partial class MailSetting
+    {
+        private System.Windows.Controls.TabControl tab_ = new System.Windows.Controls.TabControl();
+        private MailSetting_ML mailingList_ = new MailSetting_ML();
+        private void InitializeComponent() { }
+    }
+    public class MailSetting_ML { public void SetMailingListID(int no) { } }
+    // The event page's control-input view (EventVxControlInput.xaml.cs), which EventCtInput reuses.
+    public partial class EventVxControlInput { private void InitializeComponent() { } }
     public class SoundAdjInput { public class DataSource { public enum InputKind { VxAudioIn = 0x01, PmAudioIn = 0x02, RsLink = 0x04, Unknown = 0x00 } } }
 }
