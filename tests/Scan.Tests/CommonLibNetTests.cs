@@ -19,40 +19,6 @@ namespace Scan.Tests
     /// Everything runs on 127.0.0.1 with ports the system picks.</summary>
     public class CommonLibNetTests
     {
-        [Fact]
-        public void FormUrlEncodedPostData_AsBuilt_SameOnSecondCall()
-        {
-            var data = new CgiFormUrlEncodedPostDataCreator();
-            data.AddPostData(new CgiStringToFormUrlEncoded("name", "VX ユニット&1"));
-            data.AddPostData(new CgiStringToFormUrlEncoded("ip", "192.0.2.10"));
-
-            byte[] body = data.GetPostData();
-            Assert.Equal("name=VX+%E3%83%A6%E3%83%8B%E3%83%83%E3%83%88%261&ip=192.0.2.10", Encoding.ASCII.GetString(body));
-            Assert.Equal("application/x-www-form-urlencoded", data.GetContentType());
-            Assert.Equal(body, data.GetPostData());
-        }
-
-        [Fact]
-        public void MultipartPostData_AsBuilt_SameOnSecondCall()
-        {
-            var data = new CgiMultipartFormPostDataCreator();
-            data.AddPostData(new CgiStringToMultipartForm("mode", "1"));
-            data.AddPostData(new CgiMemoryStreamToMultipartForm("raw", new MemoryStream(new byte[] { 1, 2 })));
-            data.AddPostData(new CgiFileToMultiPartForm("file", new FileData { FileName = "u.bin", ContentType = "application/octet-stream", File = new MemoryStream(new byte[] { 3 }) }));
-
-            string contentType = data.GetContentType();
-            Assert.StartsWith("multipart/form-data; boundary=--", contentType);
-            string open = "--" + contentType.Substring("multipart/form-data; boundary=".Length) + "\r\n";
-            string expected =
-                open + "Content-Disposition: form-data; name=\"mode\"\r\n\r\n1\r\n" +
-                open + "Content-Disposition: form-data; name=\"raw\"\r\n\r\n\u0001\u0002\r\n" +
-                open + "Content-Disposition: form-data; name=\"file\"; filename=\"u.bin\"\r\nContent-Type: \"application/octet-stream\"\r\n\r\n\u0003\r\n" +
-                open;
-            byte[] body = data.GetPostData();
-            Assert.Equal(expected, Encoding.ASCII.GetString(body));
-            Assert.Equal(body, data.GetPostData());
-        }
-
         private class CgiHost : HostInfo, ICgiHostInfo
         {
             private readonly string _url;

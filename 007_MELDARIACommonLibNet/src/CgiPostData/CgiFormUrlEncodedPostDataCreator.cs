@@ -81,6 +81,9 @@ namespace MELDARIA.CommonLib.Net.CgiPostData
                 ret.Read(postData, 0, (int)ret.Length);
             }
             ret.Close();
+            // The collection is cleared after each call, so a creator builds a body only once per
+            // set of added items.
+            _sendData.Clear();
 
             if (null != postData)
             {

@@ -94,6 +94,9 @@ namespace MELDARIA.CommonLib.Net.CgiPostData
                     ret.Read(postData, 0, (int)ret.Length);
                 }
                 ret.Close();
+                // Added parts are discarded after building, so the next call returns null until
+                // new parts are added.
+                _sendData.Clear();
 
                 if (null != postData)
                 {
