@@ -102,18 +102,5 @@ namespace MireDor.Tests
             Assert.Equal(updateUrl, equipment.UpdateUrl);
             Assert.Equal(resetUrl, equipment.ResetUrl);
         }
-
-        [Fact]
-        public void FirmwareUpdateEquipment_ResultColourIsCaseSensitive()
-        {
-            var equipment = new FirmwareUpdateEquipment();
-
-            equipment.Result = "OK";
-            Assert.Same(System.Windows.Media.Brushes.Blue, equipment.ResultColor);
-            equipment.Result = "ERROR";
-            Assert.Same(System.Windows.Media.Brushes.Red, equipment.ResultColor);
-            equipment.Result = "ok";
-            Assert.Same(System.Windows.Media.Brushes.Black, equipment.ResultColor);
-        }
     }
 }

@@ -38,7 +38,7 @@ namespace MireDor.Tests
         {
             var main = new MainViewModel(new ObservableCollection<MELDARIAEquipment> { row("00-05-F9-00-00-01", false) });
             var service = new FakeScanService();
-            var vm = new ProgressViewModel(main, ProgressViewModel.SendActions.SendAction_Search, service);
+            var vm = new ProgressViewModel(main, ProgressViewModel.SendActions.SEARCH, service);
 
             vm.CommandSearch();
             service.Callback.NotifyReport(MELDARIAEquipmentTests.Report("0005F90001AB"), service);
@@ -59,7 +59,7 @@ namespace MireDor.Tests
             int warnings = 0;
             main.ShowDialog_WriteProtected = () => warnings++;
             var service = new FakeScanService();
-            var vm = new ProgressViewModel(main, ProgressViewModel.SendActions.SendAction_Write, service);
+            var vm = new ProgressViewModel(main, ProgressViewModel.SendActions.SEARCH, service);
 
             vm.CommandWrite();
             Assert.Equal(new[] { "0005F900000A", "0005F900000C" }, service.Written.ConvertAll(x => x.MacAddress));
@@ -83,7 +83,7 @@ namespace MireDor.Tests
             var a = row("00-05-F9-00-00-0A", false);
             var main = new MainViewModel(new ObservableCollection<MELDARIAEquipment> { a });
             var service = new FakeScanService();
-            var vm = new ProgressViewModel(main, ProgressViewModel.SendActions.SendAction_Restart, service);
+            var vm = new ProgressViewModel(main, ProgressViewModel.SendActions.RESTART, service);
 
             vm.CommandResetOnly(new List<object> { a });
             service.Callback.NotifyCtrlAck(a.ToScannedUnitInfo(), CtrlCommand.Reset, UnitScanResult.Success, service);
@@ -98,7 +98,7 @@ namespace MireDor.Tests
         {
             var a = row("00-05-F9-00-00-0A", false);
             var service = new FakeScanService();
-            var vm = new ProgressViewModel(new MainViewModel(), ProgressViewModel.SendActions.SendAction_ImHere, service);
+            var vm = new ProgressViewModel(new MainViewModel(), ProgressViewModel.SendActions.IMHERE, service);
 
             vm.CommandLampTest(new List<object> { a });
 

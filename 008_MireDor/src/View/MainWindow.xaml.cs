@@ -79,7 +79,7 @@ namespace MireDor.View
 
         private void buttonSearch_Click(object sender, RoutedEventArgs e)
         {
-            ProgressViewModel vm = new ProgressViewModel(viewModel, ProgressViewModel.SendActions.SendAction_Search);
+            ProgressViewModel vm = new ProgressViewModel(viewModel, ProgressViewModel.SendActions.SEARCH);
             // The search is started before the progress dialog opens. The dialog is modal, so the
             // found count below is read only after the user closes it.
             vm.CommandSearch();
@@ -104,7 +104,8 @@ namespace MireDor.View
             // empty write.
             if (changed <= 0) { return; }
 
-            ProgressViewModel vm=new ProgressViewModel(viewModel, ProgressViewModel.SendActions.SendAction_Write);
+            // This uses the SEARCH action, but the work is started by CommandWrite.
+            ProgressViewModel vm=new ProgressViewModel(viewModel, ProgressViewModel.SendActions.SEARCH);
             vm.CommandWrite();
 
             
@@ -187,14 +188,14 @@ namespace MireDor.View
 
         private void buttonImHere_Click(object sender, RoutedEventArgs e)
         {
-            ProgressViewModel vm = new ProgressViewModel(viewModel, ProgressViewModel.SendActions.SendAction_ImHere);
+            ProgressViewModel vm = new ProgressViewModel(viewModel, ProgressViewModel.SendActions.IMHERE);
             // No progress dialog is shown for the locate signal, unlike restart.
             vm.CommandLampTest(this.datagrid.SelectedItems);
         }
 
         private void buttonRestart_Click(object sender, RoutedEventArgs e)
         {
-            ProgressViewModel vm = new ProgressViewModel(viewModel, ProgressViewModel.SendActions.SendAction_Restart);
+            ProgressViewModel vm = new ProgressViewModel(viewModel, ProgressViewModel.SendActions.RESTART);
             vm.CommandResetOnly(this.datagrid.SelectedItems);
 
             DialogProgress dProgress = new DialogProgress(vm, "restart") { Owner = Window.GetWindow(this) };

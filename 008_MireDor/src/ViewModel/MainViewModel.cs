@@ -109,6 +109,9 @@ namespace MireDor.ViewModel
         //---設定ファイルの保存(読み込み)先ファイルパス
         private string equipmentFilePath { get; set; }
 
+		//メインスレッドへのメッセージ遅延投入用
+		private Dispatcher dispatcher = Application.Current.Dispatcher;
+
         //---設定ファイルの保存(読み込み)先ファイル名称
 		private string settingFilePath = "";
 

@@ -22,10 +22,11 @@ namespace MireDor.ViewModel
     {
         public enum SendActions
         {
-            SendAction_Search,
-            SendAction_Write,
-            SendAction_ImHere,
-            SendAction_Restart
+            SEARCH,
+            IMHERE,
+            RESTART,
+            //---MelraRel(012)の画面は検索をこの名前で指定する
+            SendAction_Search = SEARCH
         }
 
         //---検索要求の送信回数と間隔[秒]
@@ -43,6 +44,8 @@ namespace MireDor.ViewModel
         private int failures;
         //---再試行で前回の待ち時間切れを無視するための番号
         private int runNumber;
+        //---書き込み中(書き込みは SEARCH の画面で CommandWrite が始める)
+        private bool writing;
 
         public SendActions SendAction { get; private set; }
 
@@ -96,6 +99,7 @@ namespace MireDor.ViewModel
         public void CommandWrite()
         {
             start();
+            writing = true;
             foreach (MELDARIAEquipment equipment in MELDARIAEquipments)
             {
                 if (equipment.IsChanged)
@@ -140,6 +144,7 @@ namespace MireDor.ViewModel
                 unitScanService = createUnitScanService();
 
             runNumber++;
+            writing = false;
             waitingEquipments.Clear();
             failures = 0;
             IsSucceeded = false;
@@ -157,7 +162,7 @@ namespace MireDor.ViewModel
 
         private async Task finishAfter(int milliseconds)
         {
-            if (SendAction != SendActions.SendAction_Search && waitingEquipments.Count == 0)
+            if ((SendAction != SendActions.SEARCH || writing) && waitingEquipments.Count == 0)
             {
                 finish();
                 return;
@@ -194,7 +199,7 @@ namespace MireDor.ViewModel
         #region IUnitScanCallback
         public void NotifyReport(IScannedUnitInfo unitInfo, object sender)
         {
-            if (SendAction != SendActions.SendAction_Search)
+            if (SendAction != SendActions.SEARCH || writing)
                 return;
 
             MELDARIAEquipments.Add(new MELDARIAEquipment(unitInfo));
@@ -202,7 +207,7 @@ namespace MireDor.ViewModel
 
         public void NotifyWriteAck(IScannedUnitInfo unitInfo, UnitScanResult result, object sender)
         {
-            if (SendAction != SendActions.SendAction_Write)
+            if (!writing)
                 return;
 
             MELDARIAEquipment equipment = takeWaiting(unitInfo);
@@ -226,7 +231,7 @@ namespace MireDor.ViewModel
 
         public void NotifyCtrlAck(IScannedUnitInfo unitInfo, CtrlCommand command, UnitScanResult result, object sender)
         {
-            if (SendAction != SendActions.SendAction_Restart || command != CtrlCommand.Reset)
+            if (SendAction != SendActions.RESTART || command != CtrlCommand.Reset)
                 return;
 
             if (takeWaiting(unitInfo) == null)
