@@ -58,4 +58,12 @@ namespace MelraRel
             return result;
         }
     }
+
+    /// <summary>
+    /// 集合状態等のデータ群
+    /// </summary>
+    /// <remarks>Fault設定データ</remarks>
+    public class UnitStateFaultDataBuilder
+    {
+    }
 }
