@@ -362,6 +362,7 @@ namespace DataClass
         Open = 1,
         Short = 2,
         Earth = 4,
+        AudioAbnormity = Earth,    // 音声異常(ゾーン監視のDetailで地絡と同じビット)
         OpenShort = 3,
         OpenEarth = 5,
         ShortEarth = 6,

@@ -113,12 +113,13 @@ namespace MelraRel
             patternIdRes.Clear();
 
             // 緊急シーケンスの初期化
-            foreach (var phase in Instance.Vxd.EmergencySequence.Values.SelectMany(x => x.Phases.Values).Where(x => x.MessageID.ToString() == evId))
+            foreach (var phase in Instance.Vxd.EmergencySequence.Values.SelectMany(x => x.Phases.Values).Where(x => x.EvType == 0 && x.MessageID.ToString() == evId))
             {
                 // This set holds phase IDs, not pattern IDs, and those IDs are passed on as
                 // emergency sequence IDs.
                 patternIdRes.Add(phase.ID.ToString());
-                // A phase's message is an EV message, so it is cleared.
+                // Only phases with EvType 0 refer to an event message; phases of other types are
+                // left untouched.
                 phase.MessageID = (short)DataConst.NoItem;
             }
 

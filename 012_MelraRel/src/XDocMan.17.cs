@@ -37,7 +37,7 @@ namespace MelraRel
                     // The HashSet constructor throws when given null, so a missing sequence
                     // (allPhases null) fails here rather than being skipped. The same holds for
                     // allPhaseIds at the Contains call below.
-                    var allPlayOrderPhaseIds = new HashSet<string>(allPhases?.Where(x => !allPhases.Any(y => y.ID < x.ID && y.IsLast)).Select(x => x.ID.ToString()));
+                    var allPlayOrderPhaseIds = new HashSet<string>(allPhases?.Where(x => x.PlayOrder != 0).Select(x => x.ID.ToString()));
 
                     // Phase初期化
                     var phases = e.Phases;
@@ -53,8 +53,8 @@ namespace MelraRel
                             continue;
                         }
 
-                        // Phases that exist and are enabled in the sequence but come after its last
-                        // phase (never played) keep their entry, but their speaker target is cleared. Only the field
+                        // Phases that exist and are enabled in the sequence but have PlayOrder 0
+                        // keep their entry, but their speaker target is cleared. Only the field
                         // matching the current output kind is reset, and it is written only when
                         // it differs from NoItem.
                         if (!allPlayOrderPhaseIds.Contains(phase.ID.ToString()))

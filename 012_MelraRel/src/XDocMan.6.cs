@@ -386,9 +386,9 @@ namespace MelraRel
                     vx.SetAttributeValue("NetworkAreaID", AppConst.DefNetworkArea);
                 }
 
-                // Analog inputs of PMs with ForUnicast set to Use get their ForUnicast
+                // Analog inputs of PMs with AngalToAngalMix set to Use get their ForUnicast
                 // default back. This also happens in both directions.
-                foreach (var pm in Vxd.Pm.SelectMany(x => x.AudioInput.Values.Where(z => z.AnalogInput?.ForUnicast == Use.Use).Select(y => y.AnalogInput)))
+                foreach (var pm in Vxd.Pm.SelectMany(x => x.AudioInput.Values.Where(z => z.AngalToAngalMix == AppConst.Use).Select(y => y.AnalogInput)))
                 {
                     pm.ForUnicast = DataClass.vxd.df008B_AnalogInput.DefForUnicast;
                 }

@@ -101,7 +101,7 @@ namespace MelraRel
                         return false;
                     }
 
-                    // The third character from the end of Detail is the earth-fault flag; a
+                    // The third character from the end of Detail is the speaker-line flag; a
                     // missing Detail gives null, which counts as not set.
                     int? n = u.Attribute("Detail")?.Value?.ElementAtOrDefault(u.Attribute("Detail").Value.Length - 3);
 
@@ -138,11 +138,11 @@ namespace MelraRel
                 // 失報ゾーンのチェック
                 foreach (var x in
                     Vxd.FailurePattern.Values.
-                    Where(x => x.ZoneKind.HasFlag(ZoneFailureKind.Earth)).
+                    Where(x => x.ZoneKind.HasFlag(ZoneFailureKind.AudioAbnormity)).
                     Select(x => x.ZoneFailure[(ushort)unitId.ToValue(ushort.MaxValue)]).
                     Where(x => x != null))
                 {
-                    // Within each earth-fault failure pattern for this unit, the zones in the
+                    // Within each audio-abnormity failure pattern for this unit, the zones in the
                     // set end up all on or all off: all on if any of them was on.
                     bool b = zones.Any(y => x[y]);
 

@@ -118,6 +118,19 @@ namespace DataClass.vxd
             && TransitionMinute == DefTransitionMinute
             && TransitionSecond == DefTransitionSecond;
 
+        /// <summary>メッセージの種類を取得する(0:EVメッセージ。フレームに種類はなく、常にEVメッセージ)</summary>
+        public byte EvType => 0;
+
+        /// <summary>再生順(1から)を取得する。再生されないフェーズ(無効か、シーケンスの最終フェーズより後)は0</summary>
+        public int PlayOrder
+        {
+            get
+            {
+                var before = (Owner_ as VXD)?.EmergencySequence[SeqID]?.Phases.Values.Where(x => x.Enable == Use.Use && x.ID < ID);
+                return Enable != Use.Use || before == null || before.Any(x => x.IsLast) ? 0 : before.Count() + 1;
+            }
+        }
+
         #endregion
 
         protected df0046_Phase(SettingsBase owner)

@@ -70,6 +70,8 @@ namespace DataClass.vxd
         public ushort AinID { get { return ToAinID(ID); } }
         /// <summary>AIN結線されたか</summary>
         public bool IsBinded { get { return AnalogInput?.IsBinded ?? false; } }
+        /// <summary>アナログ間ミックス("0":未使用、"1":使用)。フレームにもXMLにも無く、設定されない限りnull</summary>
+        public string AngalToAngalMix { get; set; }
 
         /// <summary>子要素：AnalogInput(オンデマンド生成)</summary>
         public df008B_AnalogInput aAnalogInput()
