@@ -117,6 +117,8 @@ namespace DataClass
         PowerOn_Level = 42,
         VolumeSetting_Input = 43,
         VolumeSetting_Output = 44,
+        Emg_Sequence_Start_Pulse = 102, // 緊急ブロードキャストシーケンスの開始（Pulse）
+        Emg_Sequence_Start_Level = 103, // 緊急ブロードキャストシーケンスの開始（Level）
         RmTalk = 101                    // 通常(トークキーによる外線アサイン)
     }
 
@@ -190,6 +192,8 @@ namespace DataClass
         Cpu,
         DsPower,
         Fuse,
+        AlertTone,
+        FailureDetected,
     }
 
     public enum Mixing : byte

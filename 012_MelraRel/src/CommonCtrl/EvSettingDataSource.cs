@@ -423,7 +423,6 @@ namespace MelraRel.CommonCtrl
             return contentList6 != null && contentList6.Any<Tuple<string, string>>();
           case DataClass.EventFunc.ZoneVolumeReduce:
           case DataClass.EventFunc.InputVolumeReduce:
-          case DataClass.EventFunc.InputVolumeAdjust:
             ObservableCollection<Tuple<string, string>> contentList7 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eVxAllEnableAudioInListExcludeEmgAndPm);
             return contentList7 != null && contentList7.Any<Tuple<string, string>>();
           case DataClass.EventFunc.EmgRecover:
@@ -431,8 +430,6 @@ namespace MelraRel.CommonCtrl
           case DataClass.EventFunc.EmgSeqStop:
           case DataClass.EventFunc.EmgSeqPhaseStop:
           case DataClass.EventFunc.EmgEvSilence:
-          case DataClass.EventFunc.EmgAcknowledge:
-          case DataClass.EventFunc.EmgManualControl:
             return XDocMan.Instance.XEmergecyBroadcast("BroadcastEnable") == AppConst.Use;
           case DataClass.EventFunc.EmgPatternStart:
           case DataClass.EventFunc.EmgPatternStartStop:
@@ -440,6 +437,14 @@ namespace MelraRel.CommonCtrl
             {
               ObservableCollection<Tuple<string, string>> contentList8 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eEmergencyBroadcastPatternIDList);
               return contentList8 != null && contentList8.Any<Tuple<string, string>>();
+            }
+            return false;
+          case DataClass.EventFunc.Emg_Sequence_Start_Pulse:
+          case DataClass.EventFunc.Emg_Sequence_Start_Level:
+            if (XDocMan.Instance.XEmergecyBroadcast("BroadcastEnable") == AppConst.Use)
+            {
+              ObservableCollection<Tuple<string, string>> contentList9 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eEmergencySequenceIDList);
+              return contentList9 != null && contentList9.Any<Tuple<string, string>>();
             }
             return false;
           case DataClass.EventFunc.EmgEvBroadcast:
@@ -510,10 +515,6 @@ namespace MelraRel.CommonCtrl
             ObservableCollection<Tuple<string, string>> contentList25 = this.GetContentList(EvSettingDataSource.ShareData.ContentType.eRmAllUnitList);
             return contentList25 != null && contentList25.Any<Tuple<string, string>>();
           case DataClass.EventFunc.Unused:
-          case DataClass.EventFunc.TimeAdjust:
-          case DataClass.EventFunc.RmLampTest:
-          case DataClass.EventFunc.RmPreliminarySelClear:
-          case DataClass.EventFunc.RmTalk:
             return true;
           case DataClass.EventFunc.PowerOn_Pulse:
           case DataClass.EventFunc.PowerOn_Level:

@@ -777,9 +777,16 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 					}
 					xElement10.Add(xElement11);
 				}
-				// Every LED type gets a failure LED entry with no pattern.
+				// Every LED type except AlertTone and FailureDetected gets a failure LED entry
+				// with no pattern.
 				foreach (LedType value2 in Enum.GetValues(typeof(LedType)))
 				{
+					switch (value2)
+					{
+					case LedType.AlertTone:
+					case LedType.FailureDetected:
+						continue;
+					}
 					XElement xElement9 = DefaultElement.Event_VXEvent_FailureLed(((int)value2).ToString());
 					xElement9.SetAttributeValue("ID", (int)value2);
 					xElement9.SetAttributeValue("Pattern", DataConst.NoItem);
