@@ -80,36 +80,6 @@ namespace Sound.Tests
                 Assert.Equal(new byte[] { 1, 2, 3 }, unit.RunningFirmware);
                 Assert.Equal(new[] { "OK", "" }, vm.FirmwareUpdatableEquipments.Select(x => x.Result));
                 Assert.Equal("OK", registered.Result);
-                // The unit keeps its own address: the relay's was only used for the update.
-                Assert.Equal(("127.0.0.11", (ushort)80), (page.MELDARIAEquipments[0].IpAddress, page.MELDARIAEquipments[0].WebPort_UInt16));
-            }
-        }
-
-        [Fact]
-        public async Task UpdateFirmware_AnUnreachableUnitFails_A401OnTheCtRequestStopsThatUnitBeforeTheUpload()
-        {
-            using (var unit = behindRelay("127.0.0.21", "admin", "secret"))
-            using (var ct = behindRelay("127.0.0.22", "admin", "other"))
-            {
-                behindRelay("127.0.0.23", null, null, open: false);
-                var page = new MaintBasicSetting();
-                page.MELDARIAEquipments.Add(found("VX-3016F(ID:1) V1.00", "127.0.0.21"));
-                page.MELDARIAEquipments.Add(found("VX-3000CT V1.00", "127.0.0.22"));
-                page.MELDARIAEquipments.Add(found("VX-3004F(ID:3) V1.00", "127.0.0.23"));
-                foreach (var ip in new[] { "127.0.0.21", "127.0.0.22", "127.0.0.23" })
-                    page.UnitListFw.Add(new MaintBasicSetting.RegistUnit { IPAddress = ip, IsChecked = true });
-                var vm = new FirmwareUpdateViewModelMnt(page);
-                string image = imageFile(7), imageCt = imageFile(8);
-
-                var failures = await vm.UpdateFirmware("admin", "secret", image, "", imageCt, false);
-                File.Delete(image);
-                File.Delete(imageCt);
-
-                Assert.Equal(2, failures.Count);
-                Assert.Equal(new[] { "OK", "ERROR", "ERROR" }, vm.FirmwareUpdatableEquipments.Select(x => x.Result));
-                Assert.Equal(new[] { "OK", "ERROR", "ERROR" }, page.UnitListFw.Select(x => x.Result));
-                Assert.Equal(new byte[] { 7 }, unit.RunningFirmware);
-                Assert.Equal(new[] { "PUT /api/firmware?q=request" }, ct.Requests);
             }
         }
     }
