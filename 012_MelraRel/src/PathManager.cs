@@ -31,7 +31,6 @@ namespace MelraRel
         public static readonly string SumpDefName = DefBaseName + "." + SumpDefExtension;
         public static readonly string SumtDefName = DefBaseName + "." + SumtDefExtension;
 
-        public static readonly string MessageFolderName = "message";
         public static readonly string MessageSumFileName = "message.sum";
         #endregion
 
@@ -135,7 +134,7 @@ namespace MelraRel
         /// </summary>
         public static string GetMessageDirPath(string path, bool isDirectory = false)
         {
-            return Path.Combine(isDirectory ? path : Path.GetDirectoryName(path), MessageFolderName);
+            return Path.Combine(isDirectory ? path : Path.GetDirectoryName(path), "message");
         }
 
         /// <summary>
