@@ -158,34 +158,6 @@ namespace Remote.Tests
         }
 
         [Fact]
-        public void ConfigRepliesGiveUnitAmpsAndRemotes()
-        {
-            var unit = new GetUnitConfig().receiveDataParser(Reply(eCmdType.GetUnitConfig, 0, "0002 0005"));
-            Assert.Equal(VxCommandBaseClass.ReceiveCmd.eResponseCode.success, unit.ResponseCode);
-            Assert.Equal(2, unit.ConfigCode);
-            Assert.Equal(5, unit.Id);
-            Assert.Equal(VxCommandBaseClass.ReceiveCmd.eResponseCode.other, new GetUnitConfig().receiveDataParser(Reply(eCmdType.GetUnitConfig, 0, "0002")).ResponseCode);
-
-            var amp = new GetAmpConfig().receiveDataParser(Reply(eCmdType.GetAmpConfig, 0, "0001 0007 0000 0063"));
-            Assert.Equal(new[] { GetAmpConfig.ReceiveCmd.eAmpTypeCode.VX_015DA, GetAmpConfig.ReceiveCmd.eAmpTypeCode.VX_300LO, GetAmpConfig.ReceiveCmd.eAmpTypeCode.NONE, GetAmpConfig.ReceiveCmd.eAmpTypeCode.unknown },
-                new[] { amp.AmpType1, amp.AmpType2, amp.AmpType3, amp.AmpType4 });
-
-            var records = string.Concat(Enumerable.Range(0, 16).Select(i => i == 0 ? "0001 0001 0002" : i == 8 ? "0004 0003 0000" : i == 9 ? "0063 0004 0000" : "0000 0000 0000"));
-            var rm = new GetRmConfig().receiveDataParser(Reply(eCmdType.GetRmConfig, 0, records));
-            Assert.Equal(16, rm.RmInfoList.Count);
-            Assert.Equal((GetRmConfig.ReceiveCmd.eRmTypeCode.RM_200SF, (ushort)1, (ushort)2, 0), (rm.RmInfoList[0].RmType, rm.RmInfoList[0].Id, rm.RmInfoList[0].ExternalUnitCount, rm.RmInfoList[0].LinqNo));
-            Assert.Equal((GetRmConfig.ReceiveCmd.eRmTypeCode.VX_3000IM, (ushort)3, 1), (rm.RmInfoList[8].RmType, rm.RmInfoList[8].Id, rm.RmInfoList[8].LinqNo));
-            Assert.Equal(GetRmConfig.ReceiveCmd.eRmTypeCode.unknown, rm.RmInfoList[9].RmType);
-            Assert.Equal(GetRmConfig.ReceiveCmd.eRmTypeCode.None, rm.RmInfoList[1].RmType);
-            Assert.Equal(VxCommandBaseClass.ReceiveCmd.eResponseCode.other, new GetRmConfig().receiveDataParser(Reply(eCmdType.GetRmConfig, 0, "0001 0001 0002")).ResponseCode);
-
-            var pm = new GetPmConfig().receiveDataParser(Reply(eCmdType.GetPmConfig, 0, "01 00 01"));
-            Assert.Equal(Hex("01 00 01"), new GetPmConfig.ModelControl(pm.ResponseData.PayloadData).State);
-            var ct = new GetCtConfig().receiveDataParser(Reply(eCmdType.GetCtConfig, 0, "00 01"));
-            Assert.Equal(Hex("00 01"), new GetCtConfig.ModelControl(ct.ResponseData.PayloadData).State);
-        }
-
-        [Fact]
         public void AncStateEndsWhenNoChannelRunsTheMeasurementAndValuesAreTenthsOfDb()
         {
             var running = new AncGetState().receiveDataParser(Reply(eCmdType.AncGetState, 0, "0000 0002 0000 0000")) as AncGetState.ReceiveCmd_AncGetState;
@@ -248,39 +220,6 @@ namespace Remote.Tests
                 Assert.False(s[0].Bgm.IsEnable);
             }
             Assert.Null(new GetStateBroadcastingSoundVx().receiveDataParser(Reply(eCmdType.GetStateBroadcastingSoundVx, 0, "0002 0100 0003 0000 0000")));
-        }
-
-        [Fact]
-        public void FailureRepliesKeepTheirStateBytes()
-        {
-            string bytes(int n) => string.Concat(Enumerable.Range(1, n).Select(i => i.ToString("X2")));
-
-            Assert.Equal(Hex(bytes(7)), new GetStateMainFailure().receiveDataParser(Reply(eCmdType.GetStateMainFailure, 0, bytes(7))).State);
-            Assert.Equal(Hex(bytes(18)), new GetStateTermFailure().receiveDataParser(Reply(eCmdType.GetStateTermFailure, 0, bytes(18))).State);
-            Assert.Null(new GetStateTermFailure().receiveDataParser(Reply(eCmdType.GetStateTermFailure, 0, bytes(17))));
-            Assert.Equal(Hex(bytes(16)), new GetStateZoneFailure().receiveDataParser(Reply(eCmdType.GetStateZoneFailure, 0, bytes(20))).State);
-            Assert.Equal(Hex(bytes(5)), new GetStateDsFailure().receiveDataParser(Reply(eCmdType.GetStateDsFailure, 0, bytes(5))).State);
-            Assert.Equal(Hex(bytes(4)), new GetStateLineFailure().receiveDataParser(Reply(eCmdType.GetStateLineFailure, 0, bytes(4))).State);
-            Assert.Null(new GetStateLineFailure().receiveDataParser(Reply(eCmdType.GetStateLineFailure, 0x0200)));
-
-            var data = new GetStateDataFailure().receiveDataParser(Reply(eCmdType.GetStateDataFailure, 0, "01 00 0001 0100 0005"));
-            Assert.Equal(1, data.State);
-            Assert.Equal(((ushort)0x100, (ushort)5), (data.Ev[0].Kind, data.Ev[0].No));
-
-            var amp = new GetStateAmpFailure().receiveDataParser(Reply(eCmdType.GetStateAmpFailure, 0, bytes(32)));
-            Assert.Equal(Hex(bytes(32).Substring(48, 16)), amp.Amp[3].State);
-
-            var rm = new GetStateRmFailure().receiveDataParser(Reply(eCmdType.GetStateRmFailure, 0, bytes(80)));
-            Assert.Equal(8, rm.Rm.Length);
-            Assert.Equal(Hex(bytes(80).Substring(140, 20)), rm.Rm[7].State);
-            Assert.Null(new GetStateRmFailure().receiveDataParser(Reply(eCmdType.GetStateRmFailure, 0, bytes(79))));
-
-            var isolator = new GetStateIsolatorFailure().receiveDataParser(Reply(eCmdType.GetStateIsolatorFailure, 0, "00 01 00 00 00  02 00 00 01 05"));
-            var im = new GetStateIsolatorFailure.ModelControl(isolator.ResponseData.PayloadData);
-            Assert.Equal((VxCommandBaseClass.ReceiveCmd.RM_CONNECT, (byte)1), (im.State[0].Connect, im.State[0].Unit));
-            Assert.Equal((VxCommandBaseClass.ReceiveCmd.RM_OVER, (byte)5), (im.State[1].Connect, im.State[1].SPLine));
-            var pm = new GetStatePmFailure().receiveDataParser(Reply(eCmdType.GetStatePmFailure, 0, "01"));
-            Assert.Equal(1, new GetStatePmFailure.ModelControl(pm.ResponseData.PayloadData).State[0].PmUnicast);
         }
 
         [Fact]

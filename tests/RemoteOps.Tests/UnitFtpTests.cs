@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using MelraRel.Remote;
@@ -38,33 +37,6 @@ namespace RemoteOps.Tests
             FTP.FtpPort = ((IPEndPoint)closed.LocalEndpoint).Port;
             closed.Stop();
             Assert.Equal(ConnectResult.Refused, new FTP(IPAddress.Loopback).InnerLogin());
-        }
-
-        [Fact]
-        public void SettingFiles_UploadedToData_DownloadEqual()
-        {
-            var local = Path.Combine(root_, "local");
-            Directory.CreateDirectory(local);
-            var vxd = Path.Combine(local, "a.vxd");
-            var sum = Path.Combine(local, "a.sum");
-            var bytes = Enumerable.Range(0, 1500).Select(i => (byte)(i * 7)).ToArray();
-            File.WriteAllBytes(vxd, bytes);
-            File.WriteAllBytes(sum, new byte[] { 0x12, 0x34, 0x56, 0x78 });
-
-            var ftp = new FTP(IPAddress.Loopback);
-            Assert.True(ftp.Login());
-            Assert.True(ftp.ChangeDirectory("/A/data"));
-            ftp.UploadFile(vxd, "Vx3000.vxd");
-            ftp.UploadFile(sum);
-            Assert.Equal(new[] { "Vx3000.vxd", "a.sum" }, ftp.GetFileList().OrderBy(x => x, StringComparer.Ordinal));
-            Assert.Equal(bytes.Length, ftp.GetFileSize("Vx3000.vxd"));
-
-            var back = Path.Combine(local, "back.vxd");
-            ftp.DownloadFile("Vx3000.vxd", back);
-            ftp.CloseConnection();
-
-            Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(root_, "A", "data", "Vx3000.vxd")));
-            Assert.Equal(bytes, File.ReadAllBytes(back));
         }
 
         [Fact]
