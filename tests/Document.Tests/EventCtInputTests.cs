@@ -7,6 +7,7 @@ namespace Document.Tests
     /// <summary>
     /// The CT event page lists the CTs of the VXD and its key rows write to the CT's key events.
     /// </summary>
+    [Collection("XDocMan.Instance")]
     public class EventCtInputTests
     {
         [Fact]

@@ -9,6 +9,7 @@ namespace Document.Tests
     /// The mail page's sender, SMTP password and recipient address reach the .vx3 file and come back
     /// through the file loader.
     /// </summary>
+    [Collection("XDocMan.Instance")]
     public class MailSettingTests : IDisposable
     {
         readonly string path_ = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".vx3");

@@ -9,6 +9,7 @@ namespace Document.Tests
     /// <summary>
     /// Simple-mode New: the wizard's choices written into the embedded template (NewWizardModel.ToXDocument).
     /// </summary>
+    [Collection("XDocMan.Instance")]
     public class NewWizardTests
     {
         [Fact]
