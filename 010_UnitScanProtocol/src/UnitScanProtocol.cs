@@ -606,11 +606,10 @@ namespace UnitScanProtocol
                    retProtocolMessage, 36, 32, true, out _, out _, out _);
 
                 //  SystemName
-                aryData = System.Text.Encoding.GetEncoding(932).GetBytes(unitInfo.SystemName);
-                // SystemName fills 68 to 99; a longer value runs into the checksum bytes, which
-                // are then overwritten below, or throws past the end.
-                Array.Copy(aryData, 0, retProtocolMessage,
-                   68, aryData.Length);
+                // SystemName has 32 bytes at 68 to 99, cut like Name, so it stays clear of the
+                // checksum bytes.
+                System.Text.Encoding.GetEncoding(932).GetEncoder().Convert(unitInfo.SystemName.ToCharArray(), 0, unitInfo.SystemName.Length,
+                   retProtocolMessage, 68, 32, true, out _, out _, out _);
 
 
                 //  マジックナンバー付与

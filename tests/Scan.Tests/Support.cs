@@ -38,13 +38,13 @@ namespace Scan.Tests
             RuntimeHelpers.RunClassConstructor(typeof(UnitScan.UnitScanService).TypeHandle);
         }
 
-        public static IScannedUnitInfo Unit(string name)
+        public static IScannedUnitInfo Unit(string name, string systemName = "SYS-A")
         {
             return new ScannedUnitInfo(new Dictionary<string, string>
             {
                 { "MacAddress", MacText }, { "DHCP", "0" }, { "IPAddress", "192.0.2.10" },
                 { "SubnetMask", "255.255.255.0" }, { "Gateway", "192.0.2.1" }, { "PrimaryDNS", "192.0.2.53" },
-                { "SecondaryDNS", "192.0.2.54" }, { "WebPort", "8080" }, { "Name", name }, { "SystemName", "SYS-A" },
+                { "SecondaryDNS", "192.0.2.54" }, { "WebPort", "8080" }, { "Name", name }, { "SystemName", systemName },
             });
         }
 

@@ -32,7 +32,7 @@ namespace Scan.Tests
         }
 
         [Fact]
-        public void Write_LongName_IsCutOnACharacterBoundary_SystemNameIntact()
+        public void Write_LongNameOrSystemName_IsCutOnACharacterBoundary()
         {
             CodePages();
             byte[] d = V1(out _).Write(Loopback, Unit("A" + new string('ア', 20))).Data;   // 41 bytes in Shift_JIS
@@ -40,6 +40,10 @@ namespace Scan.Tests
             Assert.Equal(Encoding.GetEncoding(932).GetBytes("A" + new string('ア', 15)), d[36..67]);
             Assert.Equal(0, d[67]);
             Assert.Equal(Hex("5359532D41" + new string('0', 54)), d[68..100]);   // SYS-A, 32 bytes
+
+            d = V1(out _).Write(Loopback, Unit("x", "B" + new string('ア', 16))).Data;   // 33 bytes
+            Assert.Equal(Encoding.GetEncoding(932).GetBytes("B" + new string('ア', 15)), d[68..99]);
+            Assert.Equal(0, d[99]);
         }
 
         private static byte[] Report()
