@@ -218,7 +218,7 @@ namespace MelraRel
 
         #region テストメール
         /// <summary>
-        /// 接続先の設定ファイルのメール設定（SMTPサーバー、差出人、宛先）でテストメールを送る
+        /// 接続先の設定ファイルのメール設定（SMTPサーバー、認証、DNSサーバー、差出人、宛先）でテストメールを送る
         /// </summary>
         private void testMail_Click(object sender, RoutedEventArgs e)
         {
@@ -227,6 +227,9 @@ namespace MelraRel
             {
                 SmtpAddress = doc.XSMTP_ServerAddress(),
                 SmtpPort = XDocMan.StringToInt(doc.XSMTP("Port"), 0),
+                SmtpUserID = Utility.Cryptgraphy.Decrypt(doc.XSMTP()?.Element("SMTPUserID")?.Attribute("UserID")?.Value),
+                SmtpPassword = Utility.Cryptgraphy.Decrypt(doc.XSMTP()?.Element("SMTPPassword")?.Attribute("Password")?.Value),
+                DnsAddress = doc.GetAttr("//VX3000System/SystemPreset/DNS", XAttr.SystemPreset.DNSServerIPAddress, ResourceServiceLib.Properties.Resources.UiNet_Server_DNS_InitialValue),
                 Sender = mailAddress(doc.XMailAddress("Sender")),
                 Recipient = doc.XRecipient().Select(x => mailAddress(x.Element("RecipientAddress")?.Attribute("Address")?.Value)).Where(x => x != null).ToArray(),
             };

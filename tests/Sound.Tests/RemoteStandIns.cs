@@ -1,7 +1,8 @@
-// What 012's RemoteUnit, SocketMng and RemoteControlSoundQuality call outside the Remote folder, for running
+// What 012's RemoteUnit, SocketMng, RemoteControlSoundQuality and RemoteControlMail call outside the Remote folder, for running
 // them on Linux from their sources. Test-only. 012's App, ApplicationContext, XDocMan, the progress dialogs,
 // RemoteControlSettingBase and the password prompt are WPF types (or load them) and do not load here; the
-// WPF members below only let the files compile: the dialog paths (Update(), the password prompt) are not run.
+// WPF members below only let the files compile: the dialog paths (Update(), SendTestMail(), the password prompt,
+// the result message) are not run.
 using System;
 using MelraRel.Remote.Unit;
 
@@ -25,6 +26,7 @@ namespace MelraRel
         public ConnectStatusType ConnectStatus { get; set; }
         public uint FwVersion { get; set; }
         public string AuthPassword { get; set; } = string.Empty;
+        public string ApplicationName { get; }
 
         public static bool GetSumValueFromSumFile(string sumfile, out uint value) => throw new NotSupportedException();
     }
@@ -49,12 +51,13 @@ namespace MelraRel
 
     public class ProgressWaitDialog : System.Windows.Window
     {
-        public enum MessageType { PcInternalExecute }
+        public enum MessageType { PcInternalExecute, MailSendTestMail, MailReceiveMailLog }
     }
 
     public class Progress<T> : ProgressWaitDialog
     {
         public Progress(MessageType type, Func<Progress<T>, T> proc) => throw new NotSupportedException();
+        public Progress(MessageType type, Func<T> proc) => throw new NotSupportedException();
         public T Result { get; set; }
         public Exception Error { get; set; }
     }
@@ -95,6 +98,14 @@ namespace System.Windows
     {
         public static Application Current { get; }
         public Collections.IEnumerable Windows { get; }
+    }
+
+    public enum MessageBoxButton { OK }
+    public enum MessageBoxImage { Warning }
+
+    public static class MessageBox
+    {
+        public static void Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) => throw new NotSupportedException();
     }
 }
 

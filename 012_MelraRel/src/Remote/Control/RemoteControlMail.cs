@@ -97,7 +97,7 @@ namespace MelraRel.Remote.Control
                 Log.DetailLog.Write("SendTestMail [InvalidParameter]");
                 return ret;
             }
-            if ((this.Recipient == null) || (!this.Recipient.Any()))
+            if ((this.Recipient == null) || (!this.Recipient.Any()) || (this.Sender == null))
             {
                 ret.Set(Result.ResultCode.ParameterError);
                 Log.DetailLog.Write("SendTestMail [InvalidParameter]");
@@ -159,8 +159,8 @@ namespace MelraRel.Remote.Control
                 var message = new MailMessage();
                 message.Subject = Subject ?? string.Empty;
                 message.Body = Body ?? string.Empty;
-                // Sender and From both use the fixed station address; a null Sender leaves From
-                // unset, which Send rejects with InvalidOperationException.
+                // Sender and From both use the fixed station address; a null Sender was refused
+                // above as ParameterError.
                 message.Sender = Sender;    //制御局の差出人アドレス
                 message.From = Sender;      //制御局の差出人アドレス
                 
