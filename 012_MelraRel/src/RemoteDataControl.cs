@@ -96,7 +96,7 @@ namespace MelraRel
             // 呼び出し元への通知は画面のスレッドで行う
             if (_resultAction != null)
             {
-                Application.Current.Dispatcher.Invoke(() => _resultAction(_type, data));
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => _resultAction(_type, data)));
             }
             MentenanceContext.Instance.notifyChangeData(_type, data);
         }

@@ -14,7 +14,7 @@ namespace System.Windows
 namespace System.Windows.Threading
 {
     /// <summary>Runs each callback at once; <see cref="Running"/> is true while it runs.</summary>
-    public class Dispatcher { public bool Running; public void Invoke(Action callback) { Running = true; try { callback(); } finally { Running = false; } } }
+    public class Dispatcher { public bool Running; public void BeginInvoke(Delegate method, params object[] args) { Running = true; try { method.DynamicInvoke(args); } finally { Running = false; } } }
     public class DispatcherTimer { public TimeSpan Interval { get; set; } public event EventHandler Tick { add { } remove { } } public void Start() { } public void Stop() { } }
 }
 namespace MelraRel
