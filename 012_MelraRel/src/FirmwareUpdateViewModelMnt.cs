@@ -193,7 +193,10 @@ namespace MelraRel
                             wc.UploadFile(item.UpdateUrl, "PUT", item.FirmwareFilePath);
 
                             //対象機器をクラス変数に追加
-                            updatedEquipments.Add(item);
+                            lock (updatedEquipments)
+                            {
+                                updatedEquipments.Add(item);
+                            }
                         }
                         catch
                         {
@@ -239,9 +242,12 @@ namespace MelraRel
             // the list at most once, since a device can fail in more than one stage.
             item.Result = "ERROR";
             this.UnitResult(item, "ERROR");
-            if (!failureEquipments.Contains(item))
+            lock (failureEquipments)
             {
-                failureEquipments.Add(item);
+                if (!failureEquipments.Contains(item))
+                {
+                    failureEquipments.Add(item);
+                }
             }
         }
 
