@@ -140,10 +140,11 @@ namespace ClassLibrary
         #endregion
 
         /// <summary>
-        /// 初期値に戻す（On/Offと編集可否は変えない）
+        /// 初期値に戻す（On/OffはOff、編集可否は変えない）
         /// </summary>
         public void InitData()
         {
+            IsAncOn = false;
             Sampletime = InitPara_Sampletime;
             GainRatio = InitPara_GainRatio;
             MaxLevel = InitPara_MaxLevel;

@@ -83,10 +83,11 @@ namespace ClassLibrary
         }
 
         /// <summary>
-        /// 初期値に戻す（On/Offは変えない）
+        /// 初期値に戻す（On/OffはOff）
         /// </summary>
         public void InitData()
         {
+            IsCompOn = false;
             Threshold = CompDataConst.tbInitPara.dThreshold;
             Ratio = CompDataConst.tbInitPara.dRatio;
             KneeType = CompDataConst.tbInitPara.dKneeType;

@@ -93,5 +93,14 @@ namespace ClassLibrary
         }
 
         protected override uint MaxTime { get { return DelayDataConst.GetMaxTime(); } }
+
+        /// <summary>
+        /// 初期値に戻す（On/OffはOff）
+        /// </summary>
+        public override void InitData()
+        {
+            base.InitData();
+            IsDelayOn = false;
+        }
     }
 }

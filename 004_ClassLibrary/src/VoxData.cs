@@ -87,10 +87,11 @@ namespace ClassLibrary
         }
 
         /// <summary>
-        /// 初期値に戻す（On/Offは変えない）
+        /// 初期値に戻す（On/OffはOff）
         /// </summary>
         public void InitData()
         {
+            IsVoxOn = false;
             Threshold = InitPara_Threshold;
             Hysteresis = InitPara_Hysteresis;
             Holdtime = InitPara_Holdtime;

@@ -105,5 +105,21 @@ namespace ClassLibrary.Tests
             Assert.Equal(AncData.GetMaxSampletime(SoundQualityKind.Anc), ad.Sampletime);
             Assert.Equal("2.50k", AncData.FormattedFreqString(2500));
         }
+
+        [Fact]
+        public void ReloadOfAChannelWithNoSettingsTurnsTheEffectsOff()
+        {
+            // The pages load a channel with COMP, VOX, delay and ANC on, then reset the models for a channel without them.
+            var cd = new CompData(SoundQualityKind.AnalogInput, 0) { IsCompOn = true };
+            var vd = new VoxData(SoundQualityKind.AnalogInput, 0) { IsVoxOn = true };
+            var dd = new DelayData(SoundQualityKind.SoundQualityOut, 0) { IsDelayOn = true, Time = 100 };
+            var ad = new AncData(SoundQualityKind.Anc, 0) { IsAncOn = true };
+            cd.InitData();
+            vd.InitData();
+            dd.InitData();
+            ad.InitData();
+            Assert.Equal((false, false, false, false), (cd.IsCompOn, vd.IsVoxOn, dd.IsDelayOn, ad.IsAncOn));
+            Assert.Equal(DelayDataConst.tbInitPara[0].dTime, dd.Time);
+        }
     }
 }
