@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace ClassLibrary
 {
@@ -14,6 +15,19 @@ namespace ClassLibrary
         public UpDownMenuCtrlView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The wheel steps the value through the view model's wheel command.
+        /// </summary>
+        private void UserControl_MouseWheel(object sender, MouseWheelEventArgs e)
+        {
+            UpDownMenuCtrlViewModelBase viewModel = DataContext as UpDownMenuCtrlViewModelBase;
+            if (viewModel != null)
+            {
+                viewModel.ValueWheelCmd.Execute(e);
+                e.Handled = true;
+            }
         }
     }
 }
