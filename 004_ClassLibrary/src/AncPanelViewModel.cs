@@ -29,8 +29,26 @@ namespace ClassLibrary
         public AncViewModel(AncData objData)
             : base(objData)
         {
+            MaxLevelModel = new AncValueCtrlViewModel(objData, AncValueParam.MaxLevel);
+            MinLevelModel = new AncValueCtrlViewModel(objData, AncValueParam.MinLevel);
+            AdjustZeroModel = new AncValueCtrlViewModel(objData, AncValueParam.AdjustZero);
+            Freq1Model = new AncValueCtrlViewModel(objData, AncValueParam.Freq1);
+            Freq2Model = new AncValueCtrlViewModel(objData, AncValueParam.Freq2);
+            Freq3Model = new AncValueCtrlViewModel(objData, AncValueParam.Freq3);
+            GainRatioModel = new AncMenuCtrlViewModel(objData, AncValueParam.GainRatio);
+            SampleTimeModel = new AncMenuCtrlViewModel(objData, AncValueParam.SampleTime);
         }
 
         public AncData ActiveDataObj { get { return _data as AncData; } }
+
+        /// <summary>各項目のコントロールViewModel</summary>
+        public AncValueCtrlViewModel MaxLevelModel { get; private set; }
+        public AncValueCtrlViewModel MinLevelModel { get; private set; }
+        public AncValueCtrlViewModel AdjustZeroModel { get; private set; }
+        public AncValueCtrlViewModel Freq1Model { get; private set; }
+        public AncValueCtrlViewModel Freq2Model { get; private set; }
+        public AncValueCtrlViewModel Freq3Model { get; private set; }
+        public AncMenuCtrlViewModel GainRatioModel { get; private set; }
+        public AncMenuCtrlViewModel SampleTimeModel { get; private set; }
     }
 }

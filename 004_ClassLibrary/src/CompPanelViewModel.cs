@@ -18,8 +18,16 @@ namespace ClassLibrary
         public CompViewModel(CompData objData)
             : base(objData)
         {
+            ThresholdModel = new CompThresholdViewModel(objData);
+            AttackTimeModel = new CompAttackTimePopupMenuViewModel(objData);
         }
 
         public CompData ActiveDataObj { get { return _data as CompData; } }
+
+        /// <summary>スレッショルドコントロールのViewModel</summary>
+        public CompThresholdViewModel ThresholdModel { get; private set; }
+
+        /// <summary>アタックタイムメニューのViewModel</summary>
+        public CompAttackTimePopupMenuViewModel AttackTimeModel { get; private set; }
     }
 }

@@ -18,8 +18,12 @@ namespace ClassLibrary
         public DelayViewModel(DelayData objData)
             : base(objData)
         {
+            TimeModel = new DelayTimeViewModel(objData);
         }
 
         public DelayData ActiveDataObj { get { return _data as DelayData; } }
+
+        /// <summary>遅延時間コントロールのViewModel</summary>
+        public DelayTimeViewModel TimeModel { get; private set; }
     }
 }
