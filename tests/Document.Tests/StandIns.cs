@@ -36,6 +36,14 @@ namespace System.Windows.Forms
 namespace System.Windows
 {
     public class DependencyPropertyChangedEventArgs : EventArgs { }
+    public enum Visibility { Visible, Hidden, Collapsed }
+    public enum MessageBoxButton { OK, YesNo, YesNoCancel }
+    public enum MessageBoxImage { Asterisk, Exclamation }
+    public enum MessageBoxResult { None, Yes, No, Cancel }
+    public static class MessageBox
+    {
+        public static MessageBoxResult Show(string text, string caption, MessageBoxButton button, MessageBoxImage icon) => MessageBoxResult.None;
+    }
     public delegate void DependencyPropertyChangedEventHandler(object sender, DependencyPropertyChangedEventArgs e);
     public class RoutedEventArgs : EventArgs { }
     public class Application { public static Application Current { get; } public Threading.Dispatcher Dispatcher { get; } }
@@ -49,6 +57,7 @@ namespace System.Windows.Input
     public class ExecutedRoutedEventArgs : EventArgs { public object Parameter { get; } }
     public class CanExecuteRoutedEventArgs : EventArgs { public bool CanExecute { get; set; } }
     public class RoutedCommand { }
+    public class MouseWheelEventArgs : EventArgs { public int Delta { get; } }
     public static class ApplicationCommands { public static RoutedCommand Copy { get; } = new(); public static RoutedCommand Paste { get; } = new(); }
     public delegate void ExecutedRoutedEventHandler(object sender, ExecutedRoutedEventArgs e);
     public delegate void CanExecuteRoutedEventHandler(object sender, CanExecuteRoutedEventArgs e);
@@ -63,6 +72,7 @@ namespace System.Windows.Controls.Primitives
 }
 namespace System.Windows.Controls
 {
+    public enum Orientation { Horizontal, Vertical }
     public class UserControl
     {
         public event DependencyPropertyChangedEventHandler IsVisibleChanged { add { } remove { } }
@@ -84,6 +94,7 @@ namespace MelraRel
         public XDocument Xdoc { get { return doc; } }
         public bool IsValid { get; }
         public bool IsModified { get; set; }
+        public bool IsNetworkAreaEnable { get; }
         public void RaisePropertyChanged(string propertyName = null) { }
         public void updateAmpEnable() { }
         public bool DoNormalization(bool validate = true) => true;
@@ -119,6 +130,8 @@ namespace MelraRel
         public static ApplicationContext Instance { get; } = new ApplicationContext();
         public static bool GetSumValueFromSumFile(string sumfile, out uint value) { value = 0; return false; }
         public void RaisePropertyReseted() { }
+        public string ApplicationName { get; }
+        public bool MentenaceConnectionComnform() => false;
         public static System.Windows.Input.RoutedCommand PrevNoClicked { get; } = new();
         public static System.Windows.Input.RoutedCommand NextNoClicked { get; } = new();
     }
@@ -128,6 +141,7 @@ namespace MelraRel
         public static readonly string SumDefExtension = "sum";
         public static string GetMessageDirPath(string path, bool isDirectory = false) => path;
     }
+    public static class ZonePatternPreviewPanel { public const ushort NotCare = 0xFFFF; }
     public class SoundFileMan
     {
         public void Initialize(IEnumerable<string> ids, string messageDir) { }
@@ -141,6 +155,7 @@ namespace MelraRel
         public virtual void IsVisibleChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e) { }
         protected virtual void notifyPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e, bool ownerIsVisible) { }
         protected virtual void notifyToVisible(object sender, System.Windows.DependencyPropertyChangedEventArgs e) { }
+        protected virtual void Dispose(bool disposing) { }
     }
     public partial class MailSetting
     {
@@ -151,7 +166,7 @@ namespace MelraRel
     public class MailSetting_ML { public void SetMailingListID(int no) { } }
     // The event page's control-input view (EventVxControlInput.xaml.cs), which EventCtInput reuses.
     public partial class EventVxControlInput { private void InitializeComponent() { } }
-    public class SoundAdjInput { public class DataSource { public enum InputKind { VxAudioIn = 0x01, PmAudioIn = 0x02, RsLink = 0x04, Unknown = 0x00 } } }
+    public partial class SoundAdjInput : System.Windows.Controls.UserControl { private void InitializeComponent() { } }
 }
 namespace MelraRel.SettingPopup.NewWizard.ViewModel
 {
@@ -163,5 +178,37 @@ namespace MelraRel.SettingPopup.NewWizard.ViewModel
             new(0, ResourceServiceLib.Properties.Resources.DefaultUserChime1), new(1, ResourceServiceLib.Properties.Resources.DefaultUserChime2),
             new(2, ResourceServiceLib.Properties.Resources.DefaultUserChime3), new(3, ResourceServiceLib.Properties.Resources.DefaultUserChime4)
         };
+    }
+}
+namespace MelraRel.Remote.Control
+{
+    // The sound-quality send of SoundAdjInput's page (not run here).
+    public enum RemoteControlSoundQualityResult { Succeeded, Failed, Canceled }
+    public class RemoteControlSoundQuality
+    {
+        public List<Data.CmdBuilder.SoundQualityUpdateInVolume.Param> InVolume { get; set; }
+        public List<Data.CmdBuilder.SoundQualityUpdateInFilter.Param> InFilter { get; set; }
+        public List<Data.CmdBuilder.SoundQualityUpdateInFBS.Param> InFBS { get; set; }
+        public List<Data.CmdBuilder.SoundQualityUpdateInVOX.Param> InVOX { get; set; }
+        public List<Data.CmdBuilder.SoundQualityUpdateInComp.Param> InComp { get; set; }
+        public RemoteControlSoundQualityResult Update() => RemoteControlSoundQualityResult.Canceled;
+    }
+}
+namespace MelraRel.Remote.Data
+{
+    public class CmdBuilder
+    {
+        public class SoundQualityParam
+        {
+            public ushort VxID, InputCH, BandNo, Effect, Q_Index, Holdtime, PatternKind, Zone, Ratio, Attacktime, Releasetime;
+            public bool Enable;
+            public short Volume, Gain, Threshold, Hysteresis, ControlOutput;
+            public uint Freq, KneeType;
+        }
+        public class SoundQualityUpdateInVolume { public class Param : SoundQualityParam { } }
+        public class SoundQualityUpdateInFilter { public class Param : SoundQualityParam { } }
+        public class SoundQualityUpdateInFBS { public class Param : SoundQualityParam { } }
+        public class SoundQualityUpdateInVOX { public class Param : SoundQualityParam { } }
+        public class SoundQualityUpdateInComp { public class Param : SoundQualityParam { } }
     }
 }

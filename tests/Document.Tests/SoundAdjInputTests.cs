@@ -1,0 +1,35 @@
+using System.Linq;
+using System.Xml.XPath;
+using ClassLibrary;
+using MelraRel;
+using Xunit;
+
+namespace Document.Tests
+{
+    /// <summary>
+    /// The input sound page's EQ gain, typed out of range into its gain control, is kept in the control's
+    /// range and reaches the document.
+    /// </summary>
+    [Collection("XDocMan.Instance")]
+    public class SoundAdjInputTests
+    {
+        [Fact]
+        public void EqGainTypedIntoItsControl_IsKeptInRangeAndWrittenToTheDocument()
+        {
+            XDocMan.Instance.SetDoc(XDocMan.GetInitializedDoc(AppConst.PowerSupply230V, 1, 0, 0), false, null);
+            var page = new SoundAdjInput.DataSource();
+            var band = page.EQModel.Filters.First();
+
+            band.GainModel.ValueBtnCmd.Execute(null);
+            band.GainModel.ValueViewModel.SingleValueString = "99";
+            band.GainModel.ValueViewModel.OKCmd.Execute();
+
+            double max = EQDataConst.GetMaxGain(band.ActiveDataObj.FilterKind);
+            Assert.Equal(max, band.ActiveDataObj.Gain);
+            Assert.False(band.GainModel.SpinUpCommand.CanExecute(null));
+            var filter = XDocMan.Instance.Xdoc.XPathSelectElement(
+                $"//SoundSetting[@VX-UnitID='{page.SelectedID >> 16}']/InputSetting[@InputChannel='{page.SelectedID & 0xFFFF}']/Filter[@BandNo='{band.ActiveDataObj.Order}']");
+            Assert.Equal(((int)(max * 10)).ToString(), filter.Attribute("Gain").Value);
+        }
+    }
+}
