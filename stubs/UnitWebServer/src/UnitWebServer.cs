@@ -55,6 +55,8 @@ namespace UnitWebServer
             }
             catch (SocketException) { }
             catch (ObjectDisposedException) { }
+            // Stopped before the loop first reached Accept.
+            catch (InvalidOperationException) { }
         }
 
         private void serve(TcpClient client)
