@@ -35,9 +35,9 @@ namespace ClassLibrary
     public class FilterData : DataModelBase
     {
         private FILTERKIND _FilterKind = FILTERKIND.Thru;
-        private double _Freq;
-        private double _Gain;
-        private int _QIndex;
+        private double _Freq = EQDataConst.tbInitPara[(int)FILTERKIND.PEQ].dFreq;
+        private double _Gain = EQDataConst.tbInitPara[(int)FILTERKIND.PEQ].dGain;
+        private int _QIndex = EQDataConst.tbInitPara[(int)FILTERKIND.PEQ].nQIndex;
         private bool _IsFilterOn;
         private bool _IsEnableEdit = true;
 

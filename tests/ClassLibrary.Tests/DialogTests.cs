@@ -20,7 +20,7 @@ namespace ClassLibrary.Tests
             var fd = new FilterData(SoundQualityKind.SoundQualityOut, 0) { FilterKind = FILTERKIND.PEQ };
             int closed = 0;
             var dlg = new EQSingleValueDlgViewModel(fd, EQValueParam.Freq, () => closed++);
-            Assert.Equal("0", dlg.SingleValueString);
+            Assert.Equal("1000", dlg.SingleValueString);
 
             dlg.SingleValueString = "";
             Assert.False(dlg.OKCmd.CanExecute());

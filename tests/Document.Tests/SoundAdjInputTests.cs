@@ -7,8 +7,8 @@ using Xunit;
 namespace Document.Tests
 {
     /// <summary>
-    /// The input sound page's EQ gain, typed out of range into its gain control, is kept in the control's
-    /// range and reaches the document.
+    /// The input sound page's EQ controls: a gain typed out of range is kept in the control's range, and a
+    /// band the document does not hold yet starts from the PEQ table; both reach the document.
     /// </summary>
     [Collection("XDocMan.Instance")]
     public class SoundAdjInputTests
@@ -30,6 +30,21 @@ namespace Document.Tests
             var filter = XDocMan.Instance.Xdoc.XPathSelectElement(
                 $"//SoundSetting[@VX-UnitID='{page.SelectedID >> 16}']/InputSetting[@InputChannel='{page.SelectedID & 0xFFFF}']/Filter[@BandNo='{band.ActiveDataObj.Order}']");
             Assert.Equal(((int)(max * 10)).ToString(), filter.Attribute("Gain").Value);
+        }
+
+        [Fact]
+        public void EqBandOfANewDocument_StartsFromThePeqTableAndItsFreqPlusWritesTheNextStep()
+        {
+            XDocMan.Instance.SetDoc(XDocMan.GetInitializedDoc(AppConst.PowerSupply230V, 1, 0, 0), false, null);
+            var page = new SoundAdjInput.DataSource();
+            var band = page.EQModel.Filters.First();
+
+            Assert.Equal(1000, band.FreqModel.UpDownValue);
+            Assert.Equal(80, band.QModel.UpDownValue);
+            band.FreqModel.SpinUpCommand.Execute(null);
+            var filter = XDocMan.Instance.Xdoc.XPathSelectElement(
+                $"//SoundSetting[@VX-UnitID='{page.SelectedID >> 16}']/InputSetting[@InputChannel='{page.SelectedID & 0xFFFF}']/Filter[@BandNo='{band.ActiveDataObj.Order}']");
+            Assert.Equal("10100000", filter.Attribute("Freq").Value);
         }
     }
 }
