@@ -13,6 +13,15 @@ namespace Document.Tests
     [Collection("XDocMan.Instance")]
     public class SoundAdjInputTests
     {
+        /// <summary>
+        /// The document's Filter element of the page's selected input channel for the band.
+        /// </summary>
+        private static System.Xml.Linq.XElement FilterElement(SoundAdjInput.DataSource page, FilterViewModel band)
+        {
+            return XDocMan.Instance.Xdoc.XPathSelectElement(
+                $"//SoundSetting[@VX-UnitID='{page.SelectedID >> 16}']/InputSetting[@InputChannel='{page.SelectedID & 0xFFFF}']/Filter[@BandNo='{band.ActiveDataObj.Order}']");
+        }
+
         [Fact]
         public void EqGainTypedIntoItsControl_IsKeptInRangeAndWrittenToTheDocument()
         {
@@ -27,8 +36,7 @@ namespace Document.Tests
             double max = EQDataConst.GetMaxGain(band.ActiveDataObj.FilterKind);
             Assert.Equal(max, band.ActiveDataObj.Gain);
             Assert.False(band.GainModel.SpinUpCommand.CanExecute(null));
-            var filter = XDocMan.Instance.Xdoc.XPathSelectElement(
-                $"//SoundSetting[@VX-UnitID='{page.SelectedID >> 16}']/InputSetting[@InputChannel='{page.SelectedID & 0xFFFF}']/Filter[@BandNo='{band.ActiveDataObj.Order}']");
+            var filter = FilterElement(page, band);
             Assert.Equal(((int)(max * 10)).ToString(), filter.Attribute("Gain").Value);
         }
 
@@ -42,8 +50,7 @@ namespace Document.Tests
             Assert.Equal(1000, band.FreqModel.UpDownValue);
             Assert.Equal(80, band.QModel.UpDownValue);
             band.FreqModel.SpinUpCommand.Execute(null);
-            var filter = XDocMan.Instance.Xdoc.XPathSelectElement(
-                $"//SoundSetting[@VX-UnitID='{page.SelectedID >> 16}']/InputSetting[@InputChannel='{page.SelectedID & 0xFFFF}']/Filter[@BandNo='{band.ActiveDataObj.Order}']");
+            var filter = FilterElement(page, band);
             Assert.Equal("10100000", filter.Attribute("Freq").Value);
         }
     }
