@@ -46,7 +46,7 @@ namespace CustomInstaller
 
                 var path2 = Path.Combine( Context.Parameters["dir"], "VX-3000 Setting Software", "language" );
                 var fileNameHeader = DateTime.Now.ToString( "yyyyMMddHHmmss_" );
-                var fsar = new FileSystemAccessRule( new NTAccount( "Everyone" ), FileSystemRights.Modify, AccessControlType.Allow );
+                var fsar = new FileSystemAccessRule( new SecurityIdentifier( WellKnownSidType.WorldSid, null ), FileSystemRights.Modify, AccessControlType.Allow );
 
                 // language toFile, newFile copy
                 foreach( var lngFileName in lngFileNameList )
