@@ -124,7 +124,7 @@ namespace DataClass
         {
             switch (model)
             {
-                case VXModel.VX3004F: return ab ? MaxZone3004 : MaxZone3004AB;
+                case VXModel.VX3004F: return ab ? MaxZone3004AB : MaxZone3004;
                 case VXModel.VX3008F: return MaxZone3008;
                 case VXModel.VX3016F: return MaxZone3016;
             }

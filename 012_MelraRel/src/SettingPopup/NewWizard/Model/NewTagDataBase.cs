@@ -92,7 +92,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
             {
                 if (AOut_ != null) return AOut_;
                 // Both the zone count and the zone naming depend on Is2SSx4.
-                var num = DataConst.GetMaxZone(Model, !Is2SSx4);
+                var num = DataConst.GetMaxZone(Model, Is2SSx4);
                 return AOut_ = Enumerable.Range(0, (int)num).Select(x => new NewAudioOutData((uint)x, ID, Is2SSx4)).ToList();
             }
         }
