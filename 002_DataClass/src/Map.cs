@@ -54,10 +54,9 @@ namespace DataClass
 
         public new bool Remove(TKey key)
         {
-            var val = this[key];
-            if(val == null)
+            if(!TryGetValue(key, out TValue val))
             {
-                return true;
+                return false;
             }
             if(!base.Remove(key))
             {
