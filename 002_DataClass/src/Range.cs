@@ -45,7 +45,7 @@ namespace DataClass
             {
                 // Integer division drops a trailing partial step: Begin 0, End 7, Step 3 gives
                 // 7/3+1 = 3 values (0, 3, 6).
-                return (Math.Abs((dynamic)End - Begin) / Step) + 1;
+                return (int)((Math.Abs((dynamic)End - Begin) / Step) + 1);
             }
         }
         public T this[SP type]
