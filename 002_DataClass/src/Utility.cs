@@ -137,7 +137,7 @@ namespace DataClass
 		/// </summary>
 		/// <param name="path">対象のパス</param>
 		/// <param name="dir"><paramref name="path"/>にファイル名が含まれていないことが確実な場合はtrue</param>
-		public static string PathGetParent( string path , bool dir ) => Path.GetDirectoryName( dir ? path : PathRemoveBackslash( path ) );
+		public static string PathGetParent( string path , bool dir ) => Path.GetDirectoryName( dir ? PathRemoveBackslash( path ) : path );
 		/// <summary>
 		/// ディレクトリを移動
 		/// </summary>
