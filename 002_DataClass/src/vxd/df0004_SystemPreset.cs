@@ -68,8 +68,8 @@ namespace DataClass.vxd
 		public override ushort FrameId { get { return (ushort)Tag; } }
 		public override ushort PayloadSize { get { return 0x5A; } }
 		/// <summary>
-		/// Payloads of at least 74 bytes are accepted although the full size is 0x5A (90), because
-		/// only bytes up to offset 88 are read.
+		/// Payloads of at least 74 bytes are accepted although the full size is 0x5A (90): older
+		/// frames lack the unicast port at offset 87-88, which then takes its default.
 		/// </summary>
 		public override ushort MinPayloadSize { get { return 74; } }
 		public override uint Key { get { return GetKey(); } }
@@ -105,7 +105,7 @@ namespace DataClass.vxd
 			// The ports are little-endian. The unicast port sits at offset 87, so bytes 66 to 86
 			// are skipped.
 			AudioStreamPort_ = (ushort)((p_[l+1]<<8) + p_[l]); l = 87;
-			UnicastAudioStreamPort_ = (ushort)((p_[l+1]<<8) + p_[l]);
+			UnicastAudioStreamPort_ = (l+1 < p_.Length) ? (ushort)((p_[l+1]<<8) + p_[l]) : DefUnicastAudiotStreamPort;
 
 			return true;
 		}
