@@ -107,6 +107,7 @@ namespace ClassLibrary
                 // re-raised.
                 case "FilterKind":
                     OnPropertyChanged("IsEnabled");
+                    OnPropertyChanged("UpDownValueText");
                     break;
 
                 default:
