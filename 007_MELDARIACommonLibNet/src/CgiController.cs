@@ -187,6 +187,7 @@ namespace MELDARIA.CommonLib.Net
 		{
 			this._requestThreadEndEvent = new ManualResetEvent(false);
 			this._requestThread = new Thread(CgiRequestThread);
+			this._requestThread.IsBackground = true;
 			this._requestThread.Start();
 		}
 
@@ -228,18 +229,25 @@ namespace MELDARIA.CommonLib.Net
 		/// </summary>
 		private void ExecuteSendProcess()
 		{
+			CgiWorker cgiWorker = null;
+			CgiWorkerSpecifier cgiWorkerSpecifier = null;
+			CgiRequestParam request = null;
 			try
 			{
-				CgiWorker cgiWorker = this.GetCgiWorker();
+				if (this._cgiRequestParam.Count == 0)
+				{
+					return;
+				}
+				cgiWorker = this.GetCgiWorker();
 				if (cgiWorker != null)
 				{
-					CgiRequestParam request = this._cgiRequestParam.Dequeue();
+					request = this._cgiRequestParam.Dequeue();
 					// This stores a new boxed int. The specifier below must receive this exact
 					// object so the reference comparison in EndCgiWorker can match it.
 					cgiWorker.optionalObject = this.GetId();
 					if (request != null)
 					{
-						CgiWorkerSpecifier cgiWorkerSpecifier = new CgiWorkerSpecifier(cgiWorker.optionalObject, request.Host);
+						cgiWorkerSpecifier = new CgiWorkerSpecifier(cgiWorker.optionalObject, request.Host);
 						this._cgiWorkerSpecifier.Add(cgiWorkerSpecifier);
 						switch (request.Method)
 						{
@@ -255,8 +263,23 @@ namespace MELDARIA.CommonLib.Net
 					}
 				}
 			}
-			catch
+			catch (Exception e)
 			{
+				if (cgiWorkerSpecifier != null)
+				{
+					this._cgiWorkerSpecifier.Remove(cgiWorkerSpecifier);
+				}
+				if (cgiWorker != null)
+				{
+					this._usedCgiWorker.Remove(cgiWorker);
+				}
+				if (request != null)
+				{
+					foreach (ICgiCallback cgiCallback in this._iCgiCallback)
+					{
+						cgiCallback.CgiException(request.Host, e);
+					}
+				}
 			}
 		}
 
