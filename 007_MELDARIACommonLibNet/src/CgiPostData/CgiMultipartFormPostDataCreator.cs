@@ -84,9 +84,9 @@ namespace MELDARIA.CommonLib.Net.CgiPostData
 
                 if (ret.Length > 0)
                 {
-                    // The closing delimiter is written in the same form as the openers, without
+                    // The closing delimiter is written in the same form as the openers, with
                     // the trailing "--".
-                    byte[] bound = Encoding.UTF8.GetBytes(boundary);
+                    byte[] bound = Encoding.UTF8.GetBytes("--" + GetBoundary() + "--\r\n");
                     ret.Write(bound, 0, bound.Length);
 
                     postData = new byte[ret.Length];
