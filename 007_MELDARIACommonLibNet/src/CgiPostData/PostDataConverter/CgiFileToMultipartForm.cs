@@ -82,9 +82,9 @@ namespace MELDARIA.CommonLib.Net.CgiPostData.PostDataConverter
             if (!string.IsNullOrEmpty(_value.FileName))
             {
                 temp = "filename=\"" + _value.FileName + "\"" + "\r\n";
-                // The Content-Type value is written in quotes and follows the filename on a new
+                // The Content-Type value follows the filename on a new
                 // line.
-                temp += ContentType + "\"" + _value.ContentType + "\"";
+                temp += ContentType + _value.ContentType;
             }
 
             return temp;
@@ -124,23 +124,22 @@ namespace MELDARIA.CommonLib.Net.CgiPostData.PostDataConverter
 
                 data = base.AddData(data);
 
-                // An empty file writes only the Content-Disposition prefix, with no name or body.
+                // The header text is encoded with the encoding passed in; an empty file writes
+                // the header with no body.
+                byte[] buf1 = _encode.GetBytes(this.Getdata());
+                data.Write(buf1, 0, buf1.Length);
+
                 if (tmp.Length > 0)
                 {
                     byte[] work = new byte[tmp.Length];
                     tmp.Seek(0, SeekOrigin.Begin);
                     tmp.Read(work, 0, (int)tmp.Length);
 
-                    // The header text is always encoded as UTF-8; the encoding passed in is stored
-                    // in _encode but never applied here.
-                    byte[] buf1 = Encoding.UTF8.GetBytes(this.Getdata());
-                    data.Write(buf1, 0, buf1.Length);
-
                     data.Write(work, 0, work.Length);
-
-                    byte[] buf = Encoding.UTF8.GetBytes("\r\n");
-                    data.Write(buf, 0, buf.Length);
                 }
+
+                byte[] buf = Encoding.UTF8.GetBytes("\r\n");
+                data.Write(buf, 0, buf.Length);
             }
             catch
             {
