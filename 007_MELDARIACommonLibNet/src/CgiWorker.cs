@@ -91,7 +91,7 @@ namespace MELDARIA.CommonLib.Net
 			{
 				HttpStatusCode statusCode = httpWebResponse.StatusCode;
 				string statusDescription = httpWebResponse.StatusDescription;
-				foreach (var cb in _iCgiCallback)
+				foreach (var cb in GetCallbacks())
 				{
 					// Status is reported before the body is read, so listeners see the status even
 					// when reading the body fails.
@@ -100,7 +100,7 @@ namespace MELDARIA.CommonLib.Net
 				stream = httpWebResponse.GetResponseStream();
 				streamReader = new StreamReader(stream, Encoding.GetEncoding(this.encodingCodepage));
 				string recvMessage = streamReader.ReadToEnd();
-				foreach (var cb in _iCgiCallback)
+				foreach (var cb in GetCallbacks())
 				{
 					cb.ReceiveCgiMessage(host, statusCode, statusDescription, recvMessage);
 				}
@@ -398,7 +398,7 @@ namespace MELDARIA.CommonLib.Net
 		{
 			if (this._iCgiCallback != null)
 			{
-				foreach (var cb in _iCgiCallback)
+				foreach (var cb in GetCallbacks())
 				{
 					cb.CgiWebException(this._host, e);
 				}
@@ -409,26 +409,42 @@ namespace MELDARIA.CommonLib.Net
 		{
 			if (this._iCgiCallback != null)
 			{
-				foreach (var cb in _iCgiCallback)
+				foreach (var cb in GetCallbacks())
 				{
 					cb.CgiException(this._host, e);
 				}
 			}
 		}
 
+		private ICgiCallback[] GetCallbacks()
+		{
+			lock (this._iCgiCallback)
+			{
+				ICgiCallback[] copy = new ICgiCallback[this._iCgiCallback.Count];
+				this._iCgiCallback.CopyTo(copy, 0);
+				return copy;
+			}
+		}
+
 		public void RegisterCallback(ICgiCallback obj)
 		{
-			if (!this._iCgiCallback.Contains(obj))
+			lock (this._iCgiCallback)
 			{
-				this._iCgiCallback.Add(obj);
+				if (!this._iCgiCallback.Contains(obj))
+				{
+					this._iCgiCallback.Add(obj);
+				}
 			}
 		}
 
 		public void ReleaseCallback(ICgiCallback obj)
 		{
-			if (this._iCgiCallback.Contains(obj))
+			lock (this._iCgiCallback)
 			{
-				this._iCgiCallback.Remove(obj);
+				if (this._iCgiCallback.Contains(obj))
+				{
+					this._iCgiCallback.Remove(obj);
+				}
 			}
 		}
 
