@@ -267,7 +267,7 @@ namespace MireDor.View
             if (e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl)
             { this.isControlPressed = true; }
 
-            if (e.Key == Key.LeftAlt || e.Key == Key.RightAlt)
+            if (e.Key == Key.LeftAlt || e.Key == Key.RightAlt || (e.Key == Key.System && (e.SystemKey == Key.LeftAlt || e.SystemKey == Key.RightAlt)))
             { this.isAltPressed = true; }
 
             if (e.Key == Key.F)
@@ -288,7 +288,7 @@ namespace MireDor.View
             if (e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl)
             { this.isControlPressed = false; }
 
-            if (e.Key == Key.LeftAlt || e.Key == Key.RightAlt)
+            if (e.Key == Key.LeftAlt || e.Key == Key.RightAlt || (e.Key == Key.System && (e.SystemKey == Key.LeftAlt || e.SystemKey == Key.RightAlt)))
             { this.isAltPressed = false; }
 
             if (e.Key == Key.F)
