@@ -111,8 +111,8 @@ namespace MelraRel
         /// </summary>
         public void Set(int zone, string value)
         {
-            // Every unit sharing the same ExtendedParentID is updated, not just UnitID itself.
-            var xels = doc_.Xdoc?.XPathSelectElements(string.Format("//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ExtendedParentID='{0}']", ParentID));
+            // Every unit sharing the same parent (ExtendedParentID, or its own ID when absent) is updated, not just UnitID itself.
+            var xels = doc_.Xdoc?.XPathSelectElements(string.Format("//VX3000System/SystemPreset/UnitConfig/VX-3000Unit[@ExtendedParentID='{0}' or (not(@ExtendedParentID) and @ID='{0}')]", ParentID));
             if (xels?.Any() != true)
             {//表示対象のユニットが見つからない場合はスルー
                 return;
