@@ -453,7 +453,7 @@ namespace MelraRel
             }
 
             private int _currentZone;
-            public int CurrentZone { get { return _currentZone; } set { _currentZone = value; } }
+            public int CurrentZone { get { return _currentZone; } set { _currentZone = value; RaisePropertyChanged("CurrentZone"); RaisePropertyChanged("DislpayEndZone"); } }
             public int DislpayEndZone
             {
                 get { return (_currentZone + MaxDisplayZone - 1); }
@@ -1095,26 +1095,32 @@ namespace MelraRel
         private void firstBack_Click(object sender, RoutedEventArgs e)
         {
             PageControlSource.Instance.nextMin();
+            SoundDataSource.Instance.UpdateDisplayGrid();
         }
         private void pageBack_Click(object sender, RoutedEventArgs e)
         {
             PageControlSource.Instance.backPage();
+            SoundDataSource.Instance.UpdateDisplayGrid();
         }
         private void oneBack_Click(object sender, RoutedEventArgs e)
         {
             PageControlSource.Instance.backOne();
+            SoundDataSource.Instance.UpdateDisplayGrid();
         }
         private void lastNextBack_Click(object sender, RoutedEventArgs e)
         {
             PageControlSource.Instance.nextMax();
+            SoundDataSource.Instance.UpdateDisplayGrid();
         }
         private void pageNext_Click(object sender, RoutedEventArgs e)
         {
             PageControlSource.Instance.nextPage();
+            SoundDataSource.Instance.UpdateDisplayGrid();
         }
         private void oneNext_Click(object sender, RoutedEventArgs e)
         {
             PageControlSource.Instance.nextOne();
+            SoundDataSource.Instance.UpdateDisplayGrid();
         }
         #endregion
     }
