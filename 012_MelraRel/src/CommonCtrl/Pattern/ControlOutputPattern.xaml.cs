@@ -614,10 +614,12 @@ namespace MelraRel.CommonCtrl.Pattern
                     {
                         foreach (var item in copiedData_.VX)
                         {
-                            // The source units are matched by unit id. A VX node is expected to
-                            // exist for every copied id, because the init call creates nodes only
-                            // for the units currently listed.
+                            // The source units are matched by unit id. A copied id may have no VX
+                            // node, because the init call creates nodes only for the units
+                            // currently listed; such ids are skipped.
                             var to = paste_to.XPathSelectElement(String.Format("./VX[@ID='{0}']", item.Key));
+                            if (null == to)
+                                continue;
 
                             to.SetAttributeValue("No", item.Value.VX);
                             to.SetAttributeValue("RMNo", item.Value.RM);
