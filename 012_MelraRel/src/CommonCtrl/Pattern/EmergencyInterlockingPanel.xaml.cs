@@ -41,11 +41,15 @@ namespace MelraRel.CommonCtrl.Pattern {
 
 			protected override void notifyPropertyChanged(object sender, PropertyChangedEventArgs e, bool ownerIsVisible) {
 				// While hidden, changes are ignored; notifyToVisible rebuilds on showing.
-				if (ownerIsVisible) sourceList_ = createInputList();
+				if (ownerIsVisible) {
+					sourceList_.Clear();
+					foreach (var d in createInputList()) sourceList_.Add(d);
+				}
 			}
 
 			protected override void notifyToVisible(object sender, DependencyPropertyChangedEventArgs e) {
-				sourceList_ = createInputList();
+				sourceList_.Clear();
+				foreach (var d in createInputList()) sourceList_.Add(d);
 				base.notifyToVisible(sender, e);
 			}
 
