@@ -374,7 +374,7 @@ namespace MelraRel.CommonCtrl.Pattern
         public static IEnumerable<XElement> ValidVxAudioInputNWAreaOnly(String vxid, XDocMan xdoc = null)
         {
             // 分辨出傳出自己network域
-            String myArea = XDocMan.Instance.XVX3000Unit(vxid, AppConst.VXUnitNetworkAreaIDAttr) ?? AppConst.DefNetworkArea;
+            String myArea = (xdoc ?? XDocMan.Instance).XVX3000Unit(vxid, AppConst.VXUnitNetworkAreaIDAttr) ?? AppConst.DefNetworkArea;
             if (xdoc == null)
             {
                 xdoc = XDocMan.Instance;
