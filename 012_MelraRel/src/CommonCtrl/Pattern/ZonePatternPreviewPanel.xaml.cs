@@ -199,7 +199,7 @@ namespace MelraRel.CommonCtrl.Pattern
                 var vxml= XDocMan.Instance.XVX3000Unit(VxID.ToString());
                 Model = vxml?.Attribute("Model")?.Value ?? string.Empty;
                 ABasIndividual = Model==AppConst.VXModel_3004 && vxml.Attribute("LineHowToUse")?.Value == AppConst.UseAsIndividual;
-                var aout = new HashSet<int>(vxml.Elements("AudioOutput").
+                var aout = new HashSet<int>((vxml?.Elements("AudioOutput") ?? Enumerable.Empty<XElement>()).
                         Where(x => x.Attribute("SpeakerLineUse")?.Value != AppConst.UnUse).
                         Select(x => XDocMan.AttrToInt(x, "ID", int.MaxValue)));
                 // Bit x of zone gives the state of zone x, but only for outputs whose speaker line
