@@ -50,11 +50,12 @@ namespace MelraRel
                 return;
             }
 
-            // uint addition can wrap silently. For example, three counts near uint.MaxValue could
-            // add up to a small sum that passes both range checks below.
+            // uint addition can wrap silently, so each count is also checked against the maximum
+            // on its own before the sum is trusted.
             uint sumOfVxUnit = vx3004fCount + vx3008fCount + vx3016fCount;
 
-            if (sumOfVxUnit > AppConst.VXUnitMax)
+            if (vx3004fCount > AppConst.VXUnitMax || vx3008fCount > AppConst.VXUnitMax || vx3016fCount > AppConst.VXUnitMax
+                || sumOfVxUnit > AppConst.VXUnitMax)
             {
                 MessageBox.Show(string.Format(ResourceServiceLib.Properties.Resources.MsgCreateWizardError_002, AppConst.VXUnitMax), ApplicationContext.Instance.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
