@@ -612,7 +612,7 @@ namespace MelraRel
                        new XAttribute("ControlIp", String.Format("192.168.14.{0}", DataClass.DataConst.IP_CtStart + intId)),
                        new XAttribute("Subnet", "255.255.255.0"),
                        new XAttribute("DefaultGateWay", "0.0.0.0"),
-                       new XAttribute("SystemName", GetName(eNames.eCtVolumeName,ctId, true, unitId))
+                       new XAttribute("SystemName", String.Empty)
                    );
         }
 
