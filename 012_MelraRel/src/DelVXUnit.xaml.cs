@@ -18,8 +18,8 @@ namespace MelraRel
         /// </summary>
         public HashSet<string> RemovedVxUnit { get; private set; }
         /// <summary>
-        /// The ExtendedParentID of every removed unit. A unit without that attribute adds a null
-        /// entry here.
+        /// The ExtendedParentID of every removed unit. A unit without that attribute adds its own
+        /// ID here.
         /// </summary>
         public HashSet<string> RemovedVxParentUnit { get; private set; }
 
@@ -96,7 +96,8 @@ namespace MelraRel
                     var e_ = xdoc.XPathSelectElement(xpath);
                     if (e_ != null)
                     {
-                        var exId = e_.Attribute("ExtendedParentID")?.Value;
+                        // A unit without ExtendedParentID is its own parent.
+                        var exId = e_.Attribute("ExtendedParentID")?.Value ?? chk.ID.ToString();
                         exUnitID.Add(exId);
                         e_.Remove();
                         var unit_id = chk.ID.ToString();
@@ -151,9 +152,10 @@ namespace MelraRel
                         enbale = false;
                     }
 
-                    // This requires both ID and ExtendedParentID on every unit. If either
-                    // attribute is missing, or the ID is not an integer, the dialog fails to open.
-                    var info = new ChkBox(name, false, int.Parse(id.Value), exID.Value, enbale);
+                    // This requires an ID on every unit; ExtendedParentID is optional and a unit
+                    // without it is its own parent. If the ID is missing or not an integer, the
+                    // dialog fails to open.
+                    var info = new ChkBox(name, false, int.Parse(id.Value), exID?.Value ?? id.Value, enbale);
                     chkInfoList.Add(info);
                 }
                 // The list is sorted by numeric ID, so "10" comes after "9". The subtraction
