@@ -127,10 +127,10 @@ namespace MelraRel
             {
                 var retSd = new ShareData(new Dictionary<ShareData.DelegateSig, Func<string>>()
                 {
-                    { ShareData.DelegateSig.eUnitId  , () => { return rmInfo_.ContainsKey(SelectedID) ? rmInfo_[SelectedID].unitID_  : ""; } },
-                    { ShareData.DelegateSig.eRmId    , () => { return rmInfo_.ContainsKey(SelectedID) ? rmInfo_[SelectedID].rmID_    : ""; } },
-                    { ShareData.DelegateSig.eRmType  , () => { return rmInfo_.ContainsKey(SelectedID) ? rmInfo_[SelectedID].rmType_  : ""; } },
-                    { ShareData.DelegateSig.eUnitModel   , () => { return rmInfo_.ContainsKey(SelectedID) ? rmInfo_[SelectedID].rmModel_ : ""; } }
+                    { ShareData.DelegateSig.eUnitId  , () => { return SelectedID != null && rmInfo_.ContainsKey(SelectedID) ? rmInfo_[SelectedID].unitID_  : ""; } },
+                    { ShareData.DelegateSig.eRmId    , () => { return SelectedID != null && rmInfo_.ContainsKey(SelectedID) ? rmInfo_[SelectedID].rmID_    : ""; } },
+                    { ShareData.DelegateSig.eRmType  , () => { return SelectedID != null && rmInfo_.ContainsKey(SelectedID) ? rmInfo_[SelectedID].rmType_  : ""; } },
+                    { ShareData.DelegateSig.eUnitModel   , () => { return SelectedID != null && rmInfo_.ContainsKey(SelectedID) ? rmInfo_[SelectedID].rmModel_ : ""; } }
                 }, ShareData.OwnerType.Rm)
                 {
                     // Lets row objects ask this owner for zone lists filtered by network area
