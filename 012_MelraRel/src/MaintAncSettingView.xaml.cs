@@ -16,6 +16,7 @@ namespace MelraRel
     public partial class MaintAncSettingView : UserControl, MentenanceWindowNotifyControl.IChangeData
     {
         private PropertyChangedEventHandler  connectChangeHandler;
+        private bool isConnectHandlerRegistered;
 
         public MaintAncSettingView()
         {
@@ -27,6 +28,23 @@ namespace MelraRel
             connectChangeHandler = new PropertyChangedEventHandler(ConnectChangeHandler);
             // The delegate is kept in a field so the same instance can be passed to Clear later.
             NotifyPropertyUtil.Instance.Regist(connectChangeHandler);
+            isConnectHandlerRegistered = true;
+            Loaded += (s, e) =>
+            {
+                if (!isConnectHandlerRegistered)
+                {
+                    NotifyPropertyUtil.Instance.Regist(connectChangeHandler);
+                    isConnectHandlerRegistered = true;
+                }
+            };
+            Unloaded += (s, e) =>
+            {
+                if (isConnectHandlerRegistered)
+                {
+                    NotifyPropertyUtil.Instance.Clear(connectChangeHandler);
+                    isConnectHandlerRegistered = false;
+                }
+            };
 
             DataContext = new MaintAncSettingViewModel();;
             // Fills the unit list at once, without waiting for the next setting-file update.
