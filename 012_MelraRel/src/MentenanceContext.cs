@@ -244,16 +244,9 @@ namespace MelraRel
                     cde.Dispose();
                     sem.Close();
 
-                    lock (ConfigTargetRemoteUnits)
-                    {
-                        if (this.IsWatch && this.isConfigTargetRemoteUnitExists())
-                        {
-                            // The fetch round updated CurrentConfigData on the same objects the
-                            // copy shares, so swapping the copy back keeps those results. The swap
-                            // is skipped once Init has cleared the list or stopped watching.
-                            ConfigTargetRemoteUnits = remoteUnits.Select(v => v).ToList();
-                        }
-                    }
+                    // The fetch round updated CurrentConfigData on the same objects the list
+                    // holds, so the list is left as it is: units added or cleared by Init during
+                    // the round stay added or cleared.
                 }
 
                 // 次の実行を登録
