@@ -35,22 +35,20 @@ namespace MelraRel
 
         /// <summary>
         /// Bit 1 is set when UnitID arrives and bit 2 when RmUnitID arrives. A value of 3 means
-        /// both are known. The field is static, so it is shared by every instance, and the
+        /// both are known. The field belongs to each instance, and the
         /// constructor resets it to 0.
         /// </summary>
-        private static int PropertyOK;
+        private int PropertyOK;
 
         private static void OnUnitIDPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             string Value = e.NewValue.ToString();
-            PropertyOK = PropertyOK | 1;
             staUnitID = Value;
             // Whichever callback runs second builds the DataSource, so binding order does not
-            // matter. The IDs come from the static fields, so they are the last values set on any
-            // instance.
-            if (d is RMUnitConfig myControl && PropertyOK == 3)
+            // matter. The IDs come from the properties of the control that changed.
+            if (d is RMUnitConfig myControl && (myControl.PropertyOK |= 1) == 3)
             {
-                myControl.DataContext = new DataSource(staUnitID, staRmUnitID);
+                myControl.DataContext = new DataSource(myControl.UnitID, myControl.RmUnitID);
             }
         }
 
@@ -76,20 +74,18 @@ namespace MelraRel
         private static void OnRmUnitIDPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             string Value = e.NewValue.ToString();
-            PropertyOK = PropertyOK | 2;
             staRmUnitID = Value;
-            if (d is RMUnitConfig myControl && PropertyOK == 3)
+            if (d is RMUnitConfig myControl && (myControl.PropertyOK |= 2) == 3)
             {
-                myControl.DataContext = new DataSource(staUnitID, staRmUnitID);
+                myControl.DataContext = new DataSource(myControl.UnitID, myControl.RmUnitID);
             }
         }
 
 
         public RMUnitConfig()
         {
-            // Resets the shared flags before the bindings in XAML fire during InitializeComponent.
-            // Without this, a second control could build its DataSource from the IDs of the
-            // previous one.
+            // Resets the flags before the bindings in XAML fire during InitializeComponent.
+            // Each control tracks its own flags and builds its DataSource from its own IDs.
             PropertyOK = 0;
             InitializeComponent();
         }
