@@ -22,13 +22,13 @@ namespace MelraRel
         public static readonly DependencyProperty UnitIDProperty =
             DependencyProperty.Register("UnitID", typeof(string), typeof(RMUnitConfigAux),
             new FrameworkPropertyMetadata("99", OnUnitIDPropertyChanged));
-        static string staUnitID = "";
+        string staUnitID = "";
 
         /// <summary>
         /// Bit 1 means UnitID was set and bit 2 means RmUnitID was set, so 3 means both. The field
-        /// is shared by all instances and reset to 0 by each constructor.
+        /// belongs to each instance and is reset to 0 by its constructor.
         /// </summary>
-        static int PropertyOK = 0;
+        int PropertyOK = 0;
 
         public string UnitID
         {
@@ -38,17 +38,18 @@ namespace MelraRel
 
         private static void OnUnitIDPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            PropertyOK |= 0b_00000001;
-            // A null value throws here. The static field keeps the last value set by any instance.
-            staUnitID = e.NewValue.ToString();
+            RMUnitConfigAux self = (RMUnitConfigAux)d;
+            self.PropertyOK |= 0b_00000001;
+            // A null value throws here. The field keeps the last value set on this instance.
+            self.staUnitID = e.NewValue.ToString();
 
             // The view model is built as soon as both IDs are known, whichever arrives second.
-            if (d is RMUnitConfigAux obj && 3 == PropertyOK)
+            if (d is RMUnitConfigAux obj && 3 == self.PropertyOK)
             {
                 // Setting all low 8 bits makes the value 255, so later ID changes no longer match
                 // 3 and do not rebuild the view model.
-                PropertyOK |= 0b_11111111;
-                DataSource vm = new DataSource(staUnitID, staRmUnitID);
+                self.PropertyOK |= 0b_11111111;
+                DataSource vm = new DataSource(self.staUnitID, self.staRmUnitID);
                 obj.IsVisibleChanged += vm.IsVisibleChanged;
                 obj.DataContext = vm;
             }
@@ -57,7 +58,7 @@ namespace MelraRel
         public static readonly DependencyProperty RmUnitIDProperty =
             DependencyProperty.Register("RmUnitID", typeof(string), typeof(RMUnitConfigAux),
             new FrameworkPropertyMetadata("99", OnRmUnitIDPropertyChanged));
-        static string staRmUnitID = "";
+        string staRmUnitID = "";
 
         public string RmUnitID
         {
@@ -67,13 +68,14 @@ namespace MelraRel
 
         private static void OnRmUnitIDPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            PropertyOK |= 0b_00000010;
-            staRmUnitID = e.NewValue.ToString();
+            RMUnitConfigAux self = (RMUnitConfigAux)d;
+            self.PropertyOK |= 0b_00000010;
+            self.staRmUnitID = e.NewValue.ToString();
 
-            if (d is RMUnitConfigAux obj && 3 == PropertyOK)
+            if (d is RMUnitConfigAux obj && 3 == self.PropertyOK)
             {
-                PropertyOK |= 0b_11111111;
-                DataSource vm = new DataSource(staUnitID, staRmUnitID);
+                self.PropertyOK |= 0b_11111111;
+                DataSource vm = new DataSource(self.staUnitID, self.staRmUnitID);
                 obj.IsVisibleChanged += vm.IsVisibleChanged;
                 obj.DataContext = vm;
             }
