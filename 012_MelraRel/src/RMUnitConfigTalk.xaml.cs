@@ -488,7 +488,7 @@ namespace MelraRel
             /// </summary>
             private string getChime(XElement e, bool start)
             {
-                var type = e.Attribute(start ? "StatChimeEnable" : "StopChimeEnable")?.Value;
+                var type = e?.Attribute(start ? "StatChimeEnable" : "StopChimeEnable")?.Value;
                 if (type == AppConst.RmChimeUse_Internal)
                 {
                     var val = e.Attribute(start ? "Start" : "Stop")?.Value;
