@@ -137,6 +137,10 @@ namespace MelraRel.Remote.Control
                             // the front, so the unit that already holds the connection is worked
                             // on first and its connection is reused rather than a second one
                             // opened.
+                            int leaderIndex = settingUnitList.IndexOf(srcLeaderUnit);
+                            UInt16[] leaderZones = zoneList[leaderIndex];
+                            zoneList.RemoveAt(leaderIndex);
+                            zoneList.Insert(0, leaderZones);
                             settingUnitList.Remove(srcLeaderUnit);
                             settingUnitList.Insert(0, _ConnectleaderUnit);
 
