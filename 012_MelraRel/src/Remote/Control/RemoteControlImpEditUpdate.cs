@@ -113,10 +113,14 @@ namespace MelraRel.Remote.Control
             {
               // 存在チェックを通過済みのインスタンスをするため、RemoteUnitSettingのみ差し替え
               _ConnectleaderUnit.RemoteUnitSetting = leader.RemoteUnitSetting;
+              int leaderIndex = settingUnitList.IndexOf(leader);
               settingUnitList.Remove(leader);
-              // The leader is moved to index 0, but requestDataList is not reordered. The loop
-              // below pairs the two lists by index, so once the leader leaves its original slot,
-              // units in front of it receive another entry's impedance and threshold data.
+              // The leader is moved to index 0, and its request data is moved with it in a local
+              // copy of requestDataList, because the loop below pairs the two lists by index.
+              requestDataList = new List<RequestData>(requestDataList);
+              RequestData leaderRequest = requestDataList[leaderIndex];
+              requestDataList.RemoveAt(leaderIndex);
+              requestDataList.Insert(0, leaderRequest);
               settingUnitList.Insert(0, _ConnectleaderUnit);
               leader = _ConnectleaderUnit;
 
