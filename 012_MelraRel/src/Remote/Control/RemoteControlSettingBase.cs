@@ -222,6 +222,7 @@ namespace MelraRel.Remote.Control
 
             var cde = new CountdownEvent(infos.Length);
             List<RemoteResult> remoteResultList = new List<RemoteResult>();
+            bool downloadError = false;
             foreach (var info in infos)
             {
                 #region Remote upload setting
@@ -255,6 +256,11 @@ namespace MelraRel.Remote.Control
                             p.update(info.Unit, 100, ProgressWaitWorkerDialog.MessageType.uploadingError);
                         }
                     }
+                    catch (Exception e)
+                    {
+                        Log.DetailLog.Write("RemoteControlSettingBase.remoteDownloadSetting Exception: " + e.ToString());
+                        downloadError = true;
+                    }
                     finally
                     {
                         sem.Release();
@@ -270,7 +276,7 @@ namespace MelraRel.Remote.Control
             Log.DetailLog.Write("RemoteControlSettingBase.remoteDownloadSetting End");
 
             // All() on an empty list is true, so if no info is a leader the call returns Success.
-            if (!remoteResultList.All(x => x.ResultType == RemoteConst.eRemoteResult.Success))
+            if (downloadError || !remoteResultList.All(x => x.ResultType == RemoteConst.eRemoteResult.Success))
             {
                 return RemoteConst.eRemoteResult.RemoteFail;
             }
@@ -374,6 +380,7 @@ namespace MelraRel.Remote.Control
 
                 var cde = new CountdownEvent(infos.Length);
                 List<RemoteResult> remoteResultList = new List<RemoteResult>();
+                bool uploadError = false;
                 foreach (var info in infos)
                 {
                     #region 送信
@@ -390,6 +397,12 @@ namespace MelraRel.Remote.Control
                             {
                                 remoteResultList.Add(result);
                             }
+                        }
+                        catch (Exception e)
+                        {
+                            Log.DetailLog.Write("RemoteControlSettingBase.remoteUploadSetting Exception: " + e.ToString());
+                            uploadError = true;
+                            (x as RemoteUnit.UploadInfo)?.Unit?.disconnect();
                         }
                         finally
                         {
@@ -446,7 +459,7 @@ namespace MelraRel.Remote.Control
                 cde.Wait();
 
                 Log.DetailLog.Write("end upload");
-                ret = RemoteConst.eRemoteResult.Success;
+                ret = uploadError ? RemoteConst.eRemoteResult.RemoteFail : RemoteConst.eRemoteResult.Success;
             }
             catch (Exception e)
             {
