@@ -103,19 +103,30 @@ namespace MelraRel.Remote.Control
                     }
                 }
 
-                // One signal per unit. If getImpInitData on a unit throws, the task never signals
-                // and Wait never returns.
+                // One signal per unit. Each task signals in finally, even when getImpInitData on
+                // its unit throws, so Wait returns after every unit has been tried.
                 CountdownEvent cde = new CountdownEvent(settingUnitList.Count());
                 for (int i = 0; i < settingUnitList.Count(); i++)
                 {
                     Task.Factory.StartNew((p) =>
                     {
                         int index = (int)p;
-                        RemoteUnit.ImpInitData impInitData = settingUnitList[index].getImpInitData(null);
-                        // Results are added in completion order, not in list order.
-                        lock (remoteResultList)
+                        try
                         {
-                            remoteResultList.Add(new ReceiveImpInitData() { ImpInitData = impInitData, RemoteUnit = settingUnitList[index] });
+                            RemoteUnit.ImpInitData impInitData = settingUnitList[index].getImpInitData(null);
+                            // Results are added in completion order, not in list order.
+                            lock (remoteResultList)
+                            {
+                                remoteResultList.Add(new ReceiveImpInitData() { ImpInitData = impInitData, RemoteUnit = settingUnitList[index] });
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            ex = App.GetInnerException(ex);
+                            Log.DetailLog.Write("Exception: " + ex.Message + "\n" + ex.StackTrace);
+                        }
+                        finally
+                        {
                             cde.Signal();
                         }
                     }, i);
