@@ -190,6 +190,7 @@ namespace MelraRel.Remote.Control
 
 					// 音質調整実際の処理
 					bool update = false;
+					bool failed = false;
 
 					// update becomes true if any single command succeeds, so failed commands are
 					// only logged and do not stop the rest.
@@ -202,6 +203,7 @@ namespace MelraRel.Remote.Control
 							return;
 						}
 
+						failed = true;
 						var s = "SQ_error : ";
 						if (r != null)
 						{
@@ -277,7 +279,7 @@ namespace MelraRel.Remote.Control
 					}
 
 					// The reflect step runs only if at least one command succeeded; with all
-					// failures the method still returns Succeeded.
+					// failures the method returns Failed.
 					if (update)
 					{
 						//実行途中で保留状態になっている可能性があるので問答無用ですべて処理を中止するコマンド送る。
@@ -296,6 +298,10 @@ namespace MelraRel.Remote.Control
 							// A failed reflect step is caught below and turned into Failed.
 							throw new ApplicationException();
 						}
+					}
+					else if (failed)
+					{
+						return RemoteControlSoundQualityResult.Failed;
 					}
 					return RemoteControlSoundQualityResult.Succeeded;
 				}
