@@ -2565,7 +2565,7 @@ namespace MelraRel.Remote.Control
                     Log.DetailLog.Write(string.Format("putCmd() [{0}]: 破棄 Pos={1}", _unit.IpAddress, pos));
                     // Bytes the parser marks as unusable end the walk at this position.
                     unparsed = new byte[] { };
-                    break;
+                    return retTF;
                 }
                 else
                 {
