@@ -223,30 +223,19 @@ namespace MelraRel.Remote.Ftp
         public string[] GetFileList(string mask)
         {
             // connect and start pasive transfer if else not
-            if (!_loggedIn)
-                Login();
+            if (!_loggedIn && !Login())
+                throw new FTPException("Cannot log in to the FTP site: " + _remoteHost, null);
 
             // PASVモードでのセッションスタート
             // grab a data socket
             using (Socket dataSocket = CreateDataSocket())
             {
                 // The data socket is opened above with EPSV before NLST is sent. A 226 may come at
-                // once. After a 150 or 125, a second reply must be 226, otherwise nothing is read.
+                // once. After a 150 or 125, a second reply, read once the data is drained, must be 226.
                 FTPReply reply = SendCommand("NLST " + mask);
                 if (reply.Code != 226)
                 {
-                    if (reply.Code == 150 || reply.Code == 125)
-                    {
-                        Thread.Sleep(100);
-                        reply = ReadReply();
-
-                        if (reply.Code != 226)
-                        {
-                            this.MessageString = reply.Reply;
-                            throw new FTPException(reply);
-                        }
-                    }
-                    else
+                    if (reply.Code != 150 && reply.Code != 125)
                     {
                         this.MessageString = reply.Reply;
                         throw new FTPException(reply);
@@ -269,6 +258,17 @@ namespace MelraRel.Remote.Ftp
 
                 Thread.Sleep(100);
                 dataSocket.Close();
+
+                if (reply.Code == 150 || reply.Code == 125)
+                {
+                    reply = ReadReply();
+
+                    if (reply.Code != 226)
+                    {
+                        this.MessageString = reply.Reply;
+                        throw new FTPException(reply);
+                    }
+                }
 
                 if (!isResponseSuccess(reply.Code))
                 {
@@ -566,6 +566,11 @@ namespace MelraRel.Remote.Ftp
                 Login();
             this.SetBinaryMode(true);
 
+            if (!System.IO.File.Exists(fileName))
+            {
+                throw new FTPException("The file: " + fileName + " was not found. Cannot upload the file to the FTP site.", null);
+            }
+
             //データ用ソケットの作成 
             using (Socket dataSocket = CreateDataSocket())
             {
@@ -604,7 +609,7 @@ namespace MelraRel.Remote.Ftp
                     throw new FTPException(reply);
                 }
 
-                // The local file is checked only after STOR is accepted. If it is missing, the
+                // The local file is checked again after STOR is accepted. If it is missing then, the
                 // data connection is closed with nothing sent and the final reply is not read.
                 bool file_not_found = false;
 
@@ -663,7 +668,7 @@ namespace MelraRel.Remote.Ftp
             if (!_loggedIn)
                 Login();
             FTPReply reply = SendCommand("DELE " + fileName);
-            bool status = false;
+            bool status = isResponseSuccess(reply.Code);
             this.MessageString = reply.Reply;
             return status;
         }
@@ -797,7 +802,8 @@ namespace MelraRel.Remote.Ftp
         }
 
         /// <summary>
-        /// Reads the control socket until one Receive returns fewer than BLOCK_SIZE bytes, so a
+        /// Reads the control socket until one Receive returns fewer than BLOCK_SIZE bytes and the
+        /// text holds a line break, so a
         /// reply that fills exactly 512 bytes waits for another read. After splitting on '\n' it
         /// keeps the second-to-last piece. For example, "220 Ready\r\n" becomes "220 Ready\r" and
         /// "", which gives "220 Ready\r" with the '\r' still attached.
@@ -814,12 +820,12 @@ namespace MelraRel.Remote.Ftp
                 buffer.Initialize();
                 bytes = _clientSocket.Receive(buffer, buffer.Length, 0);
                 _receiveBuffer.Append(DefaultEncoding.GetString(buffer, 0, bytes));
-            } while (bytes >= (buffer.Length));
+            } while (bytes >= (buffer.Length) || (bytes > 0 && _receiveBuffer.ToString().IndexOf('\n') < 0));
 
             string msg = _receiveBuffer.ToString();
 
             var lines = msg.Split('\n');
-            if (msg.Length > 2)
+            if (lines.Length > 1)
             {
                 //null以外の文字の一番下をmsgに
                 msg = lines[lines.Length - 2];
