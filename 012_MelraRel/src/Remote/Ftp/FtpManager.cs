@@ -57,6 +57,7 @@ namespace MelraRel.Remote.Ftp
             _isChangeDirectoryForce = isChangeDirectoryForce;
             IPAddress ipAddress = IPAddress.Parse(_remoteUnit.IpAddress);
             _ftp = new FTP(ipAddress);
+            this.ePathType = ServerPathType.rootFolder;
             // A failed connection returns before any folder state is touched. Its result is mapped
             // onto the login result values, and any unmapped result becomes Fail.
             ConnectResult result = _ftp.InnerLogin();
@@ -96,8 +97,8 @@ namespace MelraRel.Remote.Ftp
                 bool isChange = this.changeMessageDirectory();
 
                 // If the Message folder is missing and not created, _messageFolderList stays null.
-                // The message methods that take that list then throw a NullReferenceException, and
-                // only DownloadMessageSum guards against it.
+                // getMessageSize and UploadMessageFile then throw a NullReferenceException; the
+                // other message methods guard against it.
                 if (isChange == true)
                 {
                     _messageFolderList = getFileList(_ftp);
@@ -512,7 +513,7 @@ namespace MelraRel.Remote.Ftp
             // whichever folder the session ends up in.
             this.changeMessageDirectory();
 
-            if (this.isExistsFile(_messageFolderList, fileName))
+            if (_messageFolderList != null && this.isExistsFile(_messageFolderList, fileName))
             {
                 _ftp.DownloadFile(fileName, localPath);
             }
@@ -565,7 +566,7 @@ namespace MelraRel.Remote.Ftp
 
             this.changeMessageDirectory();
 
-            if (this.isExistsFile(_messageFolderList, fileName))
+            if (_messageFolderList != null && this.isExistsFile(_messageFolderList, fileName))
             {
                 if (_ftp.DeleteFile(fileName) == false)
                 {
