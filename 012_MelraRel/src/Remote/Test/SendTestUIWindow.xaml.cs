@@ -221,8 +221,8 @@ namespace MelraRel.Remote.Test
                 set
                 {
                     // Both null and an empty array must be handled here. Aggregate throws on an
-                    // empty array, so null is mapped to an empty string and an empty array is not.
-                    this.ReceiveData = (value == null) ? 
+                    // empty array, so both null and an empty array are mapped to an empty string.
+                    this.ReceiveData = (value == null || value.Length == 0) ? 
                         String.Empty :
                         value.Select(x => x.ToString("X02")).Aggregate((x, y) => x + ", " + y);
                 }
