@@ -96,10 +96,10 @@ namespace MelraRel.SettingPage.InvalidSetting
 							// このVX装置IDが、アナログ音入力の出力先に含まれていたら追加
 							string[] zoneUnits = Vxd.XZonePatternVX(content.Attribute("Data3")?.Value).Where(x => (x.Attribute("Zone")?.Value ?? AppConst.ZoneDefaultValue) != AppConst.ZoneDefaultValue).Select(y => y.Attribute("ID")?.Value).ToArray();
 
-							// If the analog source unit's area contains the area of any unit with
+							// If the analog source unit's area is the same as the area of any unit with
 							// an active zone in the pattern, the sound reaches an output and the
 							// event is not reported.
-							if (zoneUnits.Any(x => areaMap[param[0]].Contains(areaMap[x])))
+							if (zoneUnits.Any(x => areaMap[param[0]] == areaMap[x]))
 							{
 								// ネットワークエリアがコンフィグに含まれている場合、エリアIDで判定する
 								continue;
