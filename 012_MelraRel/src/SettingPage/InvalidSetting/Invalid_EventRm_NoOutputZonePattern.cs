@@ -106,7 +106,7 @@ namespace MelraRel.SettingPage.InvalidSetting {
 							// 選択ゾーンパターンを属するVXを取得します
 							var vxs = Vxd.XZonePatternVX(ev.Attribute("Data3")?.Value).Where(x => (x.Attribute("Zone")?.Value ?? AppConst.ZoneDefaultValue) != AppConst.ZoneDefaultValue).Select(y => y.Attribute("ID")?.Value).ToArray();
 							// 対象音源と同じエリアに出力できるか
-							if(vxs.Any(x => areaMap[param[0]].Contains(areaMap[x]))) continue;
+							if(vxs.Any(x => areaMap[param[0]] == areaMap[x])) continue;
 
 							// ushort.MaxValue marks an input number that has no analog input slot;
 							// such events fall through and are flagged.
