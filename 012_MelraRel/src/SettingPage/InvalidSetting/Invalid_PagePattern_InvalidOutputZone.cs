@@ -173,10 +173,10 @@ namespace MelraRel.SettingPage.InvalidSetting
                                     // アナログ入力 インデペンデント音声
                                     var aUnitId = src?.Element("Analog")?.Attribute("UnitID")?.Value;
                                     var aCh = src?.Element("Analog")?.Attribute("Channel")?.Value;
-                                    // Only the case where both unit and channel are unset is
-                                    // skipped; if just one is unset, the dictionary lookup below
-                                    // can throw and end the whole check through the outer catch.
-                                    if (aUnitId == AppConst.NoItem && aCh == AppConst.NoItem)
+                                    // A source with both unit and channel unset, or with no unit
+                                    // attribute, is skipped; a null key would make the lookup
+                                    // below throw and end the whole check through the outer catch.
+                                    if (aUnitId is null || (aUnitId == AppConst.NoItem && aCh == AppConst.NoItem))
                                     {
                                         // 何もチェックしない
                                         continue;
@@ -215,7 +215,7 @@ namespace MelraRel.SettingPage.InvalidSetting
                                     // RM-AUX マルチ音声（アナログ子機を使用）
                                     var aVUnitId = src?.Element("RM")?.Attribute("VX-UnitID")?.Value;
                                     var vRmUnitId = src?.Element("RM")?.Attribute("RM-UnitID")?.Value;
-                                    if (aVUnitId == AppConst.NoItem && vRmUnitId == AppConst.NoItem)
+                                    if (aVUnitId is null || (aVUnitId == AppConst.NoItem && vRmUnitId == AppConst.NoItem))
                                     {
                                         // 何もチェックしない
                                         continue;
