@@ -99,7 +99,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 						else if (srcKind == AppConst.InputSourceKind_AnalogIn) {
 							var unit = src?.Element( "Analog" )?.Attribute( "UnitID" )?.Value;
 							var ain = src?.Element( "Analog" )?.Attribute( "Channel" )?.Value;
-							if (unit == AppConst.NoItem && ain == AppConst.NoItem) continue;
+							if (unit == AppConst.NoItem || ain == AppConst.NoItem) continue;
 							// Passes if any output unit's area is contained in the source unit's
 							// area; an unknown unit ID throws and ends the whole check as false.
 							if (ids.Any( x => areaMap[unit].Contains( areaMap[x] ) )) continue;
