@@ -268,13 +268,10 @@ namespace MelraRel.SettingPage.InvalidSetting
                                             {
                                                 foreach (var lcx2 in lc2)
                                                 {
-                                                    // Two ranges are flagged when either end of the j
-                                                    // range falls inside the i range. Each pair is
-                                                    // checked once, with j after i, so a j range that
-                                                    // strictly encloses the i range is not caught by
-                                                    // this test.
-                                                    if ((lcx2.Item3 >= lcx.Item3) && (lcx2.Item3 <= lcx.Item4) ||
-                                                        (lcx2.Item4 >= lcx.Item3) && (lcx2.Item4 <= lcx.Item4))
+                                                    // Two ranges are flagged when they share at least
+                                                    // one port. Each pair is checked once, with j
+                                                    // after i.
+                                                    if ((lcx2.Item3 <= lcx.Item4) && (lcx2.Item4 >= lcx.Item3))
                                                     {
                                                         // A range can collide with several others, so the
                                                         // list is kept free of duplicates and each range is
