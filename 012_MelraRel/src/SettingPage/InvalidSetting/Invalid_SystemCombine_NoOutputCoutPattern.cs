@@ -148,8 +148,7 @@ namespace MelraRel.SettingPage.InvalidSetting
                             var vxdsc = Vxp.Systems[item.RlSystemID]?.Vxd;
                             // An entry counts as invalid if the related system has no data loaded,
                             // if the pattern lookup returns null, or if IsValid is false. An
-                            // unknown RlSystemID makes the dictionary throw, and the catch below
-                            // then returns false for the whole check.
+                            // unknown RlSystemID is treated as a system with no data loaded.
                             if (vxdsc == null ||
                                 vxdsc.CoutPattern[(ushort)item.RlPatternID]?.IsValid != true)
                                 list.Add(item);
