@@ -100,6 +100,13 @@ namespace MelraRel.SettingPage.PrioritySetting
 		{
 			// Numbering restarts at zero each time the list is rebuilt.
 			int rowNo = 0;
+			if (SourceList != null)
+			{
+				foreach (PriorityDataRm row in SourceList.OfType<PriorityDataRm>())
+				{
+					PriorityDataRm.nameChanged_ -= new EventHandler(row.NameChangedHandler);
+				}
+			}
 			SourceList = createSourceList(ref rowNo);
 		}
 
