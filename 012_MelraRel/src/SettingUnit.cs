@@ -14,7 +14,7 @@ namespace MelraRel
     /// <summary>
     /// <para>ユニット毎の設定内容を保持するクラス</para>
     /// </summary>
-    public class SettingUnit
+    public class SettingUnit : INotifyPropertyChanged
     {
         private List<XDocMan.RmType> _rmTypeList;
         private List<int> _rmExtCntCurrentList;
