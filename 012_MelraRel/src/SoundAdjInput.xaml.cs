@@ -1063,7 +1063,7 @@ namespace MelraRel
                     {
                         lstBindedList.AddRange(XDocMan.Instance.Vxd.Vx[(ushort)vxid]?.Pm?.AudioInput.Values
                             .Where(x => x.ID != id && x?.AnalogInput.Bind == id) // 自インスタンスは除外する
-                            .Select(x => x.ID.ToString()));
+                            .Select(x => x.AinID.ToString()));
                     }
                 }
 
