@@ -113,7 +113,7 @@ namespace MelraRel
                 // When p2 is a PM audio-input ID the PM range is used, whatever p1 is.
                 if (ain != SOUNDNO_INVALID)//PMの音声入力CH
                 {
-                    no = (UInt16)(SOUND_PM_OFFSET + DataClass.DataConst.MaxPmAin * DataClass.DataConst.MaxPm * p1 + ain);
+                    no = (UInt16)(SOUND_PM_OFFSET + DataClass.DataConst.MaxPmAin * p1 + ain);
                 }
                 else
                 {
