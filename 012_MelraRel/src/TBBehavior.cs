@@ -262,9 +262,9 @@ namespace MelraRel
 				return;
 			}
 
-			// Bindings that update on every change skip clamping here. GetBindingExpression must
-			// not be null at this point, or this line throws.
-			if (textBox.GetBindingExpression(TextBox.TextProperty).ParentBinding.UpdateSourceTrigger == UpdateSourceTrigger.PropertyChanged)
+			// Bindings that update on every change skip clamping here. A text box with no
+			// binding goes on to clamping.
+			if (textBox.GetBindingExpression(TextBox.TextProperty)?.ParentBinding.UpdateSourceTrigger == UpdateSourceTrigger.PropertyChanged)
 			{
 				return;
 			}
