@@ -82,6 +82,7 @@ namespace MelraRel
             UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
             DataList = this.buildDataList(unitId);
 
+            UnitStateFaultData.PropertyChanged -= new PropertyChangedEventHandler( this.DataChange );
             UnitStateFaultData.PropertyChanged += new PropertyChangedEventHandler( this.DataChange );
 
             // A fixed resource string with no unit name, re-read when the language changes.
@@ -237,6 +238,15 @@ namespace MelraRel
         public UnitStateAmp()
         {
             this.InitializeComponent();
+            this.Unloaded += new RoutedEventHandler(this.OnUnloaded);
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (UnitStateFaultData != null)
+            {
+                UnitStateFaultData.PropertyChanged -= new PropertyChangedEventHandler(this.DataChange);
+            }
         }
         /// <summary>
         /// Row count follows the unit type: eVx3004F has 4 amplifiers, eVx3008F has 3 and eVx3016F
@@ -272,6 +282,10 @@ namespace MelraRel
         private void click_up(object sender, MouseButtonEventArgs e)
         {
             DataSource item = GridPanel.SelectedItem as DataSource;
+            if (item == null)
+            {
+                return;
+            }
             string title = ResourceServiceLib.Properties.Resources.ApplicationName;
             Window detailWindow = null;
             switch (item.ItemType)
