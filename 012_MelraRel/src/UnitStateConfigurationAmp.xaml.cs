@@ -70,11 +70,23 @@ namespace MelraRel
             UnitStateConst.WindowSetting.init(GridPanel);
             // The default "-1" parses. A non-numeric UnitID throws here.
             var unitId = int.Parse(UnitID);
+            if (UnitStateFaultData != null)
+            {
+                UnitStateFaultData.PropertyChanged -= DataChange;
+            }
             UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
             DataList = buildDataList(unitId);
             UnitStateFaultData.PropertyChanged +=  DataChange;
             HeaderTitle = ResourceServiceLib.Properties.Resources.UiUnitStatus_Amp_Configuration_Title;
             DataContext = this;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (UnitStateFaultData != null)
+            {
+                UnitStateFaultData.PropertyChanged -= DataChange;
+            }
         }
 
         /// <summary>
@@ -114,6 +126,7 @@ namespace MelraRel
         public UnitStateConfigurationAmp()
         {
             InitializeComponent();
+            Unloaded += OnUnloaded;
         }
 
         /// <summary>
