@@ -60,9 +60,10 @@ namespace MelraRel
             // UnitID defaults to "-1". A value that is not an integer makes int.Parse throw.
             int id = int.Parse(this.UnitID);
             this.UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(id);
-            // DataList raises no change notification, so it must be filled before DataContext is
-            // set below.
+            // DataList is filled before DataContext is set below; on a later load, the change
+            // is announced so the existing binding picks up the new rows.
             this.DataList = this.buildDataList(id);
+            this.NotifyPropertyChanged(nameof(this.DataList));
 
             // This subscription is removed again in Dispose.
             this.UnitStateFaultData.PropertyChanged += this.DataChange;
