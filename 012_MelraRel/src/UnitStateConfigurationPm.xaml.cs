@@ -80,7 +80,8 @@ namespace MelraRel
         {
             // Relative Data Change
             if ((e.PropertyName == "HasPm")
-                || (e.PropertyName == "PmCurrentList"))
+                || (e.PropertyName == "PmCurrentList")
+                || (e.PropertyName == "PmErrorStateList"))
             {
                 foreach (var data in DataList)
                 {
