@@ -78,9 +78,18 @@ namespace MelraRel
             var unitId = int.Parse(UnitID);
             UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
             DataList = buildDataList(unitId);
+            UnitStateFaultData.PropertyChanged -= this.DataChange;
             UnitStateFaultData.PropertyChanged += this.DataChange;
             HeaderTitle = ResourceServiceLib.Properties.Resources.UiUnitStatus_Rm_Configuration_Title;
             DataContext = this;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (UnitStateFaultData != null)
+            {
+                UnitStateFaultData.PropertyChanged -= this.DataChange;
+            }
         }
 
         /// <summary>
@@ -121,6 +130,7 @@ namespace MelraRel
         public UnitStateConfigurationRm()
         {
             InitializeComponent();
+            Unloaded += OnUnloaded;
         }
 
         /// <summary>
