@@ -120,6 +120,15 @@ namespace MelraRel
         public UnitStateConfigurationVx()
         {
             InitializeComponent();
+            Unloaded += OnUnloaded;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (UnitStateFaultData != null)
+            {
+                UnitStateFaultData.PropertyChanged -= this.DataChange;
+            }
         }
 
         /// <summary>
