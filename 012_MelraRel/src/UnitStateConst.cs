@@ -327,7 +327,7 @@ namespace MelraRel
                 IMsgDic.Add(ItemType.dc24vError, "UiUnitStatus_Item_dc24vError");
                 IMsgDic.Add(ItemType.dc12VError, "UiUnitStatus_Item_dc12VError");
                 IMsgDic.Add(ItemType.inputAudio1chError, "UiUnitStatus_Item_inputAudio1chError");
-                IMsgDic.Add(ItemType.inputAudio2chError, "UiUnitStatus_Item_outputSound2chError");
+                IMsgDic.Add(ItemType.inputAudio2chError, "UiUnitStatus_Item_inputAudio2chError");
                 IMsgDic.Add(ItemType.outputSound1chError, "UiUnitStatus_Item_outputSound1chError");
                 IMsgDic.Add(ItemType.outputSound2chError, "UiUnitStatus_Item_outputSound2chError");
                 IMsgDic.Add(ItemType.inputControl8chError, "UiUnitStatus_Item_inputControl8chError");
