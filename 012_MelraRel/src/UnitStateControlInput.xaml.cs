@@ -117,6 +117,13 @@ namespace MelraRel
         public UnitStateControlInput()
         {
             InitializeComponent();
+            this.Unloaded += (s, e) =>
+            {
+                if (this.UnitStateFaultData != null)
+                {
+                    this.UnitStateFaultData.PropertyChanged -= DataChange;
+                }
+            };
         }
 
         /// <summary>
