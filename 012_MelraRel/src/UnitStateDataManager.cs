@@ -487,9 +487,9 @@ namespace MelraRel
                                 if (failure.MainFailure.State[5] != 0) systemErrorState |= SystemErrorState.lanConnector2Error;
                                 if (failure.MainFailure.State[6] != 0) systemErrorState |= SystemErrorState.unitPowerError;
                             }
-                            // DataFailure is read here without a null check, unlike the check a
-                            // few lines below.
-                            if (failure.DataFailure.State != 0) systemErrorState |= SystemErrorState.settingDataError;
+                            // DataFailure is read here only when present, like the check a few
+                            // lines below.
+                            if (failure.DataFailure != null && failure.DataFailure.State != 0) systemErrorState |= SystemErrorState.settingDataError;
                         }
                         datum.SystemErrorState = systemErrorState;
 
