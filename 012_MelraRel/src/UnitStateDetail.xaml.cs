@@ -296,6 +296,8 @@ namespace MelraRel
             // to -1.
             int unitID = Int32.Parse(this.UnitID);
 
+            if (this.UnitStateFaultData != null)
+                this.UnitStateFaultData.PropertyChanged -= new PropertyChangedEventHandler(DataChange);
             this.UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitID);
             DataList = buildDataList(unitID);
             // DataChange walks DataList, so the subscription comes after the list is built.
@@ -363,6 +365,13 @@ namespace MelraRel
         public UnitStateDetail()
         {
             InitializeComponent();
+            this.Unloaded += OnUnloaded;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (this.UnitStateFaultData != null)
+                this.UnitStateFaultData.PropertyChanged -= new PropertyChangedEventHandler(DataChange);
         }
 
         private void DataChange(object sender, PropertyChangedEventArgs e)
