@@ -82,6 +82,7 @@ namespace MelraRel
             UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
             DataList = this.buildDataList(unitId);
 
+            UnitStateFaultData.PropertyChanged -= new PropertyChangedEventHandler( this.DataChange );
             UnitStateFaultData.PropertyChanged += new PropertyChangedEventHandler( this.DataChange );
 
             // Header title
@@ -267,6 +268,13 @@ namespace MelraRel
         public UnitStateDs()
         {
             this.InitializeComponent();
+            this.Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                {
+                    UnitStateFaultData.PropertyChanged -= new PropertyChangedEventHandler(this.DataChange);
+                }
+            };
         }
         /// <summary>
         /// The row order here is the display order. unitId is not used.
