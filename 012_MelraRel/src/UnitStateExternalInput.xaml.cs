@@ -68,6 +68,7 @@ namespace MelraRel
             this.UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
             DataList = buildDataList(unitId);
 
+            this.UnitStateFaultData.PropertyChanged -= DataChange;
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             this.HeaderTitle = this.UnitStateFaultData.SettingUnit.UnitName + " > " + ResourceServiceLib.Properties.Resources.UiFailureSim_State + " > " + ResourceServiceLib.Properties.Resources.UiUnitStatus_Item_externalInput;
@@ -111,6 +112,15 @@ namespace MelraRel
         public UnitStateExternalInput()
         {
             InitializeComponent();
+            Unloaded += OnUnloaded;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (this.UnitStateFaultData != null)
+            {
+                this.UnitStateFaultData.PropertyChanged -= DataChange;
+            }
         }
 
         /// <summary>
