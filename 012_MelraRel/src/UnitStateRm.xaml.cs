@@ -67,6 +67,7 @@ namespace MelraRel
             UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
             DataList = buildDataList(unitId);
 
+            UnitStateFaultData.PropertyChanged -= DataChange;
             UnitStateFaultData.PropertyChanged += DataChange;
 
             HeaderTitle = ResourceServiceLib.Properties.Resources.UiUnitStatus_Header_RmFailure;
@@ -115,6 +116,12 @@ namespace MelraRel
         public UnitStateRm()
         {
             InitializeComponent();
+            Unloaded += OnUnloaded;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (UnitStateFaultData != null) UnitStateFaultData.PropertyChanged -= DataChange;
         }
 
         private ObservableCollection<DataSource> buildDataList(int unitId)
@@ -264,8 +271,9 @@ namespace MelraRel
         void click_up(object sender, MouseButtonEventArgs e)
         {
             // The grid selects the row on mouse down, so by mouse up SelectedItem is the clicked
-            // row.
+            // row, or null when no row is selected.
             var data = GridPanel.SelectedItem as DataSource;
+            if (data == null) return;
             var t = ResourceServiceLib.Properties.Resources.ApplicationName;
             var index = getIndex(data.ItemType);
 
