@@ -62,6 +62,7 @@ namespace MelraRel
             this.UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
             DataList = buildDataList(unitId);
 
+            this.UnitStateFaultData.PropertyChanged -= DataChange;
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             // The unit name comes from getUnitName with the unit type, not from
@@ -114,6 +115,10 @@ namespace MelraRel
         public UnitStateSound()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (this.UnitStateFaultData != null) { this.UnitStateFaultData.PropertyChanged -= DataChange; }
+            };
         }
 
         private ObservableCollection<DataSource> buildDataList(int unitId)
