@@ -58,12 +58,13 @@ namespace MelraRel {
             // instance to every row.
             UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
             DataList = buildDataList(unitId);
+            NotifyPropertyChanged("DataList");
             UnitStateFaultData.PropertyChanged += DataChange;
             HeaderTitle = UnitStateFaultData.SettingUnit.UnitName + " > "
                 + ResourceServiceLib.Properties.Resources.UiFailureSim_State + " > "
                 + ResourceServiceLib.Properties.Resources.UiUnitStatus_Item_sp;
-            // This comes last. DataList raises no change notification, so a list assigned after
-            // DataContext would not reach the grid.
+            // This comes last. On a repeat Loaded DataContext is already this, so the new DataList
+            // reaches the grid through its own change notification above.
             DataContext = this;
         }
 
