@@ -83,7 +83,7 @@ namespace MelraRel
             UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
             DataList = this.buildDataList(unitId);
 
-            // The handler is added on every load event. It is removed in the finalizer by an equal
+            // The handler is added on every load event. It is removed on unload by an equal
             // delegate, because delegates compare by target and method.
             UnitStateFaultData.PropertyChanged += new PropertyChangedEventHandler( this.DataChange );
 
@@ -162,14 +162,14 @@ namespace MelraRel
 
 
             /// <summary>
-            /// Every branch here gives the Used text, so Status only goes blank when FailureCheck
-            /// is false.
+            /// Gives the Used text only when the standby input setting is on, otherwise Unused,
+            /// which makes Status blank.
             /// </summary>
             public string Configuration
             {
                 get
                 {
-                    string result = ResourceServiceLib.Properties.Resources.UiUnitStatus_Configuration_Used;
+                    string result = ResourceServiceLib.Properties.Resources.UiUnitStatus_Configuration_Unused;
                     switch (ItemType)
                     {
                         case UnitStateConst.StbInput.ItemType.stbInput:
@@ -252,6 +252,14 @@ namespace MelraRel
         public UnitStateStbInput()
         {
             this.InitializeComponent();
+            this.Unloaded += this.OnUnloaded;
+        }
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (UnitStateFaultData != null)
+            {
+                UnitStateFaultData.PropertyChanged -= new PropertyChangedEventHandler(this.DataChange);
+            }
         }
         private ObservableCollection<DataSource> buildDataList(int unitId)
         {
