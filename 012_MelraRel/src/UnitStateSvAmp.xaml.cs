@@ -53,6 +53,8 @@ namespace MelraRel {
             UnitStateConst.WindowSetting.init(GridPanel);
 
             var unitId = int.Parse(UnitID);
+            if (UnitStateFaultData != null)
+                UnitStateFaultData.PropertyChanged -= DataChange;
             // This is assigned before buildDataList because every row captures this instance and
             // shares it with the page.
             UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
@@ -64,6 +66,11 @@ namespace MelraRel {
             // This comes last. DataList raises no change notification, so a list assigned after
             // DataContext would not reach the grid.
             DataContext = this;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e) {
+            if (UnitStateFaultData != null)
+                UnitStateFaultData.PropertyChanged -= DataChange;
         }
 
         private void DataChange(object sender, PropertyChangedEventArgs e) {
@@ -160,6 +167,7 @@ namespace MelraRel {
 
         public UnitStateSvAmp() {
             InitializeComponent();
+            Unloaded += OnUnloaded;
         }
 
         private ObservableCollection<DataSource> buildDataList(int unitId) {
