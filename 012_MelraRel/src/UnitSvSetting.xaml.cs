@@ -946,7 +946,7 @@ namespace MelraRel
                 {
                     ds_ = ds;
                     id_ = id;
-                    this.IsolatorLinked_ = XDocMan.Instance.XAudioOutput(ds_.unitID_, id.ToString(), "IsolatorLink") == AppConst.Use;
+                    this.IsolatorLinked_ = XDocMan.Instance.XAudioOutput(ds_.unitID_, ZoneId.ToString(), "IsolatorLink") == AppConst.Use;
                 }
                 private DataSource ds_;
                 private int id_;
