@@ -47,8 +47,8 @@ namespace MelraRel.Utility
                     bool hasBody = false;
                     while (true)
                     {
-                        // Only header lines are read; lines after the boundary are never read, so
-                        // Body stays empty.
+                        // Header lines are read up to the boundary; everything after it becomes
+                        // the Body.
                         string line = sr.ReadLine();
                         if (line == null)
                         {
@@ -59,6 +59,7 @@ namespace MelraRel.Utility
                         {
                             // we reached the bounday indicating the end of headers and start of body
                             hasBody = true;
+                            Body = sr.ReadToEnd();
                             break;
                         }
                         else
