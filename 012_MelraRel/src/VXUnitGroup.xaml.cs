@@ -1488,11 +1488,12 @@ namespace MelraRel
 				auOut = auOut.OrderBy(x => AppConst.ABZoneToIdx(XDocMan.AttrToInt(x, "ID", int.MaxValue)));
 			}
 
+			int rowIndex = 0;
 			foreach (var audioOut in auOut)
 			{
 				var Id = audioOut.Attribute("ID")?.Value;
-				// Outputs whose ID is not an integer draw nothing, because their row cannot be
-				// computed.
+				int iRow = rowIndex++;
+				// Outputs whose ID is not an integer draw nothing, but still take their row.
 				if (!int.TryParse(Id, out int iId))
 				{
 					continue;
@@ -1502,9 +1503,9 @@ namespace MelraRel
 				var endofLineUnite = audioOut.Attribute("EndofLineUnitUse")?.Value ?? "???";
 				var isoLinkSet = audioOut.Attribute("IsolatorLink")?.Value;
 
-				// The vertical position comes from the numeric output ID, not from the sort order
-				// above. The sort only changes the order in which children are added.
-				double cvOffset = margin.Top + offsetTop + iId * GRID_ROW_HEIGHT;
+				// The vertical position follows the sort order above, matching the rows of the
+				// unit info grid.
+				double cvOffset = margin.Top + offsetTop + iRow * GRID_ROW_HEIGHT;
 
 
 				//--------------------------------
