@@ -201,9 +201,9 @@ namespace MelraRel
             //----------------------------------------------------
             ptnIds.Clear();
 
-            // Only VX unit failure entries whose ID equals this unit are cleared. Entries for
+            // Only VX unit failure entries that hold this unit are cleared. Entries for
             // other units are left as they are.
-            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.VXUnitFailure).Where(x => x?.ID == vxId))
+            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.VXUnitFailure).Where(x => x?[(byte)vxId] == true))
             {
                 ptnIds.Add(x.ID.ToString());
                 x[(byte)vxId] = false;  // VXユニット故障
