@@ -171,9 +171,9 @@ namespace MelraRel
 				{
 					return;
 				}
-				// Each isolator maps to eight consecutive zone outputs, offset by its number from
-				// the start of the isolator range.
-				zone = new HashSet<string>(Enumerable.Range(AppConst.AudioOutputRangeStart + (No - AppConst.ImRangeStart), 8).Select(x => x.ToString()));
+				// Each isolator maps to eight consecutive zone outputs, offset by eight times its
+				// number from the start of the isolator range.
+				zone = new HashSet<string>(Enumerable.Range(AppConst.AudioOutputRangeStart + (No - AppConst.ImRangeStart) * 8, 8).Select(x => x.ToString()));
 			}
 			foreach (var ele in XAudioOutput(unitId).Where(x => zone.Contains(x.Attribute("ID")?.Value)))
 			{
