@@ -506,9 +506,9 @@ namespace MelraRel {
                 ids.Add(unitId);
             }
 
-            // This is an ordinal string sort, so "10" sorts before "2". The numeric position found
+            // This is a numeric sort, so "2" sorts before "10". The numeric position found
             // below relies on this order.
-            var idsList = ids.OrderBy(id => id).ToList();
+            var idsList = ids.OrderBy(id => StringToInt(id, int.MaxValue)).ToList();
 
             // 対象ゾーン総数
             var ss = AppConst.AudioOutputRangeEnd_Vx3008 - AppConst.AudioOutputRangeStart + 1;
