@@ -113,11 +113,10 @@ namespace MelraRel
             patternIdRes.Clear();
 
             // 緊急シーケンスの初期化
-            foreach (var phase in Instance.Vxd.EmergencySequence.Values.SelectMany(x => x.Phases.Values).Where(x => x.EvType == 0 && x.MessageID.ToString() == evId))
+            foreach (var (seqKey, phase) in Instance.Vxd.EmergencySequence.SelectMany(s => s.Value.Phases.Values.Select(p => (s.Key, p))).Where(t => t.p.EvType == 0 && t.p.MessageID.ToString() == evId))
             {
-                // This set holds phase IDs, not pattern IDs, and those IDs are passed on as
-                // emergency sequence IDs.
-                patternIdRes.Add(phase.ID.ToString());
+                // This set holds the IDs of the emergency sequences that own the matching phases.
+                patternIdRes.Add(seqKey.ToString());
                 // Only phases with EvType 0 refer to an event message; phases of other types are
                 // left untouched.
                 phase.MessageID = (short)DataConst.NoItem;
