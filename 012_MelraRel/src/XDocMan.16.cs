@@ -57,11 +57,10 @@ namespace MelraRel
                     pattern.XPathSelectElements($"./{XDef.VX}").Remove();
 
                     // Vxd: 階段啓示パターン 出力パターン
-                    foreach (var phase in Vxd.EmergencyBroadcastPattern.Values.SelectMany(ebp => ebp.Phases.Values))
+                    foreach (var phase in Vxd.EmergencyBroadcastPattern.Values.SelectMany(ebp => ebp.Phases.Values).Where(ph => ph.ControlOutput == noInt))
                     {
-                        // This resets the control output of every phase in every emergency
-                        // broadcast pattern, not only the phases that refer to this pattern
-                        // number.
+                        // This resets the control output only of the phases in the emergency
+                        // broadcast patterns that refer to this pattern number.
                         phase.ControlOutput = (short)DataConst.NoItem;
                     }
 
@@ -206,7 +205,7 @@ namespace MelraRel
                 // hasVal stays false when the pattern has no input source at all, so an empty
                 // pattern is treated the same as a fully pruned one.
                 var hasVal = false;
-                foreach (var inpSrc in pattern.XPathSelectElements($"./{XDef.InputSource}"))
+                foreach (var inpSrc in pattern.XPathSelectElements($"./{XDef.InputSource}").ToArray())
                 {
                     // A kind that matches none of the four known values counts as no content, so
                     // that source is always removed.
@@ -222,9 +221,8 @@ namespace MelraRel
                         inpSrc.XPathSelectElement($"./{XDef.ExtNWUnit}[@Zone!='{AppConst.ZoneDefaultValue}']") != null;
                     if (!hasContent || !hasZone)
                     {
-                        // Removing the current node while iterating XPathSelectElements directly
-                        // can cut the walk short in LINQ to XML, so a later sibling may be missed
-                        // in this pass.
+                        // The sources are walked over a snapshot, so removing the current node
+                        // here does not cut the walk short and no later sibling is missed.
                         inpSrc.Remove();
                     }
                     else
