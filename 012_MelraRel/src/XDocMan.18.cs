@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -208,7 +209,7 @@ namespace MelraRel
         /// </summary>
         public XElement UnitConfig_VX3000Unit_VX3000CT_Key(string unitId, string ctId, string keyId, out bool created)
         {
-            XElement XVX30_CT_Key = XCTVolume(unitId, ctId, keyId);
+            XElement XVX30_CT_Key = XVX3000CT(unitId, ctId)?.Elements("Key").FirstOrDefault(x => x.Attribute("ID")?.Value == keyId);
             created = XVX30_CT_Key == null;
             if (XVX30_CT_Key == null)
             {
