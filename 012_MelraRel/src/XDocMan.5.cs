@@ -49,7 +49,7 @@ namespace MelraRel
 		}
 		public IEnumerable<XElement> XRMPriority(string vxid)
 		{
-			return XAnalogPriority().Where(x => x.Attribute("VX-UnitID")?.Value == vxid);
+			return XRMPriority().Where(x => x.Attribute("VX-UnitID")?.Value == vxid);
 		}
 		public XElement XRMPriority(string vxid, string id)
 		{
