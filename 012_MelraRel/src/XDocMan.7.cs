@@ -476,8 +476,8 @@ namespace MelraRel
         public bool RemoveElements(string path)
         {
             bool ret = false;
-            // Elements are removed one at a time while XPathSelectElements is being enumerated.
-            foreach (var item in doc?.XPathSelectElements(path) ?? Enumerable.Empty<XElement>())
+            // The matches are collected first, then removed one at a time.
+            foreach (var item in (doc?.XPathSelectElements(path) ?? Enumerable.Empty<XElement>()).ToList())
             {
                 item.Remove();
                 IsModified = true;
