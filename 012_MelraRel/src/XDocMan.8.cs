@@ -427,9 +427,9 @@ namespace MelraRel
                 // An unparsable unit ID becomes int.MaxValue and is then truncated to ushort by
                 // the cast.
                 var iUnitId = (ushort)StringToInt(unitId, int.MaxValue);
-                // The PM channel filter is parsed from ainId, not from pmAinCh; an empty or
+                // The PM channel filter is parsed from pmAinCh; an empty or
                 // non-numeric value gives -1, which selects every channel.
-                var pmAinCh2 = StringToInt(ainId, -1);
+                var pmAinCh2 = StringToInt(pmAinCh, -1);
 
                 var wkAinCh = Vxd.Vx[iUnitId]?.Pm?.AudioInput?.Values.ToArray();
                 var wkAinChList = wkAinCh ?? Enumerable.Empty<df008A_AudioInputForPM>();
