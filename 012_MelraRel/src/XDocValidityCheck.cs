@@ -992,7 +992,7 @@ namespace MelraRel
                 // SyllableNo may be NoItem, or it may be in range and refer to an existing
                 // SyllableData element. Otherwise it is cleared and the chime source is reset.
                 if (RangeCheck(SyllableNoAttr, 0, AppConst.SyllableFileMax - 1, AppConst.NoItem, null)
-                    || (SyllableNoAttr.Value != AppConst.NoItem && !doc.IsExist("//VX3000System/SystemPreset/EVSetting/SyllableData[@ID='" + SyllableNoAttr?.Value + "']")))
+                    || (SyllableNoAttr != null && SyllableNoAttr.Value != AppConst.NoItem && !doc.IsExist("//VX3000System/SystemPreset/EVSetting/SyllableData[@ID='" + SyllableNoAttr?.Value + "']")))
                 {
                     log("No source." + args(ID, SyllableNoAttr?.Value));
 
@@ -1916,7 +1916,7 @@ namespace MelraRel
             // 制御出力パターンがNoItemの場合
             // 連動機能を無効にする
             //
-            if (e.Attribute("COutPattern").Value == AppConst.NoItem)
+            if ((e.Attribute("COutPattern")?.Value ?? AppConst.NoItem) == AppConst.NoItem)
             {
                 e.SetAttributeValue("FunctionEnable", AppConst.UnUse);
                 modified = true;
