@@ -102,6 +102,49 @@ namespace DataClass.Tests
         }
 
         [Fact]
+        public void SystemPreset_OlderFrameWithoutTheUnicastPort_ReadsItsDefault()
+        {
+            var payload = new byte[80];
+            payload[64] = 0x88; payload[65] = 0x13;
+            var sp = df0004_SystemPreset.Create(new VXDsc(), new Tag(0x0004, new ushort[4], payload), new AdditionalInfo("x"));
+            Assert.Equal((5000, df0004_SystemPreset.DefUnicastAudiotStreamPort), (sp.AudioStreamPort, sp.UnicastAudioStreamPort));
+        }
+
+        [Fact]
+        public void NotifyMap_Remove_TakesANullValuedKey_AndRefusesAMissingOne()
+        {
+            var map = new NotifyMap<int, string>();
+            map.Add(1, null);
+            int removed = 0;
+            map.CollectionChanged += (s, a, k, v) => { if (a == System.Collections.Specialized.NotifyCollectionChangedAction.Remove && k == 1) removed++; };
+            Assert.True(map.Remove(1));
+            Assert.False(map.ContainsKey(1));
+            Assert.Equal(1, removed);
+            Assert.False(map.Remove(2));
+        }
+
+        [Fact]
+        public void RangeOfDouble_CountsItsSteps()
+        {
+            var range = new Range<double>(0, 3, 1, 0);
+            Assert.Equal(4, range.Count);
+            Assert.Equal(new[] { 0.0, 1, 2, 3 }, range.List);
+        }
+
+        [Fact]
+        public void PathGetParent_OfADirectoryWithATrailingSeparator_IsItsParent()
+        {
+            Assert.Equal("/a", Utility.PathGetParent("/a/b/", true));
+        }
+
+        [Fact]
+        public void GetMaxZone_Vx3004_ABUseHasEightZones_NormalUseFour()
+        {
+            Assert.Equal(8, DataConst.GetMaxZone(VXModel.VX3004F, true));
+            Assert.Equal(4, DataConst.GetMaxZone(VXModel.VX3004F, false));
+        }
+
+        [Fact]
         public void Crc32_OfTheCheckString()
         {
             var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
