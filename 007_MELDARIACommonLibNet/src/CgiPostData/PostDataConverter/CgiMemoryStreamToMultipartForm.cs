@@ -50,7 +50,10 @@ namespace MELDARIA.CommonLib.Net.CgiPostData.PostDataConverter
             try
             {
                 data = base.AddData(data);
-                // An empty stream contributes only the prefix, with no name or body line.
+                // An empty stream writes the name and blank line with no body.
+                byte[] buf1 = Encoding.UTF8.GetBytes(this.Getdata());
+                data.Write(buf1, 0, buf1.Length);
+
                 if (_value.Length > 0)
                 {
                     byte[] work = new byte[_value.Length];
@@ -59,14 +62,11 @@ namespace MELDARIA.CommonLib.Net.CgiPostData.PostDataConverter
                     // position.
                     _value.Read(work, 0, (int)_value.Length);
 
-                    byte[] buf1 = Encoding.UTF8.GetBytes(this.Getdata());
-                    data.Write(buf1, 0, buf1.Length);
-
                     data.Write(work, 0, work.Length);
-
-                    byte[] buf = Encoding.UTF8.GetBytes("\r\n");
-                    data.Write(buf, 0, buf.Length);
                 }
+
+                byte[] buf = Encoding.UTF8.GetBytes("\r\n");
+                data.Write(buf, 0, buf.Length);
             }
             catch
             {
