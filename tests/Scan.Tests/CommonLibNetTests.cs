@@ -69,6 +69,32 @@ namespace Scan.Tests
             Assert.Equal("POST /cgi-bin/set.cgi ip=192.0.2.10", server.Result);
         }
 
+        [Fact]
+        public void MultipartBody_FileAndEmptyParts_AreWellFormed_AndEndWithTheClosingDelimiter()
+        {
+            var data = new CgiMultipartFormPostDataCreator();
+            data.AddPostData(new CgiFileToMultiPartForm("fw", new FileData { FileName = "a.bin", ContentType = "application/octet-stream", File = new MemoryStream(new byte[] { 1, 2 }) }));
+            data.AddPostData(new CgiFileToMultiPartForm("log", new FileData { FileName = "e.txt", ContentType = "text/plain", File = new MemoryStream() }));
+            data.AddPostData(new CgiMemoryStreamToMultipartForm("memo", new MemoryStream()));
+            string b = data.GetContentType().Substring("multipart/form-data; boundary=".Length);
+
+            Assert.Equal("--" + b + "\r\nContent-Disposition: form-data; name=\"fw\"; filename=\"a.bin\"\r\nContent-Type: application/octet-stream\r\n\r\n\u0001\u0002\r\n"
+                + "--" + b + "\r\nContent-Disposition: form-data; name=\"log\"; filename=\"e.txt\"\r\nContent-Type: text/plain\r\n\r\n\r\n"
+                + "--" + b + "\r\nContent-Disposition: form-data; name=\"memo\"\r\n\r\n\r\n"
+                + "--" + b + "--\r\n", Encoding.Latin1.GetString(data.GetPostData()));
+        }
+
+        [Fact]
+        public void MultipartFile_WithShiftJis_WritesTheFileNameInShiftJis()
+        {
+            CodePages();
+            Encoding sjis = Encoding.GetEncoding("Shift_JIS");
+            var data = new CgiMultipartFormPostDataCreator();
+            data.AddPostData(new CgiFileToMultiPartForm("fw", new FileData { FileName = "設定.dat", ContentType = "application/octet-stream", File = new MemoryStream(new byte[] { 1 }) }, sjis));
+
+            Assert.Contains("filename=\"設定.dat\"", sjis.GetString(data.GetPostData()));
+        }
+
         private class TcpRecorder : ITcpCallback
         {
             public readonly TaskCompletionSource<bool> Connected = new TaskCompletionSource<bool>();
