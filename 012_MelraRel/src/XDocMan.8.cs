@@ -96,7 +96,8 @@ namespace MelraRel
                 return ZoneTypeKind.Disable;
             }
 
-            var parentId = eVx.Attribute("ExtendedParentID")?.Value;
+            // A unit without ExtendedParentID is its own parent.
+            var parentId = eVx.Attribute("ExtendedParentID")?.Value ?? vxid;
             var eParent = XVX3000Unit(parentId);
             // Amp models are collected from the extended parent, not from the unit itself, and the
             // standby amp is left out so it never decides a zone's type.
