@@ -477,7 +477,7 @@ namespace MelraRel
             /// <summary>
             /// 現在選択されているEventUnitInfo
             /// </summary>
-            private EventUnitInfo SelectedEui { get { return unitInfo_[SelectedID]; } }
+            private EventUnitInfo SelectedEui { get { return SelectedID != null ? unitInfo_[SelectedID] : null; } }
 
             private Map<string, EventUnitInfo> unitInfo_ = new Map<string, EventUnitInfo>();
             #endregion
