@@ -25,5 +25,17 @@ namespace Document.Tests
             Assert.Equal(AppConst.EvFuncBgmStop, XDocMan.Instance.XCtKeyContent(vxid, "1", key.TermID, "Function"));
             Assert.Null(XDocMan.Instance.XCtVolContent(vxid, "1", key.TermID));
         }
+
+        [Fact]
+        public void ControlInputPage_WithNoUnitToSelect_GivesEmptyIds()
+        {
+            XDocMan.Instance.SetDoc(XDocMan.GetInitializedDoc(AppConst.PowerSupply230V, 1, 0, 0), false, null);
+            XDocMan.Instance.XVX3000Unit().ToList().ForEach(x => x.Remove());
+
+            var page = new EventVxControlInput.CInDataSource();
+
+            Assert.Empty(page.IDList);
+            Assert.Null(page.SelectedID);
+        }
     }
 }
