@@ -42,6 +42,11 @@ namespace MelraRel
         /// </summary>
         private bool _isConnecting = false;
 
+        /// <summary>
+        /// ApplicationContextの変更通知先
+        /// </summary>
+        private PropertyChangedEventHandler _applicationContextHandler;
+
         public class ConfigTargetRetemoUnitManager
         {
             /// <summary>
@@ -482,10 +487,15 @@ namespace MelraRel
 
             _windwoEventNotifyControl = new List<MentenanceWindowNotifyControl>();
 
-            NotifyPropertyUtil.Instance.Regist((object e, PropertyChangedEventArgs p) =>
+            // Registered once: Init runs each time the maintenance window opens.
+            if (_applicationContextHandler == null)
             {
-                applicationContextPropertyChenged(p.PropertyName);
-            });
+                _applicationContextHandler = (object e, PropertyChangedEventArgs p) =>
+                {
+                    applicationContextPropertyChenged(p.PropertyName);
+                };
+                NotifyPropertyUtil.Instance.Regist(_applicationContextHandler);
+            }
 
 
             // メンテナンス用設定ドキュメント（DispatcherObject）はUIスレッドで作る
