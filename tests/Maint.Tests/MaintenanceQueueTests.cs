@@ -116,6 +116,61 @@ namespace Maint.Tests
         }
 
         [Fact]
+        public void ReopeningTheMaintenanceWindow_PassesAChangeToThePagesOnce()
+        {
+            var page = new Page();
+            MentenanceContext.Instance.Init();
+            MentenanceContext.Instance.Finish();
+            MentenanceContext.Instance.Init();
+            try
+            {
+                MentenanceContext.Instance.Regist(null, page, new List<DataType>());
+
+                ApplicationContext.Instance.RaisePropertyChanged(nameof(ApplicationContext.IsConnectEnable));
+
+                Assert.Equal(new[] { nameof(ApplicationContext.IsConnectEnable) }, page.Properties);
+            }
+            finally
+            {
+                MentenanceContext.Instance.Finish();
+            }
+        }
+
+        [Fact]
+        public void PollingRound_KeepsTheUnitsRegisteredWhileItRuns()
+        {
+            var manager = new MentenanceContext.ConfigTargetRetemoUnitManager();
+            var started = new ManualResetEventSlim();
+            var gate = new ManualResetEventSlim();
+            var old = new MelraRel.Remote.Unit.RemoteUnit { Fetching = () => { started.Set(); gate.Wait(); } };
+            var added = new MelraRel.Remote.Unit.RemoteUnit();
+            ApplicationContext.Instance.ConnectStatus = ApplicationContext.ConnectStatusType.connected;
+            try
+            {
+                manager.Add(old, null);
+                manager.Start();
+                Assert.True(started.Wait(5000));
+
+                // While the round fetches, the unit list is rebuilt as the fault data fetch does it.
+                manager.Init();
+                manager.Add(added, null);
+                manager.Start();
+                var timer = manager.Timer;
+                gate.Set();
+                WaitFor(() => manager.Timer != timer);
+
+                lock (manager.ConfigTargetRemoteUnits)
+                    Assert.Equal(new[] { added }, manager.ConfigTargetRemoteUnits.Select(x => x.RemoteUnit));
+            }
+            finally
+            {
+                gate.Set();
+                manager.Init();
+                ApplicationContext.Instance.ConnectStatus = ApplicationContext.ConnectStatusType.disconnected;
+            }
+        }
+
+        [Fact]
         public void ResultReachesTheCallerAndEveryPageRegisteredForItsType()
         {
             var terminal = new Page();

@@ -52,7 +52,9 @@ namespace MelraRel.Remote.Unit
         public string IpAddress { get; set; }
         public bool IsConnect { get; set; }
         public void disconnect() { }
-        public SystemData.ConfigData getSystemDataWithConnect() => null;
+        /// <summary>Runs inside each fetch of a polling round.</summary>
+        public Action Fetching;
+        public SystemData.ConfigData getSystemDataWithConnect() { Fetching?.Invoke(); return null; }
     }
 }
 namespace MelraRel.Remote.Control
