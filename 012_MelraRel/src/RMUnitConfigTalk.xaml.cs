@@ -18,13 +18,13 @@ namespace MelraRel
     {
         /// <summary>
         /// Bit 0 is set once UnitID has been assigned and bit 1 once RmUnitID has. The value 0x03
-        /// means both are known, and 0xff means the DataSource has already been built. The field is
-        /// static, so every instance of this panel shares it.
+        /// means both are known, and 0xff means the DataSource has already been built. The field
+        /// belongs to each instance of this panel.
         /// </summary>
-        private static int PropertyOK;	// Bit0:UnitID,Bit1:RmUnitIDを取得完了
+        private int PropertyOK;	// Bit0:UnitID,Bit1:RmUnitIDを取得完了
 
-        private static string staUnitID = "";		// 装置ID (99･･･接続先未設定)
-        private static string staRmUnitID = "";     // 遠隔ユニットID (99･･･接続先未設定)
+        private string staUnitID = "";		// 装置ID (99･･･接続先未設定)
+        private string staRmUnitID = "";     // 遠隔ユニットID (99･･･接続先未設定)
 
         public string UnitID
         {
@@ -40,21 +40,21 @@ namespace MelraRel
         {
             // Mark UnitID as received before checking whether both IDs are now known. The
             // DataSource is built only from whichever of the two change handlers fires second.
-            PropertyOK |= 0x01;
-            staUnitID = e.NewValue.ToString();
-
             var srcTmp = d as RMUnitConfigTalk;
             if (srcTmp != null)
             {
+                srcTmp.PropertyOK |= 0x01;
+                srcTmp.staUnitID = e.NewValue.ToString();
+
                 // This test is true only at the moment both bits are first set. ORing in 0xff
                 // afterwards makes PropertyOK 0xff, so later ID changes never build a second
                 // DataSource or attach a second visibility handler.
-                if (0x03 == PropertyOK)
+                if (0x03 == srcTmp.PropertyOK)
                 {
-                    PropertyOK |= 0xff;
-                    // The static copies are read here rather than the dependency properties, so
-                    // both IDs come from the latest values seen by either handler.
-                    DataSource ds = new DataSource(staUnitID, staRmUnitID);
+                    srcTmp.PropertyOK |= 0xff;
+                    // The copies of this panel are read here rather than the dependency
+                    // properties, so both IDs come from the latest values seen by either handler.
+                    DataSource ds = new DataSource(srcTmp.staUnitID, srcTmp.staRmUnitID);
                     srcTmp.IsVisibleChanged += new DependencyPropertyChangedEventHandler(ds.IsVisibleChanged);
                     srcTmp.DataContext = ds;
                 }
@@ -75,16 +75,16 @@ namespace MelraRel
         {
             // Mirrors the UnitID handler. Whichever handler completes the 0x03 pair creates the
             // DataSource.
-            PropertyOK |= 0x02;
-            staRmUnitID = e.NewValue.ToString();
-
             var srcTmp = d as RMUnitConfigTalk;
             if (srcTmp != null)
             {
-                if (0x03 == PropertyOK)
+                srcTmp.PropertyOK |= 0x02;
+                srcTmp.staRmUnitID = e.NewValue.ToString();
+
+                if (0x03 == srcTmp.PropertyOK)
                 {
-                    PropertyOK |= 0xff;
-                    DataSource ds = new DataSource(staUnitID, staRmUnitID);
+                    srcTmp.PropertyOK |= 0xff;
+                    DataSource ds = new DataSource(srcTmp.staUnitID, srcTmp.staRmUnitID);
                     srcTmp.IsVisibleChanged += new DependencyPropertyChangedEventHandler(ds.IsVisibleChanged);
                     srcTmp.DataContext = ds;
                 }
