@@ -67,6 +67,7 @@ namespace MelraRel
         public void DoOK()
         {
             var overList = LineDataList
+                .Where(x=>x.VX != ushort.MaxValue)
                 .GroupBy(x=>x.VX)
                 .Where(x=>x.Count() > 1);
 
