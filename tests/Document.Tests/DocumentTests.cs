@@ -71,4 +71,24 @@ namespace Document.Tests
             Assert.False(new XDocMan().BinLoad(path_, false));
         }
     }
+
+    /// <summary>
+    /// The ANC sensor chosen for a zone is written to the unit's outputs (AncSensorManager.Set).
+    /// </summary>
+    public class AncSensorTests
+    {
+        [Fact]
+        public void Set_OnAUnitWithoutExtendedParentID_WritesTheSensor()
+        {
+            var m = new XDocMan();
+            m.SetDoc(XDocMan.GetInitializedDoc(AppConst.PowerSupply230V, 1, 0, 0), false, null);
+            var unit = m.XVX3000Unit().Single();
+            unit.Attribute("ExtendedParentID").Remove();
+            var anc = new AncSensorManager(m) { UnitID = int.Parse(unit.Attribute("ID").Value) };
+
+            anc.Set(0, "1");
+
+            Assert.Equal("1", unit.Elements("AudioOutput").First(x => x.Attribute("ID").Value == "0").Attribute("ANCSensor").Value);
+        }
+    }
 }

@@ -107,6 +107,7 @@ namespace MelraRel
         }
         public static XDocMan ForWork(XDocument xdoc, VXD vxd) { var ret = new XDocMan(); ret.SetDoc(xdoc, false, vxd); return ret; }
         public void ResetSpeakerRelatedToAmp(string unitId, int ampId, bool resetOptions = true) { }
+        public ZoneTypeKind GetZoneType(string vxid, string aout) => ZoneTypeKind.Normal;
         public void BinSave(string path) { new Binary(this).BinSave(path); }
         public bool BinLoad(string path, bool modeCheck)
         {
