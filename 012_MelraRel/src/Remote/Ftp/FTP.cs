@@ -466,8 +466,8 @@ namespace MelraRel.Remote.Ftp
         public void DownloadFile(string remoteFile, string localFile, bool resume)
         {
             //リモートに接続。 
-            if (!_loggedIn)
-                Login();
+            if (!_loggedIn && !Login())
+                throw new FTPException("Cannot log in to the FTP site: " + _remoteHost, null);
             //一応、バイナリモードに設定しておきます。 
             this.SetBinaryMode(true);
 
@@ -562,8 +562,8 @@ namespace MelraRel.Remote.Ftp
         {
             // Without "to" the server name is the base name, so "C:\data\a.bin" is stored as
             // "a.bin".
-            if (!_loggedIn)
-                Login();
+            if (!_loggedIn && !Login())
+                throw new FTPException("Cannot log in to the FTP site: " + _remoteHost, null);
             this.SetBinaryMode(true);
 
             if (!System.IO.File.Exists(fileName))
