@@ -172,9 +172,9 @@ namespace MelraRel.Remote.Test
 
                     this.Owner_.TestUnit.Do();
                     // Reply bytes are shown as two-digit hex joined by ", ", for example {0x1,
-                    // 0xAB} shows as "01, AB". Aggregate throws on an empty reply array, and the
-                    // catch then blanks the field.
-                    this.ReceiveData = this.Owner_.TestUnit.ReceiveData == null ? 
+                    // 0xAB} shows as "01, AB". An empty reply array shows as an empty string, like
+                    // null, since Aggregate throws on it.
+                    this.ReceiveData = (this.Owner_.TestUnit.ReceiveData == null || this.Owner_.TestUnit.ReceiveData.Length == 0) ? 
                         String.Empty : 
                         this.Owner_.TestUnit.ReceiveData.Select(x => x.ToString("X02")).Aggregate((x, y) => x + ", " + y);
                     
