@@ -100,9 +100,8 @@ namespace MelraRel.SettingPage.InvalidSetting
 							var unit = src?.Element( "Analog" )?.Attribute( "UnitID" )?.Value;
 							var ain = src?.Element( "Analog" )?.Attribute( "Channel" )?.Value;
 							if (unit == AppConst.NoItem || ain == AppConst.NoItem) continue;
-							// Passes if any output unit's area is contained in the source unit's
-							// area; an unknown unit ID throws and ends the whole check as false.
-							if (ids.Any( x => areaMap[unit].Contains( areaMap[x] ) )) continue;
+							// Passes if any output unit is in the same area as the source unit.
+							if (ids.Any( x => areaMap[unit] == areaMap[x] )) continue;
 							if (ain.ToValue<ushort>( ushort.MaxValue ) == ushort.MaxValue) continue;
 							var tAudioPos = df008A_AudioInputForPM.FromAinID( ain.ToValue<ushort>( ushort.MaxValue ) );
 							if (tAudioPos != ushort.MaxValue) {
@@ -116,7 +115,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 							var vxunit = src?.Element( "RM" )?.Attribute( "VX-UnitID" )?.Value;
 							var rmunit = src?.Element( "RM" )?.Attribute( "RM-UnitID" )?.Value;
 							if (vxunit == AppConst.NoItem && rmunit == AppConst.NoItem) continue;
-							if (ids.Any( x => areaMap[vxunit].Contains( areaMap[x] ) )) continue;
+							if (ids.Any( x => areaMap[vxunit] == areaMap[x] )) continue;
 						}
 
 						lst.Add( no?.Element( "OutputTarget" )?.Element( "ZonePattern" ) );
