@@ -1,6 +1,8 @@
 using System.Linq;
+using System.Xml.Linq;
 using System.Xml.XPath;
 using ClassLibrary;
+using DataClass.vxd;
 using MelraRel;
 using Xunit;
 
@@ -52,6 +54,24 @@ namespace Document.Tests
             band.FreqModel.SpinUpCommand.Execute(null);
             var filter = FilterElement(page, band);
             Assert.Equal("10100000", filter.Attribute("Freq").Value);
+        }
+
+        [Fact]
+        public void PasteOnAPmInput_ReachesThePmInputBoundToItByItsChannel()
+        {
+            XDocMan.Instance.SetDoc(XDocMan.GetInitializedDoc(AppConst.PowerSupply230V, 1, 0, 0), false, null);
+            // PM input 1 is bound to PM input 0; as channels they are 10 and 11.
+            XDocMan.Instance.Vxd.aVx(0).aPm().AudioInput[1].AnalogInput.Bind = 0;
+            ushort first = df008A_AudioInputForPM.ToAinID(0), bound = df008A_AudioInputForPM.ToAinID(1);
+            XDocMan.Instance.InitSoundSetting_InputSetting("0", first.ToString(), out _).Add(new XElement("VOX", new XAttribute("Enable", AppConst.Use)));
+            var page = new SoundAdjInput.DataSource();
+            page.SelectedID = first;
+
+            page.CopyCmdExecuted(null, null);
+            page.PasteCmdExecuted(null, null);
+
+            Assert.NotNull(XDocMan.Instance.Xdoc.XPathSelectElement($"//SoundSetting[@VX-UnitID='0']/InputSetting[@InputChannel='{bound}']/VOX"));
+            Assert.Null(XDocMan.Instance.Xdoc.XPathSelectElement("//SoundSetting[@VX-UnitID='0']/InputSetting[@InputChannel='1']"));
         }
     }
 }
