@@ -43,6 +43,17 @@ namespace History.Tests
         }
 
         [Fact]
+        public void MailLogBodyIsTheTextAfterTheBodyMark()
+        {
+            var path = Write("0001.txt",
+                "Sent date:2026/12/13 10:20:30\nSubject:s\nTransmission success or failure:success\n***** MailBody *****\nAmplifier 1 failed.\nZone 2 open.\n");
+            var parser = new VxMailParser();
+
+            Assert.True(parser.Open(path));
+            Assert.Equal("Amplifier 1 failed.\nZone 2 open.\n", parser.Body);
+        }
+
+        [Fact]
         public void MailLogWithoutBodyMarkOrHeaderIsNotListedAndLeavesNothingFromTheLastFile()
         {
             var valid = Write("0001.txt",
