@@ -110,6 +110,43 @@ namespace Mismatch.Tests
         }
 
         [Fact]
+        public void NoOutputZonePattern_checks_take_area_1_and_area_10_as_different_areas()
+        {
+            // Analog input 0 of unit 0 (area 10) goes to zone pattern 0, whose only zone is on
+            // unit 1 (area 1): from an emergency event of a control input, a CT or a remote key,
+            // and from a page pattern.
+            var src = SoundNo.ToNo(AppConst.InputSourceKind_AnalogIn, "0", "0").ToString();
+            XElement Emergency() => new XElement("Content", new XAttribute("Function", AppConst.EvFuncEmgWarningSignal),
+                new XAttribute("Data1", src), new XAttribute("Data2", AppConst.EventPatternKind_Pattern), new XAttribute("Data3", 0));
+            var unit1 = new XElement("VX-3000Unit", new XAttribute("ID", 1), new XAttribute("NetworkAreaID", 1));
+            var doc = Doc(
+                new XElement("UnitConfig", new XElement("VX-3000Unit", new XAttribute("ID", 0), new XAttribute("NetworkAreaID", 10)), unit1),
+                new XElement("Pattern",
+                    new XElement("ZonePattern", new XAttribute("ID", 0), new XElement("VX", new XAttribute("ID", 1), new XAttribute("Zone", "1"))),
+                    new XElement("GeneralBroadcastPattern", new XAttribute("ID", 0),
+                        new XElement("InputSource", new XAttribute("Kind", AppConst.InputSourceKind_AnalogIn),
+                            new XElement("Analog", new XAttribute("UnitID", 0), new XAttribute("Channel", 0))),
+                        new XElement("OutputTarget", new XAttribute("Kind", AppConst.OutputTargetKind_ZonePattern), new XElement("ZonePattern", new XAttribute("No", 0))))),
+                new XElement("Event", new XElement("VXEvent", new XAttribute("ID", 0), new XAttribute("Kind", (sbyte)UnitType.VX),
+                    new XElement("ControlInputEvent", Emergency()),
+                    new XElement("CTEvent", new XElement("KeyEvent", Emergency())),
+                    new XElement("RMEvent", new XElement("KeyEvent", Emergency())))));
+            doc.Xdoc.Root.Element("SystemPreset").SetAttributeValue("NetworkAreaUsed", AppConst.Use);
+            var vxp = new VXP();
+            InvalidSetting[] checks =
+            {
+                new Invalid_EventCIn_NoOutputZonePattern(doc, vxp),
+                new Invalid_EventCt_NoOutputZonePattern(doc, vxp),
+                new Invalid_EventRm_NoOutputZonePattern(doc, vxp),
+                new Invalid_PagePattern_NoOutputZonePattern(doc, vxp),
+            };
+            Assert.All(checks, c => Assert.True(c.Check(false, InvalidType.ALL)));
+
+            unit1.SetAttributeValue("NetworkAreaID", 10);
+            Assert.All(checks, c => Assert.False(c.Check(false, InvalidType.ALL)));
+        }
+
+        [Fact]
         public void MailingList_reports_lists_with_a_recipient_without_address()
         {
             // Recipient is read from the right: "01" is recipient 0, "11" recipients 0 and 1.

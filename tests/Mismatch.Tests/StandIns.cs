@@ -25,6 +25,8 @@ namespace System.Windows.Media
 }
 namespace MelraRel
 {
+    using System.Collections.Generic;
+    using System.Linq;
     using System.Xml.Linq;
     using System.Xml.XPath;
 
@@ -38,6 +40,20 @@ namespace MelraRel
         public bool IsExist(string path) => Xdoc?.XPathSelectElement(path) != null;
         public static int StringToInt(string s, int defvalue = int.MaxValue) => int.TryParse(s, out int i) ? i : defvalue;
         public static int AttrToInt(XElement e, string attr, int defvalue = int.MaxValue) => StringToInt(e?.Attribute(attr)?.Value, defvalue);
+        public bool IsNetworkAreaEnable => XSystemPreset("NetworkAreaUsed") == AppConst.Use;
+        XElement XSystemPreset() => Xdoc?.Element("VX3000System")?.Element("SystemPreset");
+        public IEnumerable<XElement> XVX3000Unit() => XSystemPreset()?.Element("UnitConfig")?.Elements("VX-3000Unit") ?? Enumerable.Empty<XElement>();
+        public IEnumerable<XElement> XZonePatternVX(string pattern) => XSystemPreset()?.Element("Pattern")?.Elements("ZonePattern").FirstOrDefault(x => x.Attribute("ID")?.Value == pattern)?.Elements("VX") ?? Enumerable.Empty<XElement>();
+        public IEnumerable<XElement> XGeneralBroadcastPattern() => XSystemPreset()?.Element("Pattern")?.Elements("GeneralBroadcastPattern") ?? Enumerable.Empty<XElement>();
+        public IEnumerable<XElement> XVXEvent(DataClass.UnitType kind = DataClass.UnitType.VX) => XSystemPreset()?.Element("Event")?.Elements("VXEvent").Where(x => x.Attribute("Kind")?.Value == ((sbyte)kind).ToString()) ?? Enumerable.Empty<XElement>();
+        public string GetVxUnitName(object unitId, string def = null, bool format = true) => null;
+        public string GetRmUnitName(object unitId, object rmId) => null;
+        public string GetRmKeyName(object unitId, object rmId, object keyId) => null;
+    }
+    public class EventVxControlInput
+    {
+        public void SetSelectedID(object type, object unitId, object subId) { }
+        public class CInDataSource { public class EventUnitInfo { public enum SubType : byte { VX = 0, PM, RM } } }
     }
     public class PcDataSetting { public static PcDataSetting Instance { get; } = new PcDataSetting(); public DataClass.SettingMode SettingMode { get; set; } }
     public class ApplicationContext { public static ApplicationContext Instance { get; } = new ApplicationContext(); public MainWindow MainWindow { get; set; } }
@@ -46,8 +62,22 @@ namespace MelraRel
         public void ChangeMainWindow(WindowCommandParam param) { }
         public TimerPage timerSetting;
         public MailPage svMailSetting;
+        public EventPage eventSetting;
+        public PatternPage patternSetting;
         public class TimerPage { public System.Windows.Controls.TabControl tabControl_; public HolidayPage holidayProgram_; }
+        public class EventPage { public System.Windows.Controls.TabControl tabControl_; public InputPage ctInput_, rmInput_; public EventVxControlInput controlInput_; }
+        public class InputPage { public void SetSelectedID(string unit, string id) { } }
+        public class PatternPage { public System.Windows.Controls.TabControl tabControl_; public PagePatternPanel pagePattern_; }
+        public class PagePatternPanel { public void SetPatternNo(string no) { } }
         public class HolidayPage { public void SetSelectedID(string id) { } }
         public class MailPage { public void SetMailingListID(int id) { } }
+    }
+}
+namespace MelraRel.CommonCtrl.Pattern
+{
+    // The usable zone patterns, which the pattern checks read only with network areas off (not run here).
+    public static class PatternUtility
+    {
+        public static System.Collections.Generic.IEnumerable<System.Xml.Linq.XElement> ValidZonePattern(XDocMan xdoc = null, DataClass.VXP vxp = null) => new System.Xml.Linq.XElement[0];
     }
 }
