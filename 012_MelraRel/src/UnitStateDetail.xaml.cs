@@ -437,6 +437,8 @@ namespace MelraRel
             // This relies on the clicked row already being the grid's selected item when MouseUp
             // fires.
             DataSource data = GridPanel.SelectedItem as DataSource;
+            if (data == null)
+                return;
 
             String title = ResourceServiceLib.Properties.Resources.ApplicationName;
             Window w = null;

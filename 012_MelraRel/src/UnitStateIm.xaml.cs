@@ -115,6 +115,10 @@ namespace MelraRel
             // The grid has already made the clicked row the selected item during mouse-down, so
             // SelectedItem is the row whose Detail text was clicked.
             var data = GridPanel.SelectedItem as DataSource;
+            if (data == null)
+            {
+                return;
+            }
 
             // The unit ID is taken from the setting data rather than from UnitID, and ImID is the
             // zero-based row ID rather than SettingID.
