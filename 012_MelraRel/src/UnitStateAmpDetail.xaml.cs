@@ -82,6 +82,11 @@ namespace MelraRel
         public UnitStateAmpDetail()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)

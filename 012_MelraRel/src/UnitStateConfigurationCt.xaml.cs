@@ -21,6 +21,11 @@ namespace MelraRel
         public UnitStateConfigurationCt()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
         //-----------------------------------------
         public string UnitID

@@ -17,6 +17,11 @@ namespace MelraRel
         public UnitStateConfigurationIm()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         #region External Property

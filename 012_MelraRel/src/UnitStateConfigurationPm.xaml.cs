@@ -22,6 +22,11 @@ namespace MelraRel
         public UnitStateConfigurationPm()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         #region External Property

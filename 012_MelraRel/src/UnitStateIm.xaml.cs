@@ -20,6 +20,11 @@ namespace MelraRel
         public UnitStateIm()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         #region External Property

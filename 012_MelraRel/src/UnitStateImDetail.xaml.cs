@@ -57,6 +57,11 @@ namespace MelraRel
         public UnitStateImDetail()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)

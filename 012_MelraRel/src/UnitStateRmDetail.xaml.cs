@@ -97,6 +97,11 @@ namespace MelraRel
         public UnitStateRmDetail()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)

@@ -299,6 +299,10 @@ namespace MelraRel {
 
         public UnitStateSp() {
             InitializeComponent();
+            Unloaded += (s, e) => {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         /// <summary>

@@ -104,6 +104,11 @@ namespace MelraRel
         public UnitStateSystem()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)
