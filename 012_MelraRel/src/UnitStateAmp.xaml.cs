@@ -88,6 +88,7 @@ namespace MelraRel
             // A fixed resource string with no unit name, re-read when the language changes.
             HeaderTitle = ResourceServiceLib.Properties.Resources.UiUnitStatus_Header_AmpFailure;
 
+            NotifyPropertyChanged("DataList");
             DataContext = this;
         }
 

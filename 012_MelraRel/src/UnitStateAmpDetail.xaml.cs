@@ -104,6 +104,7 @@ namespace MelraRel
             this.UnitStateFaultData.PropertyChanged += DataChange;
             setHeaderTitle();
 
+            this.NotifyPropertyChanged("DataList");
             this.DataContext = this;
         }
 

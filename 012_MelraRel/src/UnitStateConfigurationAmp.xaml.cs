@@ -78,6 +78,7 @@ namespace MelraRel
             DataList = buildDataList(unitId);
             UnitStateFaultData.PropertyChanged +=  DataChange;
             HeaderTitle = ResourceServiceLib.Properties.Resources.UiUnitStatus_Amp_Configuration_Title;
+            NotifyPropertyChanged("DataList");
             DataContext = this;
         }
 

@@ -74,6 +74,7 @@ namespace MelraRel
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             HeaderTitle = ResourceService.Resources.UiUnitStatus_Isolator_Configuration_Title;
+            this.NotifyPropertyChanged("DataList");
             // DataContext is set last because DataList raises no change notification, so the grid
             // only sees it if it is already assigned when the bindings are evaluated.
             this.DataContext = this;

@@ -76,6 +76,7 @@ namespace MelraRel
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             HeaderTitle = ResourceService.Resources.UiUnitStatus_Pm_Configuration_Title;
+            this.NotifyPropertyChanged("DataList");
             // This is set last so the bindings find DataList, which raises no change notification
             // of its own.
             this.DataContext = this;

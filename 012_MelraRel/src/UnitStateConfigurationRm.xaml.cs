@@ -81,6 +81,7 @@ namespace MelraRel
             UnitStateFaultData.PropertyChanged -= this.DataChange;
             UnitStateFaultData.PropertyChanged += this.DataChange;
             HeaderTitle = ResourceServiceLib.Properties.Resources.UiUnitStatus_Rm_Configuration_Title;
+            NotifyPropertyChanged("DataList");
             DataContext = this;
         }
 

@@ -82,6 +82,7 @@ namespace MelraRel
             catch ( Exception )
             {
             }
+            NotifyPropertyChanged("DataList");
             DataContext = this;
         }
 

@@ -73,6 +73,7 @@ namespace MelraRel
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             this.HeaderTitle = this.UnitStateFaultData.SettingUnit.UnitName + " > " + ResourceServiceLib.Properties.Resources.UiFailureSim_State + " > " + ResourceServiceLib.Properties.Resources.UiUnitStatus_Item_controlInput;
+            this.NotifyPropertyChanged("DataList");
             this.DataContext = this;
         }
 

@@ -305,6 +305,7 @@ namespace MelraRel
 
             HeaderTitle = ResourceServiceLib.Properties.Resources.UiUnitStatus_Header_UnitFailure;
 
+            this.NotifyPropertyChanged("DataList");
             // DataList raises no change notification, so it must be assigned before DataContext
             // for the grid to see the rows.
             this.DataContext = this;

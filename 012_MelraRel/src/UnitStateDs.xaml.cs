@@ -90,6 +90,7 @@ namespace MelraRel
                             + ResourceServiceLib.Properties.Resources.UiFailureSim_State + " > "
                             + ResourceServiceLib.Properties.Resources.UiUnitStatus_Item_ds;
 
+            NotifyPropertyChanged("DataList");
             DataContext = this;
         }
 

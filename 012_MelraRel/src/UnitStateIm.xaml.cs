@@ -71,6 +71,7 @@ namespace MelraRel
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             HeaderTitle = ResourceService.Resources.UiUnitStatus_Header_IsolatorFailure;
+            this.NotifyPropertyChanged("DataList");
             // This is set after DataList is built, because DataList raises no change notification.
             this.DataContext = this;
         }

@@ -85,6 +85,7 @@ namespace MelraRel
             // or the grid would bind to nothing.
             DataList = buildDataList(unitId, imId);
 
+            NotifyPropertyChanged("DataList");
             // Set last so bindings first read a completed HeaderTitle and DataList.
             DataContext = this;
         }

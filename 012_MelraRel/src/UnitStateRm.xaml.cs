@@ -72,6 +72,7 @@ namespace MelraRel
 
             HeaderTitle = ResourceServiceLib.Properties.Resources.UiUnitStatus_Header_RmFailure;
 
+            NotifyPropertyChanged("DataList");
             // Set last so that bindings first see the built DataList and header. DataList raises
             // no change notification, so an earlier DataContext would bind to a null list.
             DataContext = this;

@@ -73,6 +73,7 @@ namespace MelraRel
                 data.updateAllProperty();
             }
 
+            this.NotifyPropertyChanged("DataList");
             this.DataContext = this;
         }
 

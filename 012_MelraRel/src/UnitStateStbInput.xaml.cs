@@ -92,6 +92,7 @@ namespace MelraRel
                             + ResourceServiceLib.Properties.Resources.UiFailureSim_State + " > "
                             + ResourceServiceLib.Properties.Resources.UiUnitStatus_Item_stbInput;
 
+            NotifyPropertyChanged("DataList");
             DataContext = this;
         }
 

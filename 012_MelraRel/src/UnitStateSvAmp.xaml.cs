@@ -63,6 +63,7 @@ namespace MelraRel {
             HeaderTitle = UnitStateDataManager.getUnitName(unitId, UnitStateFaultData.SettingUnit.UnitType) + " > "
                 + ResourceServiceLib.Properties.Resources.UiFailureSim_State + " > "
                 + ResourceServiceLib.Properties.Resources.UiUnitStatus_Item_svAmp;
+            NotifyPropertyChanged("DataList");
             // This comes last. DataList raises no change notification, so a list assigned after
             // DataContext would not reach the grid.
             DataContext = this;

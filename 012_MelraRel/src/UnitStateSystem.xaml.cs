@@ -125,6 +125,7 @@ namespace MelraRel
             this.UnitStateFaultData.PropertyChanged += DataChange;
             setHeaderTitle();
 
+            this.NotifyPropertyChanged("DataList");
             this.DataContext = this;
         }
 
