@@ -80,9 +80,8 @@ namespace MelraRel
         // --------------- 変更監視 ------------------
         private void DataChange(object sender, PropertyChangedEventArgs e)
         {
-            // Rows refresh only when SystemErrorState is raised, even though Status reads
-            // SyllableErrorStateList.
-            if (e.PropertyName == "SystemErrorState")
+            // Status reads SyllableErrorStateList, which is assigned after SystemErrorState.
+            if (e.PropertyName == "SystemErrorState" || e.PropertyName == "SyllableErrorStateList")
             {
                 foreach (DataSource data in DataList)
                 {
