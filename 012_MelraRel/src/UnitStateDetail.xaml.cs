@@ -379,7 +379,9 @@ namespace MelraRel
         {
             UnitStateConst.Detail.ItemType? itemtype = null;
 
-            if (e.PropertyName == nameof(this.UnitStateFaultData.SystemErrorState))//システム機能
+            if (e.PropertyName == nameof(this.UnitStateFaultData.SystemErrorState)//システム機能
+                || e.PropertyName == nameof(this.UnitStateFaultData.ChimeErrorStateList)
+                || e.PropertyName == nameof(this.UnitStateFaultData.SyllableErrorStateList))
                 itemtype = UnitStateConst.Detail.ItemType.system;
             else if (e.PropertyName == nameof(this.UnitStateFaultData.ControlInputErrorStateList))//入力制御基板
                 itemtype = UnitStateConst.Detail.ItemType.controlInput;
