@@ -55,7 +55,9 @@ namespace UnitState.Tests
 
             public ResponseData Ask(byte[] request)
             {
-                tcp_.GetStream().Write(request);
+                // As SocketMng: a request on a line the unit has closed gets no reply (null).
+                try { tcp_.GetStream().Write(request); }
+                catch (Exception) { return null; }
                 return Next();
             }
 
@@ -152,6 +154,27 @@ namespace UnitState.Tests
             Assert.Equal(RmErrorState.rmConnectNon | RmErrorState.micElementError, datum.RmErrorStateList[2]);
             Assert.All(datum.RmErrorStateList.Where((_, i) => i != 2), state => Assert.Equal(RmErrorState.none, state));
             Assert.Equal(SystemErrorState.none, datum.SystemErrorState);
+        }
+
+        [Fact]
+        public void MainFailureIsFlaggedWhenTheLineDropsBeforeTheDataFailureReply()
+        {
+            using var unit = NormalUnit();
+            unit.Answers[eCmdType.GetStateMainFailure] = _ => Reply.Ok(1, 0, 0, 0, 0, 0, 0);   // connection error
+            unit.Answers[eCmdType.GetStateDataFailure] = _ => Reply.Close;
+
+            var datum = Update(unit);
+
+            Assert.True(datum.FailureCheck);
+            Assert.Equal(SystemErrorState.connectError, datum.SystemErrorState);
+            Assert.Empty(datum.SyllableErrorStateList);
+        }
+
+        [Fact]
+        public void NxDetailNamesTheSecondAudioInputChannelAsAnInput()
+        {
+            Assert.Equal(getItemString(ResourceServiceLib.Properties.Resources.UiUnitStatus_Item_inputAudio2chError),
+                NxDetail.getString(NxDetail.ItemType.inputAudio2chError));
         }
     }
 }
