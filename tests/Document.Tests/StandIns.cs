@@ -1,6 +1,6 @@
 // Test-only stand-ins for what the linked 012 settings document files (see the csproj) name besides
 // themselves: the WPF/WinForms types (which do not load on Linux), the 012 classes whose own files
-// reach WPF pages, and the XDocMan members of XDocMan.6/.8/.13, which pull in the whole normalisation
+// reach WPF pages, and the XDocMan members of XDocMan.6/.8, which pull in the whole normalisation
 // and validity check. Only the members the linked files use; bodies that are not on the path the
 // tests run are left empty. SetDoc, ForWork, BinSave and BinLoad keep the steps of XDocMan.6/.8 that move the
 // document and frames (XmlToBin, Binary.BinSave, Binary.BinLoad, checkVersion), without the mode
@@ -106,8 +106,8 @@ namespace MelraRel
             if (vxd == null) XmlToBin(doc, Vxd_); else Vxd = vxd;
         }
         public static XDocMan ForWork(XDocument xdoc, VXD vxd) { var ret = new XDocMan(); ret.SetDoc(xdoc, false, vxd); return ret; }
-        public void ResetSpeakerRelatedToAmp(string unitId, int ampId, bool resetOptions = true) { }
         public ZoneTypeKind GetZoneType(string vxid, string aout) => ZoneTypeKind.Normal;
+        public bool SetVxDefaultPriorityTag(string unitId, bool reset, string ainId = "", string rmId = "", string pmAinCh = "") => false;
         public void BinSave(string path) { new Binary(this).BinSave(path); }
         public bool BinLoad(string path, bool modeCheck)
         {
