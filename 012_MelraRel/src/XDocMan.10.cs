@@ -193,7 +193,7 @@ namespace MelraRel
             }
 
             // 緊急放送パターン
-            foreach (var so in Vxd.EmergencyBroadcastPattern.Values.SelectMany(x => x.Phases.Values.Select(y => y.Output).Where(y => y?.Zone != null)))
+            foreach (var so in Vxd.EmergencyBroadcastPattern.Values.SelectMany(x => x.Phases.Values.Select(y => y.Output).Where(y => y?.Zone != null && y.Zone.UnitID.ToString() == unitId)))
                 so.Zone.Initialize();
 
             //----------------------------------------------------

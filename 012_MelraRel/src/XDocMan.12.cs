@@ -121,7 +121,7 @@ namespace MelraRel
 
             #region EmergencyBroadcastPattern/SoundOutput/Zone
 
-            foreach(var zone in Vxd.EmergencyBroadcastPattern.Values.SelectMany(row => row.Phases.Values.Select(y => y.Output).Where(y => y?.Zone != null)))
+            foreach(var zone in Vxd.EmergencyBroadcastPattern.Values.SelectMany(row => row.Phases.Values.Select(y => y.Output).Where(y => y?.Zone != null && y.Zone.UnitID.ToString() == unitId && (zoneId == null || y.Zone.Zone.ToString() == zoneId))))
                 zone.Zone.Initialize();
 
             #endregion

@@ -294,7 +294,7 @@ namespace MelraRel
                     }
 
                     // 出力の出力先で使われているパターンの出力音量を削除
-                    Vxd.EmergencyBroadcastPattern.Values.SelectMany(x => x.Phases.Values.Select(y => y.Output).Where(y => y?.ZonePattern != null)).ToList().ForEach(x => x.ZonePattern.Initialize());
+                    Vxd.EmergencyBroadcastPattern.Values.SelectMany(x => x.Phases.Values.Select(y => y.Output).Where(y => y?.ZonePattern != null && y.ZonePattern.ZonePattern == pId)).ToList().ForEach(x => x.ZonePattern.Initialize());
 
                     // ゾーンパターンを使っているイベントの機能設定をリセットする。
                     // 「ゾーンパターン」のコールバック機能
