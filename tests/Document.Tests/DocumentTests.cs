@@ -179,6 +179,25 @@ namespace Document.Tests
         }
 
         [Fact]
+        public void ResetAudioOutput_ClearsOnlyThePhasesThatOutputToThatZone()
+        {
+            var m = Vx3FileTests.NewDoc();
+            m.Vxd.aEmergencySequence(0);
+            var ebp = m.Vxd.aEmergencyBroadcastPattern(0);
+            ebp.Sequence = 0;
+            foreach (var (phase, zone) in new[] { ((ushort)0, (sbyte)1), ((ushort)1, (sbyte)2) })
+            {
+                var output = ebp.aPhases(phase).aOutput();
+                output.Output = DataClass.SpeakerOutput.Zone;
+                (output.aZone().UnitID, output.Zone.Zone) = (0, zone);
+            }
+
+            m.ResetVxAudioOutputTag("0", "1");
+
+            Assert.Equal(((sbyte)DataClass.DataConst.NoItem, (sbyte)2), (ebp.Phases[0].Output.Zone.Zone, ebp.Phases[1].Output.Zone.Zone));
+        }
+
+        [Fact]
         public void ResetBasePattern_RemovesEverySourceWithoutZones()
         {
             var m = Vx3FileTests.NewDoc();
