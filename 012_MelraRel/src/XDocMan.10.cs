@@ -208,36 +208,35 @@ namespace MelraRel
                 ptnIds.Add(x.ID.ToString());
                 x[(byte)vxId] = false;  // VXユニット故障
             }
-            // Every valid RM unit failure entry is reinitialized, whichever unit it belongs to.
-            // The same applies to the amp, zone, control input and isolate failures below.
-            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.RMUnitFailure.Values).Where(x => x?.IsValid == true))
+            // This unit's valid RM unit failure entry is reinitialized; so are its amp, zone,
+            // control input and isolate failures below.
+            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.RMUnitFailure[vxId]).Where(x => x?.IsValid == true))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();  // RMユニット故障
             }
-            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.AmpFailure.Values).Where(x => x?.IsValid == true))
+            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.AmpFailure[vxId]).Where(x => x?.IsValid == true))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();  // アンプ故障
             }
-            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.ZoneFailure.Values).Where(x => x?.IsValid == true))
+            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.ZoneFailure[vxId]).Where(x => x?.IsValid == true))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();  // ゾーン故障
             }
-            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.ControlInputFailure.Values).Where(x => x?.IsValid == true))
+            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.ControlInputFailure[vxId]).Where(x => x?.IsValid == true))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();  // 制御入力監視故障
             }
-            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.IsolateFailure.Values).Where(x => x?.IsValid == true))
+            foreach (var x in Vxd.FailurePattern.Values.Select(x => x.IsolateFailure[vxId]).Where(x => x?.IsValid == true))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();   // 増設機器分断故障
             }
-            // Extension failures have no validity filter here, so every entry in every failure
-            // pattern is reinitialized.
-            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.ExtFauilures))
+            // Extension failures of this unit are reinitialized in every failure pattern.
+            foreach (var x in Vxd.FailurePattern.Values.SelectMany(x => x.ExtFauilures).Where(x => x?.UnitID == vxId))
             {
                 ptnIds.Add(x.PatternID.ToString());
                 x.Initialize();  // 拡張ユニット故障

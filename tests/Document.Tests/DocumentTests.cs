@@ -179,6 +179,20 @@ namespace Document.Tests
         }
 
         [Fact]
+        public void ResetUnit_ClearsOnlyThatUnitsFailureEntries()
+        {
+            var m = Vx3FileTests.NewDoc();
+            var fp = m.Vxd.aFailurePattern(0);
+            fp.aVXUnitFailure()[1] = true;
+            fp.aRMUnitFailure(0).RM.Add(0);
+            fp.aRMUnitFailure(1).RM.Add(0);
+
+            m.ResetUnitTag("1", "1");
+
+            Assert.Equal((false, true, false), (fp.VXUnitFailure[1], fp.RMUnitFailure[0].IsValid, fp.RMUnitFailure[1].IsValid));
+        }
+
+        [Fact]
         public void ResetAudioOutput_ClearsOnlyThePhasesThatOutputToThatZone()
         {
             var m = Vx3FileTests.NewDoc();
