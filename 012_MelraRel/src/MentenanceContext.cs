@@ -42,6 +42,11 @@ namespace MelraRel
         /// </summary>
         private bool _isConnecting = false;
 
+        /// <summary>
+        /// ApplicationContextの変更通知先
+        /// </summary>
+        private PropertyChangedEventHandler _applicationContextHandler;
+
         public class ConfigTargetRetemoUnitManager
         {
             /// <summary>
@@ -244,16 +249,9 @@ namespace MelraRel
                     cde.Dispose();
                     sem.Close();
 
-                    lock (ConfigTargetRemoteUnits)
-                    {
-                        if (this.IsWatch && this.isConfigTargetRemoteUnitExists())
-                        {
-                            // The fetch round updated CurrentConfigData on the same objects the
-                            // copy shares, so swapping the copy back keeps those results. The swap
-                            // is skipped once Init has cleared the list or stopped watching.
-                            ConfigTargetRemoteUnits = remoteUnits.Select(v => v).ToList();
-                        }
-                    }
+                    // The fetch round updated CurrentConfigData on the same objects the list
+                    // holds, so the list is left as it is: units added or cleared by Init during
+                    // the round stay added or cleared.
                 }
 
                 // 次の実行を登録
@@ -489,10 +487,15 @@ namespace MelraRel
 
             _windwoEventNotifyControl = new List<MentenanceWindowNotifyControl>();
 
-            NotifyPropertyUtil.Instance.Regist((object e, PropertyChangedEventArgs p) =>
+            // Registered once: Init runs each time the maintenance window opens.
+            if (_applicationContextHandler == null)
             {
-                applicationContextPropertyChenged(p.PropertyName);
-            });
+                _applicationContextHandler = (object e, PropertyChangedEventArgs p) =>
+                {
+                    applicationContextPropertyChenged(p.PropertyName);
+                };
+                NotifyPropertyUtil.Instance.Regist(_applicationContextHandler);
+            }
 
 
             // メンテナンス用設定ドキュメント（DispatcherObject）はUIスレッドで作る

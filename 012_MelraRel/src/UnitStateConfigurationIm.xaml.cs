@@ -17,6 +17,11 @@ namespace MelraRel
         public UnitStateConfigurationIm()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         #region External Property
@@ -69,6 +74,7 @@ namespace MelraRel
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             HeaderTitle = ResourceService.Resources.UiUnitStatus_Isolator_Configuration_Title;
+            this.NotifyPropertyChanged("DataList");
             // DataContext is set last because DataList raises no change notification, so the grid
             // only sees it if it is already assigned when the bindings are evaluated.
             this.DataContext = this;

@@ -22,6 +22,11 @@ namespace MelraRel
         public UnitStateConfigurationPm()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         #region External Property
@@ -71,6 +76,7 @@ namespace MelraRel
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             HeaderTitle = ResourceService.Resources.UiUnitStatus_Pm_Configuration_Title;
+            this.NotifyPropertyChanged("DataList");
             // This is set last so the bindings find DataList, which raises no change notification
             // of its own.
             this.DataContext = this;
@@ -80,7 +86,8 @@ namespace MelraRel
         {
             // Relative Data Change
             if ((e.PropertyName == "HasPm")
-                || (e.PropertyName == "PmCurrentList"))
+                || (e.PropertyName == "PmCurrentList")
+                || (e.PropertyName == "PmErrorStateList"))
             {
                 foreach (var data in DataList)
                 {

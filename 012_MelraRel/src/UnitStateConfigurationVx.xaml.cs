@@ -82,6 +82,7 @@ namespace MelraRel
             catch ( Exception )
             {
             }
+            NotifyPropertyChanged("DataList");
             DataContext = this;
         }
 
@@ -120,6 +121,15 @@ namespace MelraRel
         public UnitStateConfigurationVx()
         {
             InitializeComponent();
+            Unloaded += OnUnloaded;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (UnitStateFaultData != null)
+            {
+                UnitStateFaultData.PropertyChanged -= this.DataChange;
+            }
         }
 
         /// <summary>

@@ -73,6 +73,7 @@ namespace MelraRel
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             this.HeaderTitle = this.UnitStateFaultData.SettingUnit.UnitName + " > " + ResourceServiceLib.Properties.Resources.UiFailureSim_State + " > " + ResourceServiceLib.Properties.Resources.UiUnitStatus_Item_controlInput;
+            this.NotifyPropertyChanged("DataList");
             this.DataContext = this;
         }
 
@@ -117,6 +118,13 @@ namespace MelraRel
         public UnitStateControlInput()
         {
             InitializeComponent();
+            this.Unloaded += (s, e) =>
+            {
+                if (this.UnitStateFaultData != null)
+                {
+                    this.UnitStateFaultData.PropertyChanged -= DataChange;
+                }
+            };
         }
 
         /// <summary>

@@ -296,6 +296,8 @@ namespace MelraRel
             // to -1.
             int unitID = Int32.Parse(this.UnitID);
 
+            if (this.UnitStateFaultData != null)
+                this.UnitStateFaultData.PropertyChanged -= new PropertyChangedEventHandler(DataChange);
             this.UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitID);
             DataList = buildDataList(unitID);
             // DataChange walks DataList, so the subscription comes after the list is built.
@@ -303,6 +305,7 @@ namespace MelraRel
 
             HeaderTitle = ResourceServiceLib.Properties.Resources.UiUnitStatus_Header_UnitFailure;
 
+            this.NotifyPropertyChanged("DataList");
             // DataList raises no change notification, so it must be assigned before DataContext
             // for the grid to see the rows.
             this.DataContext = this;
@@ -363,13 +366,22 @@ namespace MelraRel
         public UnitStateDetail()
         {
             InitializeComponent();
+            this.Unloaded += OnUnloaded;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (this.UnitStateFaultData != null)
+                this.UnitStateFaultData.PropertyChanged -= new PropertyChangedEventHandler(DataChange);
         }
 
         private void DataChange(object sender, PropertyChangedEventArgs e)
         {
             UnitStateConst.Detail.ItemType? itemtype = null;
 
-            if (e.PropertyName == nameof(this.UnitStateFaultData.SystemErrorState))//システム機能
+            if (e.PropertyName == nameof(this.UnitStateFaultData.SystemErrorState)//システム機能
+                || e.PropertyName == nameof(this.UnitStateFaultData.ChimeErrorStateList)
+                || e.PropertyName == nameof(this.UnitStateFaultData.SyllableErrorStateList))
                 itemtype = UnitStateConst.Detail.ItemType.system;
             else if (e.PropertyName == nameof(this.UnitStateFaultData.ControlInputErrorStateList))//入力制御基板
                 itemtype = UnitStateConst.Detail.ItemType.controlInput;
@@ -428,6 +440,8 @@ namespace MelraRel
             // This relies on the clicked row already being the grid's selected item when MouseUp
             // fires.
             DataSource data = GridPanel.SelectedItem as DataSource;
+            if (data == null)
+                return;
 
             String title = ResourceServiceLib.Properties.Resources.ApplicationName;
             Window w = null;

@@ -68,9 +68,11 @@ namespace MelraRel
             this.UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
             DataList = buildDataList(unitId);
 
+            this.UnitStateFaultData.PropertyChanged -= DataChange;
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             this.HeaderTitle = this.UnitStateFaultData.SettingUnit.UnitName + " > " + ResourceServiceLib.Properties.Resources.UiFailureSim_State + " > " + ResourceServiceLib.Properties.Resources.UiUnitStatus_Item_externalInput;
+            this.NotifyPropertyChanged("DataList");
             this.DataContext = this;
         }
 
@@ -111,6 +113,15 @@ namespace MelraRel
         public UnitStateExternalInput()
         {
             InitializeComponent();
+            Unloaded += OnUnloaded;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (this.UnitStateFaultData != null)
+            {
+                this.UnitStateFaultData.PropertyChanged -= DataChange;
+            }
         }
 
         /// <summary>

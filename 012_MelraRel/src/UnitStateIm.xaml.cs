@@ -20,6 +20,11 @@ namespace MelraRel
         public UnitStateIm()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         #region External Property
@@ -66,6 +71,7 @@ namespace MelraRel
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             HeaderTitle = ResourceService.Resources.UiUnitStatus_Header_IsolatorFailure;
+            this.NotifyPropertyChanged("DataList");
             // This is set after DataList is built, because DataList raises no change notification.
             this.DataContext = this;
         }
@@ -115,6 +121,10 @@ namespace MelraRel
             // The grid has already made the clicked row the selected item during mouse-down, so
             // SelectedItem is the row whose Detail text was clicked.
             var data = GridPanel.SelectedItem as DataSource;
+            if (data == null)
+            {
+                return;
+            }
 
             // The unit ID is taken from the setting data rather than from UnitID, and ImID is the
             // zero-based row ID rather than SettingID.

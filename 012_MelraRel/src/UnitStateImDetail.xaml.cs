@@ -57,6 +57,11 @@ namespace MelraRel
         public UnitStateImDetail()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (UnitStateFaultData != null)
+                    UnitStateFaultData.PropertyChanged -= DataChange;
+            };
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)
@@ -80,6 +85,7 @@ namespace MelraRel
             // or the grid would bind to nothing.
             DataList = buildDataList(unitId, imId);
 
+            NotifyPropertyChanged("DataList");
             // Set last so bindings first read a completed HeaderTitle and DataList.
             DataContext = this;
         }

@@ -62,6 +62,7 @@ namespace MelraRel
             this.UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
             DataList = buildDataList(unitId);
 
+            this.UnitStateFaultData.PropertyChanged -= DataChange;
             this.UnitStateFaultData.PropertyChanged += DataChange;
 
             // The unit name comes from getUnitName with the unit type, not from
@@ -72,15 +73,15 @@ namespace MelraRel
                 data.updateAllProperty();
             }
 
+            this.NotifyPropertyChanged("DataList");
             this.DataContext = this;
         }
 
         // --------------- 変更監視 ------------------
         private void DataChange(object sender, PropertyChangedEventArgs e)
         {
-            // Rows refresh only when SystemErrorState is raised, even though Status reads
-            // SyllableErrorStateList.
-            if (e.PropertyName == "SystemErrorState")
+            // Status reads SyllableErrorStateList, which is assigned after SystemErrorState.
+            if (e.PropertyName == "SystemErrorState" || e.PropertyName == "SyllableErrorStateList")
             {
                 foreach (DataSource data in DataList)
                 {
@@ -114,6 +115,10 @@ namespace MelraRel
         public UnitStateSound()
         {
             InitializeComponent();
+            Unloaded += (s, e) =>
+            {
+                if (this.UnitStateFaultData != null) { this.UnitStateFaultData.PropertyChanged -= DataChange; }
+            };
         }
 
         private ObservableCollection<DataSource> buildDataList(int unitId)

@@ -53,6 +53,8 @@ namespace MelraRel {
             UnitStateConst.WindowSetting.init(GridPanel);
 
             var unitId = int.Parse(UnitID);
+            if (UnitStateFaultData != null)
+                UnitStateFaultData.PropertyChanged -= DataChange;
             // This is assigned before buildDataList because every row captures this instance and
             // shares it with the page.
             UnitStateFaultData = UnitStateDataManager.Instance.GetUnitStateFaultData(unitId);
@@ -61,9 +63,15 @@ namespace MelraRel {
             HeaderTitle = UnitStateDataManager.getUnitName(unitId, UnitStateFaultData.SettingUnit.UnitType) + " > "
                 + ResourceServiceLib.Properties.Resources.UiFailureSim_State + " > "
                 + ResourceServiceLib.Properties.Resources.UiUnitStatus_Item_svAmp;
+            NotifyPropertyChanged("DataList");
             // This comes last. DataList raises no change notification, so a list assigned after
             // DataContext would not reach the grid.
             DataContext = this;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e) {
+            if (UnitStateFaultData != null)
+                UnitStateFaultData.PropertyChanged -= DataChange;
         }
 
         private void DataChange(object sender, PropertyChangedEventArgs e) {
@@ -160,6 +168,7 @@ namespace MelraRel {
 
         public UnitStateSvAmp() {
             InitializeComponent();
+            Unloaded += OnUnloaded;
         }
 
         private ObservableCollection<DataSource> buildDataList(int unitId) {

@@ -96,7 +96,8 @@ namespace MelraRel
                 return ZoneTypeKind.Disable;
             }
 
-            var parentId = eVx.Attribute("ExtendedParentID")?.Value;
+            // A unit without ExtendedParentID is its own parent.
+            var parentId = eVx.Attribute("ExtendedParentID")?.Value ?? vxid;
             var eParent = XVX3000Unit(parentId);
             // Amp models are collected from the extended parent, not from the unit itself, and the
             // standby amp is left out so it never decides a zone's type.
@@ -427,9 +428,9 @@ namespace MelraRel
                 // An unparsable unit ID becomes int.MaxValue and is then truncated to ushort by
                 // the cast.
                 var iUnitId = (ushort)StringToInt(unitId, int.MaxValue);
-                // The PM channel filter is parsed from ainId, not from pmAinCh; an empty or
+                // The PM channel filter is parsed from pmAinCh; an empty or
                 // non-numeric value gives -1, which selects every channel.
-                var pmAinCh2 = StringToInt(ainId, -1);
+                var pmAinCh2 = StringToInt(pmAinCh, -1);
 
                 var wkAinCh = Vxd.Vx[iUnitId]?.Pm?.AudioInput?.Values.ToArray();
                 var wkAinChList = wkAinCh ?? Enumerable.Empty<df008A_AudioInputForPM>();

@@ -172,9 +172,9 @@ namespace MelraRel.Remote.Test
 
                     this.Owner_.TestUnit.Do();
                     // Reply bytes are shown as two-digit hex joined by ", ", for example {0x1,
-                    // 0xAB} shows as "01, AB". Aggregate throws on an empty reply array, and the
-                    // catch then blanks the field.
-                    this.ReceiveData = this.Owner_.TestUnit.ReceiveData == null ? 
+                    // 0xAB} shows as "01, AB". An empty reply array shows as an empty string, like
+                    // null, since Aggregate throws on it.
+                    this.ReceiveData = (this.Owner_.TestUnit.ReceiveData == null || this.Owner_.TestUnit.ReceiveData.Length == 0) ? 
                         String.Empty : 
                         this.Owner_.TestUnit.ReceiveData.Select(x => x.ToString("X02")).Aggregate((x, y) => x + ", " + y);
                     
@@ -221,8 +221,8 @@ namespace MelraRel.Remote.Test
                 set
                 {
                     // Both null and an empty array must be handled here. Aggregate throws on an
-                    // empty array, so null is mapped to an empty string and an empty array is not.
-                    this.ReceiveData = (value == null) ? 
+                    // empty array, so both null and an empty array are mapped to an empty string.
+                    this.ReceiveData = (value == null || value.Length == 0) ? 
                         String.Empty :
                         value.Select(x => x.ToString("X02")).Aggregate((x, y) => x + ", " + y);
                 }
