@@ -1,8 +1,8 @@
 // Test-only stand-ins for what the linked 012 settings document files (see the csproj) name besides
 // themselves: the WPF/WinForms types (which do not load on Linux), the 012 classes whose own files
-// reach WPF pages, and the XDocMan members of XDocMan.6/.8, which pull in the whole normalisation
+// reach WPF pages, and the XDocMan members of XDocMan.InstanceProperties/.Normalization, which pull in the whole normalisation
 // and validity check. Only the members the linked files use; bodies that are not on the path the
-// tests run are left empty. SetDoc, ForWork, BinSave and BinLoad keep the steps of XDocMan.6/.8 that move the
+// tests run are left empty. SetDoc, ForWork, BinSave and BinLoad keep the steps of XDocMan.InstanceProperties/.Normalization that move the
 // document and frames (XmlToBin, Binary.BinSave, Binary.BinLoad, checkVersion), without the mode
 // question, normalisation and change notices.
 using System.Collections.Generic;

@@ -30,7 +30,7 @@ namespace MelraRel
     using System.Xml.Linq;
     using System.Xml.XPath;
 
-    /// <summary>The setting document: XDocMan's members the checks read, with XDocMan's bodies (XDocMan.4/.5/.6/.7).</summary>
+    /// <summary>The setting document: XDocMan's members the checks read, with XDocMan's bodies (XDocMan.UnitElements/.PatternEventElements/.InstanceProperties/.LoadSave).</summary>
     public class XDocMan
     {
         public static XDocMan Instance { get; } = new XDocMan();

@@ -39,7 +39,7 @@ namespace System.Windows.Media
 }
 namespace MelraRel
 {
-    /// <summary>XDocMan's members the linked files use besides its enums (XDocMan.24.cs, linked).</summary>
+    /// <summary>XDocMan's members the linked files use besides its enums (XDocMan.Enums.cs, linked).</summary>
     public partial class XDocMan
     {
         public event PropertyChangedEventHandler PropertyChanged;
