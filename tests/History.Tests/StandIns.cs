@@ -16,7 +16,7 @@ namespace MelraRel
     }
 }
 
-// HistoryDataBuilder.2.cs has 'using System.Windows.Controls;' (WPF, not referenced here).
+// HistoryDataBuilder.OperationRmRemoteProtocol.cs has 'using System.Windows.Controls;' (WPF, not referenced here).
 namespace System.Windows.Controls
 {
 }
