@@ -1013,9 +1013,8 @@ namespace MelraRel
                     // Every station type other than Normal (Emergency and Both) counts as
                     // emergency-capable here.
                     bool isRmEmgModel = sd_[ShareData.DelegateSig.eRmType] != AppConst.RmType_Normal;
-                    // Despite its name, this is true when the setting mode is not Simple; every
-                    // branch that tests it returns false in Simple mode.
-                    bool isRmSimModel = PcDataSetting.Instance.SettingMode != SettingMode.Simple;
+                    // Every branch that tests this returns false in Simple mode.
+                    bool isNotSimpleMode = PcDataSetting.Instance.SettingMode != SettingMode.Simple;
                     // The Aux, All and Clear keys of the RM-500 accept only the narrow set of
                     // functions allowed below.
                     bool funcKeyNothingAssigned = IsAuxKey || IsAllKey || IsClearKey;
@@ -1042,7 +1041,7 @@ namespace MelraRel
                                 funcKeyNothingAssigned ?
                                 (false)
                                 :
-                                (isRmSimModel ?
+                                (isNotSimpleMode ?
                                     (
                                     isRmEmgModel ?
                                     (!IsTalkKey)
@@ -1065,7 +1064,7 @@ namespace MelraRel
                                 chimeKeyAssigned ?
                                 (false)
                                 :
-                                (isRmSimModel ?
+                                (isNotSimpleMode ?
                                     (
                                     (isRmEmgModel) ?
                                     (!IsTalkKey)
@@ -1084,7 +1083,7 @@ namespace MelraRel
                                 chimeKeyAssigned ?
                                 (false)
                                 :
-                                (isRmSimModel ?
+                                (isNotSimpleMode ?
                                     (
                                         (isRmEmgModel) ?
                                         (!IsEmgKey && !IsTalkKey)
@@ -1118,7 +1117,7 @@ namespace MelraRel
                                 funcKeyNothingAssigned ?
                                 (false)
                                 :
-                                (isRmSimModel ?
+                                (isNotSimpleMode ?
                                     (!IsEmgKey && !IsTalkKey)
                                     :
                                     false
@@ -1133,7 +1132,7 @@ namespace MelraRel
                                 chimeKeyAssigned ?
                                 (false)
                                 :
-                                (isRmSimModel ?
+                                (isNotSimpleMode ?
                                     (
                                         fiveOnly ?
                                         (false)
