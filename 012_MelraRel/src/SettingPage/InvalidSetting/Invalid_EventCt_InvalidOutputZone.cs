@@ -133,11 +133,10 @@ namespace MelraRel.SettingPage.InvalidSetting
                 {
                     foreach (var item in rmevents.Where(x => x.Attribute("Function")?.Value == AppConst.EvFuncRmPreliminarySelUnit))
                     {
-                        // Despite the names, Data1 holds a unit ID and rmid holds an area ID; the
-                        // rule compares the owning unit's area with the selected unit's area.
-                        string rmareaid = item.Attribute("Data1")?.Value;
-                        string rmid = rmNetAreaIdMap[item.Parent?.Parent?.Parent?.Attribute("ID")?.Value];
-                        if (rmid != rmNetAreaIdMap[rmareaid])
+                        // The rule compares the owning unit's area with the selected unit's area.
+                        string rmid = item.Attribute("Data1")?.Value;
+                        string rmareaid = rmNetAreaIdMap[item.Parent?.Parent?.Parent?.Attribute("ID")?.Value];
+                        if (rmareaid != rmNetAreaIdMap[rmid])
                         {
                             list.Add(item);
 
