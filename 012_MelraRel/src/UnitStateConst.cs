@@ -115,13 +115,12 @@ namespace MelraRel
         /// <summary>
         /// AmpType文字列取得
         /// </summary>
-        public static string AmpTypeName(AmpType rmType)
+        public static string AmpTypeName(AmpType ampType)
         {
-            // Any AmpType not listed falls back to the "none" configuration label. The parameter
-            // name does not reflect the enum it receives.
+            // Any AmpType not listed falls back to the "none" configuration label.
             string message = Resources.UiUnitStatus_Configuration_None;
 
-            switch (rmType)
+            switch (ampType)
             {
                 case AmpType.amp150W:
                     message = Resources.UiAmp_150W;
