@@ -247,17 +247,14 @@ namespace MelraRel.UtlPage.data
                                 // "2,4". No set bit gives an empty string.
                                 if (contents1Kind == Contents1.eKind.ANCMeasure_old)
                                 {
-                                    // Despite its name, this flag becomes true once the first
-                                    // channel has been written. It makes every later channel be
-                                    // preceded by a comma.
-                                    var empty = false;
+                                    var anyWritten = false;
                                     for (int chNum = 0; chNum < 4; chNum++)
                                     {
                                         if ((value2 & (1 << chNum)) != 0)
                                         {
-                                            if (!empty)
+                                            if (!anyWritten)
                                             {
-                                                empty = true;
+                                                anyWritten = true;
                                             }
                                             else
                                             {
