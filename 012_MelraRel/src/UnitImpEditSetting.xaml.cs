@@ -57,9 +57,7 @@ namespace MelraRel
             ZoneCount = getZone(Model);
 
             Id = id;
-            // The name reads inverted: this is true when the 3004's lines are not used
-            // individually, which sends it to the per-output XPath branch below.
-            var isIndividual = (Model == AppConst.VXModel_3004 && unit?.Attribute("LineHowToUse")?.Value != AppConst.UseAsIndividual);
+            var isNotIndividual = (Model == AppConst.VXModel_3004 && unit?.Attribute("LineHowToUse")?.Value != AppConst.UseAsIndividual);
             var loZoneDict = XDocManMant.Instance.GetLoZonesSS(id);
             // GetLoZonesSS is expected to return an entry keyed by this unit's id; indexing throws
             // KeyNotFoundException if the unit is absent.
@@ -76,7 +74,7 @@ namespace MelraRel
                 if (Model == AppConst.VXModel_3004)
                 {
                     zone = AppConst.IdxToABZone(i);
-                    if (isIndividual)
+                    if (isNotIndividual)
                     {
                         // Row i maps to output i / 2. Even rows (the A side) are editable unless
                         // the output is unused; odd rows (the B side) also become read-only when
