@@ -1120,7 +1120,7 @@ namespace MelraRel
         public static XElement Pattern_GeneralBroadcastPattern_InputSource_Chime()
         {
             return new XElement("Chime",
-                                new XAttribute("No", ((SByte)DataConst.NoItem).ToString())
+                                new XAttribute("No", DataConst.NoItem.ToString())
 
                                 );
         }

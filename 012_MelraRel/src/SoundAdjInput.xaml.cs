@@ -1257,7 +1257,7 @@ namespace MelraRel
                         Holdtime = (ushort)vox.Holdtime,
                         ControlOutput = vox.RelatedCO,
                         PatternKind = (ushort)vox.OutputKind,
-                        Zone = (ushort)vox.Output
+                        Zone = vox.Output
                     });
 
                     //COMP情報

@@ -541,15 +541,15 @@ namespace MelraRel
 
             if (model == AppConst.VXModel_3004)  // 3004F変更
             {
-                vx_new = CreateDefaultUnitTag(XDocMan.UnitType.eVX3004F, (uint)uint.Parse(unitId), pseEnableSignal || !PcDataSetting.Instance.VX3004F2SSx4Settings, null, DefAmpModel);
+                vx_new = CreateDefaultUnitTag(XDocMan.UnitType.eVX3004F, uint.Parse(unitId), pseEnableSignal || !PcDataSetting.Instance.VX3004F2SSx4Settings, null, DefAmpModel);
             }
             else if (model == AppConst.VXModel_3008) // 3008モデル変更
             {
-                vx_new = CreateDefaultUnitTag(XDocMan.UnitType.eVX3008F, (uint)uint.Parse(unitId), true, null, DefAmpModel);
+                vx_new = CreateDefaultUnitTag(XDocMan.UnitType.eVX3008F, uint.Parse(unitId), true, null, DefAmpModel);
             }
             else if (model == AppConst.VXModel_3016) // 3016モデル変更
             {
-                vx_new = CreateDefaultUnitTag(XDocMan.UnitType.eVX3016F, (uint)uint.Parse(unitId), true, null, DefAmpModel);
+                vx_new = CreateDefaultUnitTag(XDocMan.UnitType.eVX3016F, uint.Parse(unitId), true, null, DefAmpModel);
             }
             else
             {

@@ -2211,7 +2211,7 @@ namespace MelraRel
                 var value = ((T)conv.ConvertFromString(a.Value));
 
                 // the array values is must be sorted
-                return Reset((Array.BinarySearch(values, (T)value) < 0), a, def);
+                return Reset((Array.BinarySearch(values, value) < 0), a, def);
             }
             catch
             {

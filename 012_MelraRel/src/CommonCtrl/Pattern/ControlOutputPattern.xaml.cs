@@ -914,7 +914,7 @@ namespace MelraRel.CommonCtrl.Pattern
                         }
                         else
                         {
-                            VXP.Ins.Systems[ds_.MyID]?.RsCout[(ushort)patternId]?.Remove(ID);
+                            VXP.Ins.Systems[ds_.MyID]?.RsCout[patternId]?.Remove(ID);
                         }
 
                         VXP.Ins.IsModified = true;

@@ -32,7 +32,7 @@ namespace MelraRel.CommonCtrl.Pattern
 
         public object ZonePattern
         {
-            get { return (object)GetValue(ZonePatternProperty); }
+            get { return GetValue(ZonePatternProperty); }
             set { SetValue(ZonePatternProperty, value); }
         }
 

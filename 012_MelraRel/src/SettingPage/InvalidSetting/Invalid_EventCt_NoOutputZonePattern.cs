@@ -74,7 +74,7 @@ namespace MelraRel.SettingPage.InvalidSetting
                                 var target = Vxd.XZonePatternVX(test.Attribute("Data3")?.Value).Where(x => (x.Attribute("Zone")?.Value ?? AppConst.ZoneDefaultValue) != AppConst.ZoneDefaultValue).Select(y => y.Attribute("ID")?.Value).ToArray(); ;
                                 // The warning passes when at least one target zone lies in the
                                 // source unit's area. Areas are compared as whole strings.
-                                if (!target.Any(x => string.Equals((string)areaMap[param[0]], (string)areaMap[x])))
+                                if (!target.Any(x => string.Equals(areaMap[param[0]], areaMap[x])))
                                 {
                                     // A zone in another area is still accepted when the analog
                                     // input is set for unicast and is enabled for that zone's
