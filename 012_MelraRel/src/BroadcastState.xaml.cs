@@ -883,16 +883,14 @@ namespace MelraRel
                     // upper 0xC0A8 and lower 0x0001 give 0xC0A80001.
                     uint ipAddr = ((uint)responseData.AddrUpper << 16) | responseData.AddrLower;
                     string portNo = responseData.PortNo;
-                    var data = new BroadcastDataSourceSoundNw.BroadcastDataSoundNw(ipAddr, portNo);
-                    ret.InputData = data;
+                    ret.InputData = new BroadcastDataSourceSoundNw.BroadcastDataSoundNw(ipAddr, portNo);
                     ret.OutputDataList = outputDataList;
                     return ret;
                 }
                 case BroadcastDataSource.BroadcastData.InputSourceType.SystemCombine:
                 {
                     uint ipAddr = ((uint)responseData.AddrUpper << 16) | responseData.AddrLower;
-                    var data = new BroadcastDataSourceSystemCombine.BroadcastDataSystemCombine(ipAddr);
-                    ret.InputData = data;
+                    ret.InputData = new BroadcastDataSourceSystemCombine.BroadcastDataSystemCombine(ipAddr);
                     ret.OutputDataList = outputDataList;
                     return ret;
                 }
@@ -902,8 +900,7 @@ namespace MelraRel
                 // caller drops the source.
                 if ((targets != null) && (0 < targets.Count()))
                 {
-                    var tag = targets.First();
-                    ret.InputData = tag;
+                    ret.InputData = targets.First();
                 }
                 else
                 {

@@ -42,8 +42,7 @@ namespace MelraRel
 
         private static void OnUnitIDPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            string Value = e.NewValue.ToString();
-            staUnitID = Value;
+            staUnitID = e.NewValue.ToString();
             // Whichever callback runs second builds the DataSource, so binding order does not
             // matter. The IDs come from the properties of the control that changed.
             if (d is RMUnitConfig myControl && (myControl.PropertyOK |= 1) == 3)
@@ -73,8 +72,7 @@ namespace MelraRel
 
         private static void OnRmUnitIDPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            string Value = e.NewValue.ToString();
-            staRmUnitID = Value;
+            staRmUnitID = e.NewValue.ToString();
             if (d is RMUnitConfig myControl && (myControl.PropertyOK |= 2) == 3)
             {
                 myControl.DataContext = new DataSource(myControl.UnitID, myControl.RmUnitID);

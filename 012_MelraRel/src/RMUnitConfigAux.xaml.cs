@@ -44,14 +44,14 @@ namespace MelraRel
             self.staUnitID = e.NewValue.ToString();
 
             // The view model is built as soon as both IDs are known, whichever arrives second.
-            if (d is RMUnitConfigAux obj && 3 == self.PropertyOK)
+            if (3 == self.PropertyOK)
             {
                 // Setting all low 8 bits makes the value 255, so later ID changes no longer match
                 // 3 and do not rebuild the view model.
                 self.PropertyOK |= 0b_11111111;
                 DataSource vm = new DataSource(self.staUnitID, self.staRmUnitID);
-                obj.IsVisibleChanged += vm.IsVisibleChanged;
-                obj.DataContext = vm;
+                self.IsVisibleChanged += vm.IsVisibleChanged;
+                self.DataContext = vm;
             }
         }
 
@@ -72,12 +72,12 @@ namespace MelraRel
             self.PropertyOK |= 0b_00000010;
             self.staRmUnitID = e.NewValue.ToString();
 
-            if (d is RMUnitConfigAux obj && 3 == self.PropertyOK)
+            if (3 == self.PropertyOK)
             {
                 self.PropertyOK |= 0b_11111111;
                 DataSource vm = new DataSource(self.staUnitID, self.staRmUnitID);
-                obj.IsVisibleChanged += vm.IsVisibleChanged;
-                obj.DataContext = vm;
+                self.IsVisibleChanged += vm.IsVisibleChanged;
+                self.DataContext = vm;
             }
         }
 

@@ -510,8 +510,7 @@ namespace MelraRel
                 // The window is tracked so closing_Window can find and detach it.
                 _showWindow = w;
 
-                Window window = Window.GetWindow(this);
-                w.Owner = window;
+                w.Owner = Window.GetWindow(this);
                 w.Closing += new System.ComponentModel.CancelEventHandler(closing_Window);
                 w.Show();
             }

@@ -119,8 +119,7 @@ namespace MelraRel {
             /// </summary>
             public String Configuration {
                 get {
-                    string result = ResourceServiceLib.Properties.Resources.UiUnitStatus_Configuration_Used;
-                    return result;
+                    return ResourceServiceLib.Properties.Resources.UiUnitStatus_Configuration_Used;
                 }
             }
 

@@ -792,8 +792,7 @@ namespace MelraRel.CommonCtrl.Pattern
                 var va_pVx = XDocMan.Instance.XVX3000Unit().Select(x => XDocMan.AttrToInt(x, "ID", -1)).Where(x => x != -1).Select(x => new VxUnitData(getPattern, x)).ToArray();
                 // Rows are grouped by unit and sorted in Order: the VX row first, then PM, then
                 // RM-500. An RM-500 row appears only when that unit has at least one RM-500.
-                var lst = va_pVx.Concat<UnitData>(XDocMan.Instance.Vxd.Pm.Select(x => new PmUnitData(getPattern, x.VxID, x.ID))).Concat(va_pVx.Where(x => XDocMan.Instance.XRMUnit(x.VxID.ToString()).Any(y => y.Attribute("Model")?.Value == AppConst.RmModel_500)).Select(x => new Rm500UnitData(getPattern, x.VxID))).OrderBy(x => x.VxID).ThenBy(x => x.Order).ToList();
-                return lst;
+                return va_pVx.Concat<UnitData>(XDocMan.Instance.Vxd.Pm.Select(x => new PmUnitData(getPattern, x.VxID, x.ID))).Concat(va_pVx.Where(x => XDocMan.Instance.XRMUnit(x.VxID.ToString()).Any(y => y.Attribute("Model")?.Value == AppConst.RmModel_500)).Select(x => new Rm500UnitData(getPattern, x.VxID))).OrderBy(x => x.VxID).ThenBy(x => x.Order).ToList();
             }
             private void reconstructSystems()
             {
