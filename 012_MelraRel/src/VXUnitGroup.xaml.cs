@@ -1267,7 +1267,7 @@ namespace MelraRel
 				Canvas.SetLeft(lb, offsetCt);
 				targetCanvas.Children.Add(lb);
 				// The next unit starts after the wider of the image and caption, plus 10 px.
-				offsetCt += Math.Max(imImg.Source.Width, lb.DesiredSize.Width) + 10;
+				offsetCt += Math.Max(imImg.Source.Width, lb.DesiredSize.Width) + RM_IM_Next;
 			}
 		}
 
@@ -1328,7 +1328,7 @@ namespace MelraRel
 						// The line starts at the icon centre (−35 + 12) for microphone and CD
 						// icons. For sensor icons it starts at −35 + 24, the icon's right edge for
 						// a 24 px icon.
-						Canvas.SetLeft(lineLin, (imgDiff + (imgposition ? 24 : ICON_WIDTH / 2)));
+						Canvas.SetLeft(lineLin, (imgDiff + (imgposition ? ICON_WIDTH : ICON_WIDTH / 2)));
 						Panel.SetZIndex(lineLin, -1);
 						targetCanvas.Children.Add(lineLin);
 

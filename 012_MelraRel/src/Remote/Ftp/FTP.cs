@@ -524,7 +524,7 @@ namespace MelraRel.Remote.Ftp
                         this.MessageString = reply.Reply;
                         throw new FTPException(reply);
                     }
-                    byte[] buffer = new byte[512];
+                    byte[] buffer = new byte[BLOCK_SIZE];
                     int bytes;
                     do
                     {
