@@ -103,8 +103,8 @@ namespace ClassLibrary
                     OnPropertyChanged("UpDownValueText");
                     break;
 
-                // A filter-kind change alters whether gain is selectable, so IsEnabled is
-                // re-raised.
+                // A filter-kind change alters whether gain is selectable and what its text
+                // shows, so IsEnabled and UpDownValueText are re-raised.
                 case "FilterKind":
                     OnPropertyChanged("IsEnabled");
                     OnPropertyChanged("UpDownValueText");
