@@ -400,17 +400,7 @@ namespace MelraRel.SettingPage.PrioritySetting
         protected override void reconstructSourceList()
         {
             int rowNo = 0;
-            // The old remote rows leave the static name-change event, or it keeps them alive.
-            if (SourceList != null)
-            {
-                foreach (PriorityData item in SourceList)
-                {
-                    if (item is PriorityDataSourceRm.PriorityDataRm row)
-                    {
-                        PriorityDataSourceRm.PriorityDataRm.nameChanged_ -= new EventHandler(row.NameChangedHandler);
-                    }
-                }
-            }
+            PriorityDataSourceRm.PriorityDataRm.releaseRows(SourceList);
             ObservableCollection<PriorityData> list = PriorityDataSourceEv.createSourceList(ref rowNo);
             foreach (PriorityData item in PriorityDataSourceChime.createSourceList(ref rowNo))
             {

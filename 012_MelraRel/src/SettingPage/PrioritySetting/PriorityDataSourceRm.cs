@@ -100,13 +100,7 @@ namespace MelraRel.SettingPage.PrioritySetting
 		{
 			// Numbering restarts at zero each time the list is rebuilt.
 			int rowNo = 0;
-			if (SourceList != null)
-			{
-				foreach (PriorityDataRm row in SourceList.OfType<PriorityDataRm>())
-				{
-					PriorityDataRm.nameChanged_ -= new EventHandler(row.NameChangedHandler);
-				}
-			}
+			PriorityDataRm.releaseRows(SourceList);
 			SourceList = createSourceList(ref rowNo);
 		}
 
@@ -314,6 +308,21 @@ namespace MelraRel.SettingPage.PrioritySetting
 
 				//名称変更ハンドル
 				nameChanged_ += new EventHandler(NameChangedHandler);
+			}
+
+			/// <summary>
+			/// The remote rows of a list being rebuilt leave the static name-change event, or it
+			/// keeps them alive.
+			/// </summary>
+			public static void releaseRows(IEnumerable<PriorityData> rows)
+			{
+				if (rows != null)
+				{
+					foreach (PriorityDataRm row in rows.OfType<PriorityDataRm>())
+					{
+						nameChanged_ -= new EventHandler(row.NameChangedHandler);
+					}
+				}
 			}
 
 			/// <summary>
