@@ -223,8 +223,7 @@ namespace MelraRel.Remote.Ftp
         public string[] GetFileList(string mask)
         {
             // connect and start pasive transfer if else not
-            if (!_loggedIn && !Login())
-                throw new FTPException("Cannot log in to the FTP site: " + _remoteHost, null);
+            loginOrThrow();
 
             // PASVモードでのセッションスタート
             // grab a data socket
@@ -320,6 +319,16 @@ namespace MelraRel.Remote.Ftp
                 throw new FTPException(reply);
             }
             return size;
+        }
+
+        /// <summary>
+        /// Logs in unless logged in already; a refused login throws, so no transfer runs on a
+        /// socket that never logged in.
+        /// </summary>
+        private void loginOrThrow()
+        {
+            if (!_loggedIn && !Login())
+                throw new FTPException("Cannot log in to the FTP site: " + _remoteHost, null);
         }
 
         /// <returns>成功判定</returns>
@@ -466,8 +475,7 @@ namespace MelraRel.Remote.Ftp
         public void DownloadFile(string remoteFile, string localFile, bool resume)
         {
             //リモートに接続。 
-            if (!_loggedIn && !Login())
-                throw new FTPException("Cannot log in to the FTP site: " + _remoteHost, null);
+            loginOrThrow();
             //一応、バイナリモードに設定しておきます。 
             this.SetBinaryMode(true);
 
@@ -562,8 +570,7 @@ namespace MelraRel.Remote.Ftp
         {
             // Without "to" the server name is the base name, so "C:\data\a.bin" is stored as
             // "a.bin".
-            if (!_loggedIn && !Login())
-                throw new FTPException("Cannot log in to the FTP site: " + _remoteHost, null);
+            loginOrThrow();
             this.SetBinaryMode(true);
 
             if (!System.IO.File.Exists(fileName))
