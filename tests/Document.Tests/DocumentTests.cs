@@ -212,6 +212,22 @@ namespace Document.Tests
         }
 
         [Fact]
+        public void ResetZonePattern_ClearsOnlyThePhasesThatOutputToThatPattern()
+        {
+            var m = Vx3FileTests.NewDoc();
+            m.InitPattern_ZonePattern("1", out _);
+            m.Vxd.aEmergencySequence(0);
+            var ebp = m.Vxd.aEmergencyBroadcastPattern(0);
+            ebp.Sequence = 0;
+            ebp.aPhases(0).aOutput().SetOutput(1);
+            ebp.aPhases(1).aOutput().SetOutput(2);
+
+            m.ResetZonePatternTag("1", true, false);
+
+            Assert.Equal(((short)DataClass.DataConst.NoItem, (short)2), (ebp.Phases[0].Output.ZonePattern.ZonePattern, ebp.Phases[1].Output.ZonePattern.ZonePattern));
+        }
+
+        [Fact]
         public void ResetBasePattern_RemovesEverySourceWithoutZones()
         {
             var m = Vx3FileTests.NewDoc();
