@@ -111,6 +111,17 @@ namespace DataClass.Tests
         }
 
         [Fact]
+        public void SoundOutput_SetOutput_SelectsTheDestinationItSets()
+        {
+            var output = new df0049_SoundOutput(new VXD(), 1, 0, true);
+            output.SetOutput(5);
+            Assert.Equal((SpeakerOutput.ZonePattern, true), (output.Output, output.IsValid));
+            var zone = new df0049_SoundOutput(new VXD(), 1, 0, true) { Output = SpeakerOutput.ZonePattern };
+            zone.SetOutput(2, 3);
+            Assert.Equal((SpeakerOutput.Zone, true), (zone.Output, zone.IsValid));
+        }
+
+        [Fact]
         public void NotifyMap_Remove_TakesANullValuedKey_AndRefusesAMissingOne()
         {
             var map = new NotifyMap<int, string>();

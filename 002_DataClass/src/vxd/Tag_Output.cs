@@ -113,8 +113,9 @@ namespace DataClass.vxd
         /// <param name="zp">放送パターンNo。</param>
         public void SetOutput(short zp)
         {
-            // Passing NoItem clears the pattern number but keeps the child object. Output is not
-            // changed here in either branch.
+            // Passing NoItem clears the pattern number but keeps the child object. Output selects
+            // the pattern child in either branch.
+            Output = SpeakerOutput.ZonePattern;
             if (zp == DataConst.NoItem)
             {
                 ZonePattern?.Initialize();
@@ -137,6 +138,7 @@ namespace DataClass.vxd
             // The pattern child is reset before the zone is set, for the same reason as in the
             // other overload.
             ZonePattern?.Initialize();
+            Output = SpeakerOutput.Zone;
             // A zone child is created or filled only when both the unit and the zone are given. If
             // either is NoItem, the zone is cleared.
             if (unitId != DataConst.NoItem && zone != DataConst.NoItem)
