@@ -141,10 +141,21 @@ namespace MELDARIA.CommonLib.Net
             // The client comes from the async state passed to BeginSend, so EndSend completes on
             // the same socket that started the send.
             var client = (UdpClient)ar.AsyncState;
-            // この処理を書かないと、受信エラーになる
-            var receiveDataLength = client.EndSend(ar);
-            // 送信完了イベントを通知
-            UdpNotifyEvent(_host, UdpCallbackType.Sent, null);
+            try
+            {
+                // この処理を書かないと、受信エラーになる
+                var receiveDataLength = client.EndSend(ar);
+                // 送信完了イベントを通知
+                UdpNotifyEvent(_host, UdpCallbackType.Sent, null);
+            }
+            catch (ObjectDisposedException)
+            {
+                // Close came before the send completed; ignored as in BindCallback
+            }
+            catch (Exception e)
+            {
+                UdpException(_host, e);
+            }
         }
         #endregion
 
@@ -230,6 +241,20 @@ namespace MELDARIA.CommonLib.Net
             catch (ObjectDisposedException)
             {
                 // ignored
+            }
+            catch (SocketException e) when (e.SocketErrorCode == SocketError.ConnectionReset)
+            {
+                // A peer's port-unreachable report fails only this receive; the loop is re-armed
+                // on the same client, which throws ObjectDisposedException once it is closed.
+                UdpException(_host, e);
+                try
+                {
+                    ((UdpClient)ar.AsyncState).BeginReceive(BindCallback, ar.AsyncState);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // ignored
+                }
             }
             catch (Exception e)
             {
