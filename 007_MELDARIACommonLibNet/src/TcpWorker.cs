@@ -31,6 +31,12 @@ namespace MELDARIA.CommonLib.Net
         /// </summary>
         private Queue<byte[]> _dataQueue = new Queue<byte[]>();
 
+        /// <summary>
+        /// Send runs on the caller's thread and the connect and send callbacks on I/O threads; each
+        /// takes this lock while it checks the state and then queues or starts a write.
+        /// </summary>
+        private readonly object _sendLock = new object();
+
         public TcpWorker()
         {
             ProcessState = TcpWorkerState.Idle;
@@ -64,6 +70,12 @@ namespace MELDARIA.CommonLib.Net
         {
             if(_host == null)
             {
+                // A listening worker has no host; its listener is stopped so the port is freed.
+                if(_tcpListener != null)
+                {
+                    _tcpListener.Stop();
+                }
+
                 ProcessState = TcpWorkerState.Idle;
                 ClearVariable();
                 return;
@@ -358,15 +370,18 @@ namespace MELDARIA.CommonLib.Net
                     return;
                 }
 
-                ProcessState = TcpWorkerState.Connecting;
-
-                TcpNotifyEvent(_host, TcpCallbackType.Connected, null);
-
-                Receive();
-
-                if (_dataQueue.Count > 0)
+                lock (_sendLock)
                 {
-                    SendProcess();
+                    ProcessState = TcpWorkerState.Connecting;
+
+                    TcpNotifyEvent(_host, TcpCallbackType.Connected, null);
+
+                    Receive();
+
+                    if (_dataQueue.Count > 0)
+                    {
+                        SendProcess();
+                    }
                 }
             }
             catch (Exception e)
@@ -395,39 +410,42 @@ namespace MELDARIA.CommonLib.Net
                 return;
             }
 
-            switch (ProcessState)
+            lock (_sendLock)
             {
-                case TcpWorkerState.Idle:
-                    // Queued before Connect so the data goes out once the connect callback runs.
-                    _dataQueue.Enqueue(data);
-                    Connect(host);
-                    break;
+                switch (ProcessState)
+                {
+                    case TcpWorkerState.Idle:
+                        // Queued before Connect so the data goes out once the connect callback runs.
+                        _dataQueue.Enqueue(data);
+                        Connect(host);
+                        break;
 
-                case TcpWorkerState.PreparingToWait:
-                    break;
+                    case TcpWorkerState.PreparingToWait:
+                        break;
 
-                case TcpWorkerState.Waiting:
-                    break;
+                    case TcpWorkerState.Waiting:
+                        break;
 
-                case TcpWorkerState.PreparingToClose:
-                    break;
+                    case TcpWorkerState.PreparingToClose:
+                        break;
 
-                case TcpWorkerState.Connecting:
-                    _dataQueue.Enqueue(data);
-                    SendProcess();
-                    break;
+                    case TcpWorkerState.Connecting:
+                        _dataQueue.Enqueue(data);
+                        SendProcess();
+                        break;
 
-                // Only queued; the connect callback or the next send callback drains the queue.
-                case TcpWorkerState.PreparingToConnect:
-                    _dataQueue.Enqueue(data);
-                    break;
+                    // Only queued; the connect callback or the next send callback drains the queue.
+                    case TcpWorkerState.PreparingToConnect:
+                        _dataQueue.Enqueue(data);
+                        break;
 
-                case TcpWorkerState.ReceivingSendCallback:
-                    _dataQueue.Enqueue(data);
-                    break;
+                    case TcpWorkerState.ReceivingSendCallback:
+                        _dataQueue.Enqueue(data);
+                        break;
 
-                default:
-                    break;
+                    default:
+                        break;
+                }
             }
         }
 
@@ -522,11 +540,14 @@ namespace MELDARIA.CommonLib.Net
 
                 TcpNotifyEvent(_host, TcpCallbackType.Sent, null);
 
-                ProcessState = TcpWorkerState.Connecting;
-
-                if (_dataQueue.Count > 0)
+                lock (_sendLock)
                 {
-                    SendProcess();
+                    ProcessState = TcpWorkerState.Connecting;
+
+                    if (_dataQueue.Count > 0)
+                    {
+                        SendProcess();
+                    }
                 }
             }
             catch (Exception e)

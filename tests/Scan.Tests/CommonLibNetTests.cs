@@ -159,6 +159,24 @@ namespace Scan.Tests
             listener.Stop();
         }
 
+        [Fact]
+        public void TcpWorker_ReleasedWhileListening_FreesThePort()
+        {
+            var probe = new TcpListener(IPAddress.Any, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var worker = new TcpWorker();
+            worker.Listen(port);
+            Assert.Equal(TcpWorkerState.Waiting, worker.ProcessState);
+
+            worker.ReleaseTcpWorker();
+
+            var again = new TcpListener(IPAddress.Any, port);
+            again.Start();   // throws AddressAlreadyInUse while the worker's listener still holds it
+            again.Stop();
+        }
+
         /// <summary>Does what 009's UnitScanService does with a UDP event: a received datagram goes to
         /// every protocol.</summary>
         private class UdpRelay : IUdpCallback
