@@ -298,7 +298,7 @@ namespace MELDARIA.CommonLib.Net
 		private delegate void ReceiveCgiStatusDelegate(ICgiHostInfo host, HttpStatusCode code, string description);
 
 		/// <summary>
-		/// Runs on the dispatcher thread. Listeners are notified first, then the worker is freed.
+		/// Runs on the dispatcher thread. Listeners are notified; the worker is not freed here.
 		/// </summary>
 		public void ReceiveCgiStatusHandler(ICgiHostInfo host, HttpStatusCode code, string description)
 		{
@@ -306,9 +306,8 @@ namespace MELDARIA.CommonLib.Net
 			{
 				cgiCallback.ReceiveCgiStatus(host, code, description);
 			}
-			// A successful GET reports a status and then a message, so both handlers call
-			// EndCgiWorker. The second call finds no entry and returns.
-			this.EndCgiWorker(host);
+			// A status is always followed by a message or an exception for the same request, and
+			// that handler frees the worker, which is still reading the body at this point.
 		}
 
 		private delegate void ReceiveCgiMessageDelegate(ICgiHostInfo host, HttpStatusCode code, string description, string recvMessage);
