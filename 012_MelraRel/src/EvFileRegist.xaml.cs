@@ -168,15 +168,15 @@ namespace MelraRel
 			{
 				if (ownerIsVisible)
 				{
-					this.updateEvFileList();
 					this.EmgSourceMap_ = null;
+					this.updateEvFileList();
 				}
 			}
 
 			protected override void notifyToVisible(object sender, DependencyPropertyChangedEventArgs e)
 			{
-				this.updateEvFileList();
 				this.EmgSourceMap_ = null;
+				this.updateEvFileList();
 				base.notifyToVisible(sender, e);
 			}
 
