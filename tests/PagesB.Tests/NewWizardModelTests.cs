@@ -55,5 +55,37 @@ namespace PagesB.Tests
 
             Assert.Equal(new uint[] { 1, DataConst.MaxRmOnRslink }, vx.Rm.Select(x => x.ID));
         }
+
+        // As the document's 3004F unit tag: A/B apart (8 zones, A/B names) only under 100 V with the
+        // 2SSx4 setting on; 230 V, the setting off or another model keep the regular layout.
+        [Theory]
+        [InlineData(VXModel.VX3004F, PowerSupply.v100, true, 8, true)]
+        [InlineData(VXModel.VX3004F, PowerSupply.v230, true, 4, false)]
+        [InlineData(VXModel.VX3004F, PowerSupply.v100, false, 4, false)]
+        [InlineData(VXModel.VX3008F, PowerSupply.v100, true, 8, false)]
+        public void PowerSupplyAndSettingSelect2SSx4Zones(VXModel model, PowerSupply ps, bool setting, int zones, bool is2SSx4)
+        {
+            Setting2SSx4.Use(setting);
+            try
+            {
+                var vx = new NewVxUnitData(0, model, ps);
+                Assert.Equal(is2SSx4, vx.Is2SSx4);
+                Assert.Equal(zones, vx.AOut.Count);
+                Assert.Equal(is2SSx4 ? "eAudioOutputAB 0-1" : "eAudioOutput 0-1", vx.AOut[0].Name);
+            }
+            finally
+            {
+                Setting2SSx4.Use(null);
+            }
+        }
+
+        // Puts a PcDataSetting with the given 2SSx4 setting in place of the process's one (null: back to a fresh one).
+        private class Setting2SSx4 : MelraRel.PcDataSetting
+        {
+            public static void Use(bool? on)
+            {
+                Instans_ = on == null ? null : new Setting2SSx4 { VX3004F2SSx4Settings = on.Value };
+            }
+        }
     }
 }

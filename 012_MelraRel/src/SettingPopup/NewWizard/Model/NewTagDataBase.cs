@@ -189,6 +189,8 @@ namespace MelraRel.SettingPopup.NewWizard.Model
         {
             Name = AppConst.FormattedTitle(DataConst.GetVxModelName(model), id);
             Model = model;
+            // As the document's unit tag: a 3004F has A/B apart (2SSx4) only under 100V with the 2SSx4 setting on.
+            Is2SSx4 = model == VXModel.VX3004F && ps == PowerSupply.v100 && PcDataSetting.Instance.VX3004F2SSx4Settings;
         }
 
         /// <summary>

@@ -386,7 +386,7 @@ namespace MelraRel.SettingPopup.NewWizard.Model
 			select x).ToArray();
 			foreach (NewVxUnitData vx in array)
 			{
-				xelement2 = XDocMan.CreateDefaultUnitTag((XDocMan.UnitType)vx.Model, vx.ID, true, null, null);
+				xelement2 = XDocMan.CreateDefaultUnitTag((XDocMan.UnitType)vx.Model, vx.ID, !vx.Is2SSx4, null, null);
 				if (!string.IsNullOrEmpty(vx.IP))
 				{
 					xelement2.SetAttributeValue("ControlIp", vx.IP);
