@@ -97,10 +97,11 @@ namespace MelraRel
                 foreach (var unitid in dlg.AddedVxUnit)
                     ds.UnitIDList_.Add(new UnitInfo(unitid));
 
+                // Raised before the list read below, which drops every NotifyAdd subscriber.
+                RaiseSystemConfigEvent(this, SystemConfigEventArgs.eEventType.eVxAdd, dlg.AddedVxUnit);
                 // This raises "UnitIDList", and the binding's read rebuilds UnitIDList_ from the
                 // XML, replacing the entries just added above.
                 ds.VxPropertyChanged();
-                RaiseSystemConfigEvent(this, SystemConfigEventArgs.eEventType.eVxAdd, dlg.AddedVxUnit);
             }
             // This runs after every dialog close, including when nothing was added.
             chengeConfig();
@@ -122,10 +123,10 @@ namespace MelraRel
                 foreach (var unit in ds.UnitIDList_.Where(ui=> dlg.RemovedVxUnit.Contains(ui.UnitID)).ToArray())
                     ds.UnitIDList_.Remove(unit);
 
-                ds.VxPropertyChanged();
                 // Subscribers receive the parent IDs of the removed units, not the removed unit
-                // IDs.
+                // IDs. Raised before the list read, which drops every NotifyAdd subscriber.
                 RaiseSystemConfigEvent(this, SystemConfigEventArgs.eEventType.eVxRemove, dlg.RemovedVxParentUnit);
+                ds.VxPropertyChanged();
             }
             chengeConfig();
         }
