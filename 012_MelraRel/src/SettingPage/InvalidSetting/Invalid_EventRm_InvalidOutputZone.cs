@@ -51,9 +51,10 @@ namespace MelraRel.SettingPage.InvalidSetting
 					// Only local analog inputs are compared; other source kinds pass.
 					if ( inputSource == AppConst.InputSourceKind_AnalogIn )
 					{ // ローカルのアナログ入力
-						// The indexer throws on an ID missing from the map or a null key; the
-						// outer catch then ends the whole check with false.
-						string zone = unitZones[ e.Attribute( "Data3" )?.Value ];
+						// An ID missing from the map reads as null; a missing Data3 reads as NoItem,
+						// the default content's value, since a null key would throw and the outer
+						// catch would end the whole check with false.
+						string zone = unitZones[ e.Attribute( "Data3" )?.Value ?? AppConst.NoItem ];
 						if ( unitZones[ inputSourceSplitted[ 0 ] ] != zone )
 						{ // 出力と音源ゾーンが違う
 							var ainid = df008A_AudioInputForPM.FromAinID( DataClass.Utility.ToValue<ushort>( inputSourceSplitted[ 1 ], ushort.MaxValue ) );
@@ -74,7 +75,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 				{
 					foreach( var e in contList.Where( ( x ) => x.Attribute( "Function" )?.Value == AppConst.EvFuncRmVoiceMonitor ) )
 					{
-						string vxid = e.Attribute( "Data1" )?.Value;
+						string vxid = e.Attribute( "Data1" )?.Value ?? AppConst.NoItem;
 						// The phone zone is the area of the unit three levels above the content.
 						string zone = unitZones[ e.Parent?.Parent?.Parent?.Attribute( "ID" )?.Value ];
 						if ( zone == unitZones[ vxid ] ) continue;
@@ -99,7 +100,7 @@ namespace MelraRel.SettingPage.InvalidSetting
 				{
 					foreach( var e in contList.Where( ( x ) => x.Attribute( "Function" )?.Value == AppConst.EvFuncRmPreliminarySelUnit ) )
 					{
-						string vxid = e.Attribute( "Data1" )?.Value;
+						string vxid = e.Attribute( "Data1" )?.Value ?? AppConst.NoItem;
 						string zone = unitZones[ e.Parent?.Parent?.Parent?.Attribute( "ID" )?.Value ];
 						if ( zone == unitZones[ vxid ] ) continue;
 
@@ -110,10 +111,10 @@ namespace MelraRel.SettingPage.InvalidSetting
 				// チェック：[呼出し（電話）]イベントの指定内線先が、電話ゾーンと一致しているか (252)
 				if ( !any || !errTars.Any() )
 				{
-					// Talk events with no extension target (Data3 equal to NoItem) are not
-					// checked.
+					// Talk events with no extension target (Data3 equal to NoItem or missing) are
+					// not checked.
 					foreach( var e in contList.Where(
-						( x ) => x.Attribute( "Function" )?.Value == AppConst.EvFuncRmTalk && x.Attribute( "Data3" )?.Value != AppConst.NoItem
+						( x ) => x.Attribute( "Function" )?.Value == AppConst.EvFuncRmTalk && ( x.Attribute( "Data3" )?.Value ?? AppConst.NoItem ) != AppConst.NoItem
 						) )
 					{
 						string vxid = e.Attribute( "Data3" )?.Value;
