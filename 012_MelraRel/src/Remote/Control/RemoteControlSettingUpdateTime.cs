@@ -160,14 +160,14 @@ namespace MelraRel.Remote.Control
                             }
                             finally
                             {
+                                // Any task may clear the shared flag, before it signals, so the
+                                // result read after every task has signalled sees it.
+                                if (!b) { success = false; }
                                 // Each task releases its slot and signals the countdown in every
                                 // case, so cde.Wait below cannot hang on an exception. The Release
                                 // runs even if WaitOne threw.
                                 sem.Release();
                                 cde.Signal();
-                                // Any task may clear the shared flag. The result is read only
-                                // after every task has signalled.
-                                if (!b) { success = false; }
                             }
                         }), unit);
                 }
