@@ -124,6 +124,19 @@ namespace RemoteOps.Tests
         }
 
         [Fact]
+        public void ImpedanceInit_WaitsASecondBetweenPolls_WhileTheUnitIsMeasuring()
+        {
+            int polls = 0;
+            Answer(eCmdType.MentImpInit, _ => Reply.Ok());
+            Answer(eCmdType.MentImpGetState, _ => Reply.Ok(Words(++polls <= 3 ? 0 : 2)));
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+
+            Assert.Equal(eRemoteResult.RemoteFail, Unit().mentImpInitExecute(progress_, new ushort[] { 1 }));
+            Assert.Equal(4, polls);
+            Assert.True(watch.ElapsedMilliseconds >= 2500, $"3 measuring polls took {watch.ElapsedMilliseconds} ms");
+        }
+
+        [Fact]
         public void ImpedanceEdit_SendsValuesThenThresholds()
         {
             Answer(eCmdType.MentImpUpdateValue, _ => Reply.Ok());

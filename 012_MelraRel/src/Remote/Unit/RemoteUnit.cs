@@ -2291,7 +2291,7 @@ namespace MelraRel.Remote.Unit
                         {
                             case 0:
                                 //実行中
-                                continue;
+                                break;
                             case 2:
                                 //放送発生中
                                 updateProgress(progress, ProgressWaitWorkerDialog.MessageType.mentImpInit_Suspended_GeneralBroadcast, 100);
