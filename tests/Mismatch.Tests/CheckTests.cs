@@ -172,6 +172,28 @@ namespace Mismatch.Tests
         }
 
         [Fact]
+        public void CtInvalidOutputZone_reports_the_other_keys_when_a_key_lacks_its_target_attribute()
+        {
+            // As the remote's check: the CT key 1 selects unit 1 (area 2) from unit 0 (area 1), and
+            // key 2 is an emergency warning to a zone without its Data3 target.
+            XElement Key(int id, string function, params XAttribute[] data) =>
+                new XElement("KeyEvent", new XAttribute("ID", id), new XElement("Content", new XAttribute("Function", function), data));
+            var src = SoundNo.ToNo(AppConst.InputSourceKind_AnalogIn, "0", "0").ToString();
+            var doc = Doc(
+                new XElement("UnitConfig",
+                    new XElement("VX-3000Unit", new XAttribute("ID", 0), new XAttribute("NetworkAreaID", 1)),
+                    new XElement("VX-3000Unit", new XAttribute("ID", 1), new XAttribute("NetworkAreaID", 2))),
+                new XElement("Event", new XElement("VXEvent", new XAttribute("ID", 0), new XAttribute("Kind", (sbyte)UnitType.VX),
+                    new XElement("CTEvent", new XAttribute("ID", 0),
+                        Key(1, AppConst.EvFuncRmPreliminarySelUnit, new XAttribute("Data1", 1)),
+                        Key(2, AppConst.EvFuncEmgWarningSignal, new XAttribute("Data1", src), new XAttribute("Data2", AppConst.EventPatternKind_Zone))))));
+            var check = new Invalid_EventCt_InvalidOutputZone(doc);
+
+            Assert.True(check.Check(false, InvalidType.ALL));
+            Assert.Equal(2, check.Content.Count());
+        }
+
+        [Fact]
         public void MailingList_reports_lists_with_a_recipient_without_address()
         {
             // Recipient is read from the right: "01" is recipient 0, "11" recipients 0 and 1.

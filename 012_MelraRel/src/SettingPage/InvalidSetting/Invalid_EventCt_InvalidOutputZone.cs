@@ -65,9 +65,10 @@ namespace MelraRel.SettingPage.InvalidSetting
                     if (kind != AppConst.InputSourceKind_AnalogIn) continue;
 
                     // 音声系統選択の機器IDと音声入力リストで選んだ機器IDが違うか
-                    string outputNetAreaId = rmNetAreaIdMap[item.Attribute("Data3")?.Value];
-                    // A lookup of an unknown unit ID throws, and the catch below makes the whole
-                    // check report no violation.
+                    // An unknown unit ID reads as null; a missing Data3 reads as NoItem, the default
+                    // content's value, since a null key would throw and the catch below would make
+                    // the whole check report no violation.
+                    string outputNetAreaId = rmNetAreaIdMap[item.Attribute("Data3")?.Value ?? AppConst.NoItem];
                     if (rmNetAreaIdMap[data[0]] == outputNetAreaId) continue;
 
                     ushort ainid = df008A_AudioInputForPM.FromAinID(DataClass.Utility.ToValue<ushort>(data[1], 0xffff));
@@ -95,7 +96,7 @@ namespace MelraRel.SettingPage.InvalidSetting
                 {
                     foreach (var item in rmevents.Where(x => x.Attribute("Function")?.Value == AppConst.EvFuncRmVoiceMonitor))
                     {
-                        string rmid = item.Attribute("Data1")?.Value;
+                        string rmid = item.Attribute("Data1")?.Value ?? AppConst.NoItem;
                         // The remote's area is found through the ancestor three levels up, which
                         // holds the owning unit ID.
                         string rmareaid = rmNetAreaIdMap[item.Parent?.Parent?.Parent?.Attribute("ID")?.Value];
@@ -134,7 +135,7 @@ namespace MelraRel.SettingPage.InvalidSetting
                     foreach (var item in rmevents.Where(x => x.Attribute("Function")?.Value == AppConst.EvFuncRmPreliminarySelUnit))
                     {
                         // The rule compares the owning unit's area with the selected unit's area.
-                        string rmid = item.Attribute("Data1")?.Value;
+                        string rmid = item.Attribute("Data1")?.Value ?? AppConst.NoItem;
                         string rmareaid = rmNetAreaIdMap[item.Parent?.Parent?.Parent?.Attribute("ID")?.Value];
                         if (rmareaid != rmNetAreaIdMap[rmid])
                         {
