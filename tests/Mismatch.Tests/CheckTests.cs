@@ -147,50 +147,33 @@ namespace Mismatch.Tests
         }
 
         [Fact]
-        public void RmInvalidOutputZone_reports_the_other_keys_when_a_key_lacks_its_target_attribute()
+        public void RmAndCtInvalidOutputZone_report_the_other_keys_when_a_key_lacks_its_target_attribute()
         {
-            // Unit 0 (area 1) has a remote whose key 1 selects unit 1 (area 2): a violation. Key 0 is
-            // a talk key and key 2 an emergency warning to a zone, both without their Data3 target.
+            // Unit 0 (area 1) has a remote and a CT whose key 1 selects unit 1 (area 2): a violation.
+            // Key 0 is a talk key and key 2 an emergency warning to a zone, both without their Data3
+            // target.
+            XElement Keys(string name) => new XElement(name, new XAttribute("ID", 0),
+                Key(0, AppConst.EvFuncRmTalk, new XAttribute("Data1", 0)),
+                Key(1, AppConst.EvFuncRmPreliminarySelUnit, new XAttribute("Data1", 1)),
+                Key(2, AppConst.EvFuncEmgWarningSignal, new XAttribute("Data1", SoundNo.ToNo(AppConst.InputSourceKind_AnalogIn, "0", "0")),
+                    new XAttribute("Data2", AppConst.EventPatternKind_Zone)));
             XElement Key(int id, string function, params XAttribute[] data) =>
                 new XElement("KeyEvent", new XAttribute("ID", id), new XElement("Content", new XAttribute("Function", function), data));
-            var src = SoundNo.ToNo(AppConst.InputSourceKind_AnalogIn, "0", "0").ToString();
             var doc = Doc(
                 new XElement("UnitConfig",
                     new XElement("VX-3000Unit", new XAttribute("ID", 0), new XAttribute("NetworkAreaID", 1)),
                     new XElement("VX-3000Unit", new XAttribute("ID", 1), new XAttribute("NetworkAreaID", 2))),
                 new XElement("Event", new XElement("VXEvent", new XAttribute("ID", 0), new XAttribute("Kind", (sbyte)UnitType.VX),
-                    new XElement("RMEvent", new XAttribute("ID", 0),
-                        Key(0, AppConst.EvFuncRmTalk, new XAttribute("Data1", 0)),
-                        Key(1, AppConst.EvFuncRmPreliminarySelUnit, new XAttribute("Data1", 1)),
-                        Key(2, AppConst.EvFuncEmgWarningSignal, new XAttribute("Data1", src), new XAttribute("Data2", AppConst.EventPatternKind_Zone))))));
-            var check = new Invalid_EventRm_InvalidOutputZone(doc);
+                    Keys("RMEvent"), Keys("CTEvent"))));
 
-            // The talk key with no target is not checked; the emergency key reads as a default one
-            // (no output unit) and is reported with the selecting key.
-            Assert.True(check.Check(false, InvalidType.ALL));
-            Assert.Equal(2, check.Content.Count());
-        }
-
-        [Fact]
-        public void CtInvalidOutputZone_reports_the_other_keys_when_a_key_lacks_its_target_attribute()
-        {
-            // As the remote's check: the CT key 1 selects unit 1 (area 2) from unit 0 (area 1), and
-            // key 2 is an emergency warning to a zone without its Data3 target.
-            XElement Key(int id, string function, params XAttribute[] data) =>
-                new XElement("KeyEvent", new XAttribute("ID", id), new XElement("Content", new XAttribute("Function", function), data));
-            var src = SoundNo.ToNo(AppConst.InputSourceKind_AnalogIn, "0", "0").ToString();
-            var doc = Doc(
-                new XElement("UnitConfig",
-                    new XElement("VX-3000Unit", new XAttribute("ID", 0), new XAttribute("NetworkAreaID", 1)),
-                    new XElement("VX-3000Unit", new XAttribute("ID", 1), new XAttribute("NetworkAreaID", 2))),
-                new XElement("Event", new XElement("VXEvent", new XAttribute("ID", 0), new XAttribute("Kind", (sbyte)UnitType.VX),
-                    new XElement("CTEvent", new XAttribute("ID", 0),
-                        Key(1, AppConst.EvFuncRmPreliminarySelUnit, new XAttribute("Data1", 1)),
-                        Key(2, AppConst.EvFuncEmgWarningSignal, new XAttribute("Data1", src), new XAttribute("Data2", AppConst.EventPatternKind_Zone))))));
-            var check = new Invalid_EventCt_InvalidOutputZone(doc);
-
-            Assert.True(check.Check(false, InvalidType.ALL));
-            Assert.Equal(2, check.Content.Count());
+            // The talk key with no target is not checked (the CT check has no talk rule); the
+            // emergency key reads as a default one (no output unit) and is reported with the
+            // selecting key.
+            foreach (var check in new InvalidSetting[] { new Invalid_EventRm_InvalidOutputZone(doc), new Invalid_EventCt_InvalidOutputZone(doc) })
+            {
+                Assert.True(check.Check(false, InvalidType.ALL));
+                Assert.Equal(2, check.Content.Count());
+            }
         }
 
         [Fact]
