@@ -75,6 +75,7 @@ namespace MelraRel
             List<FirmwareUpdateEquipment> equipmentsToBeUpdated = new List<FirmwareUpdateEquipment>();  //更新対象機器（アップロード対象の選択状態まで検討）
             List<FirmwareUpdateEquipment> updatedEquipments = new List<FirmwareUpdateEquipment>();  //アップデート対象機器（更新してOK/ERRORになるものも含む）
             List<FirmwareUpdateEquipment> failureEquipments = new List<FirmwareUpdateEquipment>();  //失敗した機器（処理中と失敗が混在するはず
+            List<Tuple<FirmwareUpdateEquipment, string, UInt16>> unitAddresses = new List<Tuple<FirmwareUpdateEquipment, string, UInt16>>();  //中継先に書き換えた機器の元のアドレスとポート
 
             BindingOperations.EnableCollectionSynchronization(equipmentsToBeUpdated, new object()); //コレクション変更エラー
             BindingOperations.EnableCollectionSynchronization(updatedEquipments, new object()); //コレクション変更エラー
@@ -102,8 +103,8 @@ namespace MelraRel
                         int rmtMntPort = RmtMntManager.Ins.GetPortNo(System.Net.IPAddress.Parse(item_.Equipment.IpAddress), RmtMntManager.UseType.HTTP);
 
                         // From here on, Equipment points at the relay, so UpdateUrl and ResetUrl
-                        // reach the device through it. item_ is the same reference as item, so the
-                        // listed entry itself is changed.
+                        // reach the device through it, until the address is put back at the end.
+                        unitAddresses.Add(Tuple.Create(item_, item_.Equipment.IpAddress, item_.Equipment.WebPort_UInt16));
                         item_.Equipment.IpAddress = rmtMntIP;
                         item_.Equipment.WebPort_UInt16 = (UInt16)rmtMntPort;
                         item_.Equipment.WebPort_String = rmtMntPort.ToString();
@@ -119,6 +120,7 @@ namespace MelraRel
                         string rmtMntIP = RmtMntManager.Ins.RmtMnt_Ip.ToString();
                         int rmtMntPort = RmtMntManager.Ins.GetPortNo(System.Net.IPAddress.Parse(item_.Equipment.IpAddress), RmtMntManager.UseType.HTTP);
 
+                        unitAddresses.Add(Tuple.Create(item_, item_.Equipment.IpAddress, item_.Equipment.WebPort_UInt16));
                         item_.Equipment.IpAddress = rmtMntIP;
                         item_.Equipment.WebPort_UInt16 = (UInt16)rmtMntPort;
                         item_.Equipment.WebPort_String = rmtMntPort.ToString();
@@ -134,6 +136,7 @@ namespace MelraRel
                         string rmtMntIP = RmtMntManager.Ins.RmtMnt_Ip.ToString();
                         int rmtMntPort = RmtMntManager.Ins.GetPortNo(System.Net.IPAddress.Parse(item_.Equipment.IpAddress), RmtMntManager.UseType.HTTP);
 
+                        unitAddresses.Add(Tuple.Create(item_, item_.Equipment.IpAddress, item_.Equipment.WebPort_UInt16));
                         item_.Equipment.IpAddress = rmtMntIP;
                         item_.Equipment.WebPort_UInt16 = (UInt16)rmtMntPort;
                         item_.Equipment.WebPort_String = rmtMntPort.ToString();
@@ -229,6 +232,13 @@ namespace MelraRel
                     }
                 });
             });
+
+            // 中継先に書き換えたアドレスを機器に戻す
+            foreach (var unitAddress in unitAddresses)
+            {
+                unitAddress.Item1.Equipment.IpAddress = unitAddress.Item2;
+                unitAddress.Item1.Equipment.WebPort_UInt16 = unitAddress.Item3;
+            }
 
             // Returns every device that failed at any stage. Successes are reported only through
             // Result.
