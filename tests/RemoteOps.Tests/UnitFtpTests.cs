@@ -49,12 +49,13 @@ namespace RemoteOps.Tests
             var mail = Path.Combine(root_, "A", "mail");
             File.WriteAllText(Path.Combine(mail, "20260101_1.txt"), "Subject: a");
             File.WriteAllText(Path.Combine(mail, "20260102_2.txt"), "Subject: b");
+            File.WriteAllText(Path.Combine(mail, "2026-01-03 3.txt"), "Subject: c");
             File.WriteAllText(Path.Combine(mail, "index.dat"), "x");
 
             var ftp = new FTP(IPAddress.Loopback);
             Assert.True(ftp.Login());
             Assert.True(ftp.ChangeDirectory("/A/mail"));
-            Assert.Equal(new[] { "20260101_1.txt", "20260102_2.txt" }, ftp.GetFileList("*.txt"));
+            Assert.Equal(new[] { "2026-01-03 3.txt", "20260101_1.txt", "20260102_2.txt" }, ftp.GetFileList("*.txt"));
             ftp.CloseConnection();
         }
 

@@ -38,10 +38,9 @@ namespace MelraRel.Remote.Ftp
         private string _messageString = "";
 
         /// <summary>
-        /// Each run of word characters and dots becomes one name, so "a-b.txt" yields "a" and
-        /// "b.txt".
+        /// Each line of the NLST reply is one name, so "a-b c.txt" stays whole.
         /// </summary>
-        private static Regex RegexSplitFileList = new Regex("([\\w\\.]+)", RegexOptions.Compiled);
+        private static Regex RegexSplitFileList = new Regex("([^\\r\\n]+)", RegexOptions.Compiled);
         /// <summary>
         /// Matches an EPSV reply: text before '(', a delimiter repeated three times, the port
         /// digits, then the delimiter again.
