@@ -80,27 +80,15 @@ namespace Sound.Tests
                 Assert.Equal(new byte[] { 1, 2, 3 }, unit.RunningFirmware);
                 Assert.Equal(new[] { "OK", "" }, vm.FirmwareUpdatableEquipments.Select(x => x.Result));
                 Assert.Equal("OK", registered.Result);
-            }
-        }
 
-        // The relay address is put back after the run, so a second run finds the unit's relay port again.
-        [Fact]
-        public async Task UpdateFirmware_RunTwice_KeepsTheUnitAddress_AndReachesTheUnitAgain()
-        {
-            using (var unit = behindRelay("127.0.0.13", "admin", "secret"))
-            {
-                var page = new MaintBasicSetting();
-                page.MELDARIAEquipments.Add(found("VX-3004F(ID:1) V1.00", "127.0.0.13"));
-                page.UnitListFw.Add(new MaintBasicSetting.RegistUnit { IPAddress = "127.0.0.13", IsChecked = true });
-                var vm = new FirmwareUpdateViewModelMnt(page);
-                string image = imageFile(1);
-
-                Assert.Empty(await vm.UpdateFirmware("admin", "secret", image, "", "", false));
-                Assert.Equal("127.0.0.13", page.MELDARIAEquipments[0].IpAddress);
+                // The relay address is put back after the run, so a second run finds the unit's relay port again.
+                Assert.Equal("127.0.0.11", page.MELDARIAEquipments[0].IpAddress);
                 Assert.Equal(80, page.MELDARIAEquipments[0].WebPort_UInt16);
+                image = imageFile(4);
                 Assert.Empty(await vm.UpdateFirmware("admin", "secret", image, "", "", false));
                 File.Delete(image);
                 Assert.Equal(new[] { "PUT /firmware", "GET /reset?delay=5", "PUT /firmware", "GET /reset?delay=5" }, unit.Requests);
+                Assert.Equal(new byte[] { 4 }, unit.RunningFirmware);
             }
         }
     }
